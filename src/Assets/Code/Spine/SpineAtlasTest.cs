@@ -1,0 +1,50 @@
+using Spine.Unity;
+using UnityEngine;
+
+namespace Assets.Code.Spine
+{
+  public class SpineAtlasTest : MonoBehaviour
+  {
+    [SerializeField]
+    AtlasAsset atlasAsset;
+
+    [SerializeField, SpineAtlasRegion] string atlasRegion;
+
+    MeshFilter mf;
+    MeshRenderer mr;
+
+    internal void Awake()
+    {
+      mf = gameObject.AddComponent<MeshFilter>();
+      mr = gameObject.AddComponent<MeshRenderer>();
+      // Forces full alpha on the texels of one atlas region in a copy of the page texture.
+      var region = atlasAsset.GetAtlas().FindRegion(atlasRegion);
+      Material material;
+      mf.mesh = atlasAsset.GenerateMesh(atlasRegion, null, out material, 0.01f);
+      mr.material = material;
+
+      // Works on a copy so the shared atlas texture is left unchanged.
+      var texture = Instantiate((Texture2D)material.mainTexture);
+      var pixels = texture.GetPixels32();
+      var startX = (int)(region.u * texture.width);
+      // All four bounds are scaled by the texture width.
+      var startY = (int)(region.v * texture.width);
+      var endX = (int)(region.u2 * texture.width);
+      var endY = (int)(region.v2 * texture.width);
+      for (var x = startX; x < endX; x++)
+      {
+        // Runs from endY up to startY, so rows are visited only when v2 maps below v.
+        for(var y = endY; y < startY; y++)
+        {
+          var i = x + y * texture.width;
+          var color = pixels[i];
+          color.a = 255;
+          pixels[i] = color;
+        }
+      }
+      texture.SetPixels32(pixels);
+      texture.Apply(true);
+      material.mainTexture = texture;
+    }
+  }
+}

@@ -1,0 +1,71 @@
+using Assets.MiniScripts.MadMax;
+using com.beltelor.CalroRa.Components.Interfaces;
+using UnityEngine;
+
+namespace Assets.MiniScripts.BikerSpriteChange
+{
+    /// <summary>
+    /// Swaps one body-part sprite of the rider in its parent SwapBikerSprites and can restore it
+    /// later.
+    /// </summary>
+    internal class BikerSpriteSwapAnimation : MonoBehaviour, IMB_Start
+    {
+        public enum SpriteType { Head, Torso, UpperArm, UpperLeg, LowerArm, LowerLeg }
+
+        [SerializeField] private SpriteType spriteType;
+        [SerializeField] private Sprite spriteToChange;
+
+        SpriteRenderer sr;
+        Sprite oldSprite;
+
+        /// <summary>
+        /// Needs a SwapBikerSprites on this object or a parent. The renderer and its starting
+        /// sprite are read once here, so SwapBack returns to the sprite seen at Start.
+        /// </summary>
+        public void Start()
+        {
+            switch (spriteType)
+            {
+                case SpriteType.Head:
+                    ComponentsGet(GetComponentInParent<SwapBikerSprites>().headSprite);
+                    break;
+                case SpriteType.Torso:
+                    ComponentsGet(GetComponentInParent<SwapBikerSprites>().bodySprite);
+                    break;
+                case SpriteType.UpperLeg:
+                    ComponentsGet(GetComponentInParent<SwapBikerSprites>().upperLegSprite);
+                    break;
+                case SpriteType.UpperArm:
+                    ComponentsGet(GetComponentInParent<SwapBikerSprites>().upperArmSprite);
+                    break;
+                case SpriteType.LowerArm:
+                    ComponentsGet(GetComponentInParent<SwapBikerSprites>().lowerArmSprite);
+                    break;
+                case SpriteType.LowerLeg:
+                    ComponentsGet(GetComponentInParent<SwapBikerSprites>().lowerLegSprite);
+                    break;
+            }
+        }
+
+        void ComponentsGet(SpriteRenderer spriteRenderer)
+        {
+            sr = spriteRenderer;
+            // This is stored before any swap, so repeated SwapToNewSprite calls still restore the
+            // first sprite.
+            oldSprite = sr.sprite;
+        }
+
+        public void SwapToNewSprite()
+        {
+            sr.sprite = spriteToChange;
+        }
+
+        /// <summary>
+        /// Only valid after Start has run, because sr is set there.
+        /// </summary>
+        public void SwapBack()
+        {
+            sr.sprite = oldSprite;
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using com.beltelor.CalroRa.Components.Interfaces;
+using UnityEngine;
+
+namespace Assets.MiniScripts.Util {
+  /// <summary>
+  /// Picks a random sprite and regenerates the windy sprite mesh with it.
+  /// </summary>
+  [RequireComponent(typeof(WindySprite))]
+  class RandomWindySprite : MonoBehaviour, IMB_Awake {
+    [SerializeField] private Sprite[] sprites;
+
+    public void Awake() {
+      var sprite = gameObject.GetComponent<WindySprite>();
+      sprite.sprite = sprites[Random.Range(0, sprites.Length)];
+      sprite.regenerate(false);
+    }
+  }
+}

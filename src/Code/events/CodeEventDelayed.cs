@@ -1,0 +1,33 @@
+using AdvancedInspector;
+using Code.events;
+using Common.general;
+using com.beltelor.CalroRa.Concurrent;
+using com.beltelor.CalroRa.Unity;
+using Core;
+using UnityEngine;
+
+namespace Code.events {
+  [AddComponentMenu("")]
+  public sealed class CodeEventDelayed : CodeEvent {
+    [SerializeField, CreateDerived] CodeEvent[] codeEvents;
+    [SerializeField] float delaySeconds;
+    [SerializeField] TimeScale timeScale = TimeScale.Scaled;
+    [SerializeField, Help("If not set, executes events after delay even if this " +
+                          "object gets destroyed in the meantime.")] 
+    bool runOnSelf = true;
+
+    public override void onEvent() {
+      // Nothing is scheduled when no events are set.
+      var needToInvoke = codeEvents.isSet();
+      if (needToInvoke) {
+        // Passing this ties the delayed call to this object. Passing null detaches it, as
+        // runOnSelf's help describes.
+        ASync.WithDelay(
+          delaySeconds, dty, runOnSelf ? this : null, timeScale
+        );
+      }
+    }
+
+    void dty() => codeEvents.invoke();
+  }
+}
