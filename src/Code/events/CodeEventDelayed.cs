@@ -1,9 +1,6 @@
 using AdvancedInspector;
 using Code.events;
-using Common.general;
 using com.beltelor.CalroRa.Concurrent;
-using com.beltelor.CalroRa.Unity;
-using Core;
 using UnityEngine;
 
 namespace Code.events {
@@ -11,7 +8,7 @@ namespace Code.events {
   public sealed class CodeEventDelayed : CodeEvent {
     [SerializeField, CreateDerived] CodeEvent[] codeEvents;
     [SerializeField] float delaySeconds;
-    [SerializeField] TimeScale timeScale = TimeScale.Scaled;
+    [SerializeField] TimeScale timeScale = TimeScale.Time;
     [SerializeField, Help("If not set, executes events after delay even if this " +
                           "object gets destroyed in the meantime.")] 
     bool runOnSelf = true;

@@ -1,9 +1,6 @@
 using AdvancedInspector;
 using Code.events;
-using Common.general;
 using com.beltelor.CalroRa.Concurrent;
-using com.beltelor.CalroRa.Unity;
-using Core;
 using JetBrains.Annotations;
 using UnityEngine;
 

@@ -1,9 +1,6 @@
 using AdvancedInspector;
-using Common.general;
-using Code.general;
 using com.beltelor.CalroRa.Components.Interfaces;
 using com.beltelor.CalroRa.Extensions;
-using com.beltelor.CalroRa.Geom;
 using com.beltelor.CalroRa.Reactive;
 using com.beltelor.CalroRa.Logger;
 using UnityEngine;

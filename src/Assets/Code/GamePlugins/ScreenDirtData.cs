@@ -30,7 +30,7 @@ namespace Assets.Code.GamePlugins {
           .ToArray()
           .joinAll()
           .filter(t => t.CompareTag("mud"))
-          .onceEvery(1.second(), TimeScale.Unscaled)
+          .onceEvery(1.second(), TimeScale.UnscaledTime)
           .subscribe(_ => this.spawn());
       }
 

@@ -1,4 +1,4 @@
-using Assets.Code.Screens;
+using Assets.Code.Screens.PlayScreen;
 using com.beltelor.CalroRa.Extensions;
 using com.beltelor.CalroRa.Logger;
 using UnityEngine;

@@ -4,7 +4,6 @@ using com.beltelor.CalroRa.Components.Interfaces;
 using JetBrains.Annotations;
 using UnityEngine;
 using static com.beltelor.CalroRa.Extensions.VectorExts;
-using static com.beltelor.CalroRa.Extensions.UnityEventExts;
 using static com.beltelor.CalroRa.Extensions.EnumerableExts;
 using com.beltelor.CalroRa.Utilities;
 using AdvancedInspector;

@@ -1,0 +1,5 @@
+namespace com.beltelor.CalroRa.Functional {
+  public struct Unit {
+    public override string ToString() => "Unit";
+  }
+}

@@ -1,0 +1,63 @@
+using System.Collections.Generic;
+using com.beltelor.CalroRa.Functional;
+using com.beltelor.CalroRa.Components.Forwarders;
+using com.beltelor.CalroRa.Extensions;
+using UnityEngine;
+
+namespace com.beltelor.CalroRa.Reactive {
+  public interface ISubscription {
+    bool isSubscribed { get; }
+    /// <summary>False if it was not subscribed any more.</summary>
+    bool unsubscribe();
+  }
+
+  public interface IObserver<in A> { void push(A value); }
+
+  public interface IObservable<out A> {
+    ISubscription subscribe(IObserver<A> observer);
+  }
+
+  public class Subscription : ISubscription {
+    readonly System.Action onUnsubscribe;
+    public bool isSubscribed { get; private set; } = true;
+    public Subscription(System.Action onUnsubscribe) { this.onUnsubscribe = onUnsubscribe; }
+    public bool unsubscribe() {
+      if (!isSubscribed) return false;
+      isSubscribed = false;
+      onUnsubscribe();
+      return true;
+    }
+  }
+
+  class ActObserver<A> : IObserver<A> {
+    readonly Act<A> onPush;
+    public ActObserver(Act<A> onPush) { this.onPush = onPush; }
+    public void push(A value) => onPush(value);
+  }
+
+  /// <summary>An observable that pushes to its subscribers whatever it is given.</summary>
+  public class Subject<A> : IObservable<A>, IObserver<A> {
+    readonly List<IObserver<A>> observers = new List<IObserver<A>>();
+
+    public void push(A value) {
+      foreach (var o in observers.ToArray()) o.push(value);
+    }
+
+    public ISubscription subscribe(IObserver<A> observer) {
+      observers.Add(observer);
+      return new Subscription(() => observers.Remove(observer));
+    }
+  }
+
+  public static class ObservableExts {
+    public static ISubscription subscribe<A>(this IObservable<A> obs, Act<A> onEvent) =>
+      obs.subscribe(new ActObserver<A>(onEvent));
+
+    /// <summary>Subscribed until the game object is destroyed.</summary>
+    public static ISubscription subscribeWhileAlive<A>(this IObservable<A> obs, GameObject go, Act<A> onEvent) {
+      var sub = obs.subscribe(onEvent);
+      go.EnsureComponent<OnDestroyForwarder>().onEvent.subscribe(_ => sub.unsubscribe());
+      return sub;
+    }
+  }
+}

@@ -1,0 +1,179 @@
+// Stand-in for the Unity engine's services: Time (counted from the host's steps), Debug and the
+// log callback, Application, PlayerPrefs (kept in the file that UNITY_PLAYERPREFS names), the
+// serialization and editor attributes, and scenes.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json;
+
+namespace UnityEngine {
+  public static class Time {
+    public static float time { get; private set; }
+    public static float deltaTime { get; private set; }
+    public static float unscaledTime { get; private set; }
+    public static float unscaledDeltaTime { get; private set; }
+    public static float fixedDeltaTime { get; set; } = 0.02f;
+    public static float fixedTime => time;
+    public static float fixedUnscaledTime => unscaledTime;
+    public static float realtimeSinceStartup => unscaledTime;
+    public static float timeSinceLevelLoad => time;
+    public static float smoothDeltaTime => deltaTime;
+    public static float timeScale { get; set; } = 1;
+    public static int frameCount { get; private set; }
+
+    internal static void reset() {
+      time = deltaTime = unscaledTime = unscaledDeltaTime = 0;
+      timeScale = 1;
+      fixedDeltaTime = 0.02f;
+      frameCount = 0;
+    }
+
+    internal static void advance(float dt) {
+      frameCount++;
+      unscaledDeltaTime = dt;
+      unscaledTime += dt;
+      deltaTime = dt * timeScale;
+      time += deltaTime;
+      fixedDeltaTime = deltaTime;
+    }
+  }
+
+  public enum LogType { Error, Assert, Warning, Log, Exception }
+
+  public static class Debug {
+    static void emit(LogType type, object message, Object context = null) =>
+      Application.log(message?.ToString() ?? "Null", type == LogType.Exception ? Environment.StackTrace : "", type);
+    public static void Log(object message) => emit(LogType.Log, message);
+    public static void Log(object message, Object context) => emit(LogType.Log, message, context);
+    public static void LogFormat(string format, params object[] args) => emit(LogType.Log, string.Format(format, args));
+    public static void LogWarning(object message) => emit(LogType.Warning, message);
+    public static void LogWarning(object message, Object context) => emit(LogType.Warning, message, context);
+    public static void LogWarningFormat(string format, params object[] args) => emit(LogType.Warning, string.Format(format, args));
+    public static void LogError(object message) => emit(LogType.Error, message);
+    public static void LogError(object message, Object context) => emit(LogType.Error, message, context);
+    public static void LogErrorFormat(string format, params object[] args) => emit(LogType.Error, string.Format(format, args));
+    public static void LogException(Exception e) => Application.log(e.ToString(), e.StackTrace ?? "", LogType.Exception);
+    public static void LogException(Exception e, Object context) => LogException(e);
+    public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0) { }
+    public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0) { }
+    public static bool isDebugBuild => true;
+  }
+
+  public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
+  public enum SystemLanguage { English = 10, Unknown = 43 }
+
+  public static partial class Application {
+    public delegate void LogCallback(string condition, string stackTrace, LogType type);
+    public static event LogCallback logMessageReceived;
+    /// <summary>Log lines also go to standard error when set (the Player sets it).</summary>
+    public static bool echoLogs { get; set; }
+
+    internal static void log(string condition, string stackTrace, LogType type) {
+      if (echoLogs) Console.Error.WriteLine($"[{type}] {condition}");
+      logMessageReceived?.Invoke(condition, stackTrace, type);
+    }
+
+    public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
+    public static bool isEditor => false;
+    public static bool isMobilePlatform => platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer;
+    public static string persistentDataPath { get; set; } =
+      Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA") ?? Path.Combine(Path.GetTempPath(), "unity-persistent");
+    public static string temporaryCachePath => Path.Combine(persistentDataPath, "cache");
+    public static string version { get; set; } = "1.0";
+    public static string identifier { get; set; } = "com.example.game";
+    public static string unityVersion => "5.6.0f3";
+    public static bool isPlaying => true;
+    public static int targetFrameRate { get; set; } = 60;
+    public static bool runInBackground { get; set; }
+    public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
+    public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+    /// <summary>Every URL opened, in order.</summary>
+    public static readonly List<string> openedUrls = new List<string>();
+    public static void OpenURL(string url) => openedUrls.Add(url);
+    public static bool quitRequested { get; private set; }
+    public static void Quit() => quitRequested = true;
+  }
+
+  public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+
+  public static class PlayerPrefs {
+    static Dictionary<string, JsonElement> values;
+    static string loadedFrom;
+    /// <summary>The file the prefs live in; the UNITY_PLAYERPREFS setting gives it.</summary>
+    public static string path {
+      get => pathField ?? Environment.GetEnvironmentVariable("UNITY_PLAYERPREFS")
+        ?? Path.Combine(Application.persistentDataPath, "playerprefs.json");
+      set { pathField = value; values = null; }
+    }
+    static string pathField;
+
+    static Dictionary<string, JsonElement> data {
+      get {
+        if (values != null && loadedFrom == path) return values;
+        loadedFrom = path;
+        values = File.Exists(path)
+          ? JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(File.ReadAllText(path))
+          : new Dictionary<string, JsonElement>();
+        return values;
+      }
+    }
+
+    static void set(string key, object value) {
+      data[key] = JsonSerializer.SerializeToElement(value);
+      Save();
+    }
+
+    public static void Save() {
+      var dir = Path.GetDirectoryName(path);
+      if (!string.IsNullOrEmpty(dir)) Directory.CreateDirectory(dir);
+      File.WriteAllText(path, JsonSerializer.Serialize(data));
+    }
+    public static bool HasKey(string key) => data.ContainsKey(key);
+    public static void DeleteKey(string key) { data.Remove(key); Save(); }
+    public static void DeleteAll() { data.Clear(); Save(); }
+    public static void SetInt(string key, int value) => set(key, value);
+    public static void SetFloat(string key, float value) => set(key, value);
+    public static void SetString(string key, string value) => set(key, value);
+    public static int GetInt(string key, int defaultValue = 0) =>
+      data.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.Number && v.TryGetInt32(out var i) ? i : defaultValue;
+    public static float GetFloat(string key, float defaultValue = 0) =>
+      data.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.Number ? v.GetSingle() : defaultValue;
+    public static string GetString(string key, string defaultValue = "") =>
+      data.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.String ? v.GetString() : defaultValue;
+  }
+
+  [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
+  [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
+  [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class PropertyAttribute : Attribute { }
+  public sealed class HeaderAttribute : PropertyAttribute { public HeaderAttribute(string header) { } }
+  public sealed class TooltipAttribute : PropertyAttribute { public TooltipAttribute(string tooltip) { } }
+  public sealed class SpaceAttribute : PropertyAttribute { public SpaceAttribute(float height = 8) { } }
+  public sealed class TextAreaAttribute : PropertyAttribute { public TextAreaAttribute(int min = 3, int max = 3) { } }
+  public sealed class MultilineAttribute : PropertyAttribute { public MultilineAttribute(int lines = 3) { } }
+  public sealed class RangeAttribute : PropertyAttribute { public RangeAttribute(float min, float max) { } }
+  [AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
+  [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
+  [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
+  [AttributeUsage(AttributeTargets.Class)] public sealed class CreateAssetMenuAttribute : Attribute {
+    public string fileName { get; set; }
+    public string menuName { get; set; }
+    public int order { get; set; }
+  }
+  [AttributeUsage(AttributeTargets.Method)] public sealed class ContextMenu : Attribute { public ContextMenu(string name) { } }
+  [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+  public sealed class RequireComponent : Attribute {
+    public Type m_Type0, m_Type1, m_Type2;
+    public RequireComponent(Type t) { m_Type0 = t; }
+    public RequireComponent(Type t, Type t1) { m_Type0 = t; m_Type1 = t1; }
+    public RequireComponent(Type t, Type t1, Type t2) { m_Type0 = t; m_Type1 = t1; m_Type2 = t2; }
+  }
+  [AttributeUsage(AttributeTargets.Method)] public sealed class RuntimeInitializeOnLoadMethodAttribute : Attribute { }
+}
+
+namespace UnityEngine.Serialization {
+  [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
+  public sealed class FormerlySerializedAsAttribute : Attribute {
+    public FormerlySerializedAsAttribute(string oldName) { }
+  }
+}

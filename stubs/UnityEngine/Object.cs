@@ -1,0 +1,314 @@
+// Stand-in for the Unity engine: objects, game objects, components and transforms.
+// Plain and deterministic; lifecycle messages are delivered by Engine (Engine.cs).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+using UnityEngine.SceneManagement;
+
+namespace UnityEngine {
+  public class Object {
+    static int nextId;
+    readonly int id = ++nextId;
+    internal bool destroyed;
+    public string name { get; set; }
+    public HideFlags hideFlags { get; set; }
+
+    public int GetInstanceID() => id;
+    public override string ToString() => $"{name} ({GetType().Name})";
+
+    static bool isNull(Object o) => ReferenceEquals(o, null) || o.destroyed;
+    public static implicit operator bool(Object o) => !isNull(o);
+    public static bool operator ==(Object a, Object b) {
+      var an = isNull(a); var bn = isNull(b);
+      if (an || bn) return an && bn;
+      return ReferenceEquals(a, b);
+    }
+    public static bool operator !=(Object a, Object b) => !(a == b);
+    public override bool Equals(object other) =>
+      other is Object o ? this == o : other == null && isNull(this);
+    public override int GetHashCode() => id;
+
+    public static void Destroy(Object obj, float t = 0) => Engine.destroy(obj, t);
+    public static void DestroyImmediate(Object obj) => Engine.destroyNow(obj);
+    public static void DontDestroyOnLoad(Object obj) {
+      var go = obj as GameObject ?? (obj as Component)?.gameObject;
+      if (go) go.transform.root.gameObject.scene = Scene.dontDestroyOnLoad;
+    }
+
+    public static T Instantiate<T>(T original) where T : Object => (T) Engine.instantiate(original, null);
+    public static T Instantiate<T>(T original, Transform parent) where T : Object => Instantiate(original, parent, false);
+    public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object =>
+      (T) Engine.instantiate(original, parent, worldPositionStays);
+    public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
+      Instantiate(original, position, rotation, null);
+    public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object {
+      var clone = Engine.instantiate(original, parent, true, o => {
+        o.transform.position = position;
+        o.transform.rotation = rotation;
+      });
+      return (T) clone;
+    }
+
+    public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
+    public static Object FindObjectOfType(Type t) => FindObjectsOfType(t).FirstOrDefault();
+    public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
+    public static Object[] FindObjectsOfType(Type t) =>
+      typeof(GameObject).IsAssignableFrom(t)
+        ? Engine.gameObjects.Where(g => g.activeInHierarchy).Cast<Object>().ToArray()
+        : Engine.gameObjects.Where(g => g.activeInHierarchy)
+            .SelectMany(g => g.components)
+            .Where(c => t.IsInstanceOfType(c) && (!(c is Behaviour b) || b.enabled))
+            .Cast<Object>().ToArray();
+  }
+
+  [Flags] public enum HideFlags { None = 0, HideInHierarchy = 1, DontSave = 52, HideAndDontSave = 61 }
+
+  public class ScriptableObject : Object {
+    public static T CreateInstance<T>() where T : ScriptableObject => (T) CreateInstance(typeof(T));
+    public static ScriptableObject CreateInstance(Type t) {
+      var so = (ScriptableObject) Activator.CreateInstance(t, true);
+      Engine.initSerialized(so, 0);
+      so.name = "";
+      Engine.send(so, "Awake");
+      Engine.send(so, "OnEnable");
+      return so;
+    }
+  }
+
+  public sealed class GameObject : Object {
+    internal readonly List<Component> components = new List<Component>();
+    internal bool activeSelfField = true;
+    internal Scene sceneField;
+    internal bool isPrefab;
+    string tagField = "Untagged";
+
+    public GameObject() : this("New Game Object") { }
+    public GameObject(string name, params Type[] components) : this(name, true) {
+      foreach (var c in components) AddComponent(c);
+    }
+    internal GameObject(string name, bool register) {
+      this.name = name;
+      components.Add(new Transform { gameObjectField = this });
+      sceneField = SceneManager.activeSceneForNewObjects;
+      if (register) Engine.gameObjects.Add(this);
+    }
+
+    public Transform transform => (Transform) components[0];
+    public GameObject gameObject => this;
+    public int layer { get; set; }
+    public string tag { get => tagField; set => tagField = value; }
+    public bool CompareTag(string tag) => tagField == tag;
+    public bool activeSelf => activeSelfField;
+    public bool activeInHierarchy =>
+      !destroyed && activeSelfField && (transform.parent == null ? !isPrefab : transform.parent.gameObject.activeInHierarchy);
+    public Scene scene { get => transform.root == transform ? sceneField : transform.root.gameObject.scene; internal set => sceneField = value; }
+
+    public void SetActive(bool value) {
+      if (activeSelfField == value) return;
+      var before = activeInHierarchy;
+      activeSelfField = value;
+      var after = activeInHierarchy;
+      if (before != after) Engine.activeChanged(this, after);
+    }
+
+    public T AddComponent<T>() where T : Component => (T) AddComponent(typeof(T));
+    public Component AddComponent(Type t) => Engine.addComponent(this, t);
+
+    public T GetComponent<T>() => (T) (object) GetComponent(typeof(T));
+    public Component GetComponent(Type t) => components.FirstOrDefault(t.IsInstanceOfType);
+    public bool TryGetComponent<T>(out T c) { c = GetComponent<T>(); return c != null; }
+    public T[] GetComponents<T>() => components.Where(c => c is T).Cast<T>().ToArray();
+    public Component[] GetComponents(Type t) => components.Where(t.IsInstanceOfType).ToArray();
+    public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
+    public T[] GetComponentsInChildren<T>(bool includeInactive = false) =>
+      GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray();
+    public Component[] GetComponentsInChildren(Type t, bool includeInactive = false) =>
+      transform.selfAndDescendants()
+        .Where(tr => includeInactive || tr.gameObject.activeInHierarchy)
+        .SelectMany(tr => tr.gameObject.components.Where(t.IsInstanceOfType)).ToArray();
+    public T GetComponentInParent<T>() => GetComponentsInParent<T>().FirstOrDefault();
+    public T[] GetComponentsInParent<T>(bool includeInactive = false) {
+      var res = new List<T>();
+      for (var tr = transform; tr != null; tr = tr.parent)
+        if (includeInactive || tr.gameObject.activeInHierarchy) res.AddRange(tr.gameObject.GetComponents<T>());
+      return res.ToArray();
+    }
+
+    public void SendMessage(string methodName, object value = null) => Engine.send(this, methodName, value);
+    public void BroadcastMessage(string methodName, object value = null) {
+      foreach (var tr in transform.selfAndDescendants().ToArray()) Engine.send(tr.gameObject, methodName, value);
+    }
+
+    public static GameObject Find(string name) =>
+      Engine.gameObjects.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
+    public static GameObject FindWithTag(string tag) =>
+      Engine.gameObjects.FirstOrDefault(g => g.CompareTag(tag) && g.activeInHierarchy);
+    public static GameObject[] FindGameObjectsWithTag(string tag) =>
+      Engine.gameObjects.Where(g => g.CompareTag(tag) && g.activeInHierarchy).ToArray();
+  }
+
+  public class Component : Object {
+    internal GameObject gameObjectField;
+    internal bool awoken;
+    public GameObject gameObject => gameObjectField;
+    public Transform transform => gameObjectField.transform;
+    public new string name { get => gameObjectField.name; set => gameObjectField.name = value; }
+    public string tag { get => gameObjectField.tag; set => gameObjectField.tag = value; }
+    public bool CompareTag(string tag) => gameObjectField.CompareTag(tag);
+    public override string ToString() => $"{name} ({GetType().FullName})";
+
+    public T GetComponent<T>() => gameObjectField.GetComponent<T>();
+    public Component GetComponent(Type t) => gameObjectField.GetComponent(t);
+    public bool TryGetComponent<T>(out T c) => gameObjectField.TryGetComponent(out c);
+    public T[] GetComponents<T>() => gameObjectField.GetComponents<T>();
+    public T GetComponentInChildren<T>(bool includeInactive = false) => gameObjectField.GetComponentInChildren<T>(includeInactive);
+    public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObjectField.GetComponentsInChildren<T>(includeInactive);
+    public Component[] GetComponentsInChildren(Type t, bool includeInactive = false) => gameObjectField.GetComponentsInChildren(t, includeInactive);
+    public T GetComponentInParent<T>() => gameObjectField.GetComponentInParent<T>();
+    public T[] GetComponentsInParent<T>(bool includeInactive = false) => gameObjectField.GetComponentsInParent<T>(includeInactive);
+    public void SendMessage(string methodName, object value = null) => gameObjectField.SendMessage(methodName, value);
+  }
+
+  public class Behaviour : Component {
+    internal bool enabledField = true;
+    public bool enabled {
+      get => enabledField;
+      set {
+        if (enabledField == value) return;
+        enabledField = value;
+        if (awoken && gameObjectField.activeInHierarchy) Engine.send(this, value ? "OnEnable" : "OnDisable");
+      }
+    }
+    public bool isActiveAndEnabled => enabledField && gameObjectField && gameObjectField.activeInHierarchy;
+  }
+
+  public class MonoBehaviour : Behaviour {
+    internal bool started;
+    public bool useGUILayout { get; set; }
+
+    public Coroutine StartCoroutine(IEnumerator routine) => Engine.startCoroutine(this, routine);
+    public Coroutine StartCoroutine(string methodName) =>
+      StartCoroutine((IEnumerator) Engine.send(this, methodName));
+    public void StopCoroutine(Coroutine routine) => Engine.stopCoroutine(routine);
+    public void StopCoroutine(IEnumerator routine) => Engine.stopCoroutine(this, routine);
+    public void StopAllCoroutines() => Engine.stopAllCoroutines(this);
+    public void Invoke(string methodName, float time) =>
+      StartCoroutine(invokeLater(methodName, time));
+    IEnumerator invokeLater(string methodName, float time) {
+      yield return new WaitForSeconds(time);
+      Engine.send(this, methodName);
+    }
+    public static void print(object message) => Debug.Log(message);
+  }
+
+  public enum Space { World, Self }
+
+  public class Transform : Component, IEnumerable {
+    internal Transform parentField;
+    internal readonly List<Transform> children = new List<Transform>();
+    Vector3 localPositionField = Vector3.zero;
+    Quaternion localRotationField = Quaternion.identity;
+    Vector3 localScaleField = Vector3.one;
+
+    public Vector3 localPosition { get => localPositionField; set { localPositionField = value; changed(); } }
+    public Quaternion localRotation { get => localRotationField; set { localRotationField = value; changed(); } }
+    public Vector3 localScale { get => localScaleField; set { localScaleField = value; changed(); } }
+    public bool hasChanged { get; set; }
+    void changed() => hasChanged = true;
+
+    public Transform parent {
+      get => parentField;
+      set => SetParent(value, true);
+    }
+    public Transform root => parentField == null ? this : parentField.root;
+    public int childCount => children.Count;
+    public Transform GetChild(int index) => children[index];
+    public int GetSiblingIndex() => parentField == null ? 0 : parentField.children.IndexOf(this);
+    public void SetSiblingIndex(int index) {
+      if (parentField == null) return;
+      parentField.children.Remove(this);
+      parentField.children.Insert(Mathf.Clamp(index, 0, parentField.children.Count), this);
+    }
+    public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
+    public void SetAsFirstSibling() => SetSiblingIndex(0);
+    public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
+    public bool IsChildOf(Transform p) {
+      for (var t = this; t != null; t = t.parentField) if (t == p) return true;
+      return false;
+    }
+    public Transform Find(string path) {
+      var t = this;
+      foreach (var part in path.Split('/')) {
+        t = t.children.FirstOrDefault(c => c.name == part);
+        if (t == null) return null;
+      }
+      return t;
+    }
+    internal IEnumerable<Transform> selfAndDescendants() {
+      yield return this;
+      foreach (var c in children.ToList())
+        foreach (var d in c.selfAndDescendants()) yield return d;
+    }
+
+    public void SetParent(Transform p) => SetParent(p, true);
+    public void SetParent(Transform p, bool worldPositionStays) {
+      var wasActive = gameObjectField.activeInHierarchy;
+      Vector3 pos = position, scale = lossyScale;
+      var rot = rotation;
+      parentField?.children.Remove(this);
+      parentField = p;
+      p?.children.Add(this);
+      if (worldPositionStays) {
+        position = pos;
+        rotation = rot;
+        var ps = p == null ? Vector3.one : p.lossyScale;
+        localScale = new Vector3(div(scale.x, ps.x), div(scale.y, ps.y), div(scale.z, ps.z));
+      }
+      var isActive = gameObjectField.activeInHierarchy;
+      if (wasActive != isActive) Engine.activeChanged(gameObjectField, isActive);
+    }
+    static float div(float a, float b) => b == 0 ? a : a / b;
+
+    public Vector3 lossyScale {
+      get {
+        var s = localScaleField;
+        return parentField == null ? s : Vector3.Scale(parentField.lossyScale, s);
+      }
+    }
+    public Quaternion rotation {
+      get => parentField == null ? localRotationField : parentField.rotation * localRotationField;
+      set => localRotation = parentField == null ? value : Quaternion.Inverse(parentField.rotation) * value;
+    }
+    public Vector3 position {
+      get => parentField == null ? localPositionField : parentField.TransformPoint(localPositionField);
+      set => localPosition = parentField == null ? value : parentField.InverseTransformPoint(value);
+    }
+    public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
+    public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
+    public Vector3 right { get => rotation * Vector3.right; set => rotation = Quaternion.FromToRotation(Vector3.right, value); }
+    public Vector3 up { get => rotation * Vector3.up; set => rotation = Quaternion.FromToRotation(Vector3.up, value); }
+    public Vector3 forward => rotation * Vector3.forward;
+
+    public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
+    public Vector3 InverseTransformPoint(Vector3 p) {
+      var local = Quaternion.Inverse(rotation) * (p - position);
+      var s = lossyScale;
+      return new Vector3(div(local.x, s.x), div(local.y, s.y), div(local.z, s.z));
+    }
+    public Vector3 TransformDirection(Vector3 d) => rotation * d;
+    public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
+    public void Translate(Vector3 t, Space relativeTo = Space.Self) =>
+      position += relativeTo == Space.Self ? rotation * t : t;
+    public void Rotate(Vector3 euler, Space relativeTo = Space.Self) {
+      var q = Quaternion.Euler(euler);
+      if (relativeTo == Space.Self) localRotation = localRotation * q;
+      else rotation = q * rotation;
+    }
+    public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
+    public void LookAt(Transform target) => LookAt(target.position);
+    public void LookAt(Vector3 worldPosition) =>
+      rotation = Quaternion.LookRotation(worldPosition - position, Vector3.up);
+  }
+}
