@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using com.beltelor.CalroRa.Functional;
 
 namespace com.beltelor.CalroRa.Extensions {
-  public static class ArrayExts {
+  public static partial class ArrayExts {
     public static B[] map<A, B>(this A[] source, Fn<A, B> mapper) {
       var target = new B[source.Length];
       for (var i = 0; i < source.Length; i++) target[i] = mapper(source[i]);

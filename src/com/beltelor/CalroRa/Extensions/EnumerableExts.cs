@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using com.beltelor.CalroRa.Functional;
 
 namespace com.beltelor.CalroRa.Extensions {
-  public static class EnumerableExts {
+  public static partial class EnumerableExts {
     /// <summary>The first element that matches, if any.</summary>
     public static Option<A> find<A>(this IEnumerable<A> enumerable, Fn<A, bool> predicate) {
       foreach (var a in enumerable)

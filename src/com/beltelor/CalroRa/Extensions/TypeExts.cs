@@ -4,7 +4,7 @@ using System.Reflection;
 using UnityEngine;
 
 namespace com.beltelor.CalroRa.Extensions {
-  public static class TypeExts {
+  public static partial class TypeExts {
     /// <summary>Instance fields of the type and of all its base types, private ones included.</summary>
     public static IEnumerable<FieldInfo> getAllFields(this Type type) {
       for (var t = type; t != null; t = t.BaseType)

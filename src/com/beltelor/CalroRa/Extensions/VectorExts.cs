@@ -1,7 +1,7 @@
 using UnityEngine;
 
 namespace com.beltelor.CalroRa.Extensions {
-  public static class VectorExts {
+  public static partial class VectorExts {
     public static Vector3 withX(this Vector3 v, float x) => new Vector3(x, v.y, v.z);
   }
 }

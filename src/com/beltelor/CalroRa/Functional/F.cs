@@ -5,7 +5,7 @@ namespace com.beltelor.CalroRa.Functional {
   public delegate void Act<in A>(A a);
   public delegate void Act<in A1, in A2>(A1 a1, A2 a2);
 
-  public static class F {
+  public static partial class F {
     public static readonly Unit unit = new Unit();
 
     public static Option<A> some<A>(A value) => new Option<A>(value);

@@ -51,7 +51,7 @@ namespace com.beltelor.CalroRa.Functional {
     public override string ToString() => isSome ? $"Some({value})" : "None";
   }
 
-  public static class OptionExts {
+  public static partial class OptionExts {
     public static Option<A> some<A>(this A a) => new Option<A>(a);
   }
 }

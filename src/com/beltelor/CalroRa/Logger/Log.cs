@@ -20,7 +20,7 @@ namespace com.beltelor.CalroRa.Logger {
     }
   }
 
-  public static class Log {
+  public static partial class Log {
     public enum Level : byte { VERBOSE = 10, DEBUG = 20, INFO = 30, WARN = 40, ERROR = 50 }
 
     public static ILog defaultLogger = new UnityLog();

@@ -49,7 +49,7 @@ namespace com.beltelor.CalroRa.Reactive {
     }
   }
 
-  public static class ObservableExts {
+  public static partial class ObservableExts {
     public static ISubscription subscribe<A>(this IObservable<A> obs, Act<A> onEvent) =>
       obs.subscribe(new ActObserver<A>(onEvent));
 
