@@ -98,7 +98,7 @@ namespace com.beltelor.LORVARELGame {
     static LORVARELConfigFetcherUrls debugConfigUrl(
       Option<Url> custom, ImmutableArray<Url> defaultValues
     ) => custom.fold(
-      () => new LORVARELConfigFetcherUrls(defaultValues, checkForDebugServerHeader: true), 
+      () => new LORVARELConfigFetcherUrls(defaultValues, checkServerHeaders: true), 
       a => urlToFetcherUrls(a, checkServerHeaders: false)
     );
   }

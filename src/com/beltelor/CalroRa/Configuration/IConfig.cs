@@ -1,0 +1,15 @@
+using com.beltelor.CalroRa.Functional;
+
+namespace com.beltelor.CalroRa.Configuration {
+  /// <summary>
+  /// A config object: typed getters that throw ConfigLookupException for a key that is missing or
+  /// of another type, sub-configs, and parsers applied to it.
+  /// </summary>
+  public interface IConfig {
+    /// <summary>The dotted path of this config from the root; "" at the root.</summary>
+    string scope { get; }
+    int getInt(string key);
+    IConfig getSubConfig(string key);
+    Either<ConfigLookupError, A> eitherAs<A>(Config.Parser<A> parser);
+  }
+}

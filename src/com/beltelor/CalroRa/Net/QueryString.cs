@@ -1,0 +1,17 @@
+using System;
+using System.Text;
+
+namespace com.beltelor.CalroRa.Net {
+  /// <summary>A URL query string built pair by pair, in order, keys and values escaped.</summary>
+  public partial class QueryString {
+    readonly StringBuilder sb = new StringBuilder();
+
+    public void append(string key, string value) {
+      if (sb.Length != 0) sb.Append('&');
+      sb.Append(Uri.EscapeDataString(key)).Append('=').Append(Uri.EscapeDataString(value));
+    }
+
+    /// <summary>The pairs so far, without the leading '?'.</summary>
+    public string queryString => sb.ToString();
+  }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace com.beltelor.LORVARELGame {
+  /// <summary>
+  /// The one member of LORVARELGame (LORVARELGame.cs) that the config fetcher reads, until that
+  /// file comes into the build and this one goes: the app's version, "editor" in the editor.
+  /// </summary>
+  public class LORVARELGame {
+    public static readonly string appVersion = Application.isEditor ? "editor" : Application.version;
+  }
+}
