@@ -1,0 +1,7 @@
+using UnityEngine;
+
+namespace com.beltelor.CalroRa.Android.Bindings.android.app {
+  public partial class Activity : Binding {
+    public Activity(AndroidJavaObject java) : base(java) { }
+  }
+}

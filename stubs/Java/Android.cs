@@ -1,0 +1,64 @@
+// Stand-ins for the phone's Java classes that the game reaches through AndroidJavaObject and
+// AndroidJavaClass: Unity's player activity, android.os.Bundle, the account manager, system
+// properties, java.util.HashMap, and the install referrer kept by the CalroRa Java plugin. The
+// device's values (accounts, referrer, properties) are plain fields that a host or a test sets.
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Java {
+  [JavaClass("com.unity3d.player.UnityPlayer")]
+  public class UnityPlayer {
+    public static Activity currentActivity = new Activity();
+  }
+
+  [JavaClass("android.app.Activity")]
+  public class Activity {
+    public string packageName = Application.identifier;
+    public string getPackageName() => packageName;
+  }
+
+  [JavaClass("android.os.Bundle")]
+  public class Bundle {
+    public readonly Dictionary<string, object> values = new Dictionary<string, object>();
+    public void putString(string key, string value) => values[key] = value;
+    public void putLong(string key, long value) => values[key] = value;
+    public void putDouble(string key, double value) => values[key] = value;
+    public override string ToString() => "Bundle[" + string.Join(", ", values) + "]";
+  }
+
+  [JavaClass("java.util.HashMap")]
+  public class HashMap {
+    public readonly Dictionary<object, object> map = new Dictionary<object, object>();
+    public object put(object key, object value) { map.TryGetValue(key, out var old); map[key] = value; return old; }
+    public object get(object key) => map.TryGetValue(key, out var v) ? v : null;
+  }
+
+  [JavaClass("java.lang.System")]
+  public class JavaSystem {
+    public static readonly Dictionary<string, string> properties = new Dictionary<string, string> {
+      { "http.agent", "Dalvik/2.1.0 (Linux; U; Android 7.0; Stand-in Build/NRD90M)" }
+    };
+    public static string getProperty(string key) => properties.TryGetValue(key, out var v) ? v : null;
+  }
+
+  [JavaClass("android.accounts.Account")]
+  public class Account {
+    public readonly string name, type;
+    public Account(string name, string type) { this.name = name; this.type = type; }
+  }
+
+  [JavaClass("android.accounts.AccountManager")]
+  public class AccountManager {
+    /// <summary>The accounts signed in on the device; none unless a host or test adds them.</summary>
+    public static readonly List<Account> accounts = new List<Account>();
+    public static AccountManager get(Activity context) => new AccountManager();
+    public Account[] getAccounts() => accounts.ToArray();
+  }
+
+  /// <summary>The install referrer the CalroRa Java plugin stored when the store broadcast it.</summary>
+  [JavaClass("com.beltelor.calrora.InstallReferrer")]
+  public class InstallReferrer {
+    public static string referrer;
+    public static string get(Activity context) => referrer;
+  }
+}

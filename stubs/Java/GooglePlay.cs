@@ -1,0 +1,35 @@
+// Stand-ins for the Google Play services Java classes the game reaches through AndroidJavaObject:
+// Firebase Analytics (keeps every logged event, in order, as the device would queue them) and
+// the advertising id client (the device's id and its limit-ad-tracking switch).
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Java {
+  [JavaClass("com.google.firebase.analytics.FirebaseAnalytics")]
+  public class FirebaseAnalytics {
+    static FirebaseAnalytics instance;
+    /// <summary>Every event logged since the last clear.</summary>
+    public static readonly List<(string name, Bundle parameters)> logged = new List<(string, Bundle)>();
+
+    public static FirebaseAnalytics getInstance(Activity context) => instance ?? (instance = new FirebaseAnalytics());
+    public void logEvent(string name, Bundle parameters) => logged.Add((name, parameters));
+  }
+
+  [JavaClass("com.google.android.gms.ads.identifier.AdvertisingIdClient")]
+  public class AdvertisingIdClient {
+    public static string id = Guid.NewGuid().ToString();
+    public static bool limitAdTracking;
+
+    public static Info getAdvertisingIdInfo(Activity context) => new Info(id, limitAdTracking);
+
+    [JavaClass("com.google.android.gms.ads.identifier.AdvertisingIdClient$Info")]
+    public class Info {
+      readonly string id;
+      readonly bool limit;
+      public Info(string id, bool limit) { this.id = id; this.limit = limit; }
+      public string getId() => id;
+      public bool isLimitAdTrackingEnabled() => limit;
+    }
+  }
+}
