@@ -30,13 +30,13 @@ namespace com.beltelor.CalroRa.Concurrent {
       }
     }
 
-    public static Coroutine StartCoroutine(IEnumerator coroutine) => helper.StartCoroutine(coroutine);
+    public static UnityEngine.Coroutine StartCoroutine(IEnumerator coroutine) => helper.StartCoroutine(coroutine);
 
     /// <summary>
     /// Runs act once the given seconds have passed on the time scale. With a behaviour the delay
     /// dies with it; without one it runs even if the caller is destroyed.
     /// </summary>
-    public static Coroutine WithDelay(
+    public static UnityEngine.Coroutine WithDelay(
       float seconds, Action act, MonoBehaviour behaviour = null, TimeScale timeScale = TimeScale.Time
     ) => (behaviour ? behaviour : helper).StartCoroutine(withDelay(seconds, act, timeScale));
 

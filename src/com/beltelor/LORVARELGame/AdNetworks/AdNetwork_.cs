@@ -4,7 +4,6 @@ using com.beltelor.CalroRa.Configuration;
 using com.beltelor.CalroRa.Data.typeclasses;
 using com.beltelor.CalroRa.Extensions;
 using com.beltelor.CalroRa.Functional;
-using com.beltelor.CalroRa.Functional.java8;
 
 namespace com.beltelor.LORVARELGame.AdNetworks {
   public static class AdNetwork_ {

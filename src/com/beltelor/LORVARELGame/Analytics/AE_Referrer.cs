@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using com.beltelor.GoogleAnalytics;
 using com.beltelor.CalroRa.Data.typeclasses;
 using com.beltelor.CalroRa.Extensions;
-using UnityEngine.Analytics;
 using com.beltelor.CalroRa.Functional;
 
 namespace com.beltelor.LORVARELGame.Analytics {

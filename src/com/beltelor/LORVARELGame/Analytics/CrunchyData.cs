@@ -1,5 +1,4 @@
 using System.Collections.Immutable;
-using com.beltelor.LORVARELGame.Logic;
 using com.beltelor.CalroRa.Data;
 using com.beltelor.CalroRa.Android.Bindings.com.google.firebase.analytics;
 using com.beltelor.CalroRa.Extensions;

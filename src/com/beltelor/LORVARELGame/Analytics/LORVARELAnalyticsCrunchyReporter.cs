@@ -3,12 +3,12 @@ using System.Collections.Generic;
 using System.Collections.Immutable;
 using com.beltelor.Cryptography;
 using com.beltelor.CalroRa.Concurrent;
+using com.beltelor.CalroRa.Net;
 using com.beltelor.CalroRa.Data;
 using com.beltelor.CalroRa.Data.typeclasses;
 using com.beltelor.CalroRa.Extensions;
 using com.beltelor.CalroRa.Functional;
 using com.beltelor.CalroRa.Logger;
-using com.beltelor.CalroRa.Validation;
 using JetBrains.Annotations;
 
 namespace com.beltelor.LORVARELGame.Analytics {

@@ -2,7 +2,6 @@ using com.beltelor.GoogleAnalytics;
 using com.beltelor.CalroRa.Data;
 using com.beltelor.CalroRa.Functional;
 using com.beltelor.CalroRa.Logger;
-using com.beltelor.CalroRa.Validation;
 using JetBrains.Annotations;
 
 namespace com.beltelor.LORVARELGame.Analytics {

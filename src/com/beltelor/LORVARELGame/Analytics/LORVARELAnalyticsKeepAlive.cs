@@ -3,7 +3,6 @@ using com.beltelor.CalroRa.Concurrent;
 using com.beltelor.CalroRa.Data;
 using com.beltelor.CalroRa.Functional;
 using com.beltelor.CalroRa.Logger;
-using com.beltelor.CalroRa.Validation;
 using JetBrains.Annotations;
 
 namespace com.beltelor.LORVARELGame.Analytics {

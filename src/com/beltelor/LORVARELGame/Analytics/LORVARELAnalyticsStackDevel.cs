@@ -6,7 +6,6 @@ using com.beltelor.CalroRa.Extensions;
 using com.beltelor.CalroRa.Functional;
 using com.beltelor.CalroRa.Logger;
 using com.beltelor.CalroRa.Net;
-using com.beltelor.CalroRa.Validation;
 using JetBrains.Annotations;
 using UnityEngine;
 

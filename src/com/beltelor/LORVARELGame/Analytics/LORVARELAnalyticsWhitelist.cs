@@ -5,7 +5,6 @@ using com.beltelor.CalroRa.Data;
 using com.beltelor.CalroRa.Extensions;
 using com.beltelor.CalroRa.Functional;
 using com.beltelor.CalroRa.Logger;
-using com.beltelor.CalroRa.Validation;
 using JetBrains.Annotations;
 
 namespace com.beltelor.LORVARELGame.Analytics {

@@ -8,6 +8,6 @@ namespace com.beltelor.CalroRa.Data.typeclasses {
   /// </summary>
   public static partial class Str {
     public static string s<A>(A a) =>
-      a is IFormattable f ? f.ToString(null, CultureInfo.InvariantCulture) : a?.ToString();
+      a is IStr str ? str.asString() : a is IFormattable f ? f.ToString(null, CultureInfo.InvariantCulture) : a?.ToString();
   }
 }

@@ -1,0 +1,4 @@
+/// <summary>Which optional parts the build holds, as the project's build scripts would generate it.</summary>
+public static partial class Parts {
+  public const bool firebase = true;
+}
