@@ -91,6 +91,20 @@ namespace Game.Tests {
     }
 
     [Fact]
+    public void theDevelopmentStackSendsCollectorEventsAndItsKeepAliveOnTheFrameLoop() {
+      var devel = new LORVARELAnalyticsStackDevel(
+        F.some(LORVARELGameAnalytics.crunchy(F.none<GeocodeResult>(), Future.successful(F.none<string>()))), log
+      );
+      Assert.True(run(devel.report(AE_GASessionKeepAlive.instance).crunchyResult.get));
+      devel.report(new AE_Generic(AE_Generic.Kind.AgeGatePassed));
+      posts(1);
+      Engine.Run(LORVARELGameAnalytics.DEFAULT_KEEP_ALIVE.seconds + 0.1f);
+
+      var types = posts(2).Select(p => p.pathAndQuery.Split('?')[0]);
+      Assert.Equal(new[] { "/evt/generic-event", "/evt/session_keep_alive" }, types);
+    }
+
+    [Fact]
     public void theAllowListPassesListedAndUnnamedEventsOnly() {
       var reported = new List<IConvertableToGA>();
       var allowed = Ref.a(ImmutableHashSet.Create("other"));

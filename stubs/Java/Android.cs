@@ -1,7 +1,8 @@
 // Stand-ins for the phone's Java classes that the game reaches through AndroidJavaObject and
 // AndroidJavaClass: Unity's player activity, android.os.Bundle, the account manager, system
-// properties, java.util.HashMap, and the install referrer kept by the CalroRa Java plugin. The
-// device's values (accounts, referrer, properties) are plain fields that a host or a test sets.
+// properties, java.util.HashMap, java.lang.Exception, and the install referrer kept by the
+// CalroRa Java plugin. The device's values (accounts, referrer, properties) are plain fields that
+// a host or a test sets.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -31,6 +32,13 @@ namespace Java {
     public readonly Dictionary<object, object> map = new Dictionary<object, object>();
     public object put(object key, object value) { map.TryGetValue(key, out var old); map[key] = value; return old; }
     public object get(object key) => map.TryGetValue(key, out var v) ? v : null;
+  }
+
+  [JavaClass("java.lang.Exception")]
+  public class JavaException {
+    public readonly string message;
+    public JavaException(string message) { this.message = message; }
+    public string getMessage() => message;
   }
 
   [JavaClass("java.lang.System")]

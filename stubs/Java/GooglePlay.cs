@@ -1,6 +1,7 @@
 // Stand-ins for the Google Play services Java classes the game reaches through AndroidJavaObject:
-// Firebase Analytics (keeps every logged event, in order, as the device would queue them) and
-// the advertising id client (the device's id and its limit-ad-tracking switch).
+// Firebase Analytics (keeps every logged event, in order, as the device would queue them),
+// Firebase crash reporting (keeps every reported exception) and the advertising id client (the
+// device's id and its limit-ad-tracking switch).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -14,6 +15,12 @@ namespace Java {
 
     public static FirebaseAnalytics getInstance(Activity context) => instance ?? (instance = new FirebaseAnalytics());
     public void logEvent(string name, Bundle parameters) => logged.Add((name, parameters));
+  }
+
+  [JavaClass("com.google.firebase.crash.FirebaseCrash")]
+  public class FirebaseCrash {
+    public static readonly List<JavaException> reported = new List<JavaException>();
+    public static void report(JavaException e) => reported.Add(e);
   }
 
   [JavaClass("com.google.android.gms.ads.identifier.AdvertisingIdClient")]
