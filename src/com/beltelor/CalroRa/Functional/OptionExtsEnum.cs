@@ -7,6 +7,10 @@ namespace com.beltelor.CalroRa.Functional {
       foreach (var a in opt) yield return a;
     }
 
+    public static void forEach<A>(this Option<A> opt, Act<A> action) {
+      foreach (var a in opt) action(a);
+    }
+
     public static Option<A> flatten<A>(this Option<Option<A>> opt) => opt.isSome ? opt.get : Option<A>.None;
   }
 }
