@@ -12,7 +12,9 @@ namespace AdvancedInspector {
   [AttributeUsage(AttributeTargets.All, AllowMultiple = true)]
   public abstract class InspectorAttribute : Attribute { }
 
-  public sealed class AdvancedInspectorAttribute : InspectorAttribute { }
+  public sealed class AdvancedInspectorAttribute : InspectorAttribute {
+    public AdvancedInspectorAttribute(bool inspectDefaultItems = false) { }
+  }
   public sealed class CreateDerivedAttribute : InspectorAttribute { }
   public sealed class ReadOnlyAttribute : InspectorAttribute { }
   public sealed class HelpAttribute : InspectorAttribute {

@@ -109,7 +109,7 @@ namespace UnityEngine {
       var c = (Component) Activator.CreateInstance(t, true);
       initSerialized(c, 0);
       c.gameObjectField = go;
-      go.components.Add(c);
+      if (c is RectTransform rect) rect.adopt(); else go.components.Add(c);
       if (go.activeInHierarchy) awake(c);
       return c;
     }
@@ -278,6 +278,7 @@ namespace UnityEngine {
       var clone = new GameObject(go.name, false) {
         layer = go.layer, tag = go.tag, activeSelfField = go.activeSelf, hideFlags = go.hideFlags
       };
+      if (go.transform is RectTransform) RectTransform.adoptNew(clone);
       map[go] = clone;
       map[go.transform] = clone.transform;
       foreach (var c in go.components.Skip(1)) {

@@ -205,7 +205,7 @@ namespace UnityEngine {
 
   public enum Space { World, Self }
 
-  public class Transform : Component, IEnumerable {
+  public partial class Transform : Component, IEnumerable {
     internal Transform parentField;
     internal readonly List<Transform> children = new List<Transform>();
     Vector3 localPositionField = Vector3.zero;

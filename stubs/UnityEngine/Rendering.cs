@@ -12,7 +12,7 @@ namespace UnityEngine {
     public int height { get; set; }
   }
 
-  public class Texture2D : Texture {
+  public partial class Texture2D : Texture {
     public Texture2D(int width, int height) { this.width = width; this.height = height; }
   }
 
@@ -25,7 +25,7 @@ namespace UnityEngine {
       new Sprite { texture = texture, rect = rect, pixelsPerUnit = pixelsPerUnit, name = texture?.name ?? "" };
   }
 
-  public class Renderer : Component {
+  public partial class Renderer : Component {
     public bool enabled { get; set; } = true;
     public bool isVisible { get; internal set; }
     internal bool seenThisFrame;

@@ -1,4 +1,5 @@
 using com.beltelor.CalroRa.Extensions;
+using com.beltelor.CalroRa.Reactive;
 using UnityEngine;
 
 namespace Assets.Code.Sounds

@@ -24,7 +24,7 @@ namespace Assets.Code.Sounds
     /// </summary>
     protected void playAtPosition(Vector3 pos)
     {
-      foreach (var levelInit in Screens.PlayScreen.instance)
+      foreach (var levelInit in Screens.PlayScreen.PlayScreen.instance)
       {
         playWithVolume(levelInit.soundEffectVolume(pos));
         return;

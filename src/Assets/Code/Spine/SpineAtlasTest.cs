@@ -27,14 +27,14 @@ namespace Assets.Code.Spine
       var texture = Instantiate((Texture2D)material.mainTexture);
       var pixels = texture.GetPixels32();
       var startX = (int)(region.u * texture.width);
-      // All four bounds are scaled by the texture width.
-      var startY = (int)(region.v * texture.width);
+      // X bounds scale by the texture width, Y bounds by its height.
+      var startY = (int)(region.v * texture.height);
       var endX = (int)(region.u2 * texture.width);
-      var endY = (int)(region.v2 * texture.width);
+      var endY = (int)(region.v2 * texture.height);
       for (var x = startX; x < endX; x++)
       {
-        // Runs from endY up to startY, so rows are visited only when v2 maps below v.
-        for(var y = endY; y < startY; y++)
+        // The region's rows, from v up to v2.
+        for(var y = startY; y < endY; y++)
         {
           var i = x + y * texture.width;
           var color = pixels[i];

@@ -1,6 +1,7 @@
 using com.beltelor.CalroRa.Components.Interfaces;
 using UnityEngine;
 using Assets.Code.Screens;
+using Assets.Code.Screens.PlayScreen;
 using Assets.Code.Screens.PlayScreen.Init;
 
 namespace Assets.MiniScripts.Util {

@@ -1,26 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using com.beltelor.CalroRa.Cleanup;
 using com.beltelor.CalroRa.Components.Interfaces;
 using com.beltelor.CalroRa.Data;
 using com.beltelor.CalroRa.Extensions;
 using com.beltelor.CalroRa.Functional;
 using com.beltelor.CalroRa.Reactive;
 using com.beltelor.CalroRa.Concurrent;
-using com.beltelor.CalroRa.Concurrent.Interfaces;
-using com.beltelor.CalroRa.Unity;
 using com.beltelor.CalroRa.Logger;
-using game_general.Utils.UI;
-using GreenT;
 using JetBrains.Annotations;
-using Code.Model;
-using Common.global;
-using Core.Managers;
-using Code.Scene;
-using Pigeons;
 using UnityEngine;
-using UnityEngine.JsonFx.Json;
 using UnityEngine.Serialization;
 using Object = System.Object;
 
@@ -64,7 +53,7 @@ namespace game_general.Utils.Behaviours {
     Color activeColor;
     Color backgroundColor;
 	  readonly Subject<int> _click = new Subject<int>();
-	  public IObservable<int> click => _click;
+	  public com.beltelor.CalroRa.Reactive.IObservable<int> click => _click;
 
     public float activeActions {
       get { return _activeActions; }

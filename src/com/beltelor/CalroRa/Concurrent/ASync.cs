@@ -15,7 +15,7 @@ namespace com.beltelor.CalroRa.Concurrent {
     }
   }
 
-  public static class ASync {
+  public static partial class ASync {
     static ASyncHelperBehaviour helperField;
 
     /// <summary>Runs coroutines that belong to no object; lives across scenes.</summary>

@@ -2,7 +2,7 @@ using UnityEngine;
 
 namespace Assets.Code.Screens.PlayScreen.Init {
   /// <summary>Runs one level of the play screen.</summary>
-  public class LevelInit : MonoBehaviour {
+  public partial class LevelInit : MonoBehaviour {
     /// <summary>When a trigger last gave the car a force.</summary>
     public float lastForceTime { get; private set; } = float.MinValue;
 

@@ -1,0 +1,6 @@
+namespace com.beltelor.CalroRa.Data {
+  public static partial class DurationExts {
+    public static Duration seconds(this float seconds) => Duration.fromSeconds(seconds);
+    public static Duration seconds(this int seconds) => Duration.fromSeconds(seconds);
+  }
+}
