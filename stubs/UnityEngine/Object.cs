@@ -189,8 +189,8 @@ namespace UnityEngine {
     public bool useGUILayout { get; set; }
 
     public Coroutine StartCoroutine(IEnumerator routine) => Engine.startCoroutine(this, routine);
-    public Coroutine StartCoroutine(string methodName) =>
-      StartCoroutine((IEnumerator) Engine.send(this, methodName));
+    /// <summary>Sending the message starts the coroutine the method returns.</summary>
+    public Coroutine StartCoroutine(string methodName) => Engine.send(this, methodName) as Coroutine;
     public void StopCoroutine(Coroutine routine) => Engine.stopCoroutine(routine);
     public void StopCoroutine(IEnumerator routine) => Engine.stopCoroutine(this, routine);
     public void StopAllCoroutines() => Engine.stopAllCoroutines(this);
