@@ -1,36 +1,27 @@
 namespace com.beltelor.CalroRa.Functional {
-  /// <summary>A value computed on first access, once.</summary>
+  /// <summary>A value worked out on its first read and kept.</summary>
   public class LazyVal<A> {
-    Fn<A> initializer;
-    A obj;
+    Fn<A> compute;
+    A value;
 
-    public LazyVal(Fn<A> initializer) { this.initializer = initializer; }
-
-    public bool isCompleted => initializer == null;
+    public LazyVal(Fn<A> compute) { this.compute = compute; }
 
     public A get {
       get {
-        if (initializer != null) {
-          var init = initializer;
-          initializer = null;
-          obj = init();
+        if (compute != null) {
+          value = compute();
+          compute = null;
         }
-        return obj;
+        return value;
       }
     }
 
-    /// <summary>get as a method, for forcing the value where it is not used.</summary>
-    public A getM() => get;
+    public override string ToString() => compute == null ? $"LazyVal({value})" : "LazyVal(not computed)";
   }
 
   public static partial class F {
-    public static LazyVal<A> lazy<A>(Fn<A> initializer) => new LazyVal<A>(initializer);
-  }
-
-  public static partial class OptionExts {
-    extension<A>(Option<A> opt) {
-      /// <summary>None of the same type, so a field can be cleared as field = field.none.</summary>
-      public Option<A> none => Option<A>.None;
-    }
+    public static LazyVal<A> lazy<A>(Fn<A> compute) => new LazyVal<A>(compute);
+    /// <summary>One that is already known.</summary>
+    public static LazyVal<A> lazy<A>(A value) => new LazyVal<A>(() => value);
   }
 }
