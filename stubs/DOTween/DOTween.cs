@@ -1,7 +1,7 @@
 // Stand-in for DOTween (tweening): tweens advance with the frame loop, from the Update of a hidden
 // "[DOTween]" object made with the first tween (made again after the engine is reset). A tween
-// waits out its delay, takes its start value when it first runs, eases, loops (restart, yoyo,
-// incremental), calls OnStart and OnComplete, and is killed on completion unless auto-kill is off.
+// waits out its delay, takes its start value when it first runs, eases, loops (restart or yoyo),
+// calls OnStart and OnComplete, and is killed on completion unless auto-kill is off.
 // From() jumps to the given value at once and tweens back to where the target was. A sequence
 // plays its appended tweens and callbacks one after another. DOTweenAnimation builds its tween at
 // Start from its inspector fields and plays it.
@@ -12,8 +12,8 @@ using UnityEngine;
 using V = System.Numerics.Vector4;
 
 namespace DG.Tweening {
-  public enum Ease { Unset, Linear, InQuad, OutQuad, InOutQuad, InBack, OutBack, OutBounce }
-  public enum LoopType { Restart, Yoyo, Incremental }
+  public enum Ease { Linear, OutQuad, InBack, OutBounce }
+  public enum LoopType { Restart, Yoyo }
   public delegate void TweenCallback();
 
   public abstract class Tween {
@@ -24,9 +24,6 @@ namespace DG.Tweening {
     internal bool autoKill = true, playing = true, complete, active = true, startedUp, relative, inSequence;
     internal TweenCallback onStart, onComplete;
 
-    public bool IsActive() => active;
-    public bool IsPlaying() => active && playing && !complete;
-    public bool IsComplete() => complete;
     internal float fullDuration => loops < 0 ? float.PositiveInfinity : duration * loops;
 
     internal void advance(float dt) {
@@ -45,7 +42,7 @@ namespace DG.Tweening {
       position = Math.Min(to, fullDuration);
       var loop = duration <= 0 ? loops - 1 : Math.Min((int) (position / duration), loops < 0 ? int.MaxValue : loops - 1);
       var t = duration <= 0 ? 1 : Mathf.Clamp01((position - loop * duration) / duration);
-      render(loopType == LoopType.Yoyo && loop % 2 == 1 ? 1 - t : t, loopType == LoopType.Incremental ? loop : 0);
+      render(loopType == LoopType.Yoyo && loop % 2 == 1 ? 1 - t : t);
       if (position >= fullDuration && !complete) {
         complete = true;
         onComplete?.Invoke();
@@ -56,16 +53,14 @@ namespace DG.Tweening {
     internal virtual void rewind() {
       position = delayPassed = 0;
       complete = false;
-      if (startedUp) render(0, 0);
+      if (startedUp) render(0);
     }
 
     protected abstract void startup();
-    /// <summary>Shows the tween at t (0..1 of one loop) in the given incremental loop.</summary>
-    protected abstract void render(float t, int increment);
+    /// <summary>Shows the tween at t, 0..1 of one loop.</summary>
+    protected abstract void render(float t);
 
-    public void Kill(bool complete = false) {
-      if (!active) return;
-      if (complete && !this.complete) goTo(fullDuration);
+    public void Kill() {
       active = false;
       DOTween.tweens.Remove(this);
     }
@@ -74,10 +69,7 @@ namespace DG.Tweening {
       const float s = 1.70158f;
       switch (ease) {
         case Ease.Linear: return t;
-        case Ease.InQuad: return t * t;
-        case Ease.InOutQuad: return t < 0.5f ? 2 * t * t : 1 - 2 * (1 - t) * (1 - t);
         case Ease.InBack: return t * t * ((s + 1) * t - s);
-        case Ease.OutBack: { var u = t - 1; return u * u * ((s + 1) * u + s) + 1; }
         case Ease.OutBounce:
           if (t < 1 / 2.75f) return 7.5625f * t * t;
           if (t < 2 / 2.75f) { t -= 1.5f / 2.75f; return 7.5625f * t * t + 0.75f; }
@@ -116,9 +108,9 @@ namespace DG.Tweening {
       if (relative) end += start;
     }
 
-    protected override void render(float t, int increment) {
+    protected override void render(float t) {
       if (offsetAt != null) { set(start + offsetAt(t)); return; }
-      set(start + (end - start) * (eased(ease, t) + increment));
+      set(start + (end - start) * eased(ease, t));
     }
   }
 
@@ -137,7 +129,7 @@ namespace DG.Tweening {
 
     protected override void startup() { }
 
-    protected override void render(float t, int increment) {
+    protected override void render(float t) {
       var at = t * duration;
       if (reached > 0 && at < items[reached - 1].at) resetItems();
       for (; reached < items.Count && items[reached].at <= at; reached++)

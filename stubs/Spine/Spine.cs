@@ -35,7 +35,6 @@ namespace Spine {
     public readonly List<Animation> animations = new List<Animation>();
     /// <summary>The first skin, if any: where a slot's attachment is looked up when the skin has none.</summary>
     public Skin DefaultSkin => skins.Count > 0 ? skins.Items[0] : null;
-    public Skin FindSkin(string skinName) => skins.FirstOrDefault(s => s.name == skinName);
     public Animation FindAnimation(string animationName) => animations.FirstOrDefault(a => a.name == animationName);
   }
 
@@ -94,7 +93,6 @@ namespace Spine {
 
     /// <summary>Null when no slot has that name.</summary>
     public Slot FindSlot(string slotName) => slots.FirstOrDefault(s => s.data.name == slotName);
-    public void SetSkin(string skinName) => SetSkin(data.FindSkin(skinName));
     /// <summary>Slots show their setup attachments as the new skin has them.</summary>
     public void SetSkin(Skin newSkin) {
       skin = newSkin;
@@ -102,7 +100,6 @@ namespace Spine {
     }
     public Attachment GetAttachment(int slotIndex, string attachmentName) =>
       skin?.GetAttachment(slotIndex, attachmentName) ?? data.DefaultSkin?.GetAttachment(slotIndex, attachmentName);
-    public void SetSlotsToSetupPose() { foreach (var s in slots) s.SetToSetupPose(); }
   }
 
   public interface Timeline { void Apply(Skeleton skeleton, float time); }
@@ -144,12 +141,10 @@ namespace Spine {
     public Animation Animation { get; internal set; }
     public bool Loop { get; set; }
     public float TrackTime { get; set; }
-    public float TimeScale { get; set; } = 1;
   }
 
   public class AnimationState {
     public AnimationStateData Data { get; }
-    public float TimeScale { get; set; } = 1;
     readonly List<TrackEntry> tracks = new List<TrackEntry>();
     public AnimationState(AnimationStateData data) { Data = data; }
 
@@ -161,10 +156,10 @@ namespace Spine {
       return tracks[trackIndex] = new TrackEntry { Animation = animation, Loop = loop };
     }
 
-    /// <summary>Advances every track by delta (scaled by the state's and the track's time scale); the
-    /// game's build also passes the unscaled delta, which no part here is timed by.</summary>
+    /// <summary>Advances every track by delta; the game's build also passes the unscaled delta,
+    /// which no part here is timed by.</summary>
     public void Update(float delta, float unscaledDelta = 0) {
-      foreach (var t in tracks) if (t != null) t.TrackTime += delta * TimeScale * t.TimeScale;
+      foreach (var t in tracks) if (t != null) t.TrackTime += delta;
     }
 
     /// <summary>Poses the skeleton at each track's time: looping tracks wrap, others hold the end.</summary>

@@ -15,7 +15,6 @@ namespace Spine.Unity {
     public static void SetColor(this Slot slot, Color color) {
       slot.R = color.r; slot.G = color.g; slot.B = color.b; slot.A = color.a;
     }
-    public static Color GetColor(this Slot slot) => new Color(slot.R, slot.G, slot.B, slot.A);
   }
 
   public class SkeletonDataAsset : ScriptableObject {
@@ -57,7 +56,6 @@ namespace Spine.Unity {
   [RequireComponent(typeof(MeshFilter), typeof(MeshRenderer))]
   public class SkeletonRenderer : MonoBehaviour {
     public SkeletonDataAsset skeletonDataAsset;
-    public string initialSkinName;
     [NonSerialized] public Skeleton skeleton;
     SkeletonDataAsset builtFrom;
 
@@ -70,7 +68,6 @@ namespace Spine.Unity {
       skeleton = null;
       if (!skeletonDataAsset || skeletonDataAsset.GetSkeletonData(false) == null) return;
       skeleton = new Skeleton(skeletonDataAsset.GetSkeletonData(false));
-      if (!string.IsNullOrEmpty(initialSkinName)) skeleton.SetSkin(initialSkinName);
       initialized();
     }
     protected virtual void initialized() { }

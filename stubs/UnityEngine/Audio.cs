@@ -6,15 +6,9 @@ using System;
 namespace UnityEngine {
   public sealed class AudioClip : Object {
     public float length { get; private set; }
-    public int samples { get; private set; }
-    public int frequency { get; private set; }
-    public int channels { get; private set; }
 
     public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
-      new AudioClip {
-        name = name, samples = lengthSamples, channels = channels, frequency = frequency,
-        length = (float) lengthSamples / frequency
-      };
+      new AudioClip { name = name, length = (float) lengthSamples / frequency };
   }
 
   public static class AudioSettings {
@@ -26,14 +20,12 @@ namespace UnityEngine {
     public float volume { get; set; } = 1;
     public float pitch { get; set; } = 1;
     public bool loop { get; set; }
-    public bool mute { get; set; }
     public Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
-    /// <summary>When the play was started or scheduled, on the DSP clock; null when stopped.</summary>
+    /// <summary>When the play was started or scheduled, on the DSP clock; null before that.</summary>
     double? startedAt;
 
     public void Play() => PlayScheduled(AudioSettings.dspTime);
     public void PlayScheduled(double time) => startedAt = time;
-    public void Stop() => startedAt = null;
 
     /// <summary>Seconds of the clip played so far, 0 while the start is still ahead.</summary>
     double played => startedAt == null ? 0 : Math.Max(0, (AudioSettings.dspTime - startedAt.Value) * Math.Abs(pitch));

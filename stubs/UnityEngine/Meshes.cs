@@ -15,11 +15,8 @@ namespace UnityEngine {
   public class Material : Object {
     public Shader shader { get; set; }
     public Texture mainTexture { get; set; }
-    public Color color { get; set; } = Color.white;
     public Material(Shader shader) { this.shader = shader; name = shader ? shader.name : ""; }
-    public Material(Material source) {
-      shader = source.shader; mainTexture = source.mainTexture; color = source.color; name = source.name;
-    }
+    public Material(Material source) { shader = source.shader; mainTexture = source.mainTexture; name = source.name; }
   }
 
   public class Mesh : Object {
@@ -36,12 +33,10 @@ namespace UnityEngine {
         return new Bounds((min + max) / 2, max - min);
       }
     }
-    public void RecalculateBounds() { }
   }
 
   public class MeshFilter : Component {
     public Mesh mesh { get; set; }
-    public Mesh sharedMesh { get => mesh; set => mesh = value; }
   }
 
   public class MeshRenderer : Renderer {
@@ -79,7 +74,6 @@ namespace UnityEngine {
   public enum FogMode { Linear = 1, Exponential = 2, ExponentialSquared = 3 }
 
   public static class RenderSettings {
-    public static bool fog { get; set; }
     public static Color fogColor { get; set; } = Color.gray;
     public static FogMode fogMode { get; set; } = FogMode.ExponentialSquared;
     public static float fogDensity { get; set; } = 0.01f;

@@ -53,7 +53,6 @@ namespace UnityEngine {
     float toEmit;
 
     public void Play() => isPlaying = true;
-    public void Stop() => isPlaying = false;
     public void Emit(int count) =>
       Emit(new EmitParams { position = transform.position, velocity = startVelocity, startLifetime = startLifetime }, count);
     public void Emit(EmitParams p, int count) {

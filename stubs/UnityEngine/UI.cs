@@ -51,9 +51,10 @@ namespace UnityEngine {
     internal static void adoptNew(GameObject go) => new RectTransform { gameObjectField = go }.adopt();
   }
 
+  [RequireComponent(typeof(RectTransform))]
   public class Canvas : Behaviour {
     void Awake() {
-      var rt = gameObject.GetComponent<RectTransform>() ?? (RectTransform) gameObject.AddComponent(typeof(RectTransform));
+      var rt = (RectTransform) transform;
       if (!(rt.parent is RectTransform)) rt.sizeDelta = new Vector2(Screen.width, Screen.height);
     }
   }
@@ -63,7 +64,6 @@ namespace UnityEngine.UI {
   [RequireComponent(typeof(RectTransform))]
   public abstract class Graphic : UIBehaviour {
     public virtual Color color { get; set; } = Color.white;
-    public RectTransform rectTransform => (RectTransform) transform;
   }
 
   public class Image : Graphic {
@@ -96,7 +96,6 @@ namespace UnityEngine.EventSystems {
   public class PointerEventData : BaseEventData {
     public enum InputButton { Left, Right, Middle }
     public InputButton button { get; set; }
-    public Vector2 position { get; set; }
     public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
   }
 
