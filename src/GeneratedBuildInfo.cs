@@ -1,6 +1,6 @@
 using System;
 using com.beltelor.CalroRa.Functional;
-using com.beltelor.CalroRa.Net;
+using com.beltelor.CalroRa.Data;
 
 /// <summary>
 /// Facts about the build, which the project's build scripts would generate. The custom config

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Immutable;
 using com.beltelor.CalroRa.Functional;
-using com.beltelor.CalroRa.Net;
+using com.beltelor.CalroRa.Data;
 
 /// <summary>
 /// The build's facts that analytics and error reports read. The addresses come from environment

@@ -10,7 +10,6 @@ using com.beltelor.CalroRa.Concurrent;
 using com.beltelor.CalroRa.Data;
 using com.beltelor.CalroRa.Functional;
 using com.beltelor.CalroRa.Logger;
-using com.beltelor.CalroRa.Net;
 using com.beltelor.GoogleAnalytics;
 using com.beltelor.LORVARELGame;
 using com.beltelor.LORVARELGame.Analytics;

@@ -13,7 +13,6 @@ using com.beltelor.CalroRa.Configuration;
 using com.beltelor.CalroRa.Data;
 using com.beltelor.CalroRa.Functional;
 using com.beltelor.CalroRa.Logger;
-using com.beltelor.CalroRa.Net;
 using com.beltelor.CalroRa.Utilities;
 using com.beltelor.LORVARELGame.Configuration;
 using com.beltelor.LORVARELGame.Data;

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Collections.Immutable;
 using com.beltelor.CalroRa.Functional;
+using com.beltelor.CalroRa.Data;
 using com.beltelor.CalroRa.Net;
 
 namespace com.beltelor.GoogleAnalytics {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.Immutable;
 using com.beltelor.Cryptography;
 using com.beltelor.CalroRa.Concurrent;
-using com.beltelor.CalroRa.Net;
 using com.beltelor.CalroRa.Data;
 using com.beltelor.CalroRa.Data.typeclasses;
 using com.beltelor.CalroRa.Extensions;

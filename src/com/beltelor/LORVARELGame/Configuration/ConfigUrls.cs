@@ -1,6 +1,6 @@
 using System.Collections.Immutable;
 using com.beltelor.CalroRa.Functional;
-using com.beltelor.CalroRa.Net;
+using com.beltelor.CalroRa.Data;
 
 namespace com.beltelor.LORVARELGame.Configuration {
   /// <summary>Where each of the game's configs is fetched from.</summary>

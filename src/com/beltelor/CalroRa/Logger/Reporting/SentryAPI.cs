@@ -4,7 +4,7 @@ using System.Linq;
 using System.Text;
 using System.Text.Json;
 using com.beltelor.CalroRa.Functional;
-using com.beltelor.CalroRa.Net;
+using com.beltelor.CalroRa.Data;
 using UnityEngine;
 using static com.beltelor.CalroRa.Logger.ErrorReporter;
 
