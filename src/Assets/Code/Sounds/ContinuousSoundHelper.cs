@@ -1,5 +1,4 @@
 using com.beltelor.CalroRa.Extensions;
-using com.beltelor.CalroRa.Reactive;
 using UnityEngine;
 
 namespace Assets.Code.Sounds

@@ -4,7 +4,7 @@ using UnityEngine;
 using AdvancedInspector;
 using JetBrains.Annotations;
 using com.beltelor.CalroRa.Reactive;
-using static com.beltelor.CalroRa.Reactive.ObservableExts;
+using static com.beltelor.CalroRa.Extensions.ObservableExts;
 
 namespace Assets.MiniScripts.Util {
   class NumericEvent : MonoBehaviour, IMB_Awake {

@@ -1,8 +1,5 @@
 using System.Collections.Generic;
 using com.beltelor.CalroRa.Functional;
-using com.beltelor.CalroRa.Components.Forwarders;
-using com.beltelor.CalroRa.Extensions;
-using UnityEngine;
 
 namespace com.beltelor.CalroRa.Reactive {
   public interface ISubscription {
@@ -49,15 +46,8 @@ namespace com.beltelor.CalroRa.Reactive {
     }
   }
 
-  public static partial class ObservableExts {
+  public static partial class Observable {
     public static ISubscription subscribe<A>(this IObservable<A> obs, Act<A> onEvent) =>
       obs.subscribe(new ActObserver<A>(onEvent));
-
-    /// <summary>Subscribed until the game object is destroyed.</summary>
-    public static ISubscription subscribeWhileAlive<A>(this IObservable<A> obs, GameObject go, Act<A> onEvent) {
-      var sub = obs.subscribe(onEvent);
-      go.EnsureComponent<OnDestroyForwarder>().onEvent.subscribe(_ => sub.unsubscribe());
-      return sub;
-    }
   }
 }
