@@ -22,6 +22,25 @@ namespace Game.Tests {
     }
 
     [Fact]
+    public void errorReportingSendsTheGamesErrorsToTheServerOfItsDsnSetting() {
+      Environment.SetEnvironmentVariable("SENTRY_DSN", server.url.Replace("http://", "http://pub:sec@") + "7");
+      Application.platform = RuntimePlatform.Android;
+      try {
+        com.beltelor.LORVARELGame.LORVARELErrorReporting.init();
+        Debug.LogError("game error");
+        for (var i = 0; i < 2000 && server.posted.Count < 1; i++) Thread.Sleep(10);
+        var post = Assert.Single(server.posted);
+        Assert.Equal("/api/7/store/", post.pathAndQuery);
+        Assert.Equal("game error", JsonDocument.Parse(post.body).RootElement.GetProperty("message").GetString());
+        Assert.Equal("game error", Java.FirebaseCrash.reported.Last().getMessage());
+      }
+      finally {
+        Environment.SetEnvironmentVariable("SENTRY_DSN", null);
+        Application.platform = RuntimePlatform.LinuxPlayer;
+      }
+    }
+
+    [Fact]
     public void loggedErrorsArePostedToTheErrorServerOnceEach() {
       var dsn = DSN.fromDSN(server.url.Replace("http://", "http://pub:sec@") + "42").rightValue.get;
       var onError = new SendOnErrorData(

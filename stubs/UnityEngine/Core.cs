@@ -69,6 +69,8 @@ namespace UnityEngine {
     /// <summary>Log lines also go to standard error when set (the Player sets it).</summary>
     public static bool echoLogs { get; set; }
 
+    internal static void resetLogCallbacks() => logMessageReceived = null;
+
     internal static void log(string condition, string stackTrace, LogType type) {
       if (echoLogs) Console.Error.WriteLine($"[{type}] {condition}");
       logMessageReceived?.Invoke(condition, stackTrace, type);

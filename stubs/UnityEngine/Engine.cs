@@ -25,6 +25,7 @@ namespace UnityEngine {
       foreach (var go in gameObjects.ToArray()) go.destroyed = true;
       gameObjects.Clear(); coroutines.Clear(); toDestroy.Clear();
       onFrameEnd = null;
+      Application.resetLogCallbacks();
       Time.reset();
       Physics2D.reset();
       SceneManager.reset();

@@ -1,6 +1,5 @@
 using System.Collections.Immutable;
 using com.beltelor.LORVARELGame.Configuration;
-using com.beltelor.LORVARELGame.Init;
 using com.beltelor.CalroRa.Components.DebugConsole;
 using com.beltelor.CalroRa.Data;
 using com.beltelor.CalroRa.Extensions;

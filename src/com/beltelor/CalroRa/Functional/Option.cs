@@ -48,6 +48,11 @@ namespace com.beltelor.CalroRa.Functional {
     public override int GetHashCode() => isSome ? EqualityComparer<A>.Default.GetHashCode(value) : 0;
     public static bool operator ==(Option<A> a, Option<A> b) => a.Equals(b);
     public static bool operator !=(Option<A> a, Option<A> b) => !a.Equals(b);
+    /// <summary>With ||: the first option that is Some; the second is not evaluated then.</summary>
+    public static Option<A> operator |(Option<A> a, Option<A> b) => a.isSome ? a : b;
+    public static bool operator true(Option<A> o) => o.isSome;
+    public static bool operator false(Option<A> o) => o.isNone;
+
     public override string ToString() => isSome ? $"Some({value})" : "None";
   }
 
