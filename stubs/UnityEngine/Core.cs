@@ -14,11 +14,7 @@ namespace UnityEngine {
     public static float unscaledTime { get; private set; }
     public static float unscaledDeltaTime { get; private set; }
     public static float fixedDeltaTime { get; set; } = 0.02f;
-    public static float fixedTime => time;
-    public static float fixedUnscaledTime => unscaledTime;
     public static float realtimeSinceStartup => unscaledTime;
-    public static float timeSinceLevelLoad => time;
-    public static float smoothDeltaTime => deltaTime;
     public static float timeScale { get; set; } = 1;
     public static int frameCount { get; private set; }
 
@@ -46,13 +42,10 @@ namespace UnityEngine {
       Application.log(message?.ToString() ?? "Null", type == LogType.Exception ? Environment.StackTrace : "", type);
     public static void Log(object message) => emit(LogType.Log, message);
     public static void Log(object message, Object context) => emit(LogType.Log, message, context);
-    public static void LogFormat(string format, params object[] args) => emit(LogType.Log, string.Format(format, args));
     public static void LogWarning(object message) => emit(LogType.Warning, message);
     public static void LogWarning(object message, Object context) => emit(LogType.Warning, message, context);
-    public static void LogWarningFormat(string format, params object[] args) => emit(LogType.Warning, string.Format(format, args));
     public static void LogError(object message) => emit(LogType.Error, message);
     public static void LogError(object message, Object context) => emit(LogType.Error, message, context);
-    public static void LogErrorFormat(string format, params object[] args) => emit(LogType.Error, string.Format(format, args));
     public static void LogException(Exception e) => Application.log(e.ToString(), e.StackTrace ?? "", LogType.Exception);
     public static void LogException(Exception e, Object context) => LogException(e);
     public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0) { }
@@ -61,43 +54,30 @@ namespace UnityEngine {
   }
 
   public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
-  public enum SystemLanguage { English = 10, Unknown = 43 }
 
   public static partial class Application {
     public delegate void LogCallback(string condition, string stackTrace, LogType type);
     public static event LogCallback logMessageReceived;
-    /// <summary>Log lines also go to standard error when set (the Player sets it).</summary>
-    public static bool echoLogs { get; set; }
 
     internal static void resetLogCallbacks() => logMessageReceived = null;
 
     internal static void log(string condition, string stackTrace, LogType type) {
-      if (echoLogs) Console.Error.WriteLine($"[{type}] {condition}");
       logMessageReceived?.Invoke(condition, stackTrace, type);
     }
 
     public static RuntimePlatform platform { get; set; } = RuntimePlatform.LinuxPlayer;
     public static bool isEditor => false;
-    public static bool isMobilePlatform => platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer;
     public static string persistentDataPath { get; set; } =
       Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA") ?? Path.Combine(Path.GetTempPath(), "unity-persistent");
     public static string temporaryCachePath => Path.Combine(persistentDataPath, "cache");
     public static string version { get; set; } = "1.0";
     public static string identifier { get; set; } = "com.example.game";
-    public static string unityVersion => "5.6.0f3";
     public static bool isPlaying => true;
     public static int targetFrameRate { get; set; } = 60;
-    public static bool runInBackground { get; set; }
-    public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
-    public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
     /// <summary>Every URL opened, in order.</summary>
     public static readonly List<string> openedUrls = new List<string>();
     public static void OpenURL(string url) => openedUrls.Add(url);
-    public static bool quitRequested { get; private set; }
-    public static void Quit() => quitRequested = true;
   }
-
-  public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
 
   public static class PlayerPrefs {
     static Dictionary<string, JsonElement> values;
@@ -135,12 +115,9 @@ namespace UnityEngine {
     public static void DeleteKey(string key) { data.Remove(key); Save(); }
     public static void DeleteAll() { data.Clear(); Save(); }
     public static void SetInt(string key, int value) => set(key, value);
-    public static void SetFloat(string key, float value) => set(key, value);
     public static void SetString(string key, string value) => set(key, value);
     public static int GetInt(string key, int defaultValue = 0) =>
       data.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.Number && v.TryGetInt32(out var i) ? i : defaultValue;
-    public static float GetFloat(string key, float defaultValue = 0) =>
-      data.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.Number ? v.GetSingle() : defaultValue;
     public static string GetString(string key, string defaultValue = "") =>
       data.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.String ? v.GetString() : defaultValue;
   }

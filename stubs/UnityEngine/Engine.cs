@@ -197,10 +197,6 @@ namespace UnityEngine {
       return co;
     }
 
-    internal static void stopCoroutine(Coroutine co) { if (co != null) co.done = true; }
-    internal static void stopCoroutine(MonoBehaviour owner, IEnumerator routine) {
-      foreach (var co in coroutines.Where(c => c.owner == owner && c.stack.Contains(routine))) co.done = true;
-    }
     internal static void stopAllCoroutines(MonoBehaviour owner) {
       foreach (var co in coroutines.Where(c => ReferenceEquals(c.owner, owner))) co.done = true;
     }
@@ -277,7 +273,7 @@ namespace UnityEngine {
 
     static GameObject cloneObjects(GameObject go, Dictionary<object, object> map) {
       var clone = new GameObject(go.name, false) {
-        layer = go.layer, tag = go.tag, activeSelfField = go.activeSelf, hideFlags = go.hideFlags
+        layer = go.layer, tag = go.tag, activeSelfField = go.activeSelf
       };
       if (go.transform is RectTransform) RectTransform.adoptNew(clone);
       map[go] = clone;
@@ -399,8 +395,6 @@ namespace UnityEngine {
     internal readonly float seconds;
     public WaitForSeconds(float seconds) { this.seconds = seconds; }
   }
-  public class WaitForEndOfFrame : YieldInstruction { }
-  public sealed class WaitForFixedUpdate : YieldInstruction { }
 
   public abstract class CustomYieldInstruction : IEnumerator {
     public abstract bool keepWaiting { get; }
@@ -423,12 +417,6 @@ namespace UnityEngine {
     }
   }
 
-  public class WaitUntil : CustomYieldInstruction {
-    readonly Func<bool> predicate;
-    public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-    public override bool keepWaiting => !predicate();
-  }
-
   public class WaitWhile : CustomYieldInstruction {
     readonly Func<bool> predicate;
     public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
@@ -438,9 +426,6 @@ namespace UnityEngine {
   public class AsyncOperation : YieldInstruction {
     public bool isDone { get; internal set; }
     public float progress { get; internal set; }
-    public bool allowSceneActivation { get; set; } = true;
-    public int priority { get; set; }
-    public event Action<AsyncOperation> completed;
-    internal void finish() { progress = 1; isDone = true; completed?.Invoke(this); }
+    internal void finish() { progress = 1; isDone = true; }
   }
 }

@@ -10,8 +10,6 @@ namespace UnityEngine {
     public static Vector2 zero => new Vector2(0, 0);
     public static Vector2 one => new Vector2(1, 1);
     public static Vector2 up => new Vector2(0, 1);
-    public static Vector2 down => new Vector2(0, -1);
-    public static Vector2 left => new Vector2(-1, 0);
     public static Vector2 right => new Vector2(1, 0);
     public float magnitude => (float) Math.Sqrt(x * x + y * y);
     public float sqrMagnitude => x * x + y * y;
@@ -27,10 +25,6 @@ namespace UnityEngine {
     public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
     public static implicit operator Vector3(Vector2 v) => new Vector3(v.x, v.y, 0);
     public static implicit operator Vector2(Vector3 v) => new Vector2(v.x, v.y);
-    public static float Distance(Vector2 a, Vector2 b) => (a - b).magnitude;
-    public static float Dot(Vector2 a, Vector2 b) => a.x * b.x + a.y * b.y;
-    public static Vector2 Lerp(Vector2 a, Vector2 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
-    public static Vector2 Scale(Vector2 a, Vector2 b) => new Vector2(a.x * b.x, a.y * b.y);
     public bool Equals(Vector2 o) => this == o;
     public override bool Equals(object o) => o is Vector2 v && this == v;
     public override int GetHashCode() => x.GetHashCode() ^ y.GetHashCode() << 2;
@@ -44,11 +38,8 @@ namespace UnityEngine {
     public static Vector3 zero => new Vector3(0, 0, 0);
     public static Vector3 one => new Vector3(1, 1, 1);
     public static Vector3 up => new Vector3(0, 1, 0);
-    public static Vector3 down => new Vector3(0, -1, 0);
-    public static Vector3 left => new Vector3(-1, 0, 0);
     public static Vector3 right => new Vector3(1, 0, 0);
     public static Vector3 forward => new Vector3(0, 0, 1);
-    public static Vector3 back => new Vector3(0, 0, -1);
     public float magnitude => (float) Math.Sqrt(x * x + y * y + z * z);
     public float sqrMagnitude => x * x + y * y + z * z;
     public Vector3 normalized { get { var m = magnitude; return m > 1e-5f ? this / m : zero; } }
@@ -64,12 +55,10 @@ namespace UnityEngine {
     public static Vector3 operator /(Vector3 a, float d) => new Vector3(a.x / d, a.y / d, a.z / d);
     public static bool operator ==(Vector3 a, Vector3 b) => (a - b).sqrMagnitude < 1e-10f;
     public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
-    public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
     public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
     public static Vector3 Cross(Vector3 a, Vector3 b) =>
       new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
     public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
-    public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t) => a + (b - a) * t;
     public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDelta) {
       var d = target - current; var m = d.magnitude;
       return m <= maxDelta || m == 0 ? target : current + d / m * maxDelta;
@@ -81,12 +70,6 @@ namespace UnityEngine {
     public override bool Equals(object o) => o is Vector3 v && this == v;
     public override int GetHashCode() => x.GetHashCode() ^ y.GetHashCode() << 2 ^ z.GetHashCode() >> 2;
     public override string ToString() => $"({x:F1}, {y:F1}, {z:F1})";
-  }
-
-  [Serializable]
-  public struct Vector4 {
-    public float x, y, z, w;
-    public Vector4(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
   }
 
   [Serializable]
@@ -152,14 +135,6 @@ namespace UnityEngine {
       return q2 * q1;
     }
     public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
-    public static Quaternion Lerp(Quaternion a, Quaternion b, float t) => Slerp(a, b, t);
-    public static Quaternion Slerp(Quaternion a, Quaternion b, float t) {
-      t = Mathf.Clamp01(t);
-      if (Dot(a, b) < 0) b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
-      var q = new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t);
-      var m = (float) Math.Sqrt(Dot(q, q));
-      return new Quaternion(q.x / m, q.y / m, q.z / m, q.w / m);
-    }
     public override string ToString() => $"({x:F1}, {y:F1}, {z:F1}, {w:F1})";
   }
 
@@ -173,7 +148,6 @@ namespace UnityEngine {
     public static Color red => new Color(1, 0, 0);
     public static Color green => new Color(0, 1, 0);
     public static Color blue => new Color(0, 0, 1);
-    public static Color yellow => new Color(1, 0.92f, 0.016f);
     public static Color gray => new Color(0.5f, 0.5f, 0.5f);
     public static Color Lerp(Color x, Color y, float t) {
       t = Mathf.Clamp01(t);
@@ -234,62 +208,31 @@ namespace UnityEngine {
     public int value { get => m_Mask; set => m_Mask = value; }
     public static implicit operator int(LayerMask m) => m.m_Mask;
     public static implicit operator LayerMask(int i) => new LayerMask { m_Mask = i };
-    static readonly string[] names = new string[32];
-    /// <summary>The host names the project's layers (Unity's tag manager).</summary>
-    public static void SetLayerName(int layer, string name) => names[layer] = name;
-    public static string LayerToName(int layer) => names[layer] ?? "";
-    public static int NameToLayer(string name) => Array.IndexOf(names, name);
-    public static int GetMask(params string[] layerNames) {
-      var mask = 0;
-      foreach (var n in layerNames) { var l = NameToLayer(n); if (l >= 0) mask |= 1 << l; }
-      return mask;
-    }
   }
 
   public static class Mathf {
     public const float PI = (float) Math.PI;
     public const float Deg2Rad = PI / 180;
     public const float Rad2Deg = 180 / PI;
-    public const float Epsilon = float.Epsilon;
-    public const float Infinity = float.PositiveInfinity;
     public static float Abs(float f) => Math.Abs(f);
     public static int Abs(int f) => Math.Abs(f);
     public static float Min(float a, float b) => a < b ? a : b;
     public static int Min(int a, int b) => a < b ? a : b;
-    public static float Min(params float[] v) { var m = v[0]; foreach (var f in v) m = Math.Min(m, f); return m; }
     public static float Max(float a, float b) => a > b ? a : b;
     public static int Max(int a, int b) => a > b ? a : b;
-    public static float Max(params float[] v) { var m = v[0]; foreach (var f in v) m = Math.Max(m, f); return m; }
     public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
     public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
     public static float Clamp01(float v) => Clamp(v, 0, 1);
     public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
-    public static float LerpUnclamped(float a, float b, float t) => a + (b - a) * t;
     public static float InverseLerp(float a, float b, float v) => a != b ? Clamp01((v - a) / (b - a)) : 0;
     public static float MoveTowards(float current, float target, float maxDelta) =>
       Math.Abs(target - current) <= maxDelta ? target : current + Math.Sign(target - current) * maxDelta;
-    public static float Sign(float f) => f >= 0 ? 1 : -1;
-    public static float Sqrt(float f) => (float) Math.Sqrt(f);
-    public static float Pow(float f, float p) => (float) Math.Pow(f, p);
     public static float Sin(float f) => (float) Math.Sin(f);
     public static float Cos(float f) => (float) Math.Cos(f);
-    public static float Atan2(float y, float x) => (float) Math.Atan2(y, x);
     public static float Floor(float f) => (float) Math.Floor(f);
-    public static float Ceil(float f) => (float) Math.Ceiling(f);
     public static float Round(float f) => (float) Math.Round(f, MidpointRounding.ToEven);
-    public static int FloorToInt(float f) => (int) Math.Floor(f);
     public static int CeilToInt(float f) => (int) Math.Ceiling(f);
     public static int RoundToInt(float f) => (int) Math.Round(f, MidpointRounding.ToEven);
-    public static float Repeat(float t, float length) => Clamp(t - Floor(t / length) * length, 0, length);
-    public static float PingPong(float t, float length) { t = Repeat(t, length * 2); return length - Math.Abs(t - length); }
-    public static bool Approximately(float a, float b) =>
-      Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8);
-    public static float SmoothStep(float from, float to, float t) {
-      t = Clamp01(t); t = -2 * t * t * t + 3 * t * t;
-      return to * t + from * (1 - t);
-    }
-    public static float PerlinNoise(float x, float y) =>
-      0.5f + 0.5f * (float) Math.Sin(x * 12.9898 + y * 78.233) * (float) Math.Cos(x * 4.1414 - y * 1.7);
   }
 
   public static class Random {
@@ -300,9 +243,5 @@ namespace UnityEngine {
     /// <summary>Floats: both bounds inclusive.</summary>
     public static float Range(float min, float max) => min + (float) rng.NextDouble() * (max - min);
     public static float value => (float) rng.NextDouble();
-    public static Vector2 insideUnitCircle {
-      get { var a = Range(0, 2 * Mathf.PI); var r = Mathf.Sqrt(value); return new Vector2(Mathf.Cos(a) * r, Mathf.Sin(a) * r); }
-    }
-    public static Quaternion rotation => Quaternion.Euler(Range(0f, 360f), Range(0f, 360f), Range(0f, 360f));
   }
 }

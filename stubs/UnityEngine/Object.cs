@@ -13,7 +13,6 @@ namespace UnityEngine {
     readonly int id = ++nextId;
     internal bool destroyed;
     public string name { get; set; }
-    public HideFlags hideFlags { get; set; }
 
     public int GetInstanceID() => id;
     public override string ToString() => $"{name} ({GetType().Name})";
@@ -62,8 +61,6 @@ namespace UnityEngine {
             .Where(c => t.IsInstanceOfType(c) && (!(c is Behaviour b) || b.enabled))
             .Cast<Object>().ToArray();
   }
-
-  [Flags] public enum HideFlags { None = 0, HideInHierarchy = 1, DontSave = 52, HideAndDontSave = 61 }
 
   public class ScriptableObject : Object {
     public static T CreateInstance<T>() where T : ScriptableObject => (T) CreateInstance(typeof(T));
@@ -118,7 +115,6 @@ namespace UnityEngine {
 
     public T GetComponent<T>() => (T) (object) GetComponent(typeof(T));
     public Component GetComponent(Type t) => components.FirstOrDefault(t.IsInstanceOfType);
-    public bool TryGetComponent<T>(out T c) { c = GetComponent<T>(); return c != null; }
     public T[] GetComponents<T>() => components.Where(c => c is T).Cast<T>().ToArray();
     public Component[] GetComponents(Type t) => components.Where(t.IsInstanceOfType).ToArray();
     public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
@@ -136,17 +132,8 @@ namespace UnityEngine {
       return res.ToArray();
     }
 
-    public void SendMessage(string methodName, object value = null) => Engine.send(this, methodName, value);
-    public void BroadcastMessage(string methodName, object value = null) {
-      foreach (var tr in transform.selfAndDescendants().ToArray()) Engine.send(tr.gameObject, methodName, value);
-    }
-
     public static GameObject Find(string name) =>
       Engine.gameObjects.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
-    public static GameObject FindWithTag(string tag) =>
-      Engine.gameObjects.FirstOrDefault(g => g.CompareTag(tag) && g.activeInHierarchy);
-    public static GameObject[] FindGameObjectsWithTag(string tag) =>
-      Engine.gameObjects.Where(g => g.CompareTag(tag) && g.activeInHierarchy).ToArray();
   }
 
   public class Component : Object {
@@ -161,14 +148,12 @@ namespace UnityEngine {
 
     public T GetComponent<T>() => gameObjectField.GetComponent<T>();
     public Component GetComponent(Type t) => gameObjectField.GetComponent(t);
-    public bool TryGetComponent<T>(out T c) => gameObjectField.TryGetComponent(out c);
     public T[] GetComponents<T>() => gameObjectField.GetComponents<T>();
     public T GetComponentInChildren<T>(bool includeInactive = false) => gameObjectField.GetComponentInChildren<T>(includeInactive);
     public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObjectField.GetComponentsInChildren<T>(includeInactive);
     public Component[] GetComponentsInChildren(Type t, bool includeInactive = false) => gameObjectField.GetComponentsInChildren(t, includeInactive);
     public T GetComponentInParent<T>() => gameObjectField.GetComponentInParent<T>();
     public T[] GetComponentsInParent<T>(bool includeInactive = false) => gameObjectField.GetComponentsInParent<T>(includeInactive);
-    public void SendMessage(string methodName, object value = null) => gameObjectField.SendMessage(methodName, value);
   }
 
   public class Behaviour : Component {
@@ -186,21 +171,11 @@ namespace UnityEngine {
 
   public class MonoBehaviour : Behaviour {
     internal bool started;
-    public bool useGUILayout { get; set; }
 
     public Coroutine StartCoroutine(IEnumerator routine) => Engine.startCoroutine(this, routine);
     /// <summary>Sending the message starts the coroutine the method returns.</summary>
     public Coroutine StartCoroutine(string methodName) => Engine.send(this, methodName) as Coroutine;
-    public void StopCoroutine(Coroutine routine) => Engine.stopCoroutine(routine);
-    public void StopCoroutine(IEnumerator routine) => Engine.stopCoroutine(this, routine);
     public void StopAllCoroutines() => Engine.stopAllCoroutines(this);
-    public void Invoke(string methodName, float time) =>
-      StartCoroutine(invokeLater(methodName, time));
-    IEnumerator invokeLater(string methodName, float time) {
-      yield return new WaitForSeconds(time);
-      Engine.send(this, methodName);
-    }
-    public static void print(object message) => Debug.Log(message);
   }
 
   public enum Space { World, Self }
@@ -212,11 +187,9 @@ namespace UnityEngine {
     Quaternion localRotationField = Quaternion.identity;
     Vector3 localScaleField = Vector3.one;
 
-    public Vector3 localPosition { get => localPositionField; set { localPositionField = value; changed(); } }
-    public Quaternion localRotation { get => localRotationField; set { localRotationField = value; changed(); } }
-    public Vector3 localScale { get => localScaleField; set { localScaleField = value; changed(); } }
-    public bool hasChanged { get; set; }
-    void changed() => hasChanged = true;
+    public Vector3 localPosition { get => localPositionField; set => localPositionField = value; }
+    public Quaternion localRotation { get => localRotationField; set => localRotationField = value; }
+    public Vector3 localScale { get => localScaleField; set => localScaleField = value; }
 
     public Transform parent {
       get => parentField;
@@ -225,19 +198,7 @@ namespace UnityEngine {
     public Transform root => parentField == null ? this : parentField.root;
     public int childCount => children.Count;
     public Transform GetChild(int index) => children[index];
-    public int GetSiblingIndex() => parentField == null ? 0 : parentField.children.IndexOf(this);
-    public void SetSiblingIndex(int index) {
-      if (parentField == null) return;
-      parentField.children.Remove(this);
-      parentField.children.Insert(Mathf.Clamp(index, 0, parentField.children.Count), this);
-    }
-    public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-    public void SetAsFirstSibling() => SetSiblingIndex(0);
     public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
-    public bool IsChildOf(Transform p) {
-      for (var t = this; t != null; t = t.parentField) if (t == p) return true;
-      return false;
-    }
     public Transform Find(string path) {
       var t = this;
       foreach (var part in path.Split('/')) {
@@ -297,10 +258,6 @@ namespace UnityEngine {
       var s = lossyScale;
       return new Vector3(div(local.x, s.x), div(local.y, s.y), div(local.z, s.z));
     }
-    public Vector3 TransformDirection(Vector3 d) => rotation * d;
-    public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
-    public void Translate(Vector3 t, Space relativeTo = Space.Self) =>
-      position += relativeTo == Space.Self ? rotation * t : t;
     public void Rotate(Vector3 euler, Space relativeTo = Space.Self) {
       var q = Quaternion.Euler(euler);
       if (relativeTo == Space.Self) localRotation = localRotation * q;

@@ -14,16 +14,7 @@ namespace UnityEngine {
     public float angularVelocity { get; set; }
     public float mass { get; set; } = 1;
     public float inertia { get; set; } = 1;
-    public float gravityScale { get; set; } = 1;
-    public float drag { get; set; }
-    public float angularDrag { get; set; } = 0.05f;
-    public bool simulated { get; set; } = true;
-    public bool freezeRotation { get; set; }
     public RigidbodyType2D bodyType { get; set; }
-    public bool isKinematic {
-      get => bodyType == RigidbodyType2D.Kinematic;
-      set => bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic;
-    }
     public Vector2 position { get => transform.position; set => transform.position = value; }
     public float rotation { get => transform.eulerAngles.z; set => transform.eulerAngles = new Vector3(0, 0, value); }
     internal Vector2 force;
@@ -38,15 +29,11 @@ namespace UnityEngine {
       if (bodyType != RigidbodyType2D.Dynamic) return;
       if (mode == ForceMode2D.Impulse) angularVelocity += t / inertia * Mathf.Rad2Deg; else torque += t;
     }
-    public void MovePosition(Vector2 p) => position = p;
-    public void MoveRotation(float angle) => rotation = angle;
     public bool IsTouchingLayers(int layerMask = ~0) =>
       Physics2D.contacts.Any(c => c.a.attachedRigidbody == this && (layerMask & 1 << c.b.gameObject.layer) != 0
                                || c.b.attachedRigidbody == this && (layerMask & 1 << c.a.gameObject.layer) != 0);
     public bool IsTouching(Collider2D other) =>
       Physics2D.contacts.Any(c => c.a.attachedRigidbody == this && c.b == other || c.b.attachedRigidbody == this && c.a == other);
-    public void Sleep() { }
-    public void WakeUp() { }
   }
 
   public abstract class Collider2D : Behaviour {
@@ -73,26 +60,12 @@ namespace UnityEngine {
     protected override Vector2 localSize => size;
   }
 
-  public class CircleCollider2D : Collider2D {
-    public float radius { get; set; } = 0.5f;
-    protected override Vector2 localSize => new Vector2(radius * 2, radius * 2);
-  }
-
-  public class PolygonCollider2D : Collider2D {
-    public Vector2[] points { get; set; } = { new Vector2(-0.5f, -0.5f), new Vector2(0.5f, 0.5f) };
-    protected override Vector2 localSize => new Vector2(points.Max(p => p.x) - points.Min(p => p.x), points.Max(p => p.y) - points.Min(p => p.y));
-  }
-
-  public class EdgeCollider2D : PolygonCollider2D { }
-
   public class Collision2D {
     public Collider2D collider { get; internal set; }
     public Collider2D otherCollider { get; internal set; }
     public Rigidbody2D rigidbody => collider.attachedRigidbody;
-    public Rigidbody2D otherRigidbody => otherCollider.attachedRigidbody;
     public Transform transform => gameObject.transform;
     public GameObject gameObject => rigidbody ? rigidbody.gameObject : collider.gameObject;
-    public Vector2 relativeVelocity { get; internal set; }
   }
 
   public struct RaycastHit2D {
@@ -108,8 +81,6 @@ namespace UnityEngine {
 
   public static class Physics2D {
     public const int DefaultRaycastLayers = ~4;
-    public const int AllLayers = ~0;
-    public static Vector2 gravity { get; set; } = new Vector2(0, -9.81f);
     internal static readonly HashSet<(Collider2D a, Collider2D b)> contacts = new HashSet<(Collider2D, Collider2D)>();
     static readonly HashSet<(Collider2D, Collider2D)> ignored = new HashSet<(Collider2D, Collider2D)>();
 
@@ -119,7 +90,6 @@ namespace UnityEngine {
       if (ignore) { ignored.Add((a, b)); ignored.Add((b, a)); }
       else { ignored.Remove((a, b)); ignored.Remove((b, a)); }
     }
-    public static bool GetIgnoreCollision(Collider2D a, Collider2D b) => ignored.Contains((a, b));
 
     static Collider2D[] liveColliders() =>
       Engine.gameObjects.Where(g => g.activeInHierarchy).SelectMany(g => g.components)
@@ -166,9 +136,7 @@ namespace UnityEngine {
     }
 
     static Collision2D collision(Collider2D other, Collider2D self) => new Collision2D {
-      collider = other, otherCollider = self,
-      relativeVelocity = (other.attachedRigidbody ? other.attachedRigidbody.velocity : Vector2.zero)
-                       - (self.attachedRigidbody ? self.attachedRigidbody.velocity : Vector2.zero)
+      collider = other, otherCollider = self
     };
 
     /// <summary>To the collider's object, and to its body's object where that is another one.</summary>

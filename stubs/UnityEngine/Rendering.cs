@@ -29,9 +29,6 @@ namespace UnityEngine {
     public bool enabled { get; set; } = true;
     public bool isVisible { get; internal set; }
     internal bool seenThisFrame;
-    public int sortingOrder { get; set; }
-    public string sortingLayerName { get; set; } = "Default";
-    public int sortingLayerID { get; set; }
     protected virtual Vector2 localSize => Vector2.one;
     public Bounds bounds {
       get {
@@ -44,12 +41,8 @@ namespace UnityEngine {
   public class SpriteRenderer : Renderer {
     public Sprite sprite { get; set; }
     public Color color { get; set; } = Color.white;
-    public bool flipX { get; set; }
-    public bool flipY { get; set; }
     protected override Vector2 localSize => sprite ? (Vector2) sprite.bounds.size : Vector2.one;
   }
-
-  public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
 
   public class Camera : Behaviour {
     public static Camera main =>
@@ -59,16 +52,10 @@ namespace UnityEngine {
     public static Camera[] allCameras =>
       Engine.gameObjects.Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<Camera>())
         .Where(c => c.enabled).OrderBy(c => c.depth).ToArray();
-    public bool orthographic { get; set; } = true;
     public float orthographicSize { get; set; } = 5;
     public float aspect { get; set; } = 16f / 9;
     public float depth { get; set; }
-    public float fieldOfView { get; set; } = 60;
     public Color backgroundColor { get; set; }
-    public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.SolidColor;
-    public int cullingMask { get; set; } = ~0;
-    public int pixelWidth => Screen.width;
-    public int pixelHeight => Screen.height;
 
     /// <summary>The part of the xy plane this camera shows.</summary>
     public Rect viewRect {
@@ -78,20 +65,6 @@ namespace UnityEngine {
       }
     }
 
-    public Vector3 WorldToViewportPoint(Vector3 p) {
-      var r = viewRect;
-      return new Vector3((p.x - r.x) / r.width, (p.y - r.y) / r.height, p.z - transform.position.z);
-    }
-    public Vector3 ViewportToWorldPoint(Vector3 v) {
-      var r = viewRect;
-      return new Vector3(r.x + v.x * r.width, r.y + v.y * r.height, transform.position.z + v.z);
-    }
-    public Vector3 WorldToScreenPoint(Vector3 p) {
-      var v = WorldToViewportPoint(p);
-      return new Vector3(v.x * pixelWidth, v.y * pixelHeight, v.z);
-    }
-    public Vector3 ScreenToWorldPoint(Vector3 s) =>
-      ViewportToWorldPoint(new Vector3(s.x / pixelWidth, s.y / pixelHeight, s.z));
 
     internal static void renderAll() {
       var renderers = Engine.gameObjects.Where(g => g.activeInHierarchy).SelectMany(g => g.components)
@@ -99,7 +72,7 @@ namespace UnityEngine {
       foreach (var cam in allCameras) {
         var view = cam.viewRect;
         foreach (var r in renderers) {
-          if ((cam.cullingMask & 1 << r.gameObject.layer) == 0 || r.destroyed) continue;
+          if (r.destroyed) continue;
           var b = r.bounds;
           if (!new Rect(b.min.x, b.min.y, b.size.x, b.size.y).Overlaps(view) && !view.Contains(b.center)) continue;
           current = cam;
@@ -121,7 +94,6 @@ namespace UnityEngine {
   public static class Screen {
     public static int width { get; set; } = 1280;
     public static int height { get; set; } = 720;
-    public static float dpi { get; set; } = 320;
     public static int sleepTimeout { get; set; }
   }
 }

@@ -11,7 +11,6 @@ namespace UnityEngine.SceneManagement {
     public string name { get; internal set; }
     public int handle { get; internal set; }
     public bool isLoaded { get { var h = handle; return SceneManager.loaded.Any(s => s.handle == h); } }
-    public bool IsValid() => handle != 0;
     public GameObject[] GetRootGameObjects() {
       var h = handle;
       return Engine.gameObjects.Where(g => g.transform.parent == null && g.scene.handle == h).ToArray();
@@ -31,13 +30,9 @@ namespace UnityEngine.SceneManagement {
     static int nextHandle = 1;
     static Scene active;
     internal static Scene activeSceneForNewObjects => active;
-    public static int sceneCount => loaded.Count;
-    public static event Action<Scene, LoadSceneMode> sceneLoaded;
-    public static event Action<Scene> sceneUnloaded;
 
     internal static void reset() {
       builders.Clear(); loaded.Clear(); loading.Clear();
-      sceneLoaded = null; sceneUnloaded = null;
       active = new Scene { name = "", handle = nextHandle++ };
       loaded.Add(active);
     }
@@ -46,15 +41,7 @@ namespace UnityEngine.SceneManagement {
     /// <summary>The host names a scene and the function that builds its objects.</summary>
     public static void Register(string name, Action build) => builders[name] = build;
 
-    public static Scene GetActiveScene() => active;
-    public static bool SetActiveScene(Scene s) { active = s; return true; }
     public static Scene GetSceneByName(string name) => loaded.FirstOrDefault(s => s.name == name);
-    public static Scene GetSceneAt(int index) => loaded[index];
-
-    public static void LoadScene(string name, LoadSceneMode mode = LoadSceneMode.Single) {
-      var op = LoadSceneAsync(name, mode);
-      while (!op.isDone) tick();
-    }
 
     public static AsyncOperation LoadSceneAsync(string name, LoadSceneMode mode = LoadSceneMode.Single) {
       if (!builders.TryGetValue(name, out var build)) throw new ArgumentException($"Scene '{name}' is not registered");
@@ -63,7 +50,7 @@ namespace UnityEngine.SceneManagement {
       loading.Add((op, () => {
         frames++;
         op.progress = Math.Min(0.9f, frames * 0.3f);
-        if (frames < 3 || !op.allowSceneActivation) return;
+        if (frames < 3) return;
         if (mode == LoadSceneMode.Single)
           foreach (var s in loaded.ToArray()) unload(s);
         var scene = new Scene { name = name, handle = nextHandle++ };
@@ -73,7 +60,6 @@ namespace UnityEngine.SceneManagement {
         build();
         if (mode == LoadSceneMode.Additive) active = before;
         op.finish();
-        sceneLoaded?.Invoke(scene, mode);
       }));
       return op;
     }
@@ -90,7 +76,6 @@ namespace UnityEngine.SceneManagement {
       foreach (var go in s.GetRootGameObjects()) Engine.destroyNow(go);
       loaded.RemoveAll(l => l.handle == s.handle);
       if (active == s && loaded.Count > 0) active = loaded[0];
-      sceneUnloaded?.Invoke(s);
     }
 
     internal static void tick() {
