@@ -75,6 +75,12 @@ namespace UnityEngine.UI {
   public class Text : Graphic {
     public string text { get; set; } = "";
   }
+
+  /// <summary>A text field: the text the player typed, and the hint shown while it is empty.</summary>
+  public class InputField : UIBehaviour {
+    public string text { get; set; } = "";
+    public Graphic placeholder;
+  }
 }
 
 namespace UnityEngine.EventSystems {

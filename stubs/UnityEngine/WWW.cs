@@ -53,5 +53,15 @@ namespace UnityEngine {
 
     /// <summary>Aborts the request if it is still running.</summary>
     public void Dispose() => cancel.Cancel();
+
+    /// <summary>The image fetched, as a blank texture of the size its PNG header gives (1x1 otherwise).</summary>
+    public Texture2D texture {
+      get {
+        var b = bytes;
+        int be32(int i) => b[i] << 24 | b[i + 1] << 16 | b[i + 2] << 8 | b[i + 3];
+        return b.Length >= 24 && b[1] == 'P' && b[2] == 'N' && b[3] == 'G'
+          ? new Texture2D(be32(16), be32(20)) : new Texture2D(1, 1);
+      }
+    }
   }
 }

@@ -1,4 +1,5 @@
 using com.beltelor.CalroRa.Components;
+using com.beltelor.CalroRa.Reactive;
 using UnityEngine;
 using UnityEngine.UI;
 using JetBrains.Annotations;

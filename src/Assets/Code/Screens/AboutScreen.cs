@@ -1,10 +1,7 @@
-using Assets.Code.Data;
-using Assets.Code.Patches.CalroRa.UI;
 using Assets.Code.Screens.Bindings;
 using Assets.Code.Screens.enums;
 using Assets.Code.Screens.Events;
 using Assets.Code.Screens.Factories;
-using Assets.Code.Screens.Facilities;
 using Code.Init;
 using com.beltelor.CalroRa.Components;
 using com.beltelor.CalroRa.Data;

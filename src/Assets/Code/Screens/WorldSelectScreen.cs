@@ -9,6 +9,7 @@ using com.beltelor.CalroRa.Components;
 using com.beltelor.CalroRa.Data;
 using com.beltelor.CalroRa.dispose;
 using com.beltelor.CalroRa.Extensions;
+using com.beltelor.CalroRa.Functional;
 using com.beltelor.CalroRa.Reactive;
 using UnityEngine;
 

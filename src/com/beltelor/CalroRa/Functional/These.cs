@@ -1,6 +1,6 @@
 namespace com.beltelor.CalroRa.Functional {
-  /// <summary>A, B, or both; here only ever made with an A.</summary>
-  public struct These<A, B> {
+  /// <summary>A, B, or both.</summary>
+  public partial struct These<A, B> {
     public readonly Option<A> thisValue;
 
     public These(A a) : this() { thisValue = F.some(a); }

@@ -33,14 +33,14 @@ namespace com.beltelor.CalroRa.Reactive {
   }
 
   /// <summary>An observable that pushes to its subscribers whatever it is given.</summary>
-  public class Subject<A> : IObservable<A>, IObserver<A> {
+  public class Subject<A> : Observable<A>, IObserver<A> {
     readonly List<IObserver<A>> observers = new List<IObserver<A>>();
 
     public void push(A value) {
       foreach (var o in observers.ToArray()) o.push(value);
     }
 
-    public ISubscription subscribe(IObserver<A> observer) {
+    public override ISubscription subscribe(IObserver<A> observer) {
       observers.Add(observer);
       return new Subscription(() => observers.Remove(observer));
     }

@@ -8,6 +8,7 @@ namespace com.beltelor.CalroRa.dispose {
     readonly List<ISubscription> subscriptions = new List<ISubscription>();
 
     public void track(ISubscription subscription) => subscriptions.Add(subscription);
+    public void track(IDisposable disposable) => subscriptions.Add(new Subscription(disposable.Dispose));
 
     public void Dispose() {
       foreach (var s in subscriptions) s.unsubscribe();

@@ -59,5 +59,8 @@ namespace com.beltelor.CalroRa.Components.DebugConsole {
 
     public void register<A>(string name, Fn<A> run) =>
       console.add(new DConsole.Command(commandGroup, name, () => run()));
+
+    public void register(string name, System.Action run) =>
+      console.add(new DConsole.Command(commandGroup, name, () => { run(); return F.unit; }));
   }
 }

@@ -1,0 +1,34 @@
+using com.beltelor.LORVARELGame.Configuration;
+using com.beltelor.CalroRa.Functional;
+
+namespace Assets.Code.Screens.Events {
+  /// <summary>What a screen asks of the main controller, which picks the next screen.</summary>
+  public abstract class ScreenEvent { }
+
+  public class ScreenEventBackClicked : ScreenEvent {
+    public static readonly ScreenEventBackClicked default_ = new ScreenEventBackClicked();
+    ScreenEventBackClicked() { }
+  }
+
+  /// <summary>Opens the more-games screen, on one game when it names one.</summary>
+  public class ScreenEventMoreGamesClicked : ScreenEvent {
+    public readonly IScreen from;
+    public readonly Option<XPromoGameData> game;
+
+    public ScreenEventMoreGamesClicked(IScreen from, Option<XPromoGameData> game) {
+      this.from = from;
+      this.game = game;
+    }
+
+    public class XPromoGameData {
+      public readonly XPromoGridButtonStatefulSettings settings;
+      public XPromoGameData(XPromoGridButtonStatefulSettings settings) { this.settings = settings; }
+    }
+  }
+
+  /// <summary>The finished-all-levels screen's continue.</summary>
+  public class ScreenEventFinishedAllLevelsContinue : ScreenEvent {
+    public static readonly ScreenEventFinishedAllLevelsContinue default_ = new ScreenEventFinishedAllLevelsContinue();
+    ScreenEventFinishedAllLevelsContinue() { }
+  }
+}

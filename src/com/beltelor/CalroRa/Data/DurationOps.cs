@@ -1,0 +1,18 @@
+using System;
+using System.Collections.Generic;
+
+namespace com.beltelor.CalroRa.Data {
+  public partial struct Duration {
+    public static readonly Duration zero = new Duration(0);
+    public static readonly IComparer<Duration> comparable = Comparer<Duration>.Create((a, b) => a.millis.CompareTo(b.millis));
+    public static Duration operator -(Duration a, Duration b) => new Duration(a.millis - b.millis);
+    public TimeSpan toTimeSpan => TimeSpan.FromMilliseconds(millis);
+  }
+
+  public static partial class DurationExts {
+    public static Duration millis(this int millis) => new Duration(millis);
+    public static Duration toDuration(this TimeSpan span) => new Duration((int) span.TotalMilliseconds);
+    /// <summary>The greater of the two by the comparer.</summary>
+    public static A max<A>(this A a, A b, IComparer<A> comparer) => comparer.Compare(a, b) >= 0 ? a : b;
+  }
+}

@@ -1,0 +1,18 @@
+using System;
+using System.Globalization;
+using UnityEngine;
+
+namespace com.beltelor.CalroRa.Data {
+  public partial class PrefValStorage {
+    public PrefVal<int> integer(string key, int defaultValue, bool saveOnEveryWrite = true) =>
+      new PrefVal<int>(key, defaultValue, d => PlayerPrefs.GetInt(key, d), v => PlayerPrefs.SetInt(key, v), saveOnEveryWrite);
+
+    /// <summary>Kept as the round-trip text of the time.</summary>
+    public PrefVal<DateTime> dateTime(string key, DateTime defaultValue, bool saveOnEveryWrite = true) =>
+      new PrefVal<DateTime>(
+        key, defaultValue,
+        d => DateTime.Parse(PlayerPrefs.GetString(key, d.ToString("o")), CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind),
+        v => PlayerPrefs.SetString(key, v.ToString("o", CultureInfo.InvariantCulture)), saveOnEveryWrite
+      );
+  }
+}
