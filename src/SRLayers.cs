@@ -4,5 +4,13 @@ public enum SRLayers {
   Body = 8,
   Wheel = 9,
   Terrain = 10,
-  Enemy = 11
+  Enemy = 11,
+  Enemy_Wheel = 12
+}
+
+public static class SRLayersExts {
+  extension(SRLayers layer) {
+    /// <summary>The layer mask with only this layer.</summary>
+    public int mask => 1 << (int) layer;
+  }
 }

@@ -11,4 +11,17 @@ namespace System {
 
     public override string ToString() => $"({_1}, {_2})";
   }
+
+  /// <summary>Three values.</summary>
+  public struct Tpl<P1, P2, P3> {
+    public readonly P1 _1;
+    public readonly P2 _2;
+    public readonly P3 _3;
+
+    public Tpl(P1 p1, P2 p2, P3 p3) {
+      _1 = p1;
+      _2 = p2;
+      _3 = p3;
+    }
+  }
 }

@@ -167,6 +167,9 @@ namespace DG.Tweening {
     internal static void update(float dt) { foreach (var t in tweens.ToArray()) t.advance(dt); }
 
     public static Sequence Sequence() => new Sequence();
+    public static Tweener To(Func<Vector3> getter, Action<Vector3> setter, Vector3 endValue, float duration) =>
+      new Tweener(() => { var a = getter(); return new V(a.x, a.y, a.z, 0); }, x => setter(new Vector3(x.X, x.Y, x.Z)),
+        new V(endValue.x, endValue.y, endValue.z, 0), duration);
   }
 
   class DOTweenComponent : MonoBehaviour {

@@ -44,4 +44,5 @@ namespace UnityEngine {
 
 namespace UnityEngine.Audio {
   public class AudioMixerGroup : Object { }
+  public class AudioMixerSnapshot : Object { }
 }

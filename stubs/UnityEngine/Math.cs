@@ -70,6 +70,20 @@ namespace UnityEngine {
     public override bool Equals(object o) => o is Vector3 v && this == v;
     public override int GetHashCode() => x.GetHashCode() ^ y.GetHashCode() << 2 ^ z.GetHashCode() >> 2;
     public override string ToString() => $"({x:F1}, {y:F1}, {z:F1})";
+    /// <summary>Moves toward the target as a critically damped spring reaching it in about smoothTime.</summary>
+    public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime) {
+      smoothTime = Math.Max(0.0001f, smoothTime);
+      var omega = 2f / smoothTime;
+      var dt = Time.deltaTime;
+      var x = omega * dt;
+      var exp = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
+      var change = current - target;
+      var temp = (currentVelocity + omega * change) * dt;
+      currentVelocity = (currentVelocity - omega * temp) * exp;
+      var output = target + (change + temp) * exp;
+      if (Dot(target - current, output - target) > 0) { output = target; currentVelocity = zero; }
+      return output;
+    }
   }
 
   [Serializable]

@@ -53,6 +53,7 @@ namespace UnityEngine {
     float toEmit;
 
     public void Play() => isPlaying = true;
+    public void Play(bool withChildren) => Play();
     public void Emit(int count) =>
       Emit(new EmitParams { position = transform.position, velocity = startVelocity, startLifetime = startLifetime }, count);
     public void Emit(EmitParams p, int count) {

@@ -1,6 +1,7 @@
-// Stand-in for Unity's 2D physics, without dynamics: bodies keep their velocity and the forces
-// given to them, colliders' bounds give trigger and collision enter/stay/exit messages once per
-// step, and IsTouchingLayers and Raycast read the same bounds.
+// Stand-in for Unity's 2D physics, without dynamics: forces change a body's velocity and it moves
+// by that velocity each step (no gravity, no collision response); colliders' bounds give trigger
+// and collision enter/stay/exit messages once per step, and IsTouchingLayers and Raycast read the
+// same bounds.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -34,6 +35,8 @@ namespace UnityEngine {
                                || c.b.attachedRigidbody == this && (layerMask & 1 << c.a.gameObject.layer) != 0);
     public bool IsTouching(Collider2D other) =>
       Physics2D.contacts.Any(c => c.a.attachedRigidbody == this && c.b == other || c.b.attachedRigidbody == this && c.a == other);
+    /// <summary>Changes the velocity only: no torque without dynamics.</summary>
+    public void AddForceAtPosition(Vector2 f, Vector2 position, ForceMode2D mode = ForceMode2D.Force) => AddForce(f, mode);
   }
 
   public abstract class Collider2D : Behaviour {
@@ -101,6 +104,7 @@ namespace UnityEngine {
         body.angularVelocity += body.torque / body.inertia * Mathf.Rad2Deg * dt;
         body.force = Vector2.zero;
         body.torque = 0;
+        if (body.bodyType != RigidbodyType2D.Static) body.position += body.velocity * dt;
       }
 
       var colliders = liveColliders();

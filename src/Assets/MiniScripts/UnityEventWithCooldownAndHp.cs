@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.Events;
 using com.beltelor.CalroRa.Concurrent;
 using Assets.Code;
-using Assets.Code.Screens;
+using Assets.Code.Screens.PlayScreen;
 
 namespace Assets.MiniScripts {
   [AddComponentMenu("")]

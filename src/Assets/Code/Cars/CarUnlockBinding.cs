@@ -4,7 +4,6 @@ using Assets.Code.Models;
 using Assets.Code.Sounds;
 using DG.Tweening;
 using JetBrains.Annotations;
-using TypeSafe;
 using UnityEngine;
 using UnityEngine.UI;
 using com.beltelor.CalroRa.Components;

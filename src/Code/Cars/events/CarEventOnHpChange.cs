@@ -39,7 +39,7 @@ namespace Code.Cars.events {
     /// </summary>
     public void Awake() {
       var hpRef =
-        Assets.Code.Screens.PlayScreen.rxCarInstance
+        Assets.Code.Screens.PlayScreen.PlayScreen.rxCarInstance
         .optFlatMap(
           car => car.healthOpt
             .map(a => a.asVal).extract()

@@ -1,6 +1,10 @@
 using System.Collections.Generic;
+using Assets.Code.Cars;
+using Assets.Code.Models;
 using Assets.Code.Screens.PlayScreen.Init;
 using com.beltelor.CalroRa.Functional;
+using com.beltelor.CalroRa.Reactive;
+using UnityEngine;
 
 namespace Assets.Code.Screens.PlayScreen {
   public class PlayScreen {
@@ -23,6 +27,21 @@ namespace Assets.Code.Screens.PlayScreen {
       var acts = waiting.ToArray();
       waiting.Clear();
       foreach (var act in acts) act(level.get);
+    }
+
+    static readonly IRxRef<Option<BaseCar>> _rxCarInstance = RxRef.a(Option<BaseCar>.None);
+    /// <summary>The car of the running level.</summary>
+    public static IRxVal<Option<BaseCar>> rxCarInstance => _rxCarInstance;
+    internal static void setCar(Option<BaseCar> car) => _rxCarInstance.value = car;
+
+    /// <summary>
+    /// Starts the play screen on a level of a world with the chosen car. The level tells when the
+    /// car reaches the end (onFinished) and when the player goes back (onBack); leave ends it.
+    /// </summary>
+    public static LevelInit init(WorldBinding world, LevelNumber level, CarBinding car) {
+      var levelInit = new GameObject("Play Screen").AddComponent<LevelInit>();
+      levelInit.init(world, level, car);
+      return levelInit;
     }
   }
 }

@@ -25,5 +25,6 @@ namespace com.beltelor.CalroRa.Extensions {
         list[j] = tmp;
       }
     }
+    public static bool isEmpty(this string s) => s.Length == 0;
   }
 }

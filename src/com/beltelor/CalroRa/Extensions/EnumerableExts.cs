@@ -9,5 +9,8 @@ namespace com.beltelor.CalroRa.Extensions {
         if (predicate(a)) return F.some(a);
       return Option<A>.None;
     }
+    /// <summary>The sequence, then one more element.</summary>
+    public static IEnumerable<A> Concat<A>(this IEnumerable<A> enumerable, A a) =>
+      System.Linq.Enumerable.Append(enumerable, a);
   }
 }

@@ -15,5 +15,24 @@ namespace com.beltelor.CalroRa.Extensions {
     /// <summary>Only the values that match.</summary>
     public static IObservable<A> filter<A>(this IObservable<A> obs, Fn<A, bool> predicate) =>
       new Observable<A>(observer => obs.subscribe(a => { if (predicate(a)) observer.push(a); }));
+
+    /// <summary>The values of all of them.</summary>
+    public static IObservable<A> joinAll<A>(this IObservable<A>[] observables) =>
+      new Observable<A>(observer => {
+        var subs = System.Array.ConvertAll(observables, o => o.subscribe(observer));
+        return new Subscription(() => { foreach (var s in subs) s.unsubscribe(); });
+      });
+
+    /// <summary>A value, then none until the duration has passed on the time scale.</summary>
+    public static IObservable<A> onceEvery<A>(this IObservable<A> obs, Data.Duration duration, Concurrent.TimeScale timeScale) =>
+      new Observable<A>(observer => {
+        var next = float.MinValue;
+        return obs.subscribe(a => {
+          var now = Concurrent.TimeScaleExts.now(timeScale);
+          if (now < next) return;
+          next = now + duration.seconds;
+          observer.push(a);
+        });
+      });
   }
 }

@@ -16,10 +16,15 @@ namespace com.beltelor.LORVARELGame.unity_serialization {
     }
 
     public Option<A> value => _isSome ? F.some(_value) : Option<A>.None;
+    public bool isSome => _isSome;
   }
 
   [Serializable] public class UnityOptionTransform : UnityOption<Transform> {
     public UnityOptionTransform() { }
     public UnityOptionTransform(Option<Transform> value) : base(value) { }
   }
+
+  [Serializable] public class UnityOptionFloat : UnityOption<float> { }
+  [Serializable] public class UnityOptionUIntArray : UnityOption<uint[]> { }
+  [Serializable] public class UnityOptionAudioClip : UnityOption<AudioClip> { }
 }

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+namespace Assets.Code.Screens.Forwarded {
+  /// <summary>The world's level select screen prefab.</summary>
+  public class LevelSelectScreen : MonoBehaviour { }
+}

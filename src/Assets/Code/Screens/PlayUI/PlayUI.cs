@@ -1,0 +1,6 @@
+using UnityEngine;
+
+namespace Assets.Code.Screens.PlayUI {
+  /// <summary>The world's in-play UI prefab.</summary>
+  public class PlayUI : MonoBehaviour { }
+}

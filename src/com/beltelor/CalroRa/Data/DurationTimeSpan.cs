@@ -1,0 +1,5 @@
+namespace com.beltelor.CalroRa.Data {
+  public partial struct Duration {
+    public System.TimeSpan toTimeSpan => System.TimeSpan.FromMilliseconds(_millis);
+  }
+}
