@@ -45,20 +45,22 @@ namespace Assets.Code.Screens.PlayScreen.Init {
       if (car.isSome) placeCamera(false);
     }
 
+    /// <summary>Where the camera is while it follows the car, chased or not.</summary>
+    Vector3 playerCamPos;
+
     void placeCamera(bool atOnce) {
       foreach (var cam in mainCamera) {
-        var t = cam.transform;
-        var carPos = car.get.transform.position;
         var velocity = car.get.body.velocity;
         var speed = world.cameraSpeedZoomMode == WorldBinding.CameraSpeedZoomMode.OnlyX ? Mathf.Abs(velocity.x) : velocity.magnitude;
-        var target = carPos + world.cameraOffset + currentCustomOffset;
+        var target = car.get.transform.position + world.cameraOffset + currentCustomOffset;
         var z = world.initialCameraZoom - speed * world.cameraSpeedZoom;
         var dt = Time.deltaTime;
-        var playerCamPos = atOnce ? new Vector3(target.x, target.y, z) : new Vector3(
-          Mathf.MoveTowards(t.position.x, target.x, world.cameraMoveChangeSpeed * dt),
-          Mathf.MoveTowards(t.position.y, target.y, world.cameraMoveChangeSpeed * dt),
-          Mathf.MoveTowards(t.position.z, z, world.cameraZoomChangeSpeed * dt)
+        playerCamPos = atOnce ? new Vector3(target.x, target.y, z) : new Vector3(
+          Mathf.MoveTowards(playerCamPos.x, target.x, world.cameraMoveChangeSpeed * dt),
+          Mathf.MoveTowards(playerCamPos.y, target.y, world.cameraMoveChangeSpeed * dt),
+          Mathf.MoveTowards(playerCamPos.z, z, world.cameraZoomChangeSpeed * dt)
         );
+        var t = cam.transform;
         t.position = chase.state == CameraChaseController.ChaseState.None ? playerCamPos : chase.getCameraPos(t.position, playerCamPos);
         t.eulerAngles = rotationOffset;
       }
