@@ -96,6 +96,8 @@ namespace UnityEngine.EventSystems {
   public class PointerEventData : BaseEventData {
     public enum InputButton { Left, Right, Middle }
     public InputButton button { get; set; }
+    public Vector2 position { get; set; }
+    public Vector2 delta { get; set; }
     public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
   }
 
@@ -103,12 +105,16 @@ namespace UnityEngine.EventSystems {
   public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
   public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
   public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
+  public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
+  public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
 
   public static class ExecuteEvents {
     public delegate void EventFunction<in T>(T handler, BaseEventData eventData);
     public static EventFunction<IPointerDownHandler> pointerDownHandler => (h, e) => h.OnPointerDown((PointerEventData) e);
     public static EventFunction<IPointerUpHandler> pointerUpHandler => (h, e) => h.OnPointerUp((PointerEventData) e);
     public static EventFunction<IPointerClickHandler> pointerClickHandler => (h, e) => h.OnPointerClick((PointerEventData) e);
+    public static EventFunction<IBeginDragHandler> beginDragHandler => (h, e) => h.OnBeginDrag((PointerEventData) e);
+    public static EventFunction<IDragHandler> dragHandler => (h, e) => h.OnDrag((PointerEventData) e);
 
     /// <summary>Calls the handler on each active and enabled component of the object that has one.</summary>
     public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler {

@@ -212,14 +212,14 @@ namespace Assets.Code.Init {
       // config and game data casts must match the flavor, or the conversion will not produce the
       // expected type.
       switch (FKRsGeneratedBuildInfo.flavor) {
-        case GameFlavor.advanced:
+        case GameFlavor.Advanced:
           yield return MainControllerAdvanced.init(
             mainControllerInitArgs,
             gameConfig.cast<IImmediateConfig>().to<AdvancedMotoGameConfig>(),
             main.gameData.cast<DataForGameType>().to<DataForGameTypeAdvanced>()
           );
           break;
-        case GameFlavor.pony:
+        case GameFlavor.NonFkrs:
           yield return MainControllerPony.init(
             mainControllerInitArgs,
             main.gameData.cast<DataForGameType>().to<DataForGameTypePony>()

@@ -54,6 +54,10 @@ namespace com.beltelor.CalroRa.Functional {
     public static bool operator false(Option<A> o) => o.isNone;
 
     public override string ToString() => isSome ? $"Some({value})" : "None";
+
+    /// <summary>Both values, when both are there.</summary>
+    public Option<Tpl<A, B>> zip<B>(Option<B> other) =>
+      isSome && other.isSome ? new Option<Tpl<A, B>>(F.t(value, other.value)) : Option<Tpl<A, B>>.None;
   }
 
   public static partial class OptionExts {

@@ -12,6 +12,7 @@ namespace com.beltelor.CalroRa.Reactive {
 
   public interface IObservable<out A> {
     ISubscription subscribe(IObserver<A> observer);
+    ISubscription subscribe(Act<A> onEvent) => subscribe(new ActObserver<A>(onEvent));
   }
 
   public class Subscription : ISubscription {
@@ -49,5 +50,42 @@ namespace com.beltelor.CalroRa.Reactive {
   public static partial class Observable {
     public static ISubscription subscribe<A>(this IObservable<A> obs, Act<A> onEvent) =>
       obs.subscribe(new ActObserver<A>(onEvent));
+  
+    public static IObservable<B> map<A, B>(this IObservable<A> obs, Fn<A, B> mapper) =>
+      new Observable<B>(observer => obs.subscribe(a => observer.push(mapper(a))));
+
+    /// <summary>The events of both.</summary>
+    public static IObservable<A> join<A>(this IObservable<A> obs, IObservable<A> other) =>
+      new Observable<A>(observer => {
+        var s1 = obs.subscribe(observer);
+        var s2 = other.subscribe(observer);
+        return new Subscription(() => { s1.unsubscribe(); s2.unsubscribe(); });
+      });
+
+    /// <summary>An event, then none until the duration has passed on the time scale.</summary>
+    public static IObservable<A> onceEvery<A>(this IObservable<A> obs, Data.Duration duration, Concurrent.TimeScale timeScale) =>
+      new Observable<A>(observer => {
+        var next = float.MinValue;
+        return obs.subscribe(a => {
+          var now = Concurrent.TimeScaleExts.now(timeScale);
+          if (now < next) return;
+          next = now + duration.seconds;
+          observer.push(a);
+        });
+      });
+
+    /// <summary>The next event only.</summary>
+    public static ISubscription subscribeForOneEvent<A>(this IObservable<A> obs, Act<A> onEvent) {
+      ISubscription sub = null;
+      var done = false;
+      sub = obs.subscribe(a => {
+        if (done) return;
+        done = true;
+        sub?.unsubscribe();
+        onEvent(a);
+      });
+      if (done) sub.unsubscribe();
+      return sub;
+    }
   }
 }
