@@ -22,17 +22,5 @@ namespace com.beltelor.CalroRa.Extensions {
         var subs = System.Array.ConvertAll(observables, o => o.subscribe(observer));
         return new Subscription(() => { foreach (var s in subs) s.unsubscribe(); });
       });
-
-    /// <summary>A value, then none until the duration has passed on the time scale.</summary>
-    public static IObservable<A> onceEvery<A>(this IObservable<A> obs, Data.Duration duration, Concurrent.TimeScale timeScale) =>
-      new Observable<A>(observer => {
-        var next = float.MinValue;
-        return obs.subscribe(a => {
-          var now = Concurrent.TimeScaleExts.now(timeScale);
-          if (now < next) return;
-          next = now + duration.seconds;
-          observer.push(a);
-        });
-      });
   }
 }
