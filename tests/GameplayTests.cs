@@ -13,6 +13,7 @@ using Code.AssetSwappers;
 using Code.Cars.events;
 using Code.events;
 using Code.LevelBlocks;
+using com.beltelor.CalroRa.Components;
 using com.beltelor.CalroRa.Data;
 using com.beltelor.CalroRa.Functional;
 using com.beltelor.CalroRa.Reactive;
@@ -318,6 +319,33 @@ namespace Game.Tests {
       PlayScreen.setCar(Option<BaseCar>.None);
       car.healthOpt.get.value = 1;
       Assert.Equal(new uint[] { 3, 2 }, now.seen);
+    }
+
+    [Fact]
+    public void carUnlockPanelCountsDownWithItsPriceThenIsReady() {
+      T part<T>(string name) where T : Component => new GameObject(name).AddComponent<T>();
+      var panel = add<CarUnlockBinding>(new GameObject("unlock"), ("carCooldownText", part<Text>("cooldown")),
+        ("coinUnlockText", part<Text>("price")), ("newCarInTextField", part<Text>("new car in")),
+        ("_watchVideo", part<UIClickForwarder>("video")), ("_buyWithCoins", part<UIClickForwarder>("coins")),
+        ("_tapToUnlock", part<UIClickForwarder>("tap")), ("_nextUnlockableCar", part<CarSpritesDisplay>("next")),
+        ("fingerPointer", new GameObject("finger").transform));
+      var binding = carBinding(out _);
+      binding.iapData.defaultLanguageListing.title = "Monster truck";
+      var unlockedOn = RxRef.a(F.some(System.DateTime.Now.AddHours(2)));
+      var ads = RxRef.a(true);
+      new CarUnlockBinding.Init(panel, RxRef.a(F.some(new CarsSkinModel(binding))), unlockedOn, ads, d => (int) (d.seconds / 60));
+
+      Assert.Equal("1 h 59 min", ((Text) get(panel, "carCooldownText")).text);
+      Assert.Equal("119", ((Text) get(panel, "coinUnlockText")).text);
+      Assert.Equal(new[] { true, true, false }, new[] { "_buyWithCoins", "_watchVideo", "_tapToUnlock" }
+        .Select(f => ((Component) get(panel, f)).gameObject.activeSelf));
+      Assert.Equal("sprites(Clone)", ((Component) get(panel, "_nextUnlockableCar")).transform.GetChild(0).name);
+
+      unlockedOn.value = F.some(System.DateTime.Now.AddSeconds(-1));
+      Assert.Equal("READY!", ((Text) get(panel, "newCarInTextField")).text);
+      Assert.Equal("Monster truck", ((Text) get(panel, "carCooldownText")).text);
+      Assert.Equal(new[] { false, false, true }, new[] { "_buyWithCoins", "_watchVideo", "_tapToUnlock" }
+        .Select(f => ((Component) get(panel, f)).gameObject.activeSelf));
     }
 
     [Fact]
