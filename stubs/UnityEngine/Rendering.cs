@@ -1,7 +1,8 @@
 // Stand-in for Unity's rendering, which is not rebuilt: renderers have bounds, and after
 // LateUpdate every enabled camera tells each renderer in its view OnWillRenderObject (with
 // Camera.current set), then renderers that came into or left every view get OnBecameVisible or
-// OnBecameInvisible. Art is blank: sprites and textures keep a size and no pixels.
+// OnBecameInvisible. Art is blank: sprites and textures keep a size and no pixels. The screen
+// keeps its size; SetResolution changes it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -95,5 +96,14 @@ namespace UnityEngine {
     public static int width { get; set; } = 1280;
     public static int height { get; set; } = 720;
     public static int sleepTimeout { get; set; }
+    public static Resolution currentResolution => new Resolution { width = width, height = height };
+    public static void SetResolution(int width, int height, bool fullscreen) {
+      Screen.width = width;
+      Screen.height = height;
+    }
+  }
+
+  public struct Resolution {
+    public int width, height;
   }
 }

@@ -2,7 +2,7 @@
 // Transform) gives a rect from its anchors, its parent's rect and sizeDelta, and when that size
 // changes sends OnRectTransformDimensionsChange to its object and on to its children. A root
 // Canvas is the size of the screen. Graphics keep their colour, Image its sprite and fill, Text
-// its text. Pointer events reach IPointer*Handler components through ExecuteEvents.Execute.
+// its text, Slider its value. Pointer events reach IPointer*Handler components through ExecuteEvents.Execute.
 using System.Linq;
 using UnityEngine.EventSystems;
 
@@ -57,6 +57,8 @@ namespace UnityEngine {
       var rt = (RectTransform) transform;
       if (!(rt.parent is RectTransform)) rt.sizeDelta = new Vector2(Screen.width, Screen.height);
     }
+    public bool overrideSorting { get; set; }
+    public int sortingLayerID { get; set; }
   }
 }
 
@@ -74,6 +76,12 @@ namespace UnityEngine.UI {
 
   public class Text : Graphic {
     public string text { get; set; } = "";
+  }
+
+  /// <summary>A bar whose value stays between 0 and 1.</summary>
+  public class Slider : UIBehaviour {
+    float v;
+    public float value { get => v; set => v = Mathf.Clamp01(value); }
   }
 }
 

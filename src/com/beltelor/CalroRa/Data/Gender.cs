@@ -1,3 +1,4 @@
+using System;
 using com.beltelor.CalroRa.Data.typeclasses;
 using com.beltelor.CalroRa.Functional;
 
@@ -12,5 +13,11 @@ namespace com.beltelor.CalroRa.Data {
         default: return F.matchErr<string>(nameof(Gender), g.ToString());
       }
     });
+
+    /// <summary>Stored as the enum's number; a number that is no gender reads as None.</summary>
+    public static readonly ISerializedRW<Gender> serializedRW = SerializedRW.map(
+      SerializedRW.uShort, u => Enum.IsDefined(typeof(Gender), (byte) u) ? F.some((Gender) u) : Option<Gender>.None,
+      g => (ushort) g
+    );
   }
 }

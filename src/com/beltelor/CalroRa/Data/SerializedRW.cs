@@ -27,6 +27,12 @@ namespace com.beltelor.CalroRa.Data {
       r => rw.deserialize(r).flatMap(deserializeMapper)
     );
 
+    /// <summary>A flag, then the value when there is one.</summary>
+    public static ISerializedRW<Option<A>> opt<A>(ISerializedRW<A> rw) => new Lambda<Option<A>>(
+      (w, o) => { w.Write(o.isSome); if (o.isSome) rw.serialize(w, o.get); },
+      r => r.ReadBoolean() ? rw.deserialize(r).map(a => F.some(a)) : F.some(Option<A>.None)
+    );
+
     class Lambda<A> : ISerializedRW<A> {
       readonly Act<BinaryWriter, A> write;
       readonly Fn<BinaryReader, Option<A>> read;

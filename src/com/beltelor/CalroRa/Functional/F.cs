@@ -4,6 +4,7 @@ namespace com.beltelor.CalroRa.Functional {
   public delegate R Fn<in A1, in A2, out R>(A1 a1, A2 a2);
   public delegate void Act<in A>(A a);
   public delegate void Act<in A1, in A2>(A1 a1, A2 a2);
+  public delegate void Act<in A1, in A2, in A3>(A1 a1, A2 a2, A3 a3);
 
   public static partial class F {
     public static readonly Unit unit = new Unit();
