@@ -18,5 +18,8 @@ namespace com.beltelor.CalroRa.Extensions {
       }
       return Option<B>.None;
     }
+
+    /// <summary>The one value as a sequence.</summary>
+    public static IEnumerable<A> Yield<A>(this A a) { yield return a; }
   }
 }
