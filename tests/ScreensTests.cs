@@ -104,10 +104,10 @@ namespace Game.Tests {
         firstXPromoLoad: !isNew
       );
 
-    static IDelayedInitSubsystem<TLPXPromoStatefulConfig> xPromo(params XPromoGridButtonStatefulSettings[] games) =>
-      new DelayedInitSubsystem<TLPXPromoStatefulConfig>(p =>
-        p.complete(new TLPXPromoStatefulConfig(games.ToImmutableArray(), new XPromoSharedSettings("More games")))
-      );
+    IDelayedInitSubsystem<TLPXPromoStatefulConfig> xPromo(params XPromoGridButtonStatefulSettings[] games) =>
+      new DelayedInitSubsystem<TLPXPromoStatefulConfig>("xpromo", analytics, done => done(
+        AE_Subsystem.Kind.Success, new TLPXPromoStatefulConfig(games.ToImmutableArray(), new XPromoSharedSettings("More games"))
+      ));
 
     static GamePlaceBinding place(string name, Transform parent) =>
       owner<GamePlaceBinding>(name, parent, t => new (string, object)[] {
@@ -394,8 +394,8 @@ namespace Game.Tests {
       Assert.True(((GameObject) get(gamePlace.backing, "newBadge")).activeSelf);
       click((UIClickForwarder) get(gamePlace.backing, "button"));
       Assert.Equal("https://store.example/a", Assert.Single(Application.openedUrls));
-      Assert.Equal("https://store.example/a", Assert.IsType<AE_LinkClicked>(analytics.events[0]).url);
-      Assert.Equal("com.example.a", Assert.IsType<AE_XPromo_Game>(analytics.events[1]).gamePackageName);
+      Assert.Equal("https://store.example/a", Assert.Single(analytics.events.OfType<AE_LinkClicked>()).url);
+      Assert.Equal("com.example.a", Assert.Single(analytics.events.OfType<AE_XPromo_Game>()).gamePackageName);
       click(screen.gameObject.GetComponentsInChildren<UIClickForwarder>().First(f => f.name == "back"));
       Assert.IsType<ScreenEventBackClicked>(Assert.Single(seen));
     }

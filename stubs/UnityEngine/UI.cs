@@ -2,7 +2,7 @@
 // Transform) gives a rect from its anchors, its parent's rect and sizeDelta, and when that size
 // changes sends OnRectTransformDimensionsChange to its object and on to its children. A root
 // Canvas is the size of the screen. Graphics keep their colour, Image its sprite and fill, Text
-// its text. Pointer events reach IPointer*Handler components through ExecuteEvents.Execute.
+// its text, Slider its value. Pointer events reach IPointer*Handler components through ExecuteEvents.Execute.
 using System.Linq;
 using UnityEngine.EventSystems;
 
@@ -57,6 +57,8 @@ namespace UnityEngine {
       var rt = (RectTransform) transform;
       if (!(rt.parent is RectTransform)) rt.sizeDelta = new Vector2(Screen.width, Screen.height);
     }
+    public bool overrideSorting { get; set; }
+    public int sortingLayerID { get; set; }
   }
 }
 
@@ -81,6 +83,12 @@ namespace UnityEngine.UI {
     public string text { get; set; } = "";
     public Graphic placeholder;
   }
+
+  /// <summary>A bar whose value stays between 0 and 1.</summary>
+  public class Slider : UIBehaviour {
+    float v;
+    public float value { get => v; set => v = Mathf.Clamp01(value); }
+  }
 }
 
 namespace UnityEngine.EventSystems {
@@ -102,6 +110,8 @@ namespace UnityEngine.EventSystems {
   public class PointerEventData : BaseEventData {
     public enum InputButton { Left, Right, Middle }
     public InputButton button { get; set; }
+    public Vector2 position { get; set; }
+    public Vector2 delta { get; set; }
     public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
   }
 
@@ -109,12 +119,16 @@ namespace UnityEngine.EventSystems {
   public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
   public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
   public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
+  public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
+  public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
 
   public static class ExecuteEvents {
     public delegate void EventFunction<in T>(T handler, BaseEventData eventData);
     public static EventFunction<IPointerDownHandler> pointerDownHandler => (h, e) => h.OnPointerDown((PointerEventData) e);
     public static EventFunction<IPointerUpHandler> pointerUpHandler => (h, e) => h.OnPointerUp((PointerEventData) e);
     public static EventFunction<IPointerClickHandler> pointerClickHandler => (h, e) => h.OnPointerClick((PointerEventData) e);
+    public static EventFunction<IBeginDragHandler> beginDragHandler => (h, e) => h.OnBeginDrag((PointerEventData) e);
+    public static EventFunction<IDragHandler> dragHandler => (h, e) => h.OnDrag((PointerEventData) e);
 
     /// <summary>Calls the handler on each active and enabled component of the object that has one.</summary>
     public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler {

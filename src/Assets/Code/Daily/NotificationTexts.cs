@@ -3,25 +3,19 @@ using com.beltelor.CalroRa.Extensions;
 using UnityEngine;
 
 namespace Assets.Code.Daily {
-  /// <summary>A phone notification's title and message.</summary>
-  public struct NotificationTexts {
+  /// <summary>The title and message of a local notification.</summary>
+  public class NotificationTexts {
     public readonly string title, message;
-
-    public NotificationTexts(string title, string message) {
-      this.title = title;
-      this.message = message;
-    }
-
-    public override string ToString() => $"{title}: {message}";
+    public NotificationTexts(string title, string message) { this.title = title; this.message = message; }
   }
 
-  /// <summary>Titles and messages to pick from, so reminders do not always read the same.</summary>
+  /// <summary>Titles and messages to pick notifications from.</summary>
   [Serializable]
   public class NotificationTextsLists {
-    public string[] titles = new string[0], messages = new string[0];
+    [SerializeField] string[] titles = new string[0], messages = new string[0];
 
-    /// <summary>A random title and message; the given ones where a list is empty.</summary>
-    public NotificationTexts randomLocalNotificationText(string title, string message) =>
-      new NotificationTexts(titles.random().getOrElse(title), messages.random().getOrElse(message));
+    /// <summary>A random title and message; a list left empty gives the default.</summary>
+    public NotificationTexts randomLocalNotificationText(string defaultTitle, string defaultMessage) =>
+      new NotificationTexts(titles.random().getOrElse(defaultTitle), messages.random().getOrElse(defaultMessage));
   }
 }

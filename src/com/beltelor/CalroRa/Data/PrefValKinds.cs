@@ -4,9 +4,6 @@ using UnityEngine;
 
 namespace com.beltelor.CalroRa.Data {
   public partial class PrefValStorage {
-    public PrefVal<int> integer(string key, int defaultValue, bool saveOnEveryWrite = true) =>
-      new PrefVal<int>(key, defaultValue, d => PlayerPrefs.GetInt(key, d), v => PlayerPrefs.SetInt(key, v), saveOnEveryWrite);
-
     /// <summary>Kept as the round-trip text of the time.</summary>
     public PrefVal<DateTime> dateTime(string key, DateTime defaultValue, bool saveOnEveryWrite = true) =>
       new PrefVal<DateTime>(
