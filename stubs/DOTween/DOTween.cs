@@ -14,6 +14,7 @@ using V = System.Numerics.Vector4;
 namespace DG.Tweening {
   public enum Ease { Linear, OutQuad, InBack, OutBounce }
   public enum LoopType { Restart, Yoyo }
+  public enum RotateMode { Fast, FastBeyond360 }
   public delegate void TweenCallback();
 
   public abstract class Tween {
@@ -148,6 +149,16 @@ namespace DG.Tweening {
       position = delayPassed = 0;
       complete = false;
     }
+
+    /// <summary>Plays the tween alongside the last appended one.</summary>
+    internal Sequence join(Tween tween) {
+      DOTween.tweens.Remove(tween);
+      tween.inSequence = true;
+      var at = items.Count == 0 ? 0 : items[items.Count - 1].at;
+      items.Add((at, tween, null));
+      duration = Math.Max(duration, at + tween.delay + tween.fullDuration);
+      return this;
+    }
   }
 
   public static class DOTween {
@@ -264,5 +275,30 @@ namespace DG.Tweening {
       if (!autoPlay) t.Pause();
       tween = t;
     }
+  }
+}
+
+namespace DG.Tweening {
+  public static class ShortcutExtensionsMore {
+    static V v(Vector3 a) => new V(a.x, a.y, a.z, 0);
+    static Vector3 v3(V a) => new Vector3(a.X, a.Y, a.Z);
+
+    public static Sequence Join(this Sequence s, Tween t) => s.join(t);
+
+    /// <summary>Turns the local rotation by the angles, past 360 too.</summary>
+    public static Tweener DORotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast) =>
+      new Tweener(() => v(target.localEulerAngles), x => target.localEulerAngles = v3(x), v(endValue), duration);
+
+    public static Tweener DOMoveY(this Transform target, float endValue, float duration, bool snapping = false) =>
+      new Tweener(() => new V(target.position.y), x => {
+        var p = target.position; target.position = new Vector3(p.x, x.Y, p.z);
+      }, new V(endValue), duration);
+
+    /// <summary>Swings the scale by the punch, vibrato times, dying out, and ends where it began.</summary>
+    public static Tweener DOPunchScale(this Transform target, Vector3 punch, float duration, int vibrato = 10, float elasticity = 1) =>
+      new Tweener(() => v(target.localScale), x => target.localScale = v3(x), V.Zero, duration) {
+        ease = Ease.Linear,
+        offsetAt = p => v(punch) * (float) Math.Sin(p * vibrato * Math.PI) * (1 - p)
+      };
   }
 }

@@ -10,7 +10,7 @@ using System.Reflection;
 
 namespace UnityEngine {
   /// <summary>Registers a stand-in class of stubs/Java under its Java name.</summary>
-  [AttributeUsage(AttributeTargets.Class)]
+  [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
   public sealed class JavaClassAttribute : Attribute {
     public readonly string name;
     public JavaClassAttribute(string name) { this.name = name; }
@@ -78,7 +78,7 @@ namespace UnityEngine {
     internal static Type classFor(string name) =>
       AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => {
         try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null); }
-      }).FirstOrDefault(t => t.GetCustomAttribute<JavaClassAttribute>()?.name == name)
+      }).FirstOrDefault(t => t.GetCustomAttributes<JavaClassAttribute>().Any(a => a.name == name))
       ?? throw new Exception($"java.lang.ClassNotFoundException: {name}");
 
     internal static object[] unwrap(object[] args) =>

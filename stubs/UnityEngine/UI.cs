@@ -64,6 +64,7 @@ namespace UnityEngine.UI {
   [RequireComponent(typeof(RectTransform))]
   public abstract class Graphic : UIBehaviour {
     public virtual Color color { get; set; } = Color.white;
+    public RectTransform rectTransform => GetComponent<RectTransform>();
   }
 
   public class Image : Graphic {
@@ -117,5 +118,11 @@ namespace UnityEngine.EventSystems {
       foreach (var h in handlers) functor(h, eventData);
       return handlers.Length > 0;
     }
+  }
+}
+
+namespace UnityEngine.UI {
+  public class RawImage : Graphic {
+    public Texture texture { get; set; }
   }
 }

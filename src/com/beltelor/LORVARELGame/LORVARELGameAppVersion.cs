@@ -1,3 +1,4 @@
+using com.beltelor.CalroRa.Data;
 using UnityEngine;
 
 namespace com.beltelor.LORVARELGame {
@@ -7,5 +8,11 @@ namespace com.beltelor.LORVARELGame {
   /// </summary>
   public class LORVARELGame {
     public static readonly string appVersion = Application.isEditor ? "editor" : Application.version;
+
+    // The ad networks' two switches, as LORVARELGame.cs holds them.
+    public static readonly PrefVal<bool> adNetworkLogging =
+      PrefVal.player.boolean("LORVARELGame_adNetworkLogging", false, true);
+    public static readonly PrefVal<bool> adNetworkTestMode =
+      PrefVal.player.boolean("LORVARELGame_adNetworkTestMode",false,true);
   }
 }

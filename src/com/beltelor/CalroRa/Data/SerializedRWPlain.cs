@@ -7,12 +7,15 @@ namespace com.beltelor.CalroRa.Data {
       new Lambda<ushort>((w, u) => w.Write(u), r => F.some(r.ReadUInt16()));
 
     /// <summary>Kept with its kind (local, UTC or unspecified).</summary>
+    public static readonly ISerializedRW<byte> byte_ =
+      new Lambda<byte>((w, b) => w.Write(b), r => F.some(r.ReadByte()));
+
     public static readonly ISerializedRW<DateTime> dateTime =
       new Lambda<DateTime>((w, d) => w.Write(d.ToBinary()), r => F.some(DateTime.FromBinary(r.ReadInt64())));
 
     /// <summary>Stored as A; reading gives None when deserializeMapper throws.</summary>
     public static ISerializedRW<B> mapTry<A, B>(
-      ISerializedRW<A> rw, Fn<A, B> deserializeMapper, Fn<B, A> serializeMapper
+      this ISerializedRW<A> rw, Fn<A, B> deserializeMapper, Fn<B, A> serializeMapper
     ) => map(rw, a => {
       try { return F.some(deserializeMapper(a)); }
       catch (Exception) { return Option<B>.None; }

@@ -16,5 +16,7 @@ namespace com.beltelor.CalroRa.Data {
       new Url(url._url.TrimEnd('/') + "/" + path.TrimStart('/'));
 
     public override string ToString() => _url;
+
+    public static explicit operator string(Url url) => url._url;
   }
 }

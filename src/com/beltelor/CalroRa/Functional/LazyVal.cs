@@ -11,10 +11,21 @@ namespace com.beltelor.CalroRa.Functional {
         if (compute != null) {
           value = compute();
           compute = null;
+          onComputed?.Invoke(value);
+          onComputed = null;
         }
         return value;
       }
     }
+
+    /// <summary>Worked out from this one when first read.</summary>
+    public LazyVal<B> map<B>(Fn<A, B> mapper) => new LazyVal<B>(() => mapper(get));
+
+    /// <summary>Whether the value was worked out already.</summary>
+    public bool initialized => compute == null;
+
+    /// <summary>Told the value once it is worked out, by whatever read it first.</summary>
+    internal Act<A> onComputed;
 
     public override string ToString() => compute == null ? $"LazyVal({value})" : "LazyVal(not computed)";
   }

@@ -15,6 +15,7 @@ namespace com.beltelor.CalroRa.Functional {
     }
 
     public bool isNone => !isSome;
+    public bool isDefined => isSome;
 
     public A get {
       get {

@@ -15,6 +15,9 @@ namespace com.beltelor.CalroRa.Reactive {
   }
 
   public class Subscription : ISubscription {
+    /// <summary>One that was never subscribed to anything.</summary>
+    public static readonly ISubscription empty = new Subscription(() => { });
+
     readonly System.Action onUnsubscribe;
     public bool isSubscribed { get; private set; } = true;
     public Subscription(System.Action onUnsubscribe) { this.onUnsubscribe = onUnsubscribe; }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Immutable;
 using com.beltelor.LORVARELGame.AdNetworks.waterfall_controller;
 using com.beltelor.LORVARELGame.Analytics;
-using com.beltelor.LORVARELGame.AdNetworks.ChartboostJ;
 using com.beltelor.CalroRa.Components.DebugConsole;
 using com.beltelor.CalroRa.Concurrent;
 using UnityEngine;
@@ -15,11 +14,9 @@ using com.beltelor.CalroRa.Logger;
 using com.beltelor.CalroRa.Reactive;
 using com.beltelor.CalroRa.Utilities;
 using static com.beltelor.CalroRa.Data.PrefVal;
-using static com.beltelor.CalroRa.Data.PlayerPrefsStringCodecs;
 using LORVARELConfig = com.beltelor.LORVARELGame.Configuration.LORVARELConfig;
 using ILog = com.beltelor.CalroRa.Logger.ILog;
 using static com.beltelor.CalroRa.Extensions.AnyExts;
-using static com.beltelor.CalroRa.Utilities.UnityExts;
 
 namespace com.beltelor.LORVARELGame.AdNetworks {
   public sealed class AdNetworkProvider : IAdNetworkProvider {
@@ -63,14 +60,14 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
       b.Add(AirPushAdNet.factory);
       // One LoopMe factory is registered per configuration slot, each with its own AdNetwork value
       // and its own part of the config.
-      b.Add(LoopMeAdNet.factory(AdNetwork.LoopMeAdNet, a => a.loopMe._1));
-      b.Add(LoopMeAdNet.factory(AdNetwork.LoopMeAdNet2, a => a.loopMe._2));
-      b.Add(LoopMeAdNet.factory(AdNetwork.LoopMeAdNet3, a => a.loopMe._3));
-      b.Add(LoopMeAdNet.factory(AdNetwork.LoopMeAdNet4, a => a.loopMe._4));
-      b.Add(LoopMeAdNet.factory(AdNetwork.LoopMeAdNet5, a => a.loopMe._5));
-      b.Add(LoopMeAdNet.factory(AdNetwork.LoopMeAdNet6, a => a.loopMe._6));
-      b.Add(LoopMeAdNet.factory(AdNetwork.LoopMeAdNet7, a => a.loopMe._7));
-      b.Add(LoopMeAdNet.factory(AdNetwork.LoopMeAdNet8, a => a.loopMe._8));
+      b.Add(LoopMeAdNet.factory(AdNetwork.LoopMe, a => a.loopMe._1));
+      b.Add(LoopMeAdNet.factory(AdNetwork.LoopMe2, a => a.loopMe._2));
+      b.Add(LoopMeAdNet.factory(AdNetwork.LoopMe3, a => a.loopMe._3));
+      b.Add(LoopMeAdNet.factory(AdNetwork.LoopMe4, a => a.loopMe._4));
+      b.Add(LoopMeAdNet.factory(AdNetwork.LoopMe5, a => a.loopMe._5));
+      b.Add(LoopMeAdNet.factory(AdNetwork.LoopMe6, a => a.loopMe._6));
+      b.Add(LoopMeAdNet.factory(AdNetwork.LoopMe7, a => a.loopMe._7));
+      b.Add(LoopMeAdNet.factory(AdNetwork.LoopMe8, a => a.loopMe._8));
       b.Add(AerservAdNet.factory);
       return b.ToImmutable();
     });

@@ -15,7 +15,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
     /// An absent age becomes a null Java object rather than a boxed number.
     /// </summary>
     public static AndroidJavaObject toJava(this Option<Age> ageOpt) =>
-      ageOpt.fold(null as AndroidJavaObject, age => new java.lang.Integer(age.toJava()).java);
+      ageOpt.fold(null as AndroidJavaObject, age => new CalroRa.Android.Bindings.java.lang.Integer(age.toJava()).java);
 
     public static string toJava(this Gender gender) => Gender_.str.asString(gender);
 

@@ -1,4 +1,5 @@
 using System;
+using com.beltelor.CalroRa.Functional;
 using com.beltelor.LORVARELGame.Configuration;
 using com.beltelor.CalroRa.Android;
 using com.beltelor.CalroRa.Android.Ads;
@@ -13,7 +14,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
   /// format's load, fail and reward events stay separate.
   /// </summary>
   public class AerservAdNet : AdNetworkProviderHelpers {
-    public const AdNetwork NETWORK = AdNetwork.Aerserv;
+    public const AdNetwork NETWORK = AdNetwork.AerServ;
   
     public static readonly AdNetworkProvider.IFactory factory = 
       new AdNetworkProvider.Factory<FactoryData>(

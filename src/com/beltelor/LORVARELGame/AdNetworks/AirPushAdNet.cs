@@ -3,7 +3,6 @@ using com.beltelor.LORVARELGame.Configuration;
 using com.beltelor.CalroRa.Android;
 using com.beltelor.CalroRa.Android.Ads;
 using com.beltelor.CalroRa.Android.Bindings;
-using com.beltelor.CalroRa.Android.Utils;
 using com.beltelor.CalroRa.Components.DebugConsole;
 using com.beltelor.CalroRa.Functional;
 using com.beltelor.CalroRa.Reactive;
@@ -12,7 +11,7 @@ using UnityEngine;
 
 namespace com.beltelor.LORVARELGame.AdNetworks {
   public class AirPushAdNet : AdNetworkProviderHelpers {
-    public const AdNetwork NETWORK = AdNetwork.AirPush;
+    public const AdNetwork NETWORK = AdNetwork.Airpush;
 
     /// <summary>
     /// Only the smartwall type is used for interstitials; the other types are reachable only from

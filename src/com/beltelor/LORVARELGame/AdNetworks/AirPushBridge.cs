@@ -1,4 +1,5 @@
 using System;
+using com.beltelor.CalroRa.Functional;
 using com.beltelor.CalroRa.Android;
 using com.beltelor.CalroRa.Android.Ads;
 using com.beltelor.CalroRa.Android.Bindings;

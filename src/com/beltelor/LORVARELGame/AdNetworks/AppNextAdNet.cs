@@ -13,7 +13,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
   /// interstitial and rewarded ad functions.
   /// </summary>
   class AppNextAdNet : AdNetworkProviderHelpers {
-    public const AdNetwork NETWORK = AdNetwork.AppNext;
+    public const AdNetwork NETWORK = AdNetwork.Appnext;
     /// <summary>
     /// Java package prefix shared by every bridge class name built in this file and the ad
     /// wrappers.
@@ -22,7 +22,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
 
     public static readonly AdNetworkProvider.IFactory factory =
       new AdNetworkProvider.Factory<FactoryData>(
-        AdNetwork.AppNext,
+        AdNetwork.Appnext,
         new[] { RuntimePlatform.Android },
         initData => {
           AppNextCfg config = initData.cfg.appNext;
@@ -34,7 +34,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
           // Debug console ads use their own fresh listeners, so test loads never feed the game's
           // cache results or events.
           DConsole.instance.onShow += dc => {
-            var reg = dc.registrarFor(AdNetwork.AppNext.ToString());
+            var reg = dc.registrarFor(AdNetwork.Appnext.ToString());
             registerBannerDConsole(reg, "banner", () => {
               var listener = new AppnextBannerListener();
               registerLogger("dconsole banner", listener);
@@ -79,30 +79,30 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
             config, interstitialListener, incentivizedListener, bannerListener
           ));
         },
-        createBannerFns: (data, type) => {
+        setupBanners: (data, type) => {
           var banner = new AppnextBanner(type == BannerCfg.Type.Top, data.cfg.bannerId, data.bannerListener);
           var cacheResult = new Subject<CacheResult>();
-          data.bannerListener.onLoaded += () => cacheResult.push(CacheResult.Ok);
+          data.bannerListener.onLoaded += () => cacheResult.push(CacheResult.Ad);
           data.bannerListener.onError += error => cacheResult.push(
             error == "No Ads" ? CacheResult.NoFill : CacheResult.Fail
           );
-          return standardBannerFns(AdNetwork.AppNext, banner, cacheResult);
+          return standardBannerFns(AdNetwork.Appnext, banner, cacheResult);
         },
-        createInterstitialFns: data => {
+        setupInterstitials: data => {
           // Shown, clicked and closed are relayed from the shared listener into per-ad subjects.
           var listeners = new SingleSubscriberAdEventListeners();
           data.interstitialListener.onAdOpened += () => listeners.shown.push(F.unit);
           data.interstitialListener.onAdClicked += () => listeners.clicked.push(F.unit);
           data.interstitialListener.onAdClosed += () => listeners.closed.push(F.unit);
           return standardInterstitialFns(
-            AdNetwork.AppNext,
+            AdNetwork.Appnext,
             new AppNextInterstitial(data.cfg.interstitialId, data.interstitialListener),
             cacheResult: registerReporting(data.interstitialListener),
             eventListeners: listeners
           );
         },
-        createRewardedFns: data => standardRewardedFns(
-          AdNetwork.AppNext,
+        setupRewarded: data => standardRewardedFns(
+          AdNetwork.Appnext,
           new AppNextRewardedVideo(data.cfg.incentivizedId, data.incentivizedListener),
           cacheResult: registerReporting(data.incentivizedListener)
         )
@@ -133,7 +133,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
     /// </summary>
     static Subject<CacheResult> registerReporting(IAppNextInterstitialAdListener adListener) {
       var cacheResult = new Subject<CacheResult>();
-      adListener.onAdLoaded += _ => cacheResult.push(CacheResult.Ok);
+      adListener.onAdLoaded += _ => cacheResult.push(CacheResult.Ad);
       adListener.onNoAds += () => cacheResult.push(CacheResult.NoFill);
       adListener.onAdError += err => cacheResult.push(CacheResult.Fail);
       return cacheResult;

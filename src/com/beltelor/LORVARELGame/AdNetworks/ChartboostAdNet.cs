@@ -1,8 +1,6 @@
 using System;
 using ChartboostSDK;
 using com.beltelor.LORVARELGame.Configuration;
-using com.beltelor.LORVARELGame.IoC;
-using com.beltelor.LORVARELGame.Loader;
 using com.beltelor.CalroRa.Components.DebugConsole;
 using com.beltelor.CalroRa.Concurrent;
 using com.beltelor.CalroRa.Functional;

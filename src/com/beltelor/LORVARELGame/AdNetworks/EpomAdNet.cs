@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Immutable;
 using com.beltelor.LORVARELGame.Configuration;
-using com.beltelor.LORVARELGame.Loader;
 using com.beltelor.CalroRa.Android.Ads;
 using com.beltelor.CalroRa.Components.DebugConsole;
 using com.beltelor.CalroRa.Concurrent;
@@ -131,7 +130,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
       public readonly EpomAdListener interstitialListener;
       public readonly Option<Age> age;
       public readonly Option<Gender> gender;
-      public readonly LORVARELGame.Configuration.EpomCfg cfg;
+      public readonly Configuration.EpomCfg cfg;
 
       public FactoryData(
         EpomAdListener bannerListener, EpomAdListener interstitialListener,

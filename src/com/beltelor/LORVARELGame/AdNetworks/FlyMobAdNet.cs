@@ -84,9 +84,9 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
           // Loaded, failed and expired are all pushed to one stream, so a consumer sees cache
           // state changes in arrival order.
           var cacheResult = new Subject<CacheResult>();
-          listener.loaded += () => cacheResult.push(CacheResult.succeeded);
-          listener.failed += () => cacheResult.push(CacheResult.failed);
-          listener.expired += () => cacheResult.push(CacheResult.cacheExpired);
+          listener.loaded += () => cacheResult.push(CacheResult.Ad);
+          listener.failed += () => cacheResult.push(CacheResult.Fail);
+          listener.expired += () => cacheResult.push(CacheResult.Expired);
           interstitial.AddListener(listener);
           
           // SingleSubscriberAdEventListeners takes one report target; each show passes its own
@@ -130,17 +130,17 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
     }
 
     /// <summary>
-    /// Bridges the SDK callback interface to C# events; BaseAdListenerOps.invoke receives a getter
+    /// Bridges the SDK callback interface to C# events; BaseAdListener.invoke receives a getter
     /// so the current handler list is read at call time.
     /// </summary>
     class InterstitialListener : IFlyMobInterstitialListener {
       public event Action loaded, failed, shown, clicked, closed, expired;
-      public void FlyMobInterstitialLoaded() => BaseAdListenerOps.invoke(() => loaded);
-      public void FlyMobInterstitialFailed() => BaseAdListenerOps.invoke(() => failed);
-      public void FlyMobInterstitialShown() => BaseAdListenerOps.invoke(() => shown);
-      public void FlyMobInterstitialClicked() => BaseAdListenerOps.invoke(() => clicked);
-      public void FlyMobInterstitialClosed() => BaseAdListenerOps.invoke(() => closed);
-      public void FlyMobInterstitialExpired() => BaseAdListenerOps.invoke(() => expired);
+      public void FlyMobInterstitialLoaded() => BaseAdListener.invoke(() => loaded);
+      public void FlyMobInterstitialFailed() => BaseAdListener.invoke(() => failed);
+      public void FlyMobInterstitialShown() => BaseAdListener.invoke(() => shown);
+      public void FlyMobInterstitialClicked() => BaseAdListener.invoke(() => clicked);
+      public void FlyMobInterstitialClosed() => BaseAdListener.invoke(() => closed);
+      public void FlyMobInterstitialExpired() => BaseAdListener.invoke(() => expired);
     }
   }
 }

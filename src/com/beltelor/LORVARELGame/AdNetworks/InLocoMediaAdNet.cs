@@ -75,9 +75,9 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
             var banner = new InLocoMediaBanner(type);
             registerBannerLogging(banner.listener);
             // Ready and error map onto the availability stream; adLeftApplication is only logged.
-            banner.listener.adReady += () => onAvailabilityChange.push(CacheResult.succeeded);
+            banner.listener.adReady += () => onAvailabilityChange.push(CacheResult.Ad);
             banner.listener.adError +=
-              err => onAvailabilityChange.push(CacheResult.failed);
+              err => onAvailabilityChange.push(CacheResult.Fail);
             return bannerFns(
               AdNetwork.InLocoMedia, () => { }, () => banner.loaded,
               banner.onResume, banner.onPause, onAvailabilityChange

@@ -123,7 +123,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
 
           return createData(new FactoryData(kcfg));
         },
-        createBanner: (data, _type) => {
+        setupBanners: (data, _type) => {
           // Every banner type other than Bottom maps to TOP.
           var bp = _type == BannerCfg.Type.Bottom
             ? Kidoz.BANNER_POSITION.BOTTOM 
@@ -131,19 +131,19 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
           var cacheResult = new Subject<CacheResult>();
           // These handlers are added on each createBanner call and are never removed. Any earlier
           // banner subject keeps receiving pushes too.
-          Kidoz.bannerReady += _ => cacheResult.push(CacheResult.AVAILABLE);
-          Kidoz.bannerError += _ => cacheResult.push(CacheResult.UNAVAILABLE);
+          Kidoz.bannerReady += _ => cacheResult.push(CacheResult.Ad);
+          Kidoz.bannerError += _ => cacheResult.push(CacheResult.Fail);
           return bannerFnsWithoutCheck(
             network: AdNetwork.Kidoz,
             load: () => Kidoz.loadBanner(false, bp),
             show: showBannerOnUI, hide: hideBannerOnUI, onAvailabilityChange: cacheResult
           );
         },
-        createInterstitial: (data) => {
+        setupInterstitials: (data) => {
           var cacheResult = new Subject<CacheResult>();
-          Kidoz.interstitialReady += _ => cacheResult.push(CacheResult.AVAILABLE);
-          Kidoz.interstitialOnLoadFail += _ => cacheResult.push(CacheResult.UNAVAILABLE);
-          Kidoz.interstitialOnNoOffers += _ => cacheResult.push(CacheResult.NO_OFFERS);
+          Kidoz.interstitialReady += _ => cacheResult.push(CacheResult.Ad);
+          Kidoz.interstitialOnLoadFail += _ => cacheResult.push(CacheResult.Fail);
+          Kidoz.interstitialOnNoOffers += _ => cacheResult.push(CacheResult.NoFill);
 
           var events = new SingleSubscriberAdEventListeners();
           Kidoz.interstitialOpen += _ => events.shown.push(F.unit);
@@ -161,11 +161,11 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
             getIsLoaded: () => Kidoz.getIsInterstitialLoaded()
           );
         },
-        createRewarded: (data) => {
+        setupRewarded: (data) => {
           var cacheResult = new Subject<CacheResult>();
-          Kidoz.rewardedReady += _ => cacheResult.push(CacheResult.AVAILABLE);
-          Kidoz.rewardedOnLoadFail += _ => cacheResult.push(CacheResult.UNAVAILABLE);
-          Kidoz.rewardedOnNoOffers += _ => cacheResult.push(CacheResult.NO_OFFERS);
+          Kidoz.rewardedReady += _ => cacheResult.push(CacheResult.Ad);
+          Kidoz.rewardedOnLoadFail += _ => cacheResult.push(CacheResult.Fail);
+          Kidoz.rewardedOnNoOffers += _ => cacheResult.push(CacheResult.NoFill);
           
           // The future completes with true on reward done and false on close. tryComplete lets
           // only the first of these count, so a close after a done still gives true.
@@ -193,7 +193,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
             getIsLoaded: () => Kidoz.getIsRewardedLoaded()
           );
         },
-        createOfferwall: (data, report) => {
+        setupOfferwall: (data, report) => {
           // Start is reported at once. Done is reported only when the SDK raises panelReady.
           report(AdNetwork.Kidoz, AdFetchReportState.Start);
 
@@ -228,8 +228,8 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
 
           AbstractOfferwallFns moreExpensiveThanBannerFns = new SdkHandledOfferwallFns(
             AdNetwork.Kidoz,
-            show: showPanelLambda,
-            hide: hidePanelLambda
+            enable: showPanelLambda,
+            disable: hidePanelLambda
           );
 
           return new LorvarelOfferwall(

@@ -107,10 +107,10 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
         // These handlers sit on the shared banner listener. Console-created banners also trigger
         // them.
         data.bannerListener.adLoadSucceeded += () => { 
-          if (!isShowing) bannerLoaded.push(CacheResult.AVAILABLE); 
+          if (!isShowing) bannerLoaded.push(CacheResult.Ad); 
         };
         data.bannerListener.adLoadFailed += __ => { 
-          if (!isShowing) bannerLoaded.push(CacheResult.UNAVAILABLE); 
+          if (!isShowing) bannerLoaded.push(CacheResult.Fail); 
         };        
         
         return bannerFnsWithoutCheck(
@@ -130,10 +130,10 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
         var interstitial = new LoopMeInterstitial(data.cfg.interstitialAppKey, data.interstitialListener);
         var onCacheResult = new Subject<CacheResult>();
         
-        data.interstitialListener.adLoadFailed += _ => onCacheResult.push(CacheResult.UNAVAILABLE);
-        data.interstitialListener.adLoadSucceeded += () => onCacheResult.push(CacheResult.AVAILABLE);
+        data.interstitialListener.adLoadFailed += _ => onCacheResult.push(CacheResult.Fail);
+        data.interstitialListener.adLoadSucceeded += () => onCacheResult.push(CacheResult.Ad);
         // Expiry is reported as a separate cache result, apart from load failure.
-        data.interstitialListener.onExpire += () => onCacheResult.push(CacheResult.EXPIRED);
+        data.interstitialListener.onExpire += () => onCacheResult.push(CacheResult.Expired);
         
         var listeners = new SingleSubscriberAdEventListeners();
         data.interstitialListener.adDisplayed += () => listeners.shown.push(F.unit);
@@ -164,9 +164,9 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
             rewarded.show();
           });
 
-        data.rewaredListener.adLoadSucceeded += () => onCacheResult.push(CacheResult.AVAILABLE);
-        data.rewaredListener.adLoadFailed += _ => onCacheResult.push(CacheResult.UNAVAILABLE);
-        data.rewaredListener.onExpire += () => onCacheResult.push(CacheResult.EXPIRED);
+        data.rewaredListener.adLoadSucceeded += () => onCacheResult.push(CacheResult.Ad);
+        data.rewaredListener.adLoadFailed += _ => onCacheResult.push(CacheResult.Fail);
+        data.rewaredListener.onExpire += () => onCacheResult.push(CacheResult.Expired);
         
         return rewardedFns(NETWORK, load: () => rewarded.load(), show: show, onAvailabilityChange: onCacheResult,
           getIsLoaded: () => rewarded.ready);

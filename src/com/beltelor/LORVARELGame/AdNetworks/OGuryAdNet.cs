@@ -4,7 +4,6 @@ using com.beltelor.LORVARELGame.Configuration;
 using com.beltelor.LORVARELGame.AdNetworks.waterfall_controller;
 using com.beltelor.CalroRa.Android.Ads;
 using com.beltelor.CalroRa.Data;
-using com.beltelor.CalroRa.Tests.Android;
 using com.beltelor.CalroRa.Logger;
 using com.beltelor.CalroRa.Reactive;
 using com.beltelor.CalroRa.Concurrent;
@@ -21,11 +20,11 @@ using static com.beltelor.LORVARELGame.AdNetworks.AdNetworkProviderHelpers;
 
 namespace com.beltelor.LORVARELGame.AdNetworks {
   public class OGuryAdNet : AdNetworkProviderHelpers {
-    public const AdNetwork NETWORK = AdNetwork.OGury;
+    public const AdNetwork NETWORK = AdNetwork.Ogury;
 
     public static readonly AdNetworkProvider.IFactory factory = 
     new AdNetworkProvider.Factory<FactoryData>(
-      AdNetwork.OGury, new [] {RuntimePlatform.Android},
+      AdNetwork.Ogury, new [] {RuntimePlatform.Android},
       initData => {
         // Lazy, so the Java "init" and "sendEulaAccepted" calls run once, however many times the
         // factory or `init.get` is used.
@@ -54,7 +53,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
 
         return createData(new FactoryData(listener, javaListener, ogury));
       },
-      interstitialInit: 
+      setupInterstitials: 
       data => {
         var ogury = data.ogury;
         var cacheResult = new Subject<CacheResult>();
@@ -86,8 +85,8 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
         var javaListener = data.javaListener;
         return interstitialFns(
           NETWORK, 
-          load: () => ogury.load(javaListener), 
-          showFn: report => {
+          loadInterstitial: () => ogury.load(javaListener), 
+          showInterstitial: report => {
             // Subscribed before `show` so the shown and closed events raised by the show reach
             // this report.
             events.subscribe(report);
@@ -96,7 +95,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
             lastShown = DateTime.Now.some();
             ogury.show(javaListener);
           }, 
-          canShow: canShow, cacheResult: cacheResult
+          getIsLoaded: canShow, onAvailabilityChange: cacheResult
         );
       }
     );

@@ -5,7 +5,6 @@ using com.beltelor.LORVARELGame.AdNetworks.waterfall_controller;
 using com.beltelor.CalroRa.Android;
 using com.beltelor.CalroRa.Android.Ads;
 using com.beltelor.CalroRa.Data;
-using com.beltelor.CalroRa.Tests.Android;
 using com.beltelor.CalroRa.Logger;
 using com.beltelor.CalroRa.Functional;
 using com.beltelor.CalroRa.Extensions;
@@ -57,12 +56,12 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
 
           DConsole.instance.onShow += dc => {
             var reg = dc.registrarFor($"{AdNetwork.RevMob} initFactory");
-            reg.register("Print Ad Status", AdNetwork.RevMob.logAdStatus);
+            reg.register("Print Ad Status", () => AdNetwork.RevMob.logAdStatus());
           };
 
           return createData(new RevMobFactoryData(config.revmob, revmob, callbacks));
         },
-        bannerFns: new AdNetworkProvider.Factory<RevMobFactoryData>.CreateBannerFns((data, type) => {
+        setupBanners: new AdNetworkProvider.Factory<RevMobFactoryData>.CreateBannerFns((data, type) => {
           Option<RevMobBanner> bannerOpt = F.none<RevMobBanner>();
           var hasBanner = false;
           // Resolved once per banner type; every fetch reuses this rectangle.
@@ -73,11 +72,11 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
           );
           
           var showHideFns = new BannerShowHideFns(
-            onShow: () => {
+            show: () => {
               // Only shows once a banner has been received; before that a show request does
               // nothing.
               if (hasBanner) foreach (var banner in bannerOpt) banner.Show();
-            }, onHide: () => {
+            }, hide: () => {
               // With `reloadBannerOnHide`, hiding releases the banner and clears `hasBanner`, so a
               // new fetch is needed before it can show again.
               if (data.config.reloadBannerOnHide) {
@@ -125,7 +124,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
             cacheResult: cacheResult
           );
         }),
-        interstitialInit: (data) => {
+        setupInterstitials: (data) => {
           // Received and failed interstitial callbacks merged into one stream: true for a cached
           // ad, false for a failure.
           var interstitialResult = data.callbacks.interstitialReceived.map(_ => true)
@@ -135,7 +134,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
           
           return new InterstitialFns(
             AdWaterfallInit.a(NETWORK, 
-              load: () => { 
+              startFetch: () => { 
                 var ss = data.callbacks.sessionStarted;
                   // Loading waits for the session to start, so a load requested earlier is
                   // deferred rather than dropped.
@@ -162,11 +161,11 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
                   });
                 });
               },
-              cacheResult: cacheResult
+              adStatusChanged: cacheResult
             )
           );
         },
-        rewardedInit: (data) => {
+        setupRewarded: (data) => {
           // Received and failed rewarded callbacks merged: true for a cached video, false for a
           // failure.
           var incentivizedResult = data.callbacks.incentivizedReceived.map(_ => true)
@@ -204,7 +203,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
 
           return new RewardedFns(AdWaterfallInit.a(NETWORK, load, cacheResult));
         },
-        youtubeInit: null
+        setupOfferwall: null
       );
     
     [PublicAPI] internal struct RevMobFactoryData {

@@ -101,7 +101,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
 			data => {
 				// Each call registers fresh handlers and removes them once the future completes,
 				// so only the first reward, close or show failure settles it.
-				System.Fn<Future<bool>> showRewardedVideo = () => Future<bool>.async(
+				Fn<Future<bool>> showRewardedVideo = () => Future<bool>.async(
 					(p, f) => {
 						// A reward settles the future as true, so a close that follows it leaves
 						// the result unchanged.

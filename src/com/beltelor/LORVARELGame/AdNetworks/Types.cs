@@ -156,7 +156,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
   }
 
   /** void enable(), void disable(); */
-  public class SdkHandledOfferwallFns {
+  public class SdkHandledOfferwallFns : AbstractOfferwallFns {
     public readonly AdNetwork network;
     public readonly Action enable, disable;
 

@@ -49,8 +49,8 @@ namespace com.beltelor.LORVARELGame.FallbackAds
     {
       readonly FallbackAdsController backing;
 
-      IObservable<Unit> onDownloadClick => backing.downloadGameButton.onClick;
-      IObservable<Unit> onExitClick => backing.exitButton.onClick;
+      CalroRa.Reactive.IObservable<Unit> onDownloadClick => backing.downloadGameButton.onClick;
+      CalroRa.Reactive.IObservable<Unit> onExitClick => backing.exitButton.onClick;
 
       readonly Fn<StartToEndAnimation> getRandomAnimation;
 

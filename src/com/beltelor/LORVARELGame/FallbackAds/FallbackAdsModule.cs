@@ -3,7 +3,6 @@ using System;
 using System.Linq;
 
 using JetBrains.Annotations;
-using com.beltelor.LORVARELGame.Platform;
 using com.beltelor.CalroRa.Extensions;
 using com.beltelor.CalroRa.Filesystem;
 using com.beltelor.LORVARELGame.Analytics;

@@ -46,11 +46,14 @@ namespace com.beltelor.CalroRa.Components.DebugConsole {
     }
 
     internal void add(Command command) => _commands.Add(command);
+
+    /// <summary>Both values, for entries registered once per value.</summary>
+    public static readonly bool[] bools = { true, false };
   }
 
   public struct DConsoleRegistrar {
-    readonly DConsole console;
-    readonly string commandGroup;
+    internal readonly DConsole console;
+    internal readonly string commandGroup;
 
     public DConsoleRegistrar(DConsole console, string commandGroup) {
       this.console = console;

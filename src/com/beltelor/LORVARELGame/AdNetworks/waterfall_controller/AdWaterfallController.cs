@@ -45,7 +45,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks.waterfall_controller {
       retrieveFallbackAd = retrieveFallbackAd ?? (() => Option<A>.None);
       fallbackFunc = F.andThen(
         retrieveFallbackAd,
-        aOpt => aOpt.map<Ad>(result => new Ad(AdNetwork.Internal, result, () => {}))
+        aOpt => aOpt.map<Ad>(result => new Ad(AdNetwork.Fallback, result, () => {}))
       );
 
       debugAdNetStates = adNetworkStates.asReadOnly();
@@ -142,7 +142,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks.waterfall_controller {
 
     /// <summary>
     /// Tries the normal waterfall order first, then any ready network out of order, and only then
-    /// the fallback; a fallback ad is tagged as Internal and its consumed callback does nothing, so
+    /// the fallback; a fallback ad is tagged as Fallback and its consumed callback does nothing, so
     /// it never changes controller state.
     /// </summary>
     public Option<Ad> retrieveAd() {

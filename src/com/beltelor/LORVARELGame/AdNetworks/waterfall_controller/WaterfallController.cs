@@ -115,13 +115,13 @@ namespace com.beltelor.LORVARELGame.AdNetworks.waterfall_controller
 
   public static class AdFetchReport_ {
     public static AdFetchReport create(
-      LORVARELGame.Analytics.LORVARELAnalytics analytics,
+      Analytics.LORVARELAnalytics analytics,
       AdType type
     ) {
       // The callback captures analytics and type, so every report sends one AdFetch event for this
       // ad type with the given n and state.
       return new AdFetchReport((n, state) =>
-        analytics.report(new LORVARELGame.Analytics.AE_LORVARELAds_AdFetch(n, type, state))
+        analytics.report(new Analytics.AE_LORVARELAds_AdFetch(n, type, state))
       );
     }
   }

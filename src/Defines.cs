@@ -1,0 +1,5 @@
+/// <summary>The build's scripting defines, as Unity would generate them for this build.</summary>
+public static partial class Defines {
+  /// <summary>Built for the Amazon store.</summary>
+  public const bool UNITY_AMAZON_REGULAR = false;
+}
