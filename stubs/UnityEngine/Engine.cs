@@ -22,7 +22,10 @@ namespace UnityEngine {
 
     /// <summary>Forgets every object, coroutine and timer: a fresh engine for the next test.</summary>
     public static void Reset() {
-      foreach (var go in gameObjects.ToArray()) go.destroyed = true;
+      foreach (var go in gameObjects.ToArray()) {
+        go.destroyed = true;
+        foreach (var c in go.components) c.destroyed = true;
+      }
       gameObjects.Clear(); coroutines.Clear(); toDestroy.Clear();
       onFrameEnd = null;
       Application.resetLogCallbacks();

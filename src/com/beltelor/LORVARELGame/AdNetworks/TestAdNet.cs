@@ -11,7 +11,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
   /// (no fill while fill is off); a shown ad mutes the game and blocks its input until it closes,
   /// showSeconds later. A rewarded ad is always watched.
   /// </summary>
-  class TestAdNet : AdNetworkProviderHelpers {
+  public class TestAdNet : AdNetworkProviderHelpers {
     const AdNetwork NETWORK = AdNetwork.TestNetwork;
     public static readonly PrefVal<bool> fill = PrefVal.player.boolean("TestAdNet_fill", true);
     public const float showSeconds = 1;

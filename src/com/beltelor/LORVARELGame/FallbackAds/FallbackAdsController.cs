@@ -74,9 +74,9 @@ namespace com.beltelor.LORVARELGame.FallbackAds
         this.backing = backing;
         this.analytics = analytics;
 
-        // Seeded from whether the controller object is active. While this is true,
+        // Seeded from whether the interstitial canvas is shown. While this is true,
         // showInterstitial does nothing.
-        isDisplaying = backing.gameObject.activeSelf;
+        isDisplaying = backing.interstitialCanvas.gameObject.activeSelf;
         var animations = new[]
         {
           new StartToEndAnimation(fadeInInterstitial, fadeOutInterstitial),
