@@ -10,11 +10,6 @@ namespace com.beltelor.CalroRa.Extensions {
     /// <summary>A copy of the object (with its hierarchy), as Instantiate makes it.</summary>
     public static A clone<A>(this A a) where A : Object => Object.Instantiate(a);
 
-    /// <summary>Made only for what its constructor does.</summary>
-    public static void forSideEffects<A>(this A a) { }
-
-    public static bool nonEmpty<A>(this IReadOnlyCollection<A> c) => c.Count != 0;
-
     public static ImmutableArray<A> filter<A>(this ImmutableArray<A> a, Fn<A, bool> predicate) =>
       a.Where(x => predicate(x)).ToImmutableArray();
 
