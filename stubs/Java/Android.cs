@@ -1,8 +1,9 @@
 // Stand-ins for the phone's Java classes that the game reaches through AndroidJavaObject and
 // AndroidJavaClass: Unity's player activity, android.os.Bundle, the account manager, system
-// properties, java.util.HashMap, java.lang.Exception, and the install referrer kept by the
-// CalroRa Java plugin. The device's values (accounts, referrer, properties) are plain fields that
-// a host or a test sets.
+// properties, java.util.HashMap, java.lang.Exception, the install referrer kept by the CalroRa
+// Java plugin, the package manager, the telephony manager and the game's Java bridge. The device's
+// values (accounts, referrer, properties, SIM and network countries, last known location) are
+// plain fields that a host or a test sets.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -16,6 +17,9 @@ namespace Java {
   public class Activity {
     public string packageName = Application.identifier;
     public string getPackageName() => packageName;
+    public readonly TelephonyManager telephony = new TelephonyManager();
+    public object getSystemService(string name) => name == "phone" ? telephony : null;
+    public PackageManager getPackageManager() => new PackageManager();
   }
 
   [JavaClass("android.os.Bundle")]
@@ -68,5 +72,42 @@ namespace Java {
   public class InstallReferrer {
     public static string referrer;
     public static string get(Activity context) => referrer;
+  }
+
+  [JavaClass("android.content.pm.PackageManager")]
+  public class PackageManager {
+    /// <summary>The installed game's package: the build's version.</summary>
+    public PackageInfo getPackageInfo(string packageName, int flags) => new PackageInfo { versionName = Application.version };
+  }
+
+  [JavaClass("android.content.pm.PackageInfo")]
+  public class PackageInfo {
+    public string versionName;
+  }
+
+  [JavaClass("android.telephony.TelephonyManager")]
+  public class TelephonyManager {
+    /// <summary>Empty when unknown, as on a device without a SIM.</summary>
+    public string simCountryIso = "", networkCountryIso = "";
+    /// <summary>0 none, 1 GSM, 2 CDMA, 3 SIP.</summary>
+    public int phoneType;
+    public string getSimCountryIso() => simCountryIso;
+    public string getNetworkCountryIso() => networkCountryIso;
+    public int getPhoneType() => phoneType;
+  }
+
+  /// <summary>The game's own Java side: the country of the device's last known location.</summary>
+  [JavaClass("com.beltelor.calrora.LORVARELBridge")]
+  public class LORVARELBridge {
+    /// <summary>Null while the device knows no location.</summary>
+    public static string lastKnownLocationCountryCode;
+    public static string countryCodeFromLastKnownLocation(Activity context) => lastKnownLocationCountryCode;
+  }
+
+  /// <summary>A Unity error as a Java exception, for the crash reporters.</summary>
+  [JavaClass("com.beltelor.calrora.crash_reporting.UnityError")]
+  public class UnityError : JavaException {
+    public readonly string backtrace;
+    public UnityError(string message, string backtrace) : base(message) { this.backtrace = backtrace; }
   }
 }

@@ -21,6 +21,9 @@ namespace Java {
   public class FirebaseCrash {
     public static readonly List<JavaException> reported = new List<JavaException>();
     public static void report(JavaException e) => reported.Add(e);
+    /// <summary>Whether the Firebase app set up crash reporting; a test may say it did not.</summary>
+    public static bool initialized = true;
+    public static bool isSingletonInitialized() => initialized;
   }
 
   [JavaClass("com.google.android.gms.ads.identifier.AdvertisingIdClient")]

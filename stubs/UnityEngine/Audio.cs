@@ -1,6 +1,7 @@
 // Stand-in for Unity's audio: no sound is made. A clip is a blank placeholder with a length; a
 // source plays it by the clock: AudioSettings.dspTime follows the host's steps (unscaled, like
 // the audio clock), and a started source reports isPlaying and time from it, at its pitch.
+// AudioListener.volume is the master volume.
 using System;
 
 namespace UnityEngine {
@@ -39,6 +40,13 @@ namespace UnityEngine {
         return (float) (loop && clip.length > 0 ? played % clip.length : played);
       }
     }
+  }
+}
+
+namespace UnityEngine {
+  public class AudioListener : Behaviour {
+    /// <summary>The master volume of every sound, 0 to 1.</summary>
+    public static float volume { get; set; } = 1;
   }
 }
 

@@ -51,6 +51,7 @@ namespace UnityEngine {
     public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0) { }
     public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0) { }
     public static bool isDebugBuild => true;
+    public static void LogAssertion(object message) => emit(LogType.Assert, message);
   }
 
   public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }

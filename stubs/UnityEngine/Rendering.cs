@@ -1,7 +1,8 @@
 // Stand-in for Unity's rendering, which is not rebuilt: renderers have bounds, and after
 // LateUpdate every enabled camera tells each renderer in its view OnWillRenderObject (with
 // Camera.current set), then renderers that came into or left every view get OnBecameVisible or
-// OnBecameInvisible. Art is blank: sprites and textures keep a size and no pixels.
+// OnBecameInvisible. Art is blank: sprites and textures keep a size and no pixels. Screen keeps
+// its size, sleep timeout and allowed orientations.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -95,5 +96,16 @@ namespace UnityEngine {
     public static int width { get; set; } = 1280;
     public static int height { get; set; } = 720;
     public static int sleepTimeout { get; set; }
+    public static bool autorotateToLandscapeLeft { get; set; }
+    public static bool autorotateToLandscapeRight { get; set; }
+    public static bool autorotateToPortrait { get; set; }
+    public static bool autorotateToPortraitUpsideDown { get; set; }
+  }
+
+  public enum ScreenOrientation { Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, Landscape }
+
+  public static class SleepTimeout {
+    /// <summary>The screen never dims while the game runs.</summary>
+    public const int NeverSleep = -1;
   }
 }

@@ -2,7 +2,8 @@
 // Transform) gives a rect from its anchors, its parent's rect and sizeDelta, and when that size
 // changes sends OnRectTransformDimensionsChange to its object and on to its children. A root
 // Canvas is the size of the screen. Graphics keep their colour, Image its sprite and fill, Text
-// its text. Pointer events reach IPointer*Handler components through ExecuteEvents.Execute.
+// its text. Pointer events reach IPointer*Handler components through ExecuteEvents.Execute, unless
+// an active full-screen raycast target on a canvas of a higher sorting order covers the target.
 using System.Linq;
 using UnityEngine.EventSystems;
 
@@ -57,6 +58,7 @@ namespace UnityEngine {
       var rt = (RectTransform) transform;
       if (!(rt.parent is RectTransform)) rt.sizeDelta = new Vector2(Screen.width, Screen.height);
     }
+    public int sortingOrder { get; set; }
   }
 }
 
@@ -64,6 +66,7 @@ namespace UnityEngine.UI {
   [RequireComponent(typeof(RectTransform))]
   public abstract class Graphic : UIBehaviour {
     public virtual Color color { get; set; } = Color.white;
+    public bool raycastTarget { get; set; } = true;
   }
 
   public class Image : Graphic {
@@ -112,10 +115,17 @@ namespace UnityEngine.EventSystems {
 
     /// <summary>Calls the handler on each active and enabled component of the object that has one.</summary>
     public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler {
-      if (!target || !target.activeInHierarchy) return false;
+      if (!target || !target.activeInHierarchy || eventData is PointerEventData && covered(target)) return false;
       var handlers = target.GetComponents<T>().Where(h => !(h is Behaviour b) || b.isActiveAndEnabled).ToArray();
       foreach (var h in handlers) functor(h, eventData);
       return handlers.Length > 0;
     }
+
+    static int sortingOrder(GameObject go) => go.GetComponentInParent<Canvas>()?.sortingOrder ?? 0;
+
+    static bool covered(GameObject target) => Object.FindObjectsOfType<UI.Graphic>().Any(g =>
+      g.raycastTarget && g.isActiveAndEnabled && g.transform is RectTransform rt
+      && rt.anchorMin == Vector2.zero && rt.anchorMax == Vector2.one && rt.sizeDelta == Vector2.zero
+      && sortingOrder(g.gameObject) > sortingOrder(target));
   }
 }

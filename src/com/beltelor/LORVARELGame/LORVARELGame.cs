@@ -4,17 +4,14 @@ using System.Linq;
 using com.beltelor.GoogleAnalytics;
 using com.beltelor.LORVARELGame.Analytics;
 using com.beltelor.LORVARELGame.AdNetworks;
-using TypeSafe;
 using com.beltelor.LORVARELGame.AdNetworks.waterfall_controller;
 using com.beltelor.LORVARELGame.Configuration;
 using com.beltelor.LORVARELGame.Data;
-using com.beltelor.LORVARELGame.Init;
 using com.beltelor.CalroRa.Android;
 using com.beltelor.CalroRa.Android.Bindings.android.telephony;
 using com.beltelor.CalroRa.Android.Bindings.com.google.firebase.crash;
 using com.beltelor.CalroRa.Android.Bindings.com.beltelor.calrora;
 using com.beltelor.CalroRa.Android.Bindings.com.beltelor.calrora.crash_reporting;
-using com.beltelor.CalroRa.Android.Bindings.java.lang;
 using com.beltelor.CalroRa.Components.DebugConsole;
 using com.beltelor.CalroRa.Components.errors_in_your_face;
 using com.beltelor.CalroRa.Concurrent;
@@ -29,6 +26,7 @@ using JetBrains.Annotations;
 using UnityEngine;
 using Debug = UnityEngine.Debug;
 using Object = UnityEngine.Object;
+using Coroutine = com.beltelor.CalroRa.Concurrent.Coroutine;
 namespace com.beltelor.LORVARELGame {
 public class LORVARELGame {
   /// <summary>
@@ -305,7 +303,7 @@ public class LORVARELGame {
   public readonly ITLPIAB iab;
 
   public static void disableGameSound(
-    IObservable<bool> disabledObs, ILog log
+    com.beltelor.CalroRa.Reactive.IObservable<bool> disabledObs, ILog log
   ) {
     // float = level before coroutine was started
     var coroutineData = F.none<Tpl<float, Coroutine>>();
@@ -358,7 +356,7 @@ public class LORVARELGame {
   }
 
   public static void disableUIInput(
-    IObservable<Option<BlockUI>> disabledObs, ILog log
+    com.beltelor.CalroRa.Reactive.IObservable<Option<BlockUI>> disabledObs, ILog log
   ) {
     // Built once and kept through scene loads; the observable only shows or hides it and never
     // destroys it.

@@ -13,5 +13,14 @@ namespace com.beltelor.CalroRa.Android {
     public static Option<string> installReferrer => F.opt(
       new AndroidJavaClass("com.beltelor.calrora.InstallReferrer").CallStatic<string>("get", current.java)
     );
+
+    /// <summary>The installed package's version name.</summary>
+    public static string versionName {
+      get {
+        var java = current.java;
+        return java.Call<AndroidJavaObject>("getPackageManager")
+          .Call<AndroidJavaObject>("getPackageInfo", java.Call<string>("getPackageName"), 0).Get<string>("versionName");
+      }
+    }
   }
 }

@@ -30,7 +30,8 @@ namespace com.beltelor.CalroRa.Concurrent {
       }
     }
 
-    public static UnityEngine.Coroutine StartCoroutine(IEnumerator coroutine) => helper.StartCoroutine(coroutine);
+    /// <summary>Runs the coroutine on the helper; the result stops it.</summary>
+    public static Coroutine StartCoroutine(IEnumerator coroutine) => new UnityCoroutine(helper, coroutine);
 
     /// <summary>
     /// Runs act once the given seconds have passed on the time scale. With a behaviour the delay

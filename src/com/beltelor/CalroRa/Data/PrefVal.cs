@@ -45,5 +45,14 @@ namespace com.beltelor.CalroRa.Data {
         key, defaultValue, d => PlayerPrefs.GetString(key, d), v => PlayerPrefs.SetString(key, v),
         saveOnEveryWrite
       );
+
+    /// <summary>Kept as the string serialize gives; a string deserialize refuses reads as the default.</summary>
+    public PrefVal<A> custom<A>(
+      string key, A defaultValue, Fn<A, string> serialize, Fn<string, Option<A>> deserialize,
+      bool saveOnEveryWrite = true
+    ) => new PrefVal<A>(
+      key, defaultValue, d => deserialize(PlayerPrefs.GetString(key, "")).getOrElse(d),
+      v => PlayerPrefs.SetString(key, serialize(v)), saveOnEveryWrite
+    );
   }
 }

@@ -37,6 +37,7 @@ namespace com.beltelor.CalroRa.Extensions {
   public static partial class EnumerableExts {
     public static string mkStringEnum<A>(this IEnumerable<A> e, string separator, string start = "", string end = "") =>
       start + string.Join(separator, e) + end;
+    public static string mkString<A>(this IEnumerable<A> e, string separator) => string.Join(separator, e);
 
     public static ImmutableArray<B> map<A, B>(this ImmutableArray<A> a, Fn<A, B> mapper) =>
       a.Select(x => mapper(x)).ToImmutableArray();
@@ -51,5 +52,7 @@ namespace com.beltelor.CalroRa.Extensions {
     public static string toBase64(this string s) => Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(s));
     /// <summary>None for an empty or null string.</summary>
     public static Option<string> nonEmptyOpt(this string s) => string.IsNullOrEmpty(s) ? Option<string>.None : F.some(s);
+    public static Either<string, int> parseInt(this string s) =>
+      int.TryParse(s, out var i) ? Either<string, int>.Right(i) : Either<string, int>.Left($"Can't parse '{s}' as int");
   }
 }

@@ -1,6 +1,10 @@
 using System.Collections.Generic;
+using System.Collections.Immutable;
+using com.beltelor.CalroRa.Data;
 using com.beltelor.CalroRa.Functional;
 using com.beltelor.CalroRa.Logger;
+using com.beltelor.CalroRa.Reactive;
+using UnityEngine;
 
 namespace com.beltelor.CalroRa.Components.DebugConsole {
   /// <summary>
@@ -46,6 +50,61 @@ namespace com.beltelor.CalroRa.Components.DebugConsole {
     }
 
     internal void add(Command command) => _commands.Add(command);
+
+    /// <summary>Both values, for registering an entry per value.</summary>
+    public static readonly ImmutableArray<bool> bools = ImmutableArray.Create(true, false);
+
+    /// <summary>An entry per value that adds it to or removes it from the set.</summary>
+    public void registerHashSet<A>(string name, Ref<ImmutableHashSet<A>> set, IEnumerable<A> values) {
+      var r = registrarFor(name);
+      foreach (var a in values) r.register($"{a}", () => set.value = set.value.Contains(a) ? set.value.Remove(a) : set.value.Add(a));
+    }
+
+    /// <summary>
+    /// Taps on a grid of screen regions, numbered in reading order from the top left; when the
+    /// taps give the sequence the console shows and the observable pushes. A wrong tap starts over.
+    /// </summary>
+    public struct DebugSequenceMouseData {
+      public readonly int width, height;
+      public readonly ImmutableList<int> sequence;
+
+      public DebugSequenceMouseData(int width, int height, ImmutableList<int> sequence) {
+        this.width = width;
+        this.height = height;
+        this.sequence = sequence;
+      }
+
+      public int regionAt(Vector3 pos) =>
+        Mathf.Clamp((int) ((Screen.height - pos.y) / Screen.height * height), 0, height - 1) * width
+        + Mathf.Clamp((int) (pos.x / Screen.width * width), 0, width - 1);
+    }
+
+    public static IObservable<Unit> registerDebugSequence(DebugSequenceMouseData data) {
+      var go = new GameObject("DConsole debug sequence");
+      Object.DontDestroyOnLoad(go);
+      return go.AddComponent<DebugSequence>().init(data);
+    }
+
+    class DebugSequence : MonoBehaviour {
+      readonly Subject<Unit> invoked = new Subject<Unit>();
+      DebugSequenceMouseData data;
+      int matched;
+
+      public IObservable<Unit> init(DebugSequenceMouseData data) {
+        this.data = data;
+        return invoked;
+      }
+
+      void Update() {
+        if (!Input.GetMouseButtonDown(0)) return;
+        var region = data.regionAt(Input.mousePosition);
+        matched = region == data.sequence[matched] ? matched + 1 : region == data.sequence[0] ? 1 : 0;
+        if (matched < data.sequence.Count) return;
+        matched = 0;
+        instance.show();
+        invoked.push(F.unit);
+      }
+    }
   }
 
   public struct DConsoleRegistrar {
@@ -59,5 +118,38 @@ namespace com.beltelor.CalroRa.Components.DebugConsole {
 
     public void register<A>(string name, Fn<A> run) =>
       console.add(new DConsole.Command(commandGroup, name, () => run()));
+
+    public void register(string name, System.Action run) =>
+      console.add(new DConsole.Command(commandGroup, name, () => { run(); return F.unit; }));
+
+    /// <summary>Runs on the object when there is one.</summary>
+    public void register<A>(string name, HasObjFn<A> obj, Act<A> run) =>
+      register(name, () => obj().fold("none", a => { run(a); return "done"; }));
+
+    public void register<A, B>(string name, HasObjFn<A> obj, Fn<A, B> run) =>
+      register(name, () => obj().map(a => run(a)));
+
+    /// <summary>An entry that flips the value and gives the new one.</summary>
+    public void registerToggle(string name, Fn<bool> get, Act<bool> set) =>
+      register(name, () => { set(!get()); return get(); });
+
+    public void registerToggle(string name, Ref<bool> r) => registerToggle(name, () => r.value, v => r.value = v);
+    public void registerToggle(string name, IRxRef<bool> r) => registerToggle(name, () => r.value, v => r.value = v);
+
+    /// <summary>An entry that runs only on its nth use in a row; each use before gives the count left.</summary>
+    public void registerCountdown(string name, int times, System.Action run) {
+      var left = times;
+      register(name, () => {
+        if (--left > 0) return $"{left} more";
+        left = times;
+        run();
+        return "done";
+      });
+    }
+
+    public DConsoleRegistrar subRegistrarFor(string name) => new DConsoleRegistrar(console, $"{commandGroup}/{name}");
   }
+
+  /// <summary>The object a console entry works on, if there is one now.</summary>
+  public delegate Option<A> HasObjFn<A>();
 }

@@ -1,0 +1,23 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+namespace com.beltelor.CalroRa.Utilities {
+  public static class EnumUtils {
+    public static IEnumerable<A> GetValues<A>() where A : Enum => Enum.GetValues(typeof(A)).Cast<A>();
+  }
+
+  public static class DebugUtils {
+    /// <summary>Logs the message at the engine's level for the log type.</summary>
+    public static void log(LogType type, object message) {
+      switch (type) {
+        case LogType.Error: Debug.LogError(message); break;
+        case LogType.Assert: Debug.LogAssertion(message); break;
+        case LogType.Warning: Debug.LogWarning(message); break;
+        case LogType.Log: Debug.Log(message); break;
+        case LogType.Exception: Debug.LogException(new Exception(message?.ToString())); break;
+      }
+    }
+  }
+}
