@@ -15,5 +15,12 @@ namespace com.beltelor.CalroRa.Extensions {
     /// <summary>Only the values that match.</summary>
     public static IObservable<A> filter<A>(this IObservable<A> obs, Fn<A, bool> predicate) =>
       new Observable<A>(observer => obs.subscribe(a => { if (predicate(a)) observer.push(a); }));
+
+    /// <summary>The values of all of them.</summary>
+    public static IObservable<A> joinAll<A>(this IObservable<A>[] observables) =>
+      new Observable<A>(observer => {
+        var subs = System.Array.ConvertAll(observables, o => o.subscribe(observer));
+        return new Subscription(() => { foreach (var s in subs) s.unsubscribe(); });
+      });
   }
 }
