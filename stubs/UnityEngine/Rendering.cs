@@ -1,8 +1,8 @@
 // Stand-in for Unity's rendering, which is not rebuilt: renderers have bounds, and after
 // LateUpdate every enabled camera tells each renderer in its view OnWillRenderObject (with
 // Camera.current set), then renderers that came into or left every view get OnBecameVisible or
-// OnBecameInvisible. Art is blank: sprites and textures keep a size and no pixels. Screen keeps
-// its size, sleep timeout and allowed orientations.
+// OnBecameInvisible. Art is blank: sprites and textures keep a size and no pixels. The screen
+// keeps its size (SetResolution changes it), sleep timeout and allowed orientations.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -96,6 +96,11 @@ namespace UnityEngine {
     public static int width { get; set; } = 1280;
     public static int height { get; set; } = 720;
     public static int sleepTimeout { get; set; }
+    public static Resolution currentResolution => new Resolution { width = width, height = height };
+    public static void SetResolution(int width, int height, bool fullscreen) {
+      Screen.width = width;
+      Screen.height = height;
+    }
     public static bool autorotateToLandscapeLeft { get; set; }
     public static bool autorotateToLandscapeRight { get; set; }
     public static bool autorotateToPortrait { get; set; }
@@ -107,5 +112,9 @@ namespace UnityEngine {
   public static class SleepTimeout {
     /// <summary>The screen never dims while the game runs.</summary>
     public const int NeverSleep = -1;
+  }
+
+  public struct Resolution {
+    public int width, height;
   }
 }

@@ -2,8 +2,9 @@
 // Transform) gives a rect from its anchors, its parent's rect and sizeDelta, and when that size
 // changes sends OnRectTransformDimensionsChange to its object and on to its children. A root
 // Canvas is the size of the screen. Graphics keep their colour, Image its sprite and fill, Text
-// its text. Pointer events reach IPointer*Handler components through ExecuteEvents.Execute, unless
-// an active full-screen raycast target on a canvas of a higher sorting order covers the target.
+// its text, Slider its value. Pointer events reach IPointer*Handler components through
+// ExecuteEvents.Execute, unless an active full-screen raycast target on a canvas of a higher sorting
+// order covers the target.
 using System.Linq;
 using UnityEngine.EventSystems;
 
@@ -58,6 +59,8 @@ namespace UnityEngine {
       var rt = (RectTransform) transform;
       if (!(rt.parent is RectTransform)) rt.sizeDelta = new Vector2(Screen.width, Screen.height);
     }
+    public bool overrideSorting { get; set; }
+    public int sortingLayerID { get; set; }
     public int sortingOrder { get; set; }
   }
 }
@@ -66,6 +69,7 @@ namespace UnityEngine.UI {
   [RequireComponent(typeof(RectTransform))]
   public abstract class Graphic : UIBehaviour {
     public virtual Color color { get; set; } = Color.white;
+    public RectTransform rectTransform => GetComponent<RectTransform>();
     public bool raycastTarget { get; set; } = true;
   }
 
@@ -77,6 +81,12 @@ namespace UnityEngine.UI {
 
   public class Text : Graphic {
     public string text { get; set; } = "";
+  }
+
+  /// <summary>A bar whose value stays between 0 and 1.</summary>
+  public class Slider : UIBehaviour {
+    float v;
+    public float value { get => v; set => v = Mathf.Clamp01(value); }
   }
 }
 
@@ -133,5 +143,11 @@ namespace UnityEngine.EventSystems {
       g.raycastTarget && g.isActiveAndEnabled && g.transform is RectTransform rt
       && rt.anchorMin == Vector2.zero && rt.anchorMax == Vector2.one && rt.sizeDelta == Vector2.zero
       && sortingOrder(g.gameObject) > sortingOrder(target));
+  }
+}
+
+namespace UnityEngine.UI {
+  public class RawImage : Graphic {
+    public Texture texture { get; set; }
   }
 }

@@ -52,7 +52,5 @@ namespace com.beltelor.CalroRa.Extensions {
     public static string toBase64(this string s) => Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(s));
     /// <summary>None for an empty or null string.</summary>
     public static Option<string> nonEmptyOpt(this string s) => string.IsNullOrEmpty(s) ? Option<string>.None : F.some(s);
-    public static Either<string, int> parseInt(this string s) =>
-      int.TryParse(s, out var i) ? Either<string, int>.Right(i) : Either<string, int>.Left($"Can't parse '{s}' as int");
   }
 }

@@ -49,8 +49,8 @@ namespace com.beltelor.LORVARELGame.FallbackAds
     {
       readonly FallbackAdsController backing;
 
-      IObservable<Unit> onDownloadClick => backing.downloadGameButton.onClick;
-      IObservable<Unit> onExitClick => backing.exitButton.onClick;
+      CalroRa.Reactive.IObservable<Unit> onDownloadClick => backing.downloadGameButton.onClick;
+      CalroRa.Reactive.IObservable<Unit> onExitClick => backing.exitButton.onClick;
 
       readonly Fn<StartToEndAnimation> getRandomAnimation;
 
@@ -74,9 +74,9 @@ namespace com.beltelor.LORVARELGame.FallbackAds
         this.backing = backing;
         this.analytics = analytics;
 
-        // Seeded from whether the controller object is active. While this is true,
+        // Seeded from whether the interstitial canvas is shown. While this is true,
         // showInterstitial does nothing.
-        isDisplaying = backing.gameObject.activeSelf;
+        isDisplaying = backing.interstitialCanvas.gameObject.activeSelf;
         var animations = new[]
         {
           new StartToEndAnimation(fadeInInterstitial, fadeOutInterstitial),

@@ -51,8 +51,8 @@ namespace com.beltelor.CalroRa.Components.DebugConsole {
 
     internal void add(Command command) => _commands.Add(command);
 
-    /// <summary>Both values, for registering an entry per value.</summary>
-    public static readonly ImmutableArray<bool> bools = ImmutableArray.Create(true, false);
+    /// <summary>Both values, for entries registered once per value.</summary>
+    public static readonly bool[] bools = { true, false };
 
     /// <summary>An entry per value that adds it to or removes it from the set.</summary>
     public void registerHashSet<A>(string name, Ref<ImmutableHashSet<A>> set, IEnumerable<A> values) {
@@ -108,8 +108,8 @@ namespace com.beltelor.CalroRa.Components.DebugConsole {
   }
 
   public struct DConsoleRegistrar {
-    readonly DConsole console;
-    readonly string commandGroup;
+    internal readonly DConsole console;
+    internal readonly string commandGroup;
 
     public DConsoleRegistrar(DConsole console, string commandGroup) {
       this.console = console;
@@ -119,22 +119,8 @@ namespace com.beltelor.CalroRa.Components.DebugConsole {
     public void register<A>(string name, Fn<A> run) =>
       console.add(new DConsole.Command(commandGroup, name, () => run()));
 
-    public void register(string name, System.Action run) =>
-      console.add(new DConsole.Command(commandGroup, name, () => { run(); return F.unit; }));
-
-    /// <summary>Runs on the object when there is one.</summary>
-    public void register<A>(string name, HasObjFn<A> obj, Act<A> run) =>
-      register(name, () => obj().fold("none", a => { run(a); return "done"; }));
-
-    public void register<A, B>(string name, HasObjFn<A> obj, Fn<A, B> run) =>
-      register(name, () => obj().map(a => run(a)));
-
-    /// <summary>An entry that flips the value and gives the new one.</summary>
-    public void registerToggle(string name, Fn<bool> get, Act<bool> set) =>
-      register(name, () => { set(!get()); return get(); });
-
-    public void registerToggle(string name, Ref<bool> r) => registerToggle(name, () => r.value, v => r.value = v);
-    public void registerToggle(string name, IRxRef<bool> r) => registerToggle(name, () => r.value, v => r.value = v);
+    public void registerToggle(string name, Ref<bool> r) => this.registerToggle(name, () => r.value, v => r.value = v);
+    public void registerToggle(string name, IRxRef<bool> r) => this.registerToggle(name, () => r.value, v => r.value = v);
 
     /// <summary>An entry that runs only on its nth use in a row; each use before gives the count left.</summary>
     public void registerCountdown(string name, int times, System.Action run) {
@@ -146,10 +132,5 @@ namespace com.beltelor.CalroRa.Components.DebugConsole {
         return "done";
       });
     }
-
-    public DConsoleRegistrar subRegistrarFor(string name) => new DConsoleRegistrar(console, $"{commandGroup}/{name}");
   }
-
-  /// <summary>The object a console entry works on, if there is one now.</summary>
-  public delegate Option<A> HasObjFn<A>();
 }

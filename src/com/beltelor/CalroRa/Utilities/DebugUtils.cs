@@ -1,13 +1,7 @@
 using System;
-using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 
 namespace com.beltelor.CalroRa.Utilities {
-  public static class EnumUtils {
-    public static IEnumerable<A> GetValues<A>() where A : Enum => Enum.GetValues(typeof(A)).Cast<A>();
-  }
-
   public static class DebugUtils {
     /// <summary>Logs the message at the engine's level for the log type.</summary>
     public static void log(LogType type, object message) {
