@@ -2,7 +2,7 @@
 // LateUpdate every enabled camera tells each renderer in its view OnWillRenderObject (with
 // Camera.current set), then renderers that came into or left every view get OnBecameVisible or
 // OnBecameInvisible. Art is blank: sprites and textures keep a size and no pixels. The screen
-// keeps its size; SetResolution changes it.
+// keeps its size (SetResolution changes it), sleep timeout and allowed orientations.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -101,6 +101,17 @@ namespace UnityEngine {
       Screen.width = width;
       Screen.height = height;
     }
+    public static bool autorotateToLandscapeLeft { get; set; }
+    public static bool autorotateToLandscapeRight { get; set; }
+    public static bool autorotateToPortrait { get; set; }
+    public static bool autorotateToPortraitUpsideDown { get; set; }
+  }
+
+  public enum ScreenOrientation { Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, Landscape }
+
+  public static class SleepTimeout {
+    /// <summary>The screen never dims while the game runs.</summary>
+    public const int NeverSleep = -1;
   }
 
   public struct Resolution {

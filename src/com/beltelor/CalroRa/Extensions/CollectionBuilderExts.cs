@@ -37,6 +37,7 @@ namespace com.beltelor.CalroRa.Extensions {
   public static partial class EnumerableExts {
     public static string mkStringEnum<A>(this IEnumerable<A> e, string separator, string start = "", string end = "") =>
       start + string.Join(separator, e) + end;
+    public static string mkString<A>(this IEnumerable<A> e, string separator) => string.Join(separator, e);
 
     public static ImmutableArray<B> map<A, B>(this ImmutableArray<A> a, Fn<A, B> mapper) =>
       a.Select(x => mapper(x)).ToImmutableArray();

@@ -1,6 +1,10 @@
 using System.Collections.Generic;
+using System.Collections.Immutable;
+using com.beltelor.CalroRa.Data;
 using com.beltelor.CalroRa.Functional;
 using com.beltelor.CalroRa.Logger;
+using com.beltelor.CalroRa.Reactive;
+using UnityEngine;
 
 namespace com.beltelor.CalroRa.Components.DebugConsole {
   /// <summary>
@@ -49,6 +53,58 @@ namespace com.beltelor.CalroRa.Components.DebugConsole {
 
     /// <summary>Both values, for entries registered once per value.</summary>
     public static readonly bool[] bools = { true, false };
+
+    /// <summary>An entry per value that adds it to or removes it from the set.</summary>
+    public void registerHashSet<A>(string name, Ref<ImmutableHashSet<A>> set, IEnumerable<A> values) {
+      var r = registrarFor(name);
+      foreach (var a in values) r.register($"{a}", () => set.value = set.value.Contains(a) ? set.value.Remove(a) : set.value.Add(a));
+    }
+
+    /// <summary>
+    /// Taps on a grid of screen regions, numbered in reading order from the top left; when the
+    /// taps give the sequence the console shows and the observable pushes. A wrong tap starts over.
+    /// </summary>
+    public struct DebugSequenceMouseData {
+      public readonly int width, height;
+      public readonly ImmutableList<int> sequence;
+
+      public DebugSequenceMouseData(int width, int height, ImmutableList<int> sequence) {
+        this.width = width;
+        this.height = height;
+        this.sequence = sequence;
+      }
+
+      public int regionAt(Vector3 pos) =>
+        Mathf.Clamp((int) ((Screen.height - pos.y) / Screen.height * height), 0, height - 1) * width
+        + Mathf.Clamp((int) (pos.x / Screen.width * width), 0, width - 1);
+    }
+
+    public static IObservable<Unit> registerDebugSequence(DebugSequenceMouseData data) {
+      var go = new GameObject("DConsole debug sequence");
+      Object.DontDestroyOnLoad(go);
+      return go.AddComponent<DebugSequence>().init(data);
+    }
+
+    class DebugSequence : MonoBehaviour {
+      readonly Subject<Unit> invoked = new Subject<Unit>();
+      DebugSequenceMouseData data;
+      int matched;
+
+      public IObservable<Unit> init(DebugSequenceMouseData data) {
+        this.data = data;
+        return invoked;
+      }
+
+      void Update() {
+        if (!Input.GetMouseButtonDown(0)) return;
+        var region = data.regionAt(Input.mousePosition);
+        matched = region == data.sequence[matched] ? matched + 1 : region == data.sequence[0] ? 1 : 0;
+        if (matched < data.sequence.Count) return;
+        matched = 0;
+        instance.show();
+        invoked.push(F.unit);
+      }
+    }
   }
 
   public struct DConsoleRegistrar {
@@ -63,7 +119,18 @@ namespace com.beltelor.CalroRa.Components.DebugConsole {
     public void register<A>(string name, Fn<A> run) =>
       console.add(new DConsole.Command(commandGroup, name, () => run()));
 
-    public void register(string name, System.Action run) =>
-      console.add(new DConsole.Command(commandGroup, name, () => { run(); return F.unit; }));
+    public void registerToggle(string name, Ref<bool> r) => this.registerToggle(name, () => r.value, v => r.value = v);
+    public void registerToggle(string name, IRxRef<bool> r) => this.registerToggle(name, () => r.value, v => r.value = v);
+
+    /// <summary>An entry that runs only on its nth use in a row; each use before gives the count left.</summary>
+    public void registerCountdown(string name, int times, System.Action run) {
+      var left = times;
+      register(name, () => {
+        if (--left > 0) return $"{left} more";
+        left = times;
+        run();
+        return "done";
+      });
+    }
   }
 }
