@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Assets.Code;
 using Assets.Code.Cars;
+using Assets.Code.GameType;
 using Assets.Code.Models;
 using Assets.Code.Screens.Forwarded;
 using Assets.Code.Screens.LevelFinish;
@@ -18,6 +19,7 @@ using com.beltelor.CalroRa.Data;
 using com.beltelor.CalroRa.Functional;
 using com.beltelor.CalroRa.Reactive;
 using com.beltelor.CalroRa.unity_serialization;
+using com.beltelor.LORVARELGame.Purchases;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.Events;
@@ -108,6 +110,23 @@ namespace Game.Tests {
       var level = PlayScreen.init(desert, new LevelNumber(1), carBinding(out sprites));
       frames(10);
       return level;
+    }
+
+    [Fact]
+    public void iapListsFollowTheGameType() {
+      IAP iap(string sku) => new IAPWithAmountAndExtraAmount { androidSku = sku };
+      var worlds = new[] { world("Desert") };
+      var coins = ScriptableObject.CreateInstance<CurrencyModule>();
+      set(coins, "_buyCoins", new List<IAPWithAmountAndExtraAmount> { (IAPWithAmountAndExtraAmount) iap("c1"), (IAPWithAmountAndExtraAmount) iap("c2") });
+      var fkr = add<DataForGameTypeFKR>(new GameObject("fkr"), ("worlds", worlds), ("_currencyModule", coins));
+      var advanced = add<DataForGameTypeAdvanced>(new GameObject("advanced"), ("worlds", worlds), ("refillFuel", iap("fuel")));
+      var pony = add<DataForGameTypePony>(new GameObject("pony"), ("worlds", worlds));
+
+      string[] skus(DataForGameType data) => data.allIAPs().Select(u => u.iap.skuForCurrentPlatform).ToArray();
+      Assert.Equal(new[] { "no_ads", "all_content" }, skus(pony));
+      Assert.Equal(new[] { "no_ads", "all_content", "c1", "c2" }, skus(fkr));
+      Assert.Equal(new[] { "no_ads", "all_content", "fuel" }, skus(advanced));
+      Assert.EndsWith("buyCoin2", fkr.allIAPs().Last().name);
     }
 
     [Fact]
