@@ -18,7 +18,7 @@ using UnityEngine;
 using Assets.Code.Ads.GreedyGame;
 using Assets.Code.Configuration;
 using Assets.Code.GameType;
-using Assets.Code.Screens.ScreenController;
+using static Assets.Code.Screens.ScreenController;
 using Assets.Code.Utils;
 using Code.Init;
 using com.beltelor.LORVARELGame;

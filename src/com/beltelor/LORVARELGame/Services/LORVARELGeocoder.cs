@@ -1,5 +1,5 @@
 using System;
-using com.beltelor.CalroRa.Android;
+using com.beltelor.CalroRa.Android.Bindings.com.beltelor.calrora;
 using com.beltelor.CalroRa.Concurrent;
 using com.beltelor.CalroRa.Functional;
 using com.beltelor.LORVARELGame.Data;
@@ -17,10 +17,7 @@ namespace com.beltelor.LORVARELGame.Services {
     public Future<Option<GeocodeResult>> geocode() {
       if (Application.platform != RuntimePlatform.Android) return Future.successful(Option<GeocodeResult>.None);
       try {
-        return Future.successful(F.opt(
-          new AndroidJavaClass("com.beltelor.calrora.LORVARELBridge")
-            .CallStatic<string>("countryCodeFromLastKnownLocation", AndroidActivity.current.java)
-        ).map(cc => new GeocodeResult(cc.ToUpperInvariant())));
+        return Future.successful(LORVARELBridge.countryCodeFromLastKnownLocation.map(cc => new GeocodeResult(cc.ToUpperInvariant())));
       }
       catch (Exception) { return Future.successful(Option<GeocodeResult>.None); }
     }
