@@ -3,3 +3,8 @@ public static partial class Defines {
   /// <summary>Built for the Amazon store.</summary>
   public const bool UNITY_AMAZON_REGULAR = false;
 }
+
+public static partial class Defines {
+  /// <summary>Every piece of content counts as bought (a testing build's define; off here).</summary>
+  public const bool ALL_CONTENT_UNLOCKED = false;
+}

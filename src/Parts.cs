@@ -2,3 +2,8 @@
 public static partial class Parts {
   public const bool firebase = true;
 }
+
+public static partial class Parts {
+  /// <summary>The LORVARELGame ads part is in the build.</summary>
+  public const bool tlpgame_ads = true;
+}

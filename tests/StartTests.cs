@@ -122,7 +122,7 @@ namespace Game.Tests {
         var result = stage.parseConfigs(
           "no-ads", Config.configPathedParser("game", GameConfigCommon.parser), DefaultGameConfigs.common,
           Config.configPathedParser("game", FKRsGameConfig.parser), fkrsDefault,
-          "com.example.game", analytics, log, F.none<Unit>(), new Timing(_ => { })
+          "com.example.game", analytics, log, F.none<com.beltelor.LORVARELGame.FallbackAds.FallbackAdsCfg>(), new Timing(_ => { })
         );
         Assert.Same(DefaultGameConfigs.common, result.immediateConfigs.gameCommon);
         Assert.Same(fkrsDefault, result.immediateConfigs.game);

@@ -40,6 +40,7 @@ namespace UnityEngine {
         return (float) (loop && clip.length > 0 ? played % clip.length : played);
       }
     }
+    public void Stop() => startedAt = null;
   }
 }
 

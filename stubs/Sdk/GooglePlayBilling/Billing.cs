@@ -19,6 +19,9 @@ namespace GooglePlayBilling {
     /// <summary>Which of the products the user owns.</summary>
     public static string[] queryOwned(IEnumerable<string> skus) => skus.Where(owned.Contains).ToArray();
 
+    /// <summary>The purchase flow: it answers whether the product is paid for, which only a test's markBought makes it.</summary>
+    public static void purchase(string sku, Action<bool> onResult) => onResult(owned.Contains(sku));
+
     /// <summary>Test side only: the product counts as bought and paid.</summary>
     public static void markBought(string sku) {
       owned.Add(sku);

@@ -2,7 +2,7 @@ using System;
 using Assets.Code.GameType;
 using Assets.Code.Screens;
 using Assets.Code.Screens.Forwarded;
-using Assets.Code.Screens.MoreGames;
+using com.beltelor.CalroRa.Components;
 using com.beltelor.LORVARELGame.Components.AdditionalButtonsPanel;
 using com.beltelor.LORVARELGame.Components.OfferwallButtonPositions;
 using UnityEngine;
@@ -36,6 +36,7 @@ namespace Assets.Code.Init {
     public CarSelectScreenBase carSelect;
     public AboutScreen about;
     public NoAdsScreen noAds;
-    public LORVARELMoreGamesScreen moreGames;
+    /// <summary>The menus' buttons to the about and no-ads screens, and the car select's play.</summary>
+    public UIClickForwarder aboutButton, noAdsButton, carSelectPlay;
   }
 }

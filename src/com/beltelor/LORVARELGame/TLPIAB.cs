@@ -15,6 +15,8 @@ namespace com.beltelor.LORVARELGame {
     /// <summary>Whether the user owns the product now.</summary>
     IRxVal<bool> purchaseState(string sku);
     TLPIAB.Purchase getPurchase(string sku);
+    /// <summary>Asks the store to buy the product; true when it is paid for.</summary>
+    Future<bool> purchase(string sku);
   }
 
   public static class TLPIAB {
@@ -67,6 +69,11 @@ namespace com.beltelor.LORVARELGame {
       }
 
       public IRxVal<bool> purchaseState(string sku) => getPurchase(sku).owned;
+
+      public Future<bool> purchase(string sku) => Future<bool>.async(promise => Billing.purchase(sku, paid => {
+        if (paid) getPurchase(sku).bought();
+        promise.complete(paid);
+      }));
 
       public Purchase getPurchase(string sku) {
         if (!purchases.TryGetValue(sku, out var p)) purchases[sku] = p = new Purchase(sku);

@@ -59,6 +59,12 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
       rewarded = waterfall(AdType.Rewarded, cfg.incentivizedWaterfall, p => p.rewardedFns.map(f => f.get.init));
     }
 
+    /// <summary>No network: for ads that show their own way.</summary>
+    protected LORVARELAds() {
+      providers = ImmutableList<IAdNetworkProvider>.Empty;
+      signals = AdNetworkSignals.empty;
+    }
+
     public IRxVal<bool> hasInterstitial => interstitials.fold(RxVal.cached(false), w => w.hasAd);
     public IRxVal<bool> hasRewarded => rewarded.fold(RxVal.cached(false), w => w.hasAd);
 

@@ -7,9 +7,12 @@ using com.beltelor.CalroRa.Data;
 using com.beltelor.CalroRa.Functional;
 using com.beltelor.CalroRa.Logger;
 using com.beltelor.CalroRa.Utilities;
+using com.beltelor.LORVARELGame.AdNetworks;
 using com.beltelor.LORVARELGame.Analytics;
 using com.beltelor.LORVARELGame.Configuration;
 using com.beltelor.LORVARELGame.Data;
+using com.beltelor.LORVARELGame.FallbackAds;
+using LORVARELGame = com.beltelor.LORVARELGame.LORVARELGame;
 using UnityEngine;
 using Kind = com.beltelor.LORVARELGame.Analytics.AE_Loader_Config.Kind;
 
@@ -115,10 +118,10 @@ namespace com.beltelor.LORVARELGame.Init {
         }
       }
 
-      public IParseConfigsStageResult<GC, G> parseConfigs<GC, G, FallbackAds>(
+      public IParseConfigsStageResult<GC, G> parseConfigs<GC, G>(
         string noAdsSku, Config.Parser<GC> gameCommon, GC gameCommonDefault,
         Config.Parser<G> game, G gameDefault, string bundleIdentifier,
-        LORVARELAnalytics analytics, ILog log, Option<FallbackAds> interstitialCfgOpt, ITiming timing
+        LORVARELAnalytics analytics, ILog log, Option<FallbackAdsCfg> interstitialCfgOpt, ITiming timing
       ) {
         A parse<A>(Option<Fetch> fetchOpt, Config.Parser<A> parser, A defaultValue) {
           foreach (var f in fetchOpt) {
@@ -154,45 +157,59 @@ namespace com.beltelor.LORVARELGame.Init {
         return new ParseConfigsStageResult<GC, G>(
           new ImmediateConfigs<GC, G>(parse(this.gameCommon, gameCommon, gameCommonDefault), parse(this.game, game, gameDefault)),
           subsystem("LORVARELConfig", lorvarelGame, lorvarelConfigParser),
-          subsystem("TLPXPromo", xpromo, (path, node) => Config.parseJson(node.GetRawText()).mapLeft(e => new ConfigLookupError(path, e))),
-          deviceGeocoding
+          subsystem("TLPXPromo", xpromo, TLPXPromoConfig.parser),
+          deviceGeocoding, analytics, interstitialCfgOpt
         );
       }
     }
 
-    /// <summary>
-    /// Join point (ads): LORVARELConfig.parser, the ads part's reader of the LORVAREL config,
-    /// goes here.
-    /// </summary>
-    static readonly Config.Parser<LORVARELConfig> lorvarelConfigParser =
-      (path, node) => Either<ConfigLookupError, LORVARELConfig>.Left(new ConfigLookupError(path, "no LORVARELConfig parser"));
+    static readonly Config.Parser<LORVARELConfig> lorvarelConfigParser = LORVARELConfig.parser;
 
     public interface IParseConfigsStageResult<GC, G> {
       ImmediateConfigs<GC, G> immediateConfigs { get; }
       IDelayedInitSubsystem<LORVARELConfig> lorvarelCfgSubsystem { get; }
-      /// <summary>The x-promo config as read from its JSON; its reader maps it to its own type.</summary>
-      IDelayedInitSubsystem<IConfig> lorvarelXPromoCfgSubsystem { get; }
+      IDelayedInitSubsystem<TLPXPromoConfig> lorvarelXPromoCfgSubsystem { get; }
       Option<GeocodeResult> deviceGeocoding { get; }
-      // Join point (ads): initLORVARELAds(LORVARELGame, Option<ITiming>, Option<LORVARELAds>,
-      // AdTargetingData, ILog, LORVARELAnalytics), over the noAdsSku, bundleIdentifier and
-      // interstitialCfgOpt that parseConfigs is given.
+      /// <summary>
+      /// The game's ads, made from the LORVAREL config once it is up (editorAds in its place when
+      /// given); their signals mute the game and block its input while an ad covers it.
+      /// </summary>
+      IDelayedInitSubsystem<LORVARELAds> initLORVARELAds(
+        LORVARELGame game, Option<ITiming> timing, Option<LORVARELAds> editorAds,
+        AdTargetingData targetingData, ILog log, LORVARELAnalytics analytics
+      );
     }
 
     class ParseConfigsStageResult<GC, G> : IParseConfigsStageResult<GC, G> {
       public ImmediateConfigs<GC, G> immediateConfigs { get; }
       public IDelayedInitSubsystem<LORVARELConfig> lorvarelCfgSubsystem { get; }
-      public IDelayedInitSubsystem<IConfig> lorvarelXPromoCfgSubsystem { get; }
+      public IDelayedInitSubsystem<TLPXPromoConfig> lorvarelXPromoCfgSubsystem { get; }
       public Option<GeocodeResult> deviceGeocoding { get; }
+      readonly LORVARELAnalytics analytics;
+      readonly Option<FallbackAdsCfg> interstitialCfgOpt;
 
       public ParseConfigsStageResult(
         ImmediateConfigs<GC, G> immediateConfigs, IDelayedInitSubsystem<LORVARELConfig> lorvarelCfgSubsystem,
-        IDelayedInitSubsystem<IConfig> lorvarelXPromoCfgSubsystem, Option<GeocodeResult> deviceGeocoding
+        IDelayedInitSubsystem<TLPXPromoConfig> lorvarelXPromoCfgSubsystem, Option<GeocodeResult> deviceGeocoding,
+        LORVARELAnalytics analytics, Option<FallbackAdsCfg> interstitialCfgOpt
       ) {
         this.immediateConfigs = immediateConfigs;
         this.lorvarelCfgSubsystem = lorvarelCfgSubsystem;
         this.lorvarelXPromoCfgSubsystem = lorvarelXPromoCfgSubsystem;
         this.deviceGeocoding = deviceGeocoding;
+        this.analytics = analytics;
+        this.interstitialCfgOpt = interstitialCfgOpt;
       }
+
+      public IDelayedInitSubsystem<LORVARELAds> initLORVARELAds(
+        LORVARELGame game, Option<ITiming> timing, Option<LORVARELAds> editorAds,
+        AdTargetingData targetingData, ILog log, LORVARELAnalytics analytics
+      ) => lorvarelCfgSubsystem.map("LORVARELAds", cfg => editorAds.fold(() => new LORVARELAds(
+        cfg, analytics, targetingData, log, s => {
+          LORVARELGame.disableGameSound(s.disableGameSound, log);
+          LORVARELGame.disableUIInput(s.disableUiInput.map(block => block ? new BlockUI(false).some() : Option<BlockUI>.None), log);
+        }, interstitialCfgOpt, timing
+      ), a => a).some());
     }
   }
 }
