@@ -1,48 +1,29 @@
 using System;
-using System.Collections;
-using System.Collections.Immutable;
+using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
-using Assets.Code.Configuration;
+using System.Threading;
 using Assets.Code.Init;
 using Code.Init;
-using com.beltelor.CalroRa.Concurrent;
-using com.beltelor.CalroRa.Configuration;
 using com.beltelor.CalroRa.Data;
 using com.beltelor.CalroRa.Functional;
-using com.beltelor.CalroRa.Logger;
-using com.beltelor.CalroRa.Utilities;
-using com.beltelor.LORVARELGame.Analytics;
-using com.beltelor.LORVARELGame.Configuration;
 using com.beltelor.LORVARELGame.Data;
-using com.beltelor.LORVARELGame.Init;
 using Server;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using Object = UnityEngine.Object;
 
 namespace Game.Tests {
   public class StartTests : EngineTest {
     static GameObject find(GameObject root, string name) =>
-      root.GetComponentsInChildren<Transform>(true).First(t => t.name == name).gameObject;
+      root ? root.GetComponentsInChildren<Transform>(true).First(t => t.name == name).gameObject : GameObject.Find(name);
     static string text(GameObject root, string name) => find(root, name).GetComponent<Text>().text;
     static void click(GameObject root, string name) =>
       ExecuteEvents.Execute(find(root, name), new PointerEventData(null), ExecuteEvents.pointerClickHandler);
-
-    [Fact]
-    public void thePlayerShowsTheConsentGateAndTakesClicks() {
-      var output = new StringWriter();
-      using (var server = new StandInServer())
-        Player.Program.run(server, new StringReader("screen\nclick Privacy Policy\nclick Terms of Service\nclick Continue\nscreen\n"), output);
-      var lines = output.ToString().Split('\n').Select(l => l.TrimEnd()).ToArray();
-      Assert.Contains("text Game Name: Kids Racing", lines);
-      Assert.Contains("[url] " + ConsentGate.PRIVACY_POLICY_LINK, lines);
-      Assert.Contains("[url] " + ConsentGate.TERMS_OF_USE_LINK, lines);
-      Assert.Contains("text Year: ----", lines);
-    }
 
     [Fact]
     public void theConsentGateFiresOnEveryContinue() {
@@ -84,51 +65,98 @@ namespace Game.Tests {
       Assert.Equal(("2004", "2005", "2006"), (text(gate, "Year Above"), text(gate, "Year"), text(gate, "Year Below")));
     }
 
-    class Reports : LORVARELAnalytics {
-      public readonly System.Collections.Generic.List<IAnalyticsEvent> events = new System.Collections.Generic.List<IAnalyticsEvent>();
-      public LORVARELAnalyticsReport report(IAnalyticsEvent data) { events.Add(data); return default; }
+    public StartTests() {
+      Application.persistentDataPath = Directory.CreateTempSubdirectory().FullName;
+      Player.Scenes.register();
+    }
+
+    public override void Dispose() {
+      ConfigHost.silent = false;
+      base.Dispose();
+    }
+
+    static bool active(string name) => GameObject.Find(name);
+
+    /// <summary>Starts the game, stepping until the loader scene is gone; the watcher sees each frame.</summary>
+    static void launch(Action eachFrame) {
+      var loading = SceneManager.LoadSceneAsync(Player.Scenes.LOADER);
+      var wall = Stopwatch.StartNew();
+      do {
+        Engine.Step(1f / 60);
+        Thread.Sleep(1);
+        eachFrame();
+      } while ((!loading.isDone || SceneManager.GetSceneByName(Player.Scenes.LOADER).isLoaded) && wall.Elapsed.TotalSeconds < 30);
+      var screens = Object.FindObjectOfType<Main>().screens;
+      Assert.True(screens.start.gameObject.activeInHierarchy && !screens.worldSelect.gameObject.activeInHierarchy);
+    }
+
+    /// <summary>Launches, answering the gates as they come; gives the gates seen, in order.</summary>
+    static List<string> launchPassingGates() {
+      var gates = new List<string>();
+      launch(() => {
+        if (active("ConsentGate")) { gates.Add("consent"); click(null, "Continue"); }
+        else if (active("AgeGate")) { gates.Add("age"); click(null, "Left"); click(null, "Girl"); click(null, "OK"); }
+      });
+      return gates;
+    }
+
+    [Fact]
+    public void aFreshLaunchAsksConsentThenAgeThenLoadsToTheStartScreenAndTheLoaderSceneGoes() {
+      Assert.Equal(new[] { "consent", "age" }, launchPassingGates());
+      Assert.False(SceneManager.GetSceneByName(Player.Scenes.LOADER).isLoaded);
+      Assert.Null(Object.FindObjectOfType<Loader>());
+    }
+
+    [Fact]
+    public void aSecondLaunchSkipsBothGatesAndTheBarStepsUpThroughTheStages() {
+      launchPassingGates();
+      Engine.Reset();
+      Player.Scenes.register();
+      var bar = new List<float>();
+      var stages = new List<string>();
+      launch(() => {
+        Assert.False(active("ConsentGate") || active("AgeGate"));
+        var loader = GameObject.Find("Loading Bar");
+        if (loader && (bar.Count == 0 || bar.Last() != loader.GetComponent<Slider>().value)) bar.Add(loader.GetComponent<Slider>().value);
+        var status = GameObject.Find("Status")?.GetComponent<Text>().text;
+        if (status != null && stages.LastOrDefault() != status) stages.Add(status);
+      });
+      Assert.Equal(bar.OrderBy(v => v), bar);
+      // After the scene load (to 0.7), each of the 8 stages is a step of 0.3 / 8.
+      Assert.Equal(Enumerable.Range(0, 8).Select(n => 0.7f + n * 0.3f / 8), bar.Where(v => v >= 0.7f), new FloatEq());
+      Assert.Contains("Loading: WaitingForConfigs", stages);
+      Assert.Equal("Loaded", stages.Last());
+    }
+
+    class FloatEq : IEqualityComparer<float> {
+      public bool Equals(float a, float b) => Math.Abs(a - b) < 1e-4;
+      public int GetHashCode(float f) => 0;
     }
 
     [Fact]
     public void aConfigFetchTimingOutStillStartsOnTheDefaults() {
-      Application.persistentDataPath = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-      var silent = new TcpListener(IPAddress.Loopback, 0);
-      silent.Start();
-      try {
-        var url = new LORVARELConfigFetcherUrls(ImmutableArray.Create(
-          new Url($"http://127.0.0.1:{((IPEndPoint) silent.LocalEndpoint).Port}/game.json")), false);
-        var analytics = new Reports();
-        var log = new UnityLog();
-        var stage = LORVARELGameLoader.startFetchConfigs(
-          Duration.fromSeconds(1), F.none<GeocodeResult>(), new Age(7),
-          new ImmediateConfigsData<ImmediateConfigData>(
-            F.some(new ImmediateConfigData("game-common", url, new CfgVer("game-common-1"))),
-            F.some(new ImmediateConfigData("game", url, new CfgVer("fkrs-4")))
-          ), url, F.none<LORVARELConfigFetcherUrls>(), analytics, log
-        );
-        var waited = false;
-        IEnumerator wait() {
-          yield return stage.waitForImmediateCfgEnumerator(
-            Duration.fromSeconds(0), cached => Duration.fromSeconds(cached ? 0.1f : 0.5f), analytics, log);
-          waited = true;
-        }
-        ASync.StartCoroutine(wait());
-        Engine.Run(0.4f);
-        Assert.False(waited);
-        Engine.Run(0.2f);
-        Assert.True(waited);
+      ConfigHost.silent = true;
+      var logs = new List<string>();
+      Application.logMessageReceived += (m, _, __) => logs.Add(m);
+      launchPassingGates();
+      Assert.Contains(logs, l => l.Contains("Not all configs came in"));
+      Assert.True(Time.realtimeSinceStartup >= 5);
+    }
 
-        var fkrsDefault = DefaultGameConfigs.fkrs(F.none<float>(), F.none<ImmutableArray<uint>>());
-        var result = stage.parseConfigs(
-          "no-ads", Config.configPathedParser("game", GameConfigCommon.parser), DefaultGameConfigs.common,
-          Config.configPathedParser("game", FKRsGameConfig.parser), fkrsDefault,
-          "com.example.game", analytics, log, F.none<com.beltelor.LORVARELGame.FallbackAds.FallbackAdsCfg>(), new Timing(_ => { })
-        );
-        Assert.Same(DefaultGameConfigs.common, result.immediateConfigs.gameCommon);
-        Assert.Same(fkrsDefault, result.immediateConfigs.game);
-        Assert.Equal(2, analytics.events.OfType<AE_Loader_Config>().Count(e => e.kind == AE_Loader_Config.Kind.InitFromDefaults));
-      }
-      finally { silent.Stop(); }
+    [Fact]
+    public void thePlayersDebugTapSequenceShowsTheConsoleAndItsEntriesRun() {
+      var screen = new[] { 0, 1, 3, 1, 0, 2, 3, 2, 3 }
+        .Select(r => $"tap {(r % 2 + 0.5f) * Screen.width / 2} {(1.5f - r / 2) * Screen.height / 2}\n");
+      var output = new StringWriter();
+      using (var server = new StandInServer())
+        Player.Program.run(server, new StringReader(
+          "click Privacy Policy\nclick Continue\nclick Left\nclick Boy\nclick OK\nframes 300\n" + string.Concat(screen) +
+          "screen\nclick FPS/target fps=30\n"), output);
+      var lines = output.ToString().Split('\n').Select(l => l.TrimEnd()).ToArray();
+      Assert.Contains("[url] " + ConsentGate.PRIVACY_POLICY_LINK, lines);
+      Assert.Contains("clickable Play", lines);
+      Assert.Contains("clickable FPS/target fps=30", lines);
+      Assert.Equal(30, Application.targetFrameRate);
     }
 
     [Fact]

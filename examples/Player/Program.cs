@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using com.beltelor.CalroRa.Components.DebugConsole;
 using Server;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -12,7 +13,7 @@ namespace Player {
   /// <summary>
   /// The engine's part: starts the server stand-in and points the settings at it, keeps the
   /// PlayerPrefs in a file, loads the first scene, then steps the frame loop and runs the commands
-  /// read, one a line: click NAME, tap X Y, keys NAME..., frames N, screen, quit.
+  /// read, one a line: click NAME (an object, or a console entry once the console shows), tap X Y, keys NAME..., frames N, screen, quit.
   /// </summary>
   public static class Program {
     const float DT = 1f / 60;
@@ -71,12 +72,13 @@ namespace Player {
             case "quit": return;
             case "click":
               var target = clickables().FirstOrDefault(c => c.name == rest);
-              if (target) click(target); else output.WriteLine($"No clickable '{rest}'");
+              var entry = DConsole.instance.commands.Where(c => c.ToString() == rest).Take(1).ToArray();
+              if (target) click(target);
+              else if (entry.Length > 0) output.WriteLine($"[console] {rest}: {entry[0].invoke()}");
+              else output.WriteLine($"No clickable '{rest}'");
               break;
             case "tap":
-              var at = new Vector2(float.Parse(words[1]), float.Parse(words[2]));
-              var hit = clickables().LastOrDefault(c => contains(c, at));
-              if (hit) click(hit); else output.WriteLine($"Nothing at {at}");
+              Input.tap(float.Parse(words[1]), float.Parse(words[2]));
               break;
             case "keys":
               Input.held.Clear();
@@ -86,6 +88,7 @@ namespace Player {
             case "screen":
               foreach (var text in UnityEngine.Object.FindObjectsOfType<Text>()) output.WriteLine($"text {text.name}: {text.text}");
               foreach (var c in clickables()) output.WriteLine($"clickable {c.name}");
+              foreach (var c in DConsole.instance.commands) output.WriteLine($"clickable {c}");
               continue;
             default: output.WriteLine($"Unknown command: {line}"); continue;
           }
@@ -100,12 +103,5 @@ namespace Player {
 
     static void click(GameObject go) =>
       ExecuteEvents.Execute(go, new PointerEventData(null) { position = go.transform.position }, ExecuteEvents.pointerClickHandler);
-
-    /// <summary>Screen points start at the bottom left; the root canvas is centred on the screen.</summary>
-    static bool contains(GameObject go, Vector2 screenPoint) {
-      if (!(go.transform is RectTransform rt)) return false;
-      var p = screenPoint - new Vector2(Screen.width / 2f, Screen.height / 2f) - (Vector2) rt.position;
-      return rt.rect.Contains(p);
-    }
   }
 }
