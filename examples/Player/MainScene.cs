@@ -44,6 +44,7 @@ namespace Player {
       var carSelect = data is DataForGameTypePony ? ui<CarSelectScreenPony>("Car Select", t, scrolling) : null;
       var carSelectPlay = button("Go", carSelect ? carSelect.transform : t);
       carSelectPlay.gameObject.SetActive(carSelect);
+      if (carSelect) carSelect.gameObject.SetActive(false);
       return build<Main>(obj("Main"),
         ("gameData", data), ("canvas", canvas), ("canvasForeground", foreground),
         ("canvasCamera", obj("Canvas Camera").AddComponent<Camera>()),
