@@ -110,6 +110,7 @@ namespace Game.Tests {
     [Fact]
     public void aSecondLaunchSkipsBothGatesAndTheBarStepsUpThroughTheStages() {
       launchPassingGates();
+      var firstBootup = PlayerPrefs.GetString("first-bootup-date");
       Engine.Reset();
       Player.Scenes.register();
       var bar = new List<float>();
@@ -126,6 +127,8 @@ namespace Game.Tests {
       Assert.Equal(Enumerable.Range(0, 8).Select(n => 0.7f + n * 0.3f / 8), bar.Where(v => v >= 0.7f), new FloatEq());
       Assert.Contains("Loading: WaitingForConfigs", stages);
       Assert.Equal("Loaded", stages.Last());
+      Assert.Equal(firstBootup, PlayerPrefs.GetString("first-bootup-date"));
+      Assert.NotEqual("", firstBootup);
     }
 
     class FloatEq : IEqualityComparer<float> {
