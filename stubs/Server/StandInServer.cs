@@ -85,6 +85,8 @@ namespace Server {
         var file = Path.Combine(filesDir, Path.GetFileName(request.Url.AbsolutePath));
         if (File.Exists(file)) {
           var content = File.ReadAllBytes(file);
+          // A config names the server's own files by "{server}", as it cannot know the port.
+          if (file.EndsWith(".json")) content = System.Text.Encoding.UTF8.GetBytes(File.ReadAllText(file).Replace("{server}", url));
           response.ContentType = "application/json";
           response.OutputStream.Write(content, 0, content.Length);
         }

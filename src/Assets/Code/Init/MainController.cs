@@ -42,6 +42,7 @@ namespace Assets.Code.Init {
     readonly ScreenController screens;
     readonly Stack<IScreen> history = new Stack<IScreen>();
     readonly WorldSelectScreen.Init worldSelect;
+    readonly StartScreen.Init start;
     uint levelLoads;
     bool playing;
 
@@ -57,7 +58,7 @@ namespace Assets.Code.Init {
       var events = args.eventStream;
       var mouse = RxRef.a(default(ScreenPosition));
 
-      var start = new StartScreen.Init(
+      start = new StartScreen.Init(
         s.start, args.xPromoConfig, c.gameData.logoUiPrefab, c.gameData.worlds[0].playIcon,
         args.mainLogoTextureReplacement.flatMap(t => t.fold(Future<Texture2D>.unfulfilled, Future.successful)),
         args.analytics, events
@@ -141,8 +142,8 @@ namespace Assets.Code.Init {
         playing = false;
         inMenus(true);
         history.Clear();
+        history.Push(start);
         screens.show(worldSelect);
-        history.Push(screens.current.value.get);
       });
     }
 
