@@ -46,7 +46,7 @@ namespace Game.Tests {
     class Reports : LORVARELAnalytics {
       public readonly List<IAnalyticsEvent> events = new List<IAnalyticsEvent>();
       public LORVARELAnalyticsReport report(IAnalyticsEvent data) { lock (events) events.Add(data); return default; }
-      public bool has(string subsystem) { lock (events) return events.OfType<AE_Subsystem>().Any(e => e.ToString().Contains(subsystem)); }
+      public bool has(string subsystem) { lock (events) return events.OfType<AE_Subsystem>().Any(e => e.name == subsystem); }
     }
 
     readonly Reports analytics = new Reports();
@@ -63,9 +63,12 @@ namespace Game.Tests {
 
     public override void Dispose() {
       Environment.SetEnvironmentVariable("GAME_FLAVOR", null);
+      _server?.Dispose();
       Application.platform = RuntimePlatform.LinuxPlayer;
       Input.held.Clear();
       AudioListener.volume = 1;
+      Assets.Code.Screens.PlayScreen.PlayScreen.setInstance(Option<Assets.Code.Screens.PlayScreen.Init.LevelInit>.None);
+      Assets.Code.Screens.PlayScreen.PlayScreen.setCar(Option<BaseCar>.None);
       base.Dispose();
     }
 
@@ -107,7 +110,7 @@ namespace Game.Tests {
     void start(GameFlavor flavor) {
       Environment.SetEnvironmentVariable("GAME_FLAVOR", flavor.ToString());
       var blockUI = Engine.NewPrefab("LORVARELGame BlockUI");
-      var ui = auto<LORVARELGameBlockUI>("block", blockUI.transform);
+      var ui = add<LORVARELGameBlockUI>(blockUI, ("spinner", new GameObject("spinner")));
       Resources.register("LORVARELGame BlockUI", () => ui);
       SceneManager.Register("Desert Level 1", () => {
         var go = new GameObject("block");
@@ -124,8 +127,9 @@ namespace Game.Tests {
       var more = ScriptableObject.CreateInstance<TryMoreGamesLORVARELModule>();
       set(more, "moreGamesScreen", auto<LORVARELMoreGamesScreen>("more", Engine.NewPrefab("m").transform));
       set(more, "finishedAllLevelsScreen", auto<FinishedAllLevelsScreen>("all done", Engine.NewPrefab("a").transform));
-      var dialog = auto<DialogBinding>("dialog", Engine.NewPrefab("d").transform,
-        ("buttons", new[] { auto<DialogButtonBinding>("first"), auto<DialogButtonBinding>("second") }));
+      var d = Engine.NewPrefab("dialog");
+      var dialog = add<DialogBinding>(d, ("text", auto<Text>("text", d.transform)), ("input", auto<InputField>("input", d.transform)),
+        ("buttons", new[] { auto<DialogButtonBinding>("first", d.transform), auto<DialogButtonBinding>("second", d.transform) }));
       var prefabs = new GamePrefabs { dialogPrefab = dialog };
       (string, object)[] common = { ("worlds", new[] { world }), ("gamePrefabs", prefabs), ("tryMoreGamesLORVARELModule", more),
         ("backgroundAudio", AudioClip.Create("music", 100, 1, 100, false)) };
@@ -185,7 +189,77 @@ namespace Game.Tests {
         Assert.False(shown(main.screens.worldSelect));
         Assert.True(main.backgroundAudio.isPlaying);
       }
-      _server.Dispose();
+    }
+  
+    /// <summary>The served ads config with only these networks, for interstitials only.</summary>
+    void adsIn(params string[] networks) {
+      var cfg = JsonNode.Parse(File.ReadAllText(Path.Combine(configs, "lorvarel-game.json")));
+      foreach (var (key, _) in cfg["ads"].AsObject().ToList())
+        if (cfg["ads"][key] is JsonArray) cfg["ads"][key] = new JsonArray();
+      cfg["ads"]["interstitial"] = new JsonArray(networks.Select(n => (JsonNode) n).ToArray());
+      File.WriteAllText(Path.Combine(configs, "lorvarel-game.json"), cfg.ToJsonString());
+    }
+
+    [Fact]
+    public void startWorldSelectPlayFinishShowsAnInterstitialThatMutesAndBlocksThenBackGoesToWorldSelect() {
+      adsIn("test-network");
+      start(GameFlavor.Fkrs);
+      click("_start");
+      Assert.True(shown(main.screens.worldSelect));
+      Assert.False(analytics.has("LORVARELAds"));
+
+      click("button(Clone)");
+      runUntil(() => Assets.Code.Screens.PlayScreen.PlayScreen.instance.isSome);
+      Assert.False(shown(main.screens.worldSelect) || main.backgroundAudio.isPlaying);
+      runUntil(() => analytics.has("LORVARELAds"));
+      Engine.Run(1);
+
+      Input.held.Add(KeyCode.RightArrow);
+      runUntil(() => Assets.Code.Screens.PlayScreen.PlayScreen.instance.get.finishScreen.isSome);
+      frames(3);
+      Assert.True(AudioListener.volume < 1);
+      Assert.NotNull(GameObject.Find("LORVARELGame BlockUI(Clone)"));
+      Engine.Run(1.5f);
+      Assert.Equal(1f, AudioListener.volume);
+      Assert.Null(GameObject.Find("LORVARELGame BlockUI(Clone)"));
+
+      Input.held.Add(KeyCode.Escape);
+      frames(2);
+      Input.held.Clear();
+      Assert.True(shown(main.screens.worldSelect) && main.backgroundAudio.isPlaying);
+      frames(2);
+      click("About");
+      Assert.True(shown(main.screens.about));
+      click("close");
+      Assert.True(shown(main.screens.worldSelect));
+    }
+
+    [Fact]
+    public void withNoAdNetworkTheAdsSuicideAndTheNoAdsButtonGoes() {
+      adsIn();
+      start(GameFlavor.Fkrs);
+      click("No Ads");
+      click("buy");
+      Assert.True(shown(main.screens.noAds));
+      click("close");
+      Assert.True(find("No Ads").activeSelf);
+      click("_start");
+      click("button(Clone)");
+      runUntil(() => !main.screens.noAdsButton.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void theConsolesChainedDialogRunsThroughItsFiveStepsByClicks() {
+      start(GameFlavor.NonFkrs);
+      DConsole.instance.show();
+      DConsole.instance.commands.First(c => c.ToString() == "DialogFactory/Chained dialog").invoke();
+      DialogBinding open() => Object.FindObjectsOfType<DialogBinding>().Single(d => d.gameObject.activeInHierarchy);
+      foreach (var step in new[] { "Step 1", "Step 2", "Step 3", "Step 4" }) {
+        Assert.Equal(step, open().text.text);
+        open().input.text = "typed";
+        ExecuteEvents.Execute(open().buttons[1].gameObject, new PointerEventData(null), ExecuteEvents.pointerClickHandler);
+      }
+      Assert.Equal("Step 5\n\ntyped", open().text.text);
     }
   }
 }
