@@ -232,6 +232,9 @@ namespace Game.Tests {
       Assert.True(shown(main.screens.about));
       click("close");
       Assert.True(shown(main.screens.worldSelect));
+      Input.held.Add(KeyCode.Escape);
+      frames(1);
+      Assert.True(shown(main.screens.start));
     }
 
     [Fact]
@@ -252,7 +255,8 @@ namespace Game.Tests {
     public void theConsolesChainedDialogRunsThroughItsFiveStepsByClicks() {
       start(GameFlavor.NonFkrs);
       DConsole.instance.show();
-      DConsole.instance.commands.First(c => c.ToString() == "DialogFactory/Chained dialog").invoke();
+      // Earlier tests' games registered theirs too; this game's came last.
+      DConsole.instance.commands.Last(c => c.ToString() == "DialogFactory/Chained dialog").invoke();
       DialogBinding open() => Object.FindObjectsOfType<DialogBinding>().Single(d => d.gameObject.activeInHierarchy);
       foreach (var step in new[] { "Step 1", "Step 2", "Step 3", "Step 4" }) {
         Assert.Equal(step, open().text.text);

@@ -139,7 +139,9 @@ namespace Assets.Code.Init {
           foreach (var ads in args.ads.future.value) ads.showInterstitial(_ => { });
       });
       level.onBack.subscribe(_ => {
-        playing = false;
+        // Back is ignored until the next frame, so the press that left the level does not also
+        // leave world select.
+        ASync.EveryFrame(() => { playing = false; return false; });
         inMenus(true);
         history.Clear();
         history.Push(start);
