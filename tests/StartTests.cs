@@ -105,6 +105,11 @@ namespace Game.Tests {
       Assert.Equal(new[] { "consent", "age" }, launchPassingGates());
       Assert.False(SceneManager.GetSceneByName(Player.Scenes.LOADER).isLoaded);
       Assert.Null(Object.FindObjectOfType<Loader>());
+      // The x-promo corner button opens the more-games screen, which outlives the loader scene.
+      for (var i = 0; i < 500 && !active("More Games"); i++) { Engine.Step(1f / 60); Thread.Sleep(1); }
+      click(null, "More Games");
+      frames(2);
+      Assert.True(active("Games"));
     }
 
     [Fact]

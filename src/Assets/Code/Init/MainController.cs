@@ -70,6 +70,8 @@ namespace Assets.Code.Init {
         c.gameData.tryMoreGamesLORVARELModule, args.analytics, args.xPromoConfig, events, c.canvasCamera, mouse,
         Option<Sounds.SoundInfo>.None
       );
+      // The module's screens are clones: they go beside the other screens, into the main scene.
+      foreach (var screen in moreGames.screens) screen.gameObject.transform.SetParent(s.start.transform.parent, false);
       screens = new ScreenController(
         ImmutableList.Create<IScreen>(start, worldSelect, about, noAds).AddRange(moreGames.screens),
         FKRsGeneratedBuildInfo.flavor, () => playing || args.ignoreBackClicks(), events
