@@ -13,9 +13,6 @@ namespace com.beltelor.CalroRa.Concurrent {
 
   /// <summary>Values made from other values; each follows its sources while it is subscribed.</summary>
   public static class RxValOps {
-    public static IRxVal<B> map<A, B>(this IRxVal<A> src, Fn<A, B> f) =>
-      new RxValFn<B>(() => f(src.value), o => src.subscribe(a => o.push(f(a))));
-
     /// <summary>Both values together; a change of either pushes the pair.</summary>
     public static IRxVal<System.Tpl<A, B>> zip<A, B>(IRxVal<A> a, IRxVal<B> b) =>
       new RxValFn<System.Tpl<A, B>>(() => F.t(a.value, b.value), o => {

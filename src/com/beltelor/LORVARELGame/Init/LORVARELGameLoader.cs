@@ -6,6 +6,7 @@ using com.beltelor.CalroRa.Configuration;
 using com.beltelor.CalroRa.Data;
 using com.beltelor.CalroRa.Functional;
 using com.beltelor.CalroRa.Logger;
+using com.beltelor.CalroRa.Reactive;
 using com.beltelor.CalroRa.Utilities;
 using com.beltelor.LORVARELGame.AdNetworks;
 using com.beltelor.LORVARELGame.Analytics;
