@@ -23,7 +23,6 @@ namespace Assets.Code.Screens.Unlock {
       /// <summary>The player asks to buy; the store is the controller's.</summary>
       public IObservable<Unit> buyClicked => backing.buy.onClick;
       public IObservable<Unit> closeClicked => backing.close.onClick;
-      public void setPrice(string text) => backing.price.text = text;
 
       public override GameObject gameObject => backing.gameObject;
     }

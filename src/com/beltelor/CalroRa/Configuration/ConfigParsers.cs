@@ -15,7 +15,6 @@ namespace com.beltelor.CalroRa.Configuration {
         ? Either<ConfigLookupError, bool>.Right(node.GetBoolean())
         : Either<ConfigLookupError, bool>.Left(new ConfigLookupError(path, $"expected a Boolean, got {node.ValueKind}"));
 
-    public static readonly Parser<int> intParser = kind(JsonValueKind.Number, "an int", n => n.GetInt32());
     public static readonly Parser<float> floatParser = kind(JsonValueKind.Number, "a float", n => n.GetSingle());
 
     /// <summary>Every element read with the parser; the first that fails fails the list.</summary>

@@ -66,7 +66,6 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
     }
 
     public IRxVal<bool> hasInterstitial => interstitials.fold(RxVal.cached(false), w => w.hasAd);
-    public IRxVal<bool> hasRewarded => rewarded.fold(RxVal.cached(false), w => w.hasAd);
 
     /// <summary>Shows the next interstitial the waterfall has, a fallback one if none; false when there is none.</summary>
     public virtual bool showInterstitial(ReportAdEvents report) {

@@ -157,14 +157,12 @@ namespace com.beltelor.LORVARELGame.Init {
 
         return new ParseConfigsStageResult<GC, G>(
           new ImmediateConfigs<GC, G>(parse(this.gameCommon, gameCommon, gameCommonDefault), parse(this.game, game, gameDefault)),
-          subsystem("LORVARELConfig", lorvarelGame, lorvarelConfigParser),
+          subsystem("LORVARELConfig", lorvarelGame, LORVARELConfig.parser),
           subsystem("TLPXPromo", xpromo, TLPXPromoConfig.parser),
           deviceGeocoding, analytics, interstitialCfgOpt
         );
       }
     }
-
-    static readonly Config.Parser<LORVARELConfig> lorvarelConfigParser = LORVARELConfig.parser;
 
     public interface IParseConfigsStageResult<GC, G> {
       ImmediateConfigs<GC, G> immediateConfigs { get; }
