@@ -9,9 +9,6 @@ namespace com.beltelor.CalroRa.Extensions {
       return target;
     }
 
-    public static bool isEmpty<A>(this A[] source) => source.Length == 0;
-    public static bool nonEmpty<A>(this A[] source) => source.Length != 0;
-
     /// <summary>One element picked at random; None for an empty array.</summary>
     public static Option<A> random<A>(this IList<A> list) =>
       list.Count == 0 ? Option<A>.None : F.some(list[UnityEngine.Random.Range(0, list.Count)]);
