@@ -6,10 +6,10 @@ namespace com.beltelor.CalroRa.Data {
     public static readonly ISerializedRW<ushort> uShort =
       new Lambda<ushort>((w, u) => w.Write(u), r => F.some(r.ReadUInt16()));
 
-    /// <summary>Kept with its kind (local, UTC or unspecified).</summary>
     public static readonly ISerializedRW<byte> byte_ =
       new Lambda<byte>((w, b) => w.Write(b), r => F.some(r.ReadByte()));
 
+    /// <summary>Kept with its kind (local, UTC or unspecified).</summary>
     public static readonly ISerializedRW<DateTime> dateTime =
       new Lambda<DateTime>((w, d) => w.Write(d.ToBinary()), r => F.some(DateTime.FromBinary(r.ReadInt64())));
 
