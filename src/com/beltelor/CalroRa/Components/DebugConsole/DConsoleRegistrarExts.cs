@@ -19,7 +19,7 @@ namespace com.beltelor.CalroRa.Components.DebugConsole {
 
     /// <summary>Two commands, one setting the value on and one off; each shows the value after.</summary>
     public static void registerToggle(this DConsoleRegistrar r, string name, Fn<bool> get, Act<bool> set) {
-      foreach (var v in new[] { true, false })
+      foreach (var v in DConsole.bools)
         r.register($"{name}={v}", () => { set(v); return get(); });
     }
 
