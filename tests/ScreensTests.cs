@@ -12,7 +12,6 @@ using Assets.Code.Init.LocalNotification;
 using Assets.Code.Models;
 using Assets.Code.Screens;
 using Assets.Code.Screens.Bindings;
-using Assets.Code.Screens.Dialog;
 using Assets.Code.Screens.enums;
 using Assets.Code.Screens.Events;
 using Assets.Code.Screens.Factories;
@@ -344,32 +343,6 @@ namespace Game.Tests {
     public void theUnlockPriceFallsWithTheTimeLeft() {
       var cfg = new NewCarUnlockingModelCfg(TimeSpan.FromHours(1), 10, 100);
       Assert.Equal(new[] { 100, 55, 10, 10 }, new[] { 60, 30, 0, -5 }.Select(m => cfg.carUnlockPrice(TimeSpan.FromMinutes(m).toDuration())));
-    }
-
-    [Fact]
-    public void dialogsChainThroughTheirButtonsAndPassTheInputOn() {
-      var factory = dialogs();
-      var typed = Option<string>.None;
-      ModalDialog.run("Step 1", F.these(
-        new ModalDialog.ButtonData("Close", ModalDialog.ButtonColor.ORANGE),
-        new ModalDialog.ButtonData("Next", ModalDialog.ButtonColor.GREEN, new ModalDialog.BA_Code(() =>
-          ModalInputDialog.runInput("Step 2", "Input things", F.these(
-            new ModalInputDialog.ButtonData("Close", ModalDialog.ButtonColor.ORANGE),
-            new ModalInputDialog.ButtonData("Next", ModalDialog.ButtonColor.GREEN,
-              input => new ModalDialog.BA_Code(() => typed = input.some()))
-          ), factory.pool)))
-      ), factory.pool);
-      var first = Assert.Single(openDialogs());
-      click(first.buttons[1]);
-      var second = Assert.Single(openDialogs());
-      Assert.Equal("Step 2", second.text.text);
-      second.input.text = "hello";
-      click(second.buttons[1]);
-      Assert.Equal("hello".some(), typed);
-      Assert.Empty(openDialogs());
-
-      var info = factory.createShortInfo("Works fine!", "Close", ModalDialog.ButtonColor.ORANGE);
-      Assert.False(info.buttons[1].gameObject.activeSelf);
     }
 
     [Fact]

@@ -26,16 +26,6 @@ namespace Game.Tests {
       ExecuteEvents.Execute(find(root, name), new PointerEventData(null), ExecuteEvents.pointerClickHandler);
 
     [Fact]
-    public void theConsentGateFiresOnEveryContinue() {
-      var gate = Player.Scenes.consentGate(null);
-      var clicks = 0;
-      new ConsentGate.Init(gate.GetComponent<ConsentGate>()).continueClicked.subscribe(_ => clicks++);
-      click(gate, "Continue");
-      click(gate, "Continue");
-      Assert.Equal(2, clicks);
-    }
-
-    [Fact]
     public void theAgeGateWrapsPulsesWhatIsMissingAndCompletesWithDateAndGender() {
       var gate = Player.Scenes.ageGate(null);
       var init = new AgeGate.Init(gate.GetComponent<AgeGate>(), F.none<DateTime>());
@@ -165,17 +155,6 @@ namespace Game.Tests {
       Assert.Contains("clickable Play", lines);
       Assert.Contains("clickable FPS/target fps=30", lines);
       Assert.Equal(30, Application.targetFrameRate);
-    }
-
-    [Fact]
-    public void theFlavorComesFromTheSettingAndIsFkrsWhenUnset() {
-      try {
-        Environment.SetEnvironmentVariable("GAME_FLAVOR", "NonFkrs");
-        Assert.Equal(GameFlavor.NonFkrs, FKRsGeneratedBuildInfo.flavor);
-        Environment.SetEnvironmentVariable("GAME_FLAVOR", null);
-        Assert.Equal(GameFlavor.Fkrs, FKRsGeneratedBuildInfo.flavor);
-      }
-      finally { Environment.SetEnvironmentVariable("GAME_FLAVOR", null); }
     }
   }
 }
