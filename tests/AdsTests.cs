@@ -23,17 +23,9 @@ using Object = UnityEngine.Object;
 
 namespace Game.Tests {
   public class AdsTests : EngineTest {
-    class Recorder : LORVARELAnalytics {
-      public readonly List<IAnalyticsEvent> events = new List<IAnalyticsEvent>();
-      public LORVARELAnalyticsReport report(IAnalyticsEvent data) {
-        events.Add(data);
-        return new LORVARELAnalyticsReport(F.lazy(Future.successful(false)));
-      }
-      public IEnumerable<(AdNetwork, AdFetchReportState)> fetches(AdType type) =>
-        events.OfType<AE_LORVARELAds_AdFetch>().Where(e => e.type == type).Select(e => (e.network, e.state));
-    }
-
-    readonly Recorder analytics = new Recorder();
+    readonly Reports analytics = new Reports();
+    IEnumerable<(AdNetwork, AdFetchReportState)> fetches(AdType type) =>
+      analytics.events.OfType<AE_LORVARELAds_AdFetch>().Where(e => e.type == type).Select(e => (e.network, e.state));
 
     public AdsTests() {
       Application.platform = RuntimePlatform.Android;
@@ -155,7 +147,7 @@ namespace Game.Tests {
       Assert.Equal(new[] {
         (AdNetwork.Kidoz, AdFetchReportState.Start), (AdNetwork.Kidoz, AdFetchReportState.NoFill),
         (AdNetwork.TestNetwork, AdFetchReportState.Start), (AdNetwork.TestNetwork, AdFetchReportState.Done)
-      }, analytics.fetches(AdType.Interstitial));
+      }, fetches(AdType.Interstitial));
       var events = new List<AdEvent>();
       Assert.True(a.showInterstitial(events.Add));
       Assert.True(a.signals.disableGameSound.value && a.signals.disableUiInput.value);

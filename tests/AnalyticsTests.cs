@@ -1,11 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Immutable;
-using System.Diagnostics;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
-using System.Threading;
 using com.beltelor.CalroRa.Concurrent;
 using com.beltelor.CalroRa.Data;
 using com.beltelor.CalroRa.Functional;
@@ -43,23 +41,9 @@ namespace Game.Tests {
       base.Dispose();
     }
 
-    /// <summary>Runs frames, with the wall clock going on, until done (or the seconds pass).</summary>
-    static void waitUntil(Func<bool> done, float seconds = 20) {
-      var wall = Stopwatch.StartNew();
-      while (!done() && wall.Elapsed.TotalSeconds < seconds) {
-        Engine.Step(0.01f);
-        Thread.Sleep(1);
-      }
-    }
-
     IReadOnlyList<StandInServer.Post> posts(int count) {
       waitUntil(() => server.posted.Count >= count);
       return server.posted;
-    }
-
-    static A run<A>(Future<A> future) {
-      waitUntil(() => future.value.isSome);
-      return future.value.get;
     }
 
     LORVARELAnalytics stack(params string[] gaWhitelist) {

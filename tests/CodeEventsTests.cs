@@ -8,20 +8,14 @@ using com.beltelor.CalroRa.Concurrent;
 using com.beltelor.LORVARELGame.unity_serialization;
 using com.beltelor.CalroRa.Functional;
 using UnityEngine;
-using UnityEngine.Events;
 using Xunit;
 using SpawnEvent = Assets.MiniScripts.CodeEvents.Spawn;
 using SpawnOnObject = Assets.MiniScripts.CodeEventsGO.Spawn;
 
 namespace Game.Tests {
   public class CodeEventsTests : EngineTest {
-    static CodeEventToUnityEvent counter(GameObject go, out System.Func<int> count) {
-      var n = 0;
-      var evt = new UnityEvent();
-      evt.AddListener(() => n++);
-      count = () => n;
-      return add<CodeEventToUnityEvent>(go, ("unityEvent", evt));
-    }
+    static CodeEventToUnityEvent counter(GameObject go, out System.Func<int> count) =>
+      add<CodeEventToUnityEvent>(go, ("unityEvent", counting(out count)));
 
     [Fact]
     public void delayedEventRunsAfterItsDelayAndDiesWithItsObject() {

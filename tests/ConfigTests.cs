@@ -1,13 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Immutable;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text.RegularExpressions;
-using System.Threading;
 using com.beltelor.CalroRa.Concurrent;
 using com.beltelor.CalroRa.Configuration;
 using com.beltelor.CalroRa.Data;
@@ -37,16 +35,6 @@ namespace Game.Tests {
       Application.persistentDataPath = persistentDataPath;
       server.Dispose();
       base.Dispose();
-    }
-
-    /// <summary>Runs frames, with the wall clock going on, until the future completes.</summary>
-    static A run<A>(Future<A> future) {
-      var wall = Stopwatch.StartNew();
-      while (future.value.isNone && wall.Elapsed.TotalSeconds < 20) {
-        Engine.Step(0.01f);
-        Thread.Sleep(1);
-      }
-      return future.value.get;
     }
 
     static Url refusedUrl() => new Url($"http://127.0.0.1:{StandInServer.freePort()}/lorvarel-game.json");

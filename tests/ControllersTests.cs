@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Collections.Immutable;
 using System.IO;
 using System.Linq;
@@ -35,7 +34,6 @@ using Server;
 using Sdk;
 using com.beltelor.CalroRa.Reactive;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -43,13 +41,8 @@ using Object = UnityEngine.Object;
 
 namespace Game.Tests {
   public class ControllersTests : EngineTest {
-    class Reports : LORVARELAnalytics {
-      public readonly List<IAnalyticsEvent> events = new List<IAnalyticsEvent>();
-      public LORVARELAnalyticsReport report(IAnalyticsEvent data) { lock (events) events.Add(data); return default; }
-      public bool has(string subsystem) { lock (events) return events.OfType<AE_Subsystem>().Any(e => e.name == subsystem); }
-    }
-
     readonly Reports analytics = new Reports();
+    bool has(string subsystem) { lock (analytics.events) return analytics.events.OfType<AE_Subsystem>().Any(e => e.name == subsystem); }
     readonly string configs = Directory.CreateTempSubdirectory().FullName;
     Main main;
 
@@ -97,8 +90,7 @@ namespace Game.Tests {
 
     static GameObject find(string name) =>
       Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).Last(g => g.name == name && g.activeInHierarchy);
-    static void click(string name) =>
-      ExecuteEvents.Execute(find(name), new PointerEventData(null), ExecuteEvents.pointerClickHandler);
+    static void click(string name) => click(find(name));
     static bool shown(Component screen) => screen.gameObject.activeInHierarchy;
 
     static void runUntil(Func<bool> done) {
@@ -206,12 +198,12 @@ namespace Game.Tests {
       start(GameFlavor.Fkrs);
       click("_start");
       Assert.True(shown(main.screens.worldSelect));
-      Assert.False(analytics.has("LORVARELAds"));
+      Assert.False(has("LORVARELAds"));
 
       click("button(Clone)");
       runUntil(() => Assets.Code.Screens.PlayScreen.PlayScreen.instance.isSome);
       Assert.False(shown(main.screens.worldSelect) || main.backgroundAudio.isPlaying);
-      runUntil(() => analytics.has("LORVARELAds"));
+      runUntil(() => has("LORVARELAds"));
       Engine.Run(1);
 
       Input.held.Add(KeyCode.RightArrow);
@@ -261,7 +253,7 @@ namespace Game.Tests {
       foreach (var step in new[] { "Step 1", "Step 2", "Step 3", "Step 4" }) {
         Assert.Equal(step, open().text.text);
         open().input.text = "typed";
-        ExecuteEvents.Execute(open().buttons[1].gameObject, new PointerEventData(null), ExecuteEvents.pointerClickHandler);
+        click(open().buttons[1].gameObject);
       }
       Assert.Equal("Step 5\n\ntyped", open().text.text);
     }

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Collections.Immutable;
 using System.Linq;
 using com.beltelor.CalroRa.Components;
@@ -13,22 +12,13 @@ using com.beltelor.LORVARELGame.Analytics;
 using com.beltelor.LORVARELGame.Configuration;
 using GooglePlayBilling;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 using Game_ = com.beltelor.LORVARELGame.LORVARELGame;
 
 namespace Game.Tests {
   public class GameCoreTests : EngineTest {
-    class Recorded : LORVARELAnalytics {
-      public readonly List<IAnalyticsEvent> events = new List<IAnalyticsEvent>();
-      public LORVARELAnalyticsReport report(IAnalyticsEvent data) {
-        events.Add(data);
-        return new LORVARELAnalyticsReport(F.lazy(Future.successful(false)));
-      }
-    }
-
-    readonly Recorded analytics = new Recorded();
+    readonly Reports analytics = new Reports();
 
     public GameCoreTests() => Application.platform = RuntimePlatform.Android;
     public override void Dispose() {
@@ -141,17 +131,16 @@ namespace Game.Tests {
       var button = new GameObject("Play", typeof(Canvas)).AddComponent<UIClickForwarder>();
       var clicks = 0;
       button.onClick.subscribe(_ => clicks++);
-      void click() => ExecuteEvents.Execute(button.gameObject, new PointerEventData(null), ExecuteEvents.pointerClickHandler);
 
       var disabled = new Subject<Option<BlockUI>>();
       Game_.disableUIInput(disabled, Log.defaultLogger);
-      click();
+      click(button.gameObject);
       disabled.push(new BlockUI(true).some());
-      click();
+      click(button.gameObject);
       Assert.Equal(1, clicks);
       Assert.True(GameObject.Find("Spinner").activeInHierarchy);
       disabled.push(Option<BlockUI>.None);
-      click();
+      click(button.gameObject);
       Assert.Equal(2, clicks);
     }
   }

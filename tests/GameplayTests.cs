@@ -22,7 +22,6 @@ using com.beltelor.CalroRa.unity_serialization;
 using com.beltelor.LORVARELGame.Purchases;
 using DG.Tweening;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -238,16 +237,12 @@ namespace Game.Tests {
 
     DragonCar dragon(int levelNumber, out GameObject[] shields, out System.Func<int> fullUpgrades) {
       shields = new[] { new GameObject("shield 1"), new GameObject("shield 2") };
-      var n = 0;
-      var evt = new UnityEvent();
-      evt.AddListener(() => n++);
-      fullUpgrades = () => n;
       var projectile = new CarProjectileBinding { shotPosition = new GameObject("gun").transform };
       var car = Object.Instantiate(carPhysics<DragonCar>(
         ("projectiles", new[] { projectile, projectile, projectile }),
         ("shields", new[] { new DragonCar.Shield { shield = shields[0], enableFromBulletLevel = 2 },
                             new DragonCar.Shield { shield = shields[1], enableFromBulletLevel = 3 } }),
-        ("evtAfterFullUpgrade", new CodeEvent[] { add<CodeEventToUnityEvent>(new GameObject("full"), ("unityEvent", evt)) })));
+        ("evtAfterFullUpgrade", new CodeEvent[] { add<CodeEventToUnityEvent>(new GameObject("full"), ("unityEvent", counting(out fullUpgrades))) })));
       var binding = carBinding(out var sprites);
       car.init(true, F.some(new WorldBinding.PlayerHp(3, Option<uint>.None)),
         F.some(new System.Tpl<CarBinding, CarSprites, UnityEngine.Audio.AudioMixerGroup>(binding, sprites, null)),
@@ -305,20 +300,17 @@ namespace Game.Tests {
     [Fact]
     public void hitEventFiresForEachOtherHpOnceACooldown() {
       var car = carWithHp(2);
-      var n = 0;
-      var evt = new UnityEvent();
-      evt.AddListener(() => n++);
-      var hit = add<UnityEventWithCooldownAndHp>(new GameObject("hit"), ("notOnHp", new[] { 1, 2, 3 }), ("evt", evt));
+      var hit = add<UnityEventWithCooldownAndHp>(new GameObject("hit"), ("notOnHp", new[] { 1, 2, 3 }), ("evt", counting(out var n)));
       Engine.Run(2);
       hit.onEvent();
-      Assert.Equal(2, n);
+      Assert.Equal(2, n());
       Engine.Run(1);
       hit.onEvent();
-      Assert.Equal(2, n);
+      Assert.Equal(2, n());
       Engine.Run(0.6f);
       car.healthOpt.get.value = 5;
       hit.onEvent();
-      Assert.Equal(5, n);
+      Assert.Equal(5, n());
     }
 
     [Fact]

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.Immutable;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using Assets.Code;
 using Assets.Code.Configuration;
 using Assets.Code.GameType;
@@ -30,18 +29,12 @@ using com.beltelor.LORVARELGame.Configuration;
 using com.beltelor.LORVARELGame.Init;
 using Server;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests {
   public class ScreensTests : EngineTest {
-    class Analytics : LORVARELAnalytics {
-      public readonly List<IAnalyticsEvent> events = new List<IAnalyticsEvent>();
-      public LORVARELAnalyticsReport report(IAnalyticsEvent data) { events.Add(data); return default; }
-    }
-
-    readonly Analytics analytics = new Analytics();
+    readonly Reports analytics = new Reports();
     readonly Subject<ScreenEvent> events = new Subject<ScreenEvent>();
     readonly List<ScreenEvent> seen = new List<ScreenEvent>();
     readonly string logos = Directory.CreateTempSubdirectory().FullName;
@@ -78,8 +71,7 @@ namespace Game.Tests {
       return add<T>(go, fields(go.transform));
     }
 
-    static void click(Component c) =>
-      ExecuteEvents.Execute(c.gameObject, new PointerEventData(null), ExecuteEvents.pointerClickHandler);
+    static void click(Component c) => click(c.gameObject);
 
     static void press(KeyCode key) {
       Input.held.Add(key);
@@ -88,14 +80,7 @@ namespace Game.Tests {
       frames(1);
     }
 
-    static void runUntil(Func<bool> done) {
-      var wall = System.Diagnostics.Stopwatch.StartNew();
-      while (!done() && wall.Elapsed.TotalSeconds < 20) {
-        Engine.Step(0.05f);
-        Thread.Sleep(1);
-      }
-      Assert.True(done());
-    }
+    static void runUntil(Func<bool> done) => Assert.True(waitUntil(done, dt: 0.05f));
 
     XPromoGridButtonStatefulSettings game(string name, bool isNew) =>
       new XPromoGridButtonStatefulSettings(

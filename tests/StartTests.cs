@@ -22,8 +22,7 @@ namespace Game.Tests {
     static GameObject find(GameObject root, string name) =>
       root ? root.GetComponentsInChildren<Transform>(true).First(t => t.name == name).gameObject : GameObject.Find(name);
     static string text(GameObject root, string name) => find(root, name).GetComponent<Text>().text;
-    static void click(GameObject root, string name) =>
-      ExecuteEvents.Execute(find(root, name), new PointerEventData(null), ExecuteEvents.pointerClickHandler);
+    static void click(GameObject root, string name) => click(find(root, name));
 
     [Fact]
     public void theAgeGateWrapsPulsesWhatIsMissingAndCompletesWithDateAndGender() {

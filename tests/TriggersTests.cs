@@ -9,14 +9,6 @@ using Xunit;
 
 namespace Game.Tests {
   public class TriggersTests : EngineTest {
-    static UnityEvent counting(out System.Func<int> count) {
-      var n = 0;
-      var evt = new UnityEvent();
-      evt.AddListener(() => n++);
-      count = () => n;
-      return evt;
-    }
-
     [Fact]
     public void triggerLayerFiresOnceForTheMaskedLayerOnly() {
       var zone = body("zone", 0, 0, trigger: true, rigidbody: false);
