@@ -12,14 +12,12 @@ public class Ferr2D_Path : MonoBehaviour {
 
 public class Ferr2DT_TerrainMaterial : ScriptableObject {
   public Material fillMaterial;
-  public Material edgeMaterial;
 }
 
 [RequireComponent(typeof(Ferr2D_Path), typeof(MeshFilter), typeof(MeshRenderer))]
 public class Ferr2DT_PathTerrain : MonoBehaviour {
   public Color vertexColor = Color.white;
   [SerializeField] Ferr2DT_TerrainMaterial terrainMaterial;
-  public Ferr2DT_TerrainMaterial TerrainMaterial => terrainMaterial;
 
   public void ForceMaterial(Ferr2DT_TerrainMaterial material, bool forceUpdate, bool recreateColliders = true) {
     terrainMaterial = material;

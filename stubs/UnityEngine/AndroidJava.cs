@@ -34,7 +34,6 @@ namespace UnityEngine {
     internal static AndroidJavaObject wrap(object o) =>
       o == null ? null : o as AndroidJavaObject ?? new AndroidJavaObject { obj = o, type = o.GetType() };
 
-    public object GetRawObject() => obj;
     public void Dispose() { }
 
     public void Call(string methodName, params object[] args) => AndroidJava.invoke(type, obj, methodName, args);

@@ -30,7 +30,6 @@ namespace UnityEngine {
     public override int GetHashCode() => id;
 
     public static void Destroy(Object obj, float t = 0) => Engine.destroy(obj, t);
-    public static void DestroyImmediate(Object obj) => Engine.destroyNow(obj);
     public static void DontDestroyOnLoad(Object obj) {
       var go = obj as GameObject ?? (obj as Component)?.gameObject;
       if (go) go.transform.root.gameObject.scene = Scene.dontDestroyOnLoad;

@@ -65,7 +65,6 @@ namespace UnityEngine {
 
   public class Collision2D {
     public Collider2D collider { get; internal set; }
-    public Collider2D otherCollider { get; internal set; }
     public Rigidbody2D rigidbody => collider.attachedRigidbody;
     public Transform transform => gameObject.transform;
     public GameObject gameObject => rigidbody ? rigidbody.gameObject : collider.gameObject;
@@ -134,14 +133,12 @@ namespace UnityEngine {
         deliver(b, "OnTrigger" + phase + "2D", a);
       }
       else {
-        deliver(a, "OnCollision" + phase + "2D", collision(b, a));
-        deliver(b, "OnCollision" + phase + "2D", collision(a, b));
+        deliver(a, "OnCollision" + phase + "2D", collision(b));
+        deliver(b, "OnCollision" + phase + "2D", collision(a));
       }
     }
 
-    static Collision2D collision(Collider2D other, Collider2D self) => new Collision2D {
-      collider = other, otherCollider = self
-    };
+    static Collision2D collision(Collider2D other) => new Collision2D { collider = other };
 
     /// <summary>To the collider's object, and to its body's object where that is another one.</summary>
     static void deliver(Collider2D to, string message, object arg) {

@@ -132,7 +132,6 @@ namespace UnityEngine.EventSystems {
     public static EventFunction<IPointerDownHandler> pointerDownHandler => (h, e) => h.OnPointerDown((PointerEventData) e);
     public static EventFunction<IPointerUpHandler> pointerUpHandler => (h, e) => h.OnPointerUp((PointerEventData) e);
     public static EventFunction<IPointerClickHandler> pointerClickHandler => (h, e) => h.OnPointerClick((PointerEventData) e);
-    public static EventFunction<IBeginDragHandler> beginDragHandler => (h, e) => h.OnBeginDrag((PointerEventData) e);
     public static EventFunction<IDragHandler> dragHandler => (h, e) => h.OnDrag((PointerEventData) e);
 
     /// <summary>Calls the handler on each active and enabled component of the object that has one.</summary>
