@@ -22,8 +22,7 @@ namespace Java {
     public bool ready() => unit.loaded;
     public virtual void load() => unit.load(ok => { if (ok) loaded(); else failed(); });
     public virtual void show() => unit.show(shown, closed);
-    public bool visible;
-    public void setVisibility(bool visible) => this.visible = visible && unit.loaded;
+    public void setVisibility(bool visible) { }
 
     protected abstract void loaded();
     protected abstract void failed();
@@ -46,11 +45,10 @@ namespace Java {
 
   [JavaClass("com.beltelor.airpush.AirPushInitializer")]
   public class AirPushInitializer : JavaAd {
-    public bool banner;
     public AirPushInitializer(object activity, object listener, int appId, string apiKey, int placementId, bool testMode)
       : base("airpush", "", listener) { }
-    public void startBanner() => banner = true;
-    public void removeBanner() => banner = false;
+    public void startBanner() { }
+    public void removeBanner() { }
     public void loadInterstitial(int type) => load();
     public void showInterstitial(int type) => show();
     protected override void loaded() { tell("onAdLoaded"); tell("onAdCached", 0); }
@@ -104,8 +102,7 @@ namespace Java {
 
   [JavaClass("com.beltelor.inlocomedia_unity_adapter.Media")]
   public static class InLocoMedia {
-    public static string appId;
-    public static void init(string appId, bool logging, string[] testDevices) => InLocoMedia.appId = appId;
+    public static void init(string appId, bool logging, string[] testDevices) { }
   }
 
   /// <summary>Loads as it is made, as the SDK's views do.</summary>
@@ -114,8 +111,8 @@ namespace Java {
     public InLocoMediaBanner(object listener, bool top) : base("inlocomedia", "banner", listener) { load(); }
     public bool isLoaded() => unit.loaded;
     public void loadAd() => load();
-    public void onPause() => visible = false;
-    public void onResume() => visible = unit.loaded;
+    public void onPause() { }
+    public void onResume() { }
     protected override void loaded() => tell("onAdViewReady", this);
     protected override void failed() => tell("onAdError", this, "no fill");
   }
@@ -147,9 +144,8 @@ namespace Java {
   [JavaClass("com.beltelor.ogury.OGuryBridge")]
   public static class OGuryBridge {
     static readonly AdUnit unit = new AdUnit("ogury", "interstitial");
-    public static bool eulaAccepted;
     public static void init() { }
-    public static void sendEulaAccepted() => eulaAccepted = true;
+    public static void sendEulaAccepted() { }
     public static AndroidJavaProxy createAdHandler(AndroidJavaProxy handler) => handler;
     public static void load(AndroidJavaProxy h) => unit.load(ok => h.Invoke(ok ? "onAdLoaded" : "onAdNotAvailable", new object[0]));
     public static bool canShow() => unit.loaded;

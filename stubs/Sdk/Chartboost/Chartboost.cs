@@ -17,15 +17,13 @@ namespace ChartboostSDK {
 
   public class CBSettings {
     public static readonly CBSettings Instance = new CBSettings();
-    public string appId, appSignature;
-    public int androidPlatformIndex;
     public void SetIOSAppId(string id) { }
     public void SetIOSAppSecret(string secret) { }
-    public void SetAndroidAppId(string id) => appId = id;
-    public void SetAndroidAppSecret(string secret) => appSignature = secret;
+    public void SetAndroidAppId(string id) { }
+    public void SetAndroidAppSecret(string secret) { }
     public void SetAmazonAppId(string id) { }
     public void SetAmazonAppSecret(string secret) { }
-    public void SetAndroidPlatformIndex(int index) => androidPlatformIndex = index;
+    public void SetAndroidPlatformIndex(int index) { }
   }
 
   public class Chartboost : MonoBehaviour {
@@ -36,9 +34,7 @@ namespace ChartboostSDK {
     public static event Action<CBLocation, int> didCompleteRewardedVideo;
 
     static readonly AdUnit interstitial = new AdUnit("chartboost", "interstitial"), rewarded = new AdUnit("chartboost", "rewarded");
-    public static bool autoCacheAds = true;
-
-    public static void setAutoCacheAds(bool autoCache) => autoCacheAds = autoCache;
+    public static void setAutoCacheAds(bool autoCache) { }
 
     public static void cacheInterstitial(CBLocation l) => interstitial.load(ok => {
       if (ok) didCacheInterstitial?.Invoke(l); else didFailToLoadInterstitial?.Invoke(l, CBImpressionError.NoAdFound);

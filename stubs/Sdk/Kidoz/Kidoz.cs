@@ -18,19 +18,17 @@ namespace KidozSDK {
 
     static readonly AdUnit banner = new AdUnit("kidoz", "banner"), interstitial = new AdUnit("kidoz", "interstitial"),
       rewarded = new AdUnit("kidoz", "rewarded");
-    public static string publisherId;
-    public static bool panelVisible, bannerVisible;
 
     /// <summary>The game's own additions to the SDK, made before init.</summary>
     public static void lorvarelAdditions() { }
-    public static void init(string publisherId, string securityToken) => Kidoz.publisherId = publisherId;
+    public static void init(string publisherId, string securityToken) { }
 
     public static void showFeedView() => viewOpened?.Invoke("");
     public static int addPanelToView(PANEL_TYPE type, HANDLE_POSITION position) {
       AdSdk.after(0, () => panelReady?.Invoke(""));
       return 0;
     }
-    public static int changePanelVisibility(bool visible) { panelVisible = visible; return 0; }
+    public static int changePanelVisibility(bool visible) => 0;
     public static void expandPanelView() => panelExpand?.Invoke("");
     public static void collapsePanelView() => panelCollapse?.Invoke("");
 
@@ -38,8 +36,8 @@ namespace KidozSDK {
       if (ok) { bannerReady?.Invoke(""); if (autoShow) showBanner(); }
       else bannerError?.Invoke("no fill");
     });
-    public static void showBanner() => bannerVisible = true;
-    public static void hideBanner() => bannerVisible = false;
+    public static void showBanner() { }
+    public static void hideBanner() { }
 
     public static bool getIsInterstitialLoaded() => interstitial.loaded;
     public static int loadInterstitialAd(bool autoShow) {

@@ -35,12 +35,10 @@ public class RevMob {
 }
 
 public class RevMobBanner {
-  readonly AdUnit unit;
-  public bool visible { get; private set; }
-  internal RevMobBanner(AdUnit unit) { this.unit = unit; }
-  public void Show() => visible = unit.loaded;
-  public void Hide() => visible = false;
-  public void Release() => visible = false;
+  internal RevMobBanner(AdUnit unit) { }
+  public void Show() { }
+  public void Hide() { }
+  public void Release() { }
 }
 
 public class RevMobFullscreen {

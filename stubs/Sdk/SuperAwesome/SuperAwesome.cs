@@ -18,7 +18,6 @@ namespace SuperAwesome {
     readonly string vendor;
     readonly Dictionary<int, AdUnit> units = new Dictionary<int, AdUnit>();
     Action<int, SAEvent> callback = (_, __) => { };
-    public bool parentalGate, testMode;
 
     public SAFullscreenAds(string vendor) { this.vendor = vendor; }
 
@@ -38,8 +37,8 @@ namespace SuperAwesome {
 
   public static class SAInterstitialAd {
     static readonly SAFullscreenAds ads = new SAFullscreenAds("superawesome");
-    public static void setParentalGate(bool v) => ads.parentalGate = v;
-    public static void setTestMode(bool v) => ads.testMode = v;
+    public static void setParentalGate(bool v) { }
+    public static void setTestMode(bool v) { }
     public static void setCallback(Action<int, SAEvent> callback) => ads.setCallback(callback);
     public static void load(int id) => ads.load(id);
     public static bool hasAdAvailable(int id) => ads.hasAdAvailable(id);
@@ -48,8 +47,8 @@ namespace SuperAwesome {
 
   public static class SAVideoAd {
     static readonly SAFullscreenAds ads = new SAFullscreenAds("superawesome-video");
-    public static void setParentalGate(bool v) => ads.parentalGate = v;
-    public static void setTestMode(bool v) => ads.testMode = v;
+    public static void setParentalGate(bool v) { }
+    public static void setTestMode(bool v) { }
     public static void setCallback(Action<int, SAEvent> callback) => ads.setCallback(callback);
     public static void load(int id) => ads.load(id);
     public static bool hasAdAvailable(int id) => ads.hasAdAvailable(id);
@@ -60,16 +59,14 @@ namespace SuperAwesome {
     AdUnit unit;
     int placementId;
     Action<int, SAEvent> callback = (_, __) => { };
-    public SABannerPosition position;
-    public string size;
-    public bool gray, parentalGate, testMode, playing;
+    bool playing;
 
     public static SABannerAd createInstance() => new SABannerAd();
-    public void setPosition(SABannerPosition p) => position = p;
-    public void setSize(string s) => size = s;
-    public void setColor(bool gray) => this.gray = gray;
-    public void setParentalGate(bool v) => parentalGate = v;
-    public void setTestMode(bool v) => testMode = v;
+    public void setPosition(SABannerPosition p) { }
+    public void setSize(string s) { }
+    public void setColor(bool gray) { }
+    public void setParentalGate(bool v) { }
+    public void setTestMode(bool v) { }
     public void setCallback(Action<int, SAEvent> callback) => this.callback = callback;
 
     public void load(int id) {
