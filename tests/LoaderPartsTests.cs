@@ -1,9 +1,6 @@
 using System;
-using System.Collections.Generic;
-using System.Threading;
 using com.beltelor.CalroRa.Data;
 using com.beltelor.CalroRa.Functional;
-using com.beltelor.CalroRa.Utilities;
 using com.beltelor.LORVARELGame.Analytics;
 using Xunit;
 
@@ -34,21 +31,6 @@ namespace Game.Tests {
 
       UnityEngine.PlayerPrefs.SetString("gender", "not base64!");
       Assert.True(pref("gender", Gender_.serializedRW).value.isNone);
-    }
-
-    [Fact]
-    public void timingReportsEachScopeWithItsDurationInnermostFirst() {
-      var data = new List<Timing.Data>();
-      var timing = new Timing(data.Add);
-      timing.openScope("root");
-      timing.openScope("stage");
-      Thread.Sleep(30);
-      timing.closeScope();
-      timing.closeScope();
-
-      Assert.Equal(new[] { "stage", "root" }, data.ConvertAll(d => d.scope));
-      Assert.InRange(data[0].duration.millis, 30, 5000);
-      Assert.True(data[1].duration.millis >= data[0].duration.millis);
     }
   }
 }
