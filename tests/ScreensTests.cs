@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.Immutable;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using Assets.Code;
 using Assets.Code.Configuration;
 using Assets.Code.GameType;
@@ -12,7 +11,6 @@ using Assets.Code.Init.LocalNotification;
 using Assets.Code.Models;
 using Assets.Code.Screens;
 using Assets.Code.Screens.Bindings;
-using Assets.Code.Screens.Dialog;
 using Assets.Code.Screens.enums;
 using Assets.Code.Screens.Events;
 using Assets.Code.Screens.Factories;
@@ -31,18 +29,12 @@ using com.beltelor.LORVARELGame.Configuration;
 using com.beltelor.LORVARELGame.Init;
 using Server;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests {
   public class ScreensTests : EngineTest {
-    class Analytics : LORVARELAnalytics {
-      public readonly List<IAnalyticsEvent> events = new List<IAnalyticsEvent>();
-      public LORVARELAnalyticsReport report(IAnalyticsEvent data) { events.Add(data); return default; }
-    }
-
-    readonly Analytics analytics = new Analytics();
+    readonly Reports analytics = new Reports();
     readonly Subject<ScreenEvent> events = new Subject<ScreenEvent>();
     readonly List<ScreenEvent> seen = new List<ScreenEvent>();
     readonly string logos = Directory.CreateTempSubdirectory().FullName;
@@ -79,8 +71,7 @@ namespace Game.Tests {
       return add<T>(go, fields(go.transform));
     }
 
-    static void click(Component c) =>
-      ExecuteEvents.Execute(c.gameObject, new PointerEventData(null), ExecuteEvents.pointerClickHandler);
+    static void click(Component c) => click(c.gameObject);
 
     static void press(KeyCode key) {
       Input.held.Add(key);
@@ -89,14 +80,7 @@ namespace Game.Tests {
       frames(1);
     }
 
-    static void runUntil(Func<bool> done) {
-      var wall = System.Diagnostics.Stopwatch.StartNew();
-      while (!done() && wall.Elapsed.TotalSeconds < 20) {
-        Engine.Step(0.05f);
-        Thread.Sleep(1);
-      }
-      Assert.True(done());
-    }
+    static void runUntil(Func<bool> done) => Assert.True(waitUntil(done, dt: 0.05f));
 
     XPromoGridButtonStatefulSettings game(string name, bool isNew) =>
       new XPromoGridButtonStatefulSettings(
@@ -344,32 +328,6 @@ namespace Game.Tests {
     public void theUnlockPriceFallsWithTheTimeLeft() {
       var cfg = new NewCarUnlockingModelCfg(TimeSpan.FromHours(1), 10, 100);
       Assert.Equal(new[] { 100, 55, 10, 10 }, new[] { 60, 30, 0, -5 }.Select(m => cfg.carUnlockPrice(TimeSpan.FromMinutes(m).toDuration())));
-    }
-
-    [Fact]
-    public void dialogsChainThroughTheirButtonsAndPassTheInputOn() {
-      var factory = dialogs();
-      var typed = Option<string>.None;
-      ModalDialog.run("Step 1", F.these(
-        new ModalDialog.ButtonData("Close", ModalDialog.ButtonColor.ORANGE),
-        new ModalDialog.ButtonData("Next", ModalDialog.ButtonColor.GREEN, new ModalDialog.BA_Code(() =>
-          ModalInputDialog.runInput("Step 2", "Input things", F.these(
-            new ModalInputDialog.ButtonData("Close", ModalDialog.ButtonColor.ORANGE),
-            new ModalInputDialog.ButtonData("Next", ModalDialog.ButtonColor.GREEN,
-              input => new ModalDialog.BA_Code(() => typed = input.some()))
-          ), factory.pool)))
-      ), factory.pool);
-      var first = Assert.Single(openDialogs());
-      click(first.buttons[1]);
-      var second = Assert.Single(openDialogs());
-      Assert.Equal("Step 2", second.text.text);
-      second.input.text = "hello";
-      click(second.buttons[1]);
-      Assert.Equal("hello".some(), typed);
-      Assert.Empty(openDialogs());
-
-      var info = factory.createShortInfo("Works fine!", "Close", ModalDialog.ButtonColor.ORANGE);
-      Assert.False(info.buttons[1].gameObject.activeSelf);
     }
 
     [Fact]

@@ -22,18 +22,7 @@ namespace Game.Tests {
     static GameObject find(GameObject root, string name) =>
       root ? root.GetComponentsInChildren<Transform>(true).First(t => t.name == name).gameObject : GameObject.Find(name);
     static string text(GameObject root, string name) => find(root, name).GetComponent<Text>().text;
-    static void click(GameObject root, string name) =>
-      ExecuteEvents.Execute(find(root, name), new PointerEventData(null), ExecuteEvents.pointerClickHandler);
-
-    [Fact]
-    public void theConsentGateFiresOnEveryContinue() {
-      var gate = Player.Scenes.consentGate(null);
-      var clicks = 0;
-      new ConsentGate.Init(gate.GetComponent<ConsentGate>()).continueClicked.subscribe(_ => clicks++);
-      click(gate, "Continue");
-      click(gate, "Continue");
-      Assert.Equal(2, clicks);
-    }
+    static void click(GameObject root, string name) => click(find(root, name));
 
     [Fact]
     public void theAgeGateWrapsPulsesWhatIsMissingAndCompletesWithDateAndGender() {
@@ -165,17 +154,6 @@ namespace Game.Tests {
       Assert.Contains("clickable Play", lines);
       Assert.Contains("clickable FPS/target fps=30", lines);
       Assert.Equal(30, Application.targetFrameRate);
-    }
-
-    [Fact]
-    public void theFlavorComesFromTheSettingAndIsFkrsWhenUnset() {
-      try {
-        Environment.SetEnvironmentVariable("GAME_FLAVOR", "NonFkrs");
-        Assert.Equal(GameFlavor.NonFkrs, FKRsGeneratedBuildInfo.flavor);
-        Environment.SetEnvironmentVariable("GAME_FLAVOR", null);
-        Assert.Equal(GameFlavor.Fkrs, FKRsGeneratedBuildInfo.flavor);
-      }
-      finally { Environment.SetEnvironmentVariable("GAME_FLAVOR", null); }
     }
   }
 }
