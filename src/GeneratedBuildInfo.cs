@@ -15,7 +15,9 @@ public static partial class GeneratedBuildInfo {
   public static Option<Url> customTestGameConfig => envUrl("CUSTOM_TEST_GAME_CONFIG");
   public static Option<Url> customLORVARELGameTestConfig => envUrl("CUSTOM_LORVAREL_GAME_TEST_CONFIG");
   public static Option<Url> customXPromoTestConfig => envUrl("CUSTOM_XPROMO_TEST_CONFIG");
-  /// <summary>The build's x-promo config address (XPROMO_URL); none when unset.</summary>
+  /// <summary>
+  /// The build's x-promo config address (XPROMO_URL); none when unset.
+  /// </summary>
   public static Option<Url> xpromoUrl => envUrl("XPROMO_URL");
 
   static Option<Url> envUrl(string name) =>

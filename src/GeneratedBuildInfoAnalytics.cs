@@ -15,7 +15,9 @@ public static partial class GeneratedBuildInfo {
   public static string bundleVersion => UnityEngine.Application.version;
 
   public static Option<Url> customCrunchyUrl => envUrl("CUSTOM_CRUNCHY_URL");
-  /// <summary>Empty when unset: the collector requests then fail and are logged.</summary>
+  /// <summary>
+  /// Empty when unset: the collector requests then fail and are logged.
+  /// </summary>
   public static Url crunchyUrl => envUrl("CRUNCHY_URL").getOrElse(new Url(""));
   public static Option<Url> gaUrl => envUrl("GA_URL");
   public static string[] analyticsIds =>

@@ -1,4 +1,6 @@
-/// <summary>The project's physics layers, as the editor's tag manager numbers them.</summary>
+/// <summary>
+/// The project's physics layers, as the editor's tag manager numbers them.
+/// </summary>
 public enum SRLayers {
   Default = 0,
   Body = 8,
@@ -10,7 +12,9 @@ public enum SRLayers {
 
 public static class SRLayersExts {
   extension(SRLayers layer) {
-    /// <summary>The layer mask with only this layer.</summary>
+    /// <summary>
+    /// The layer mask with only this layer.
+    /// </summary>
     public int mask => 1 << (int) layer;
   }
 }

@@ -1,4 +1,6 @@
-/// <summary>The project's scenes, as the editor's build settings list them.</summary>
+/// <summary>
+/// The project's scenes, as the editor's build settings list them.
+/// </summary>
 public static class SRScenes {
   public struct SceneRef {
     public readonly string name;

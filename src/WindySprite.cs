@@ -12,7 +12,9 @@ public class WindySprite : MonoBehaviour {
   Sprite builtFor;
   Vector3[] rest;
 
-  /// <summary>Rebuilds the mesh for the sprite; without force, only when the sprite has changed.</summary>
+  /// <summary>
+  /// Rebuilds the mesh for the sprite; without force, only when the sprite has changed.
+  /// </summary>
   public void regenerate(bool force) {
     if (!force && builtFor == sprite && rest != null) return;
     builtFor = sprite;

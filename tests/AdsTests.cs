@@ -33,7 +33,9 @@ namespace Game.Tests {
       AdSdk.showSeconds = 1;
     }
 
-    /// <summary>The served config, with the ads part edited.</summary>
+    /// <summary>
+    /// The served config, with the ads part edited.
+    /// </summary>
     static LORVARELConfig config(Action<JsonObject> editAds = null) {
       var json = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Server", "configs", "lorvarel-game.json")));
       editAds?.Invoke(json["ads"].AsObject());

@@ -225,7 +225,9 @@ namespace Game.Tests {
         new Dictionary<string, OneOf<string, long, double>>();
     }
 
-    /// <summary>A clock the test moves by hand.</summary>
+    /// <summary>
+    /// A clock the test moves by hand.
+    /// </summary>
     class TestTimeContext : ITimeContext {
       class Timer : Coroutine {
         public float period, next;

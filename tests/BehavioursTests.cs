@@ -22,7 +22,9 @@ namespace Game.Tests {
       public override void onEvent() => n++;
     }
 
-    /// <summary>An array of a private nested serializable type, each element's fields set.</summary>
+    /// <summary>
+    /// An array of a private nested serializable type, each element's fields set.
+    /// </summary>
     static Array nested(Type owner, string type, params (string, object)[][] elements) {
       var t = owner.GetNestedType(type, BindingFlags.NonPublic);
       var arr = Array.CreateInstance(t, elements.Length);

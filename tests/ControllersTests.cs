@@ -65,7 +65,9 @@ namespace Game.Tests {
       base.Dispose();
     }
 
-    /// <summary>A component whose object fields are filled with new children, as a scene would hold them.</summary>
+    /// <summary>
+    /// A component whose object fields are filled with new children, as a scene would hold them.
+    /// </summary>
     static Component auto(Type t, string name, Transform parent, params (string, object)[] given) {
       var go = new GameObject(name, typeof(RectTransform));
       go.transform.SetParent(parent, false);
@@ -98,7 +100,9 @@ namespace Game.Tests {
       Assert.True(done());
     }
 
-    /// <summary>The main scene of a flavor with one world of one level, and the loader's part up to InitializationController.</summary>
+    /// <summary>
+    /// The main scene of a flavor with one world of one level, and the loader's part up to InitializationController.
+    /// </summary>
     void start(GameFlavor flavor) {
       Environment.SetEnvironmentVariable("GAME_FLAVOR", flavor.ToString());
       var blockUI = Engine.NewPrefab("LORVARELGame BlockUI");
@@ -183,7 +187,9 @@ namespace Game.Tests {
       }
     }
   
-    /// <summary>The served ads config with only these networks, for interstitials only.</summary>
+    /// <summary>
+    /// The served ads config with only these networks, for interstitials only.
+    /// </summary>
     void adsIn(params string[] networks) {
       var cfg = JsonNode.Parse(File.ReadAllText(Path.Combine(configs, "lorvarel-game.json")));
       foreach (var (key, _) in cfg["ads"].AsObject().ToList())

@@ -46,7 +46,9 @@ namespace Game.Tests {
       return t;
     }
 
-    /// <summary>A level block from x to x + 20, spawning at its start.</summary>
+    /// <summary>
+    /// A level block from x to x + 20, spawning at its start.
+    /// </summary>
     static LevelBlockBinding block(float x) {
       var go = new GameObject("block");
       return add<LevelBlockBinding>(go, ("startPos", child(go, "start", x)), ("endPos", child(go, "end", x + 20)),
@@ -95,7 +97,9 @@ namespace Game.Tests {
       return go.AddComponent<Camera>();
     }
 
-    /// <summary>Desert level 1: one block from 0 to 20, in the part whose "rock" is the given prefab.</summary>
+    /// <summary>
+    /// Desert level 1: one block from 0 to 20, in the part whose "rock" is the given prefab.
+    /// </summary>
     LevelInit startDesert(out WorldBinding desert, out CarSprites sprites, GameObject rock = null) {
       var part = ScriptableObject.CreateInstance<WorldBindingLevelPart>();
       part.name = "desert part";

@@ -14,7 +14,9 @@ namespace Game.Tests {
       Assert.True(Age.calculate(now.AddDays(1), now).isLeft);
     }
 
-    /// <summary>The Loader's stored last session, birth date and gender read back as written.</summary>
+    /// <summary>
+    /// The Loader's stored last session, birth date and gender read back as written.
+    /// </summary>
     [Fact]
     public void loaderPrefsRoundTripAndUnreadableOnesGiveTheDefault() {
       PrefVal<Option<A>> pref<A>(string key, ISerializedRW<A> rw) =>

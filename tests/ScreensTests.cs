@@ -65,7 +65,9 @@ namespace Game.Tests {
     static T ui<T>(string name, Transform parent, params (string, object)[] fields) where T : Component =>
       add<T>(ui(name, parent), fields);
 
-    /// <summary>Its parts made under its own object, so copies get their own.</summary>
+    /// <summary>
+    /// Its parts made under its own object, so copies get their own.
+    /// </summary>
     static T owner<T>(string name, Transform parent, Func<Transform, (string, object)[]> fields) where T : Component {
       var go = ui(name, parent);
       return add<T>(go, fields(go.transform));

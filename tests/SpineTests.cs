@@ -20,8 +20,10 @@ namespace Game.Tests {
       };
     }
 
-    /// <summary>Slots "a" and "b" with region attachments; skins "default", "red", "blue"; a 1 s
-    /// animation "fade" taking slot a from white to black.</summary>
+    /// <summary>
+    /// Slots "a" and "b" with region attachments; skins "default", "red", "blue"; a 1 s
+    /// animation "fade" taking slot a from white to black.
+    /// </summary>
     SkeletonDataAsset dataAsset() {
       var data = new SkeletonData();
       foreach (var name in new[] { "a", "b" })

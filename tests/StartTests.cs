@@ -66,7 +66,9 @@ namespace Game.Tests {
 
     static bool active(string name) => GameObject.Find(name);
 
-    /// <summary>Starts the game, stepping until the loader scene is gone; the watcher sees each frame.</summary>
+    /// <summary>
+    /// Starts the game, stepping until the loader scene is gone; the watcher sees each frame.
+    /// </summary>
     static void launch(Action eachFrame) {
       var loading = SceneManager.LoadSceneAsync(Player.Scenes.LOADER);
       var wall = Stopwatch.StartNew();
@@ -79,7 +81,9 @@ namespace Game.Tests {
       Assert.True(screens.start.gameObject.activeInHierarchy && !screens.worldSelect.gameObject.activeInHierarchy);
     }
 
-    /// <summary>Launches, answering the gates as they come; gives the gates seen, in order.</summary>
+    /// <summary>
+    /// Launches, answering the gates as they come; gives the gates seen, in order.
+    /// </summary>
     static List<string> launchPassingGates() {
       var gates = new List<string>();
       launch(() => {

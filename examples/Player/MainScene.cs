@@ -67,7 +67,9 @@ namespace Player {
 
     static AudioClip clip(string name) => AudioClip.Create(name, 44100, 1, 44100, false);
 
-    /// <summary>A level's one block: start, end and spawn point.</summary>
+    /// <summary>
+    /// A level's one block: start, end and spawn point.
+    /// </summary>
     static void levelBlock() {
       var go = new GameObject("Level Block");
       Transform at(string name, float x, float y) {
@@ -79,7 +81,9 @@ namespace Player {
       build<LevelBlockBinding>(go, ("startPos", at("Start", 0, 0)), ("endPos", at("End", 20, 0)), ("spawnPos", at("Spawn", 0, 1)));
     }
 
-    /// <summary>The flavor's game data: GAME_FLAVOR picks it as the build would.</summary>
+    /// <summary>
+    /// The flavor's game data: GAME_FLAVOR picks it as the build would.
+    /// </summary>
     static DataForGameType gameData() {
       var cars = Enumerable.Range(1, 2).Select(i => build<CarBinding>(Engine.NewPrefab($"Car {i}"),
         ("sprites", Engine.NewPrefab($"Car {i} Sprites").AddComponent<CarSprites>()),
@@ -165,7 +169,9 @@ namespace Player {
       };
     }
 
-    /// <summary>A UI object with the component, its parts made under it.</summary>
+    /// <summary>
+    /// A UI object with the component, its parts made under it.
+    /// </summary>
     static T ui<T>(string name, Transform parent, System.Func<Transform, (string, object)[]> fields) where T : Component {
       var go = ui(name, parent);
       return build<T>(go, fields(go.transform));

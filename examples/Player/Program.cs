@@ -17,7 +17,9 @@ namespace Player {
   /// </summary>
   public static class Program {
     const float DT = 1f / 60;
-    /// <summary>Frames run after every command, so its effects show.</summary>
+    /// <summary>
+    /// Frames run after every command, so its effects show.
+    /// </summary>
     const int FRAMES_PER_COMMAND = 10;
 
     public static void Main() {
@@ -27,7 +29,9 @@ namespace Player {
       using (var server = new StandInServer()) run(server, Console.In, Console.Out);
     }
 
-    /// <summary>Points the settings the game reads at the server stand-in.</summary>
+    /// <summary>
+    /// Points the settings the game reads at the server stand-in.
+    /// </summary>
     public static void pointSettingsAt(StandInServer server) {
       var flavor = FKRsGeneratedBuildInfo.flavor.ToString().ToLowerInvariant();
       void set(string name, string value) => Environment.SetEnvironmentVariable(name, value);

@@ -1,5 +1,7 @@
 namespace System {
-  /// <summary>A pair of values.</summary>
+  /// <summary>
+  /// A pair of values.
+  /// </summary>
   public struct Tpl<P1, P2> {
     public readonly P1 _1;
     public readonly P2 _2;

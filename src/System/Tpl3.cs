@@ -1,7 +1,9 @@
 using com.beltelor.CalroRa.Functional;
 
 namespace System {
-  /// <summary>Three values.</summary>
+  /// <summary>
+  /// Three values.
+  /// </summary>
   public struct Tpl<P1, P2, P3> {
     public readonly P1 _1;
     public readonly P2 _2;

@@ -48,18 +48,24 @@ namespace AdvancedInspector {
   }
 
   public abstract class ComponentMonoBehaviour : MonoBehaviour {
-    /// <summary>The inspector calls it when the component is added or reset.</summary>
+    /// <summary>
+    /// The inspector calls it when the component is added or reset.
+    /// </summary>
     protected virtual void Reset() { }
   }
 
-  /// <summary>A message a [Help(method)] method gives the inspector to show.</summary>
+  /// <summary>
+  /// A message a [Help(method)] method gives the inspector to show.
+  /// </summary>
   public class HelpItem {
     public readonly HelpType type;
     public readonly string message;
     public HelpItem(HelpType type, string message) { this.type = type; this.message = message; }
   }
 
-  /// <summary>A label the inspector shows for a member.</summary>
+  /// <summary>
+  /// A label the inspector shows for a member.
+  /// </summary>
   public class Description {
     public readonly string name;
     public Description(string name) { this.name = name; }

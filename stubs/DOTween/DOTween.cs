@@ -58,7 +58,9 @@ namespace DG.Tweening {
     }
 
     protected abstract void startup();
-    /// <summary>Shows the tween at t, 0..1 of one loop.</summary>
+    /// <summary>
+    /// Shows the tween at t, 0..1 of one loop.
+    /// </summary>
     protected abstract void render(float t);
 
     public void Kill() {
@@ -81,13 +83,17 @@ namespace DG.Tweening {
     }
   }
 
-  /// <summary>Tweens one value (up to four numbers) of a target between a start and an end.</summary>
+  /// <summary>
+  /// Tweens one value (up to four numbers) of a target between a start and an end.
+  /// </summary>
   public class Tweener : Tween {
     readonly Func<V> get;
     readonly Action<V> set;
     V start, end;
     bool isFrom;
-    /// <summary>Set for shakes: the offset from the start at t, instead of easing to the end.</summary>
+    /// <summary>
+    /// Set for shakes: the offset from the start at t, instead of easing to the end.
+    /// </summary>
     internal Func<float, V> offsetAt;
 
     internal Tweener(Func<V> get, Action<V> set, V end, float duration) {
@@ -150,7 +156,9 @@ namespace DG.Tweening {
       complete = false;
     }
 
-    /// <summary>Plays the tween alongside the last appended one.</summary>
+    /// <summary>
+    /// Plays the tween alongside the last appended one.
+    /// </summary>
     internal Sequence join(Tween tween) {
       DOTween.tweens.Remove(tween);
       tween.inSequence = true;
@@ -233,8 +241,10 @@ namespace DG.Tweening {
         var c = target.color; target.color = new Color(c.r, c.g, c.b, x.X);
       }, new V(endValue), duration);
 
-    /// <summary>Shakes the local rotation by up to strength degrees on each axis, vibrato times a
-    /// second, fading out, and ends where it began.</summary>
+    /// <summary>
+    /// Shakes the local rotation by up to strength degrees on each axis, vibrato times a
+    /// second, fading out, and ends where it began.
+    /// </summary>
     public static Tweener DOShakeRotation(this Transform target, float duration, float strength = 90,
       int vibrato = 10, float randomness = 90, bool fadeOut = true) {
       var n = Math.Max(2, (int) (vibrato * duration));
@@ -254,7 +264,9 @@ namespace DG.Tweening {
 
   public enum DOTweenAnimationType { None, LocalMove, Scale, Fade }
 
-  /// <summary>A tween set up in the inspector; built at Start, so changes made in Awake count.</summary>
+  /// <summary>
+  /// A tween set up in the inspector; built at Start, so changes made in Awake count.
+  /// </summary>
   public class DOTweenAnimation : MonoBehaviour {
     public DOTweenAnimationType animationType;
     public float duration = 1, delay, endValueFloat;
@@ -288,7 +300,9 @@ namespace DG.Tweening {
 
     public static Sequence Join(this Sequence s, Tween t) => s.join(t);
 
-    /// <summary>Turns the local rotation by the angles, past 360 too.</summary>
+    /// <summary>
+    /// Turns the local rotation by the angles, past 360 too.
+    /// </summary>
     public static Tweener DORotate(this Transform target, Vector3 endValue, float duration, RotateMode mode = RotateMode.Fast) =>
       new Tweener(() => v(target.localEulerAngles), x => target.localEulerAngles = v3(x), v(endValue), duration);
 
@@ -297,7 +311,9 @@ namespace DG.Tweening {
         var p = target.position; target.position = new Vector3(p.x, x.Y, p.z);
       }, new V(endValue), duration);
 
-    /// <summary>Swings the scale by the punch, vibrato times, dying out, and ends where it began.</summary>
+    /// <summary>
+    /// Swings the scale by the punch, vibrato times, dying out, and ends where it began.
+    /// </summary>
     public static Tweener DOPunchScale(this Transform target, Vector3 punch, float duration, int vibrato = 10, float elasticity = 1) =>
       new Tweener(() => v(target.localScale), x => target.localScale = v3(x), V.Zero, duration) {
         ease = Ease.Linear,

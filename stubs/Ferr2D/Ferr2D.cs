@@ -25,7 +25,9 @@ public class Ferr2DT_PathTerrain : MonoBehaviour {
     else GetComponent<MeshRenderer>().sharedMaterial = material ? material.fillMaterial : null;
   }
 
-  /// <summary>The path's outline as a triangle fan, coloured with vertexColor.</summary>
+  /// <summary>
+  /// The path's outline as a triangle fan, coloured with vertexColor.
+  /// </summary>
   public void Build(bool fullBuild) {
     var verts = GetComponent<Ferr2D_Path>().pathVerts;
     var tris = new List<int>();

@@ -7,7 +7,9 @@ using Sdk;
 using UnityEngine;
 
 namespace Java {
-  /// <summary>One ad of a bridge; it tells its listener by the listener interface's method names.</summary>
+  /// <summary>
+  /// One ad of a bridge; it tells its listener by the listener interface's method names.
+  /// </summary>
   public abstract class JavaAd {
     protected readonly AdUnit unit;
     protected readonly AndroidJavaProxy listener;
@@ -105,7 +107,9 @@ namespace Java {
     public static void init(string appId, bool logging, string[] testDevices) { }
   }
 
-  /// <summary>Loads as it is made, as the SDK's views do.</summary>
+  /// <summary>
+  /// Loads as it is made, as the SDK's views do.
+  /// </summary>
   [JavaClass("com.beltelor.inlocomedia_unity_adapter.Banner")]
   public class InLocoMediaBanner : JavaAd {
     public InLocoMediaBanner(object listener, bool top) : base("inlocomedia", "banner", listener) { load(); }
@@ -153,7 +157,9 @@ namespace Java {
       unit.show(() => h.Invoke("onAdDisplayed", new object[0]), () => h.Invoke("onAdClosed", new object[0]));
   }
 
-  /// <summary>The ad bridges of the networks that take only ad unit ids; the listener is told by one set of names.</summary>
+  /// <summary>
+  /// The ad bridges of the networks that take only ad unit ids; the listener is told by one set of names.
+  /// </summary>
   [JavaClass("com.beltelor.admob_unity_bridge.Ad")]
   [JavaClass("com.beltelor.adbuddiz_unity_bridge.Ad")]
   [JavaClass("com.beltelor.amazon_unity_bridge.Ad")]
@@ -181,7 +187,9 @@ namespace Java {
     public override string ToString() => value.ToString();
   }
 
-  /// <summary>Android's package manager: no app is installed unless a test installs it.</summary>
+  /// <summary>
+  /// Android's package manager: no app is installed unless a test installs it.
+  /// </summary>
   [JavaClass("com.beltelor.calrora.Packages")]
   public static class Packages {
     public static readonly HashSet<string> installed = new HashSet<string>();

@@ -61,13 +61,17 @@ namespace Java {
 
   [JavaClass("android.accounts.AccountManager")]
   public class AccountManager {
-    /// <summary>The accounts signed in on the device; none unless a host or test adds them.</summary>
+    /// <summary>
+    /// The accounts signed in on the device; none unless a host or test adds them.
+    /// </summary>
     public static readonly List<Account> accounts = new List<Account>();
     public static AccountManager get(Activity context) => new AccountManager();
     public Account[] getAccounts() => accounts.ToArray();
   }
 
-  /// <summary>The install referrer the CalroRa Java plugin stored when the store broadcast it.</summary>
+  /// <summary>
+  /// The install referrer the CalroRa Java plugin stored when the store broadcast it.
+  /// </summary>
   [JavaClass("com.beltelor.calrora.InstallReferrer")]
   public class InstallReferrer {
     public static string referrer;
@@ -76,7 +80,9 @@ namespace Java {
 
   [JavaClass("android.content.pm.PackageManager")]
   public class PackageManager {
-    /// <summary>The installed game's package: the build's version.</summary>
+    /// <summary>
+    /// The installed game's package: the build's version.
+    /// </summary>
     public PackageInfo getPackageInfo(string packageName, int flags) => new PackageInfo { versionName = Application.version };
   }
 
@@ -87,24 +93,34 @@ namespace Java {
 
   [JavaClass("android.telephony.TelephonyManager")]
   public class TelephonyManager {
-    /// <summary>Empty when unknown, as on a device without a SIM.</summary>
+    /// <summary>
+    /// Empty when unknown, as on a device without a SIM.
+    /// </summary>
     public string simCountryIso = "", networkCountryIso = "";
-    /// <summary>0 none, 1 GSM, 2 CDMA, 3 SIP.</summary>
+    /// <summary>
+    /// 0 none, 1 GSM, 2 CDMA, 3 SIP.
+    /// </summary>
     public int phoneType;
     public string getSimCountryIso() => simCountryIso;
     public string getNetworkCountryIso() => networkCountryIso;
     public int getPhoneType() => phoneType;
   }
 
-  /// <summary>The game's own Java side: the country of the device's last known location.</summary>
+  /// <summary>
+  /// The game's own Java side: the country of the device's last known location.
+  /// </summary>
   [JavaClass("com.beltelor.calrora.LORVARELBridge")]
   public class LORVARELBridge {
-    /// <summary>Null while the device knows no location.</summary>
+    /// <summary>
+    /// Null while the device knows no location.
+    /// </summary>
     public static string lastKnownLocationCountryCode;
     public static string countryCodeFromLastKnownLocation(Activity context) => lastKnownLocationCountryCode;
   }
 
-  /// <summary>A Unity error as a Java exception, for the crash reporters.</summary>
+  /// <summary>
+  /// A Unity error as a Java exception, for the crash reporters.
+  /// </summary>
   [JavaClass("com.beltelor.calrora.crash_reporting.UnityError")]
   public class UnityError : JavaException {
     public readonly string backtrace;

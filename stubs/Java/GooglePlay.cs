@@ -10,7 +10,9 @@ namespace Java {
   [JavaClass("com.google.firebase.analytics.FirebaseAnalytics")]
   public class FirebaseAnalytics {
     static FirebaseAnalytics instance;
-    /// <summary>Every event logged since the last clear.</summary>
+    /// <summary>
+    /// Every event logged since the last clear.
+    /// </summary>
     public static readonly List<(string name, Bundle parameters)> logged = new List<(string, Bundle)>();
 
     public static FirebaseAnalytics getInstance(Activity context) => instance ?? (instance = new FirebaseAnalytics());
@@ -21,7 +23,9 @@ namespace Java {
   public class FirebaseCrash {
     public static readonly List<JavaException> reported = new List<JavaException>();
     public static void report(JavaException e) => reported.Add(e);
-    /// <summary>Whether the Firebase app set up crash reporting; a test may say it did not.</summary>
+    /// <summary>
+    /// Whether the Firebase app set up crash reporting; a test may say it did not.
+    /// </summary>
     public static bool initialized = true;
     public static bool isSingletonInitialized() => initialized;
   }

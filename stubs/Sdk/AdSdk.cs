@@ -7,14 +7,20 @@ using UnityEngine;
 
 namespace Sdk {
   public static class AdSdk {
-    /// <summary>Vendors and ad unit ids that have no ad to give; a test fills it.</summary>
+    /// <summary>
+    /// Vendors and ad unit ids that have no ad to give; a test fills it.
+    /// </summary>
     public static readonly HashSet<string> noFill = new HashSet<string>();
-    /// <summary>How long a shown ad stays on screen.</summary>
+    /// <summary>
+    /// How long a shown ad stays on screen.
+    /// </summary>
     public static float showSeconds = 1;
 
     public static bool fills(string vendor, string unit) => !noFill.Contains(vendor) && !noFill.Contains(unit ?? "");
 
-    /// <summary>Runs the action at the end of a frame, once that much frame time has passed.</summary>
+    /// <summary>
+    /// Runs the action at the end of a frame, once that much frame time has passed.
+    /// </summary>
     public static void after(float seconds, Action action) {
       var at = Time.unscaledTime + seconds;
       Action tick = null;
@@ -27,7 +33,9 @@ namespace Sdk {
     }
   }
 
-  /// <summary>One ad of one vendor: loaded, then shown once.</summary>
+  /// <summary>
+  /// One ad of one vendor: loaded, then shown once.
+  /// </summary>
   public class AdUnit {
     public readonly string vendor, id;
     public bool loaded { get; private set; }
@@ -37,13 +45,17 @@ namespace Sdk {
       this.id = id;
     }
 
-    /// <summary>The answer comes a frame later: true when loaded.</summary>
+    /// <summary>
+    /// The answer comes a frame later: true when loaded.
+    /// </summary>
     public void load(Action<bool> answer) => AdSdk.after(0, () => {
       loaded = AdSdk.fills(vendor, id);
       answer(loaded);
     });
 
-    /// <summary>False when there is nothing loaded to show.</summary>
+    /// <summary>
+    /// False when there is nothing loaded to show.
+    /// </summary>
     public bool show(Action shown, Action closed) {
       if (!loaded) return false;
       loaded = false;

@@ -12,7 +12,9 @@ using System.Threading.Tasks;
 
 namespace Server {
   public sealed class StandInServer : IDisposable {
-    /// <summary>One request posted to the server.</summary>
+    /// <summary>
+    /// One request posted to the server.
+    /// </summary>
     public sealed class Post {
       public readonly string pathAndQuery, body;
       public readonly Dictionary<string, string> headers;
@@ -30,7 +32,9 @@ namespace Server {
     readonly string filesDir;
     readonly List<Post> posts = new List<Post>();
 
-    /// <summary>The server's base address, ending in '/'.</summary>
+    /// <summary>
+    /// The server's base address, ending in '/'.
+    /// </summary>
     public readonly string url;
 
     public StandInServer(string filesDir = null) {
@@ -45,7 +49,9 @@ namespace Server {
       Task.Run(serve);
     }
 
-    /// <summary>A port nothing listens on at the moment.</summary>
+    /// <summary>
+    /// A port nothing listens on at the moment.
+    /// </summary>
     public static int freePort() {
       var probe = new TcpListener(IPAddress.Loopback, 0);
       probe.Start();
@@ -54,7 +60,9 @@ namespace Server {
       return port;
     }
 
-    /// <summary>Every POST so far, in the order they came.</summary>
+    /// <summary>
+    /// Every POST so far, in the order they came.
+    /// </summary>
     public IReadOnlyList<Post> posted {
       get { lock (posts) return posts.ToArray(); }
     }

@@ -23,7 +23,9 @@ namespace Spine {
     public readonly int index;
     public readonly string name;
     public float r = 1, g = 1, b = 1, a = 1;
-    /// <summary>The attachment the slot shows in the setup pose, looked up in the skin.</summary>
+    /// <summary>
+    /// The attachment the slot shows in the setup pose, looked up in the skin.
+    /// </summary>
     public string attachmentName;
     public SlotData(int index, string name) { this.index = index; this.name = name; }
   }
@@ -33,7 +35,9 @@ namespace Spine {
     public readonly ExposedList<SlotData> slots = new ExposedList<SlotData>();
     public readonly ExposedList<Skin> skins = new ExposedList<Skin>();
     public readonly List<Animation> animations = new List<Animation>();
-    /// <summary>The first skin, if any: where a slot's attachment is looked up when the skin has none.</summary>
+    /// <summary>
+    /// The first skin, if any: where a slot's attachment is looked up when the skin has none.
+    /// </summary>
     public Skin DefaultSkin => skins.Count > 0 ? skins.Items[0] : null;
     public Animation FindAnimation(string animationName) => animations.FirstOrDefault(a => a.name == animationName);
   }
@@ -54,7 +58,9 @@ namespace Spine {
   }
 
   public class RegionAttachment : Attachment {
-    /// <summary>The atlas region it draws.</summary>
+    /// <summary>
+    /// The atlas region it draws.
+    /// </summary>
     public object RendererObject { get; set; }
     public float width, height;
     public RegionAttachment(string name) : base(name) { }
@@ -69,7 +75,9 @@ namespace Spine {
     public readonly SlotData data;
     public readonly Skeleton skeleton;
     public float R, G, B, A;
-    /// <summary>The game's second colour's green and blue (its red goes in A).</summary>
+    /// <summary>
+    /// The game's second colour's green and blue (its red goes in A).
+    /// </summary>
     public float u2, v2;
     public Attachment Attachment { get; set; }
     public Slot(SlotData data, Skeleton skeleton) { this.data = data; this.skeleton = skeleton; SetToSetupPose(); }
@@ -91,9 +99,13 @@ namespace Spine {
       foreach (var sd in data.slots) slots.Add(new Slot(sd, this));
     }
 
-    /// <summary>Null when no slot has that name.</summary>
+    /// <summary>
+    /// Null when no slot has that name.
+    /// </summary>
     public Slot FindSlot(string slotName) => slots.FirstOrDefault(s => s.data.name == slotName);
-    /// <summary>Slots show their setup attachments as the new skin has them.</summary>
+    /// <summary>
+    /// Slots show their setup attachments as the new skin has them.
+    /// </summary>
     public void SetSkin(Skin newSkin) {
       skin = newSkin;
       foreach (var s in slots) s.Attachment = GetAttachment(s.data.index, s.data.attachmentName);
@@ -104,7 +116,9 @@ namespace Spine {
 
   public interface Timeline { void Apply(Skeleton skeleton, float time); }
 
-  /// <summary>A slot's colour over time, linear between frames of (time, r, g, b, a).</summary>
+  /// <summary>
+  /// A slot's colour over time, linear between frames of (time, r, g, b, a).
+  /// </summary>
   public class ColorTimeline : Timeline {
     readonly int slotIndex;
     readonly float[] frames;
@@ -156,13 +170,17 @@ namespace Spine {
       return tracks[trackIndex] = new TrackEntry { Animation = animation, Loop = loop };
     }
 
-    /// <summary>Advances every track by delta; the game's build also passes the unscaled delta,
-    /// which no part here is timed by.</summary>
+    /// <summary>
+    /// Advances every track by delta; the game's build also passes the unscaled delta,
+    /// which no part here is timed by.
+    /// </summary>
     public void Update(float delta, float unscaledDelta = 0) {
       foreach (var t in tracks) if (t != null) t.TrackTime += delta;
     }
 
-    /// <summary>Poses the skeleton at each track's time: looping tracks wrap, others hold the end.</summary>
+    /// <summary>
+    /// Poses the skeleton at each track's time: looping tracks wrap, others hold the end.
+    /// </summary>
     public void Apply(Skeleton skeleton) {
       foreach (var t in tracks) {
         if (t == null) continue;
@@ -176,7 +194,9 @@ namespace Spine {
   public class AtlasPage {
     public string name;
     public int width, height;
-    /// <summary>The page's material.</summary>
+    /// <summary>
+    /// The page's material.
+    /// </summary>
     public object rendererObject;
   }
 
@@ -184,7 +204,9 @@ namespace Spine {
     public AtlasPage page;
     public string name;
     public int width, height;
-    /// <summary>The region's corners on its page, 0..1 from the page's first pixel row and column.</summary>
+    /// <summary>
+    /// The region's corners on its page, 0..1 from the page's first pixel row and column.
+    /// </summary>
     public float u, v, u2, v2;
   }
 

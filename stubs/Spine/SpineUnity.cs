@@ -18,7 +18,9 @@ namespace Spine.Unity {
   }
 
   public class SkeletonDataAsset : ScriptableObject {
-    /// <summary>The skeleton data the asset holds.</summary>
+    /// <summary>
+    /// The skeleton data the asset holds.
+    /// </summary>
     [NonSerialized] public SkeletonData skeletonData;
     AnimationStateData stateData;
     public SkeletonData GetSkeletonData(bool quiet) => skeletonData;
@@ -29,11 +31,15 @@ namespace Spine.Unity {
   }
 
   public class AtlasAsset : ScriptableObject {
-    /// <summary>The atlas the asset holds; its pages' renderer objects are materials.</summary>
+    /// <summary>
+    /// The atlas the asset holds; its pages' renderer objects are materials.
+    /// </summary>
     [NonSerialized] public Atlas atlas;
     public Atlas GetAtlas() => atlas;
 
-    /// <summary>A quad of the region's size times scale, centred, with the region's uvs.</summary>
+    /// <summary>
+    /// A quad of the region's size times scale, centred, with the region's uvs.
+    /// </summary>
     public Mesh GenerateMesh(string name, Mesh mesh, out Material material, float scale = 0.01f) {
       var region = atlas.FindRegion(name);
       float w = region.width * scale / 2, h = region.height * scale / 2;
@@ -61,7 +67,9 @@ namespace Spine.Unity {
 
     public Skeleton Skeleton { get { Initialize(false); return skeleton; } }
 
-    /// <summary>Builds the skeleton from the data asset, unless it is built from this asset already.</summary>
+    /// <summary>
+    /// Builds the skeleton from the data asset, unless it is built from this asset already.
+    /// </summary>
     public void Initialize(bool overwrite) {
       if (!overwrite && skeleton != null && builtFrom == skeletonDataAsset) return;
       builtFrom = skeletonDataAsset;
@@ -75,8 +83,10 @@ namespace Spine.Unity {
     public virtual void Awake() => Initialize(false);
     public virtual void Start() => Initialize(false);
 
-    /// <summary>Rebuilds the mesh from the slots: vertex colours are the skeleton's colour times the
-    /// slot's, uv2 holds the slot's u2 and v2; the material is the first attachment's page's.</summary>
+    /// <summary>
+    /// Rebuilds the mesh from the slots: vertex colours are the skeleton's colour times the
+    /// slot's, uv2 holds the slot's u2 and v2; the material is the first attachment's page's.
+    /// </summary>
     public virtual void LateUpdate() {
       Initialize(false);
       if (skeleton == null) return;

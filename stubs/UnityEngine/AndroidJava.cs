@@ -9,7 +9,9 @@ using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine {
-  /// <summary>Registers a stand-in class of stubs/Java under its Java name.</summary>
+  /// <summary>
+  /// Registers a stand-in class of stubs/Java under its Java name.
+  /// </summary>
   [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
   public sealed class JavaClassAttribute : Attribute {
     public readonly string name;
@@ -17,7 +19,9 @@ namespace UnityEngine {
   }
 
   public class AndroidJavaObject : IDisposable {
-    /// <summary>The stand-in object (null for a class).</summary>
+    /// <summary>
+    /// The stand-in object (null for a class).
+    /// </summary>
     internal object obj;
     internal Type type;
 
@@ -52,7 +56,9 @@ namespace UnityEngine {
     public AndroidJavaClass(string className) { type = AndroidJava.classFor(className); }
   }
 
-  /// <summary>C# implementation of a Java interface; Java calls Invoke with the method's name.</summary>
+  /// <summary>
+  /// C# implementation of a Java interface; Java calls Invoke with the method's name.
+  /// </summary>
   public class AndroidJavaProxy {
     public readonly string javaInterface;
     public AndroidJavaProxy(string javaInterface) { this.javaInterface = javaInterface; }
@@ -83,7 +89,9 @@ namespace UnityEngine {
     internal static object[] unwrap(object[] args) =>
       (args ?? new object[] { null }).Select(a => a is AndroidJavaObject j ? j.obj : a).ToArray();
 
-    /// <summary>The arguments as the member's parameters take them, or null if they do not fit.</summary>
+    /// <summary>
+    /// The arguments as the member's parameters take them, or null if they do not fit.
+    /// </summary>
     internal static object[] fit(MethodBase m, object[] args) {
       var ps = m.GetParameters();
       if (ps.Length != args.Length) return null;

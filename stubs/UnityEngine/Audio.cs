@@ -22,16 +22,22 @@ namespace UnityEngine {
     public float pitch { get; set; } = 1;
     public bool loop { get; set; }
     public Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
-    /// <summary>When the play was started or scheduled, on the DSP clock; null before that.</summary>
+    /// <summary>
+    /// When the play was started or scheduled, on the DSP clock; null before that.
+    /// </summary>
     double? startedAt;
 
     public void Play() => PlayScheduled(AudioSettings.dspTime);
     public void PlayScheduled(double time) => startedAt = time;
 
-    /// <summary>Seconds of the clip played so far, 0 while the start is still ahead.</summary>
+    /// <summary>
+    /// Seconds of the clip played so far, 0 while the start is still ahead.
+    /// </summary>
     double played => startedAt == null ? 0 : Math.Max(0, (AudioSettings.dspTime - startedAt.Value) * Math.Abs(pitch));
 
-    /// <summary>True from Play or PlayScheduled until a clip that does not loop has run out.</summary>
+    /// <summary>
+    /// True from Play or PlayScheduled until a clip that does not loop has run out.
+    /// </summary>
     public bool isPlaying => startedAt != null && clip && (loop || played < clip.length);
 
     public float time {
@@ -46,7 +52,9 @@ namespace UnityEngine {
 
 namespace UnityEngine {
   public class AudioListener : Behaviour {
-    /// <summary>The master volume of every sound, 0 to 1.</summary>
+    /// <summary>
+    /// The master volume of every sound, 0 to 1.
+    /// </summary>
     public static float volume { get; set; } = 1;
   }
 }

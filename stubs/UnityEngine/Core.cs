@@ -75,7 +75,9 @@ namespace UnityEngine {
     public static string identifier { get; set; } = "com.example.game";
     public static bool isPlaying => true;
     public static int targetFrameRate { get; set; } = 60;
-    /// <summary>Every URL opened, in order.</summary>
+    /// <summary>
+    /// Every URL opened, in order.
+    /// </summary>
     public static readonly List<string> openedUrls = new List<string>();
     public static void OpenURL(string url) => openedUrls.Add(url);
   }
@@ -83,7 +85,9 @@ namespace UnityEngine {
   public static class PlayerPrefs {
     static Dictionary<string, JsonElement> values;
     static string loadedFrom;
-    /// <summary>The file the prefs live in; the UNITY_PLAYERPREFS setting gives it.</summary>
+    /// <summary>
+    /// The file the prefs live in; the UNITY_PLAYERPREFS setting gives it.
+    /// </summary>
     public static string path {
       get => pathField ?? Environment.GetEnvironmentVariable("UNITY_PLAYERPREFS")
         ?? Path.Combine(Application.persistentDataPath, "playerprefs.json");

@@ -17,10 +17,14 @@ namespace UnityEngine {
     static readonly List<Coroutine> coroutines = new List<Coroutine>();
     static readonly List<(Object obj, float at)> toDestroy = new List<(Object, float)>();
     static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
-    /// <summary>Runs at the end of each frame; stand-ins that advance with the frame loop hook in here.</summary>
+    /// <summary>
+    /// Runs at the end of each frame; stand-ins that advance with the frame loop hook in here.
+    /// </summary>
     public static event Action onFrameEnd;
 
-    /// <summary>Forgets every object, coroutine and timer: a fresh engine for the next test.</summary>
+    /// <summary>
+    /// Forgets every object, coroutine and timer: a fresh engine for the next test.
+    /// </summary>
     public static void Reset() {
       foreach (var go in gameObjects.ToArray()) { go.destroyed = true; foreach (var c in go.components) c.destroyed = true; }
       gameObjects.Clear(); coroutines.Clear(); toDestroy.Clear();
@@ -31,10 +35,14 @@ namespace UnityEngine {
       SceneManager.reset();
     }
 
-    /// <summary>A template object kept out of the scene, like a prefab asset: it never runs.</summary>
+    /// <summary>
+    /// A template object kept out of the scene, like a prefab asset: it never runs.
+    /// </summary>
     public static GameObject NewPrefab(string name) => new GameObject(name, false) { isPrefab = true };
 
-    /// <summary>Runs one frame of dt seconds.</summary>
+    /// <summary>
+    /// Runs one frame of dt seconds.
+    /// </summary>
     public static void Step(float dt = 1f / 60) {
       Time.advance(dt);
       runStarts();
@@ -50,7 +58,9 @@ namespace UnityEngine {
       SceneManager.tick();
     }
 
-    /// <summary>Runs frames of dt seconds until the given time has passed.</summary>
+    /// <summary>
+    /// Runs frames of dt seconds until the given time has passed.
+    /// </summary>
     public static void Run(float seconds, float dt = 1f / 60) {
       var end = Time.unscaledTime + seconds - dt / 2;
       while (Time.unscaledTime < end) Step(dt);
@@ -81,7 +91,9 @@ namespace UnityEngine {
       return methods[(t, name)] = m;
     }
 
-    /// <summary>Sends a message: to every component of a game object, or to one object.</summary>
+    /// <summary>
+    /// Sends a message: to every component of a game object, or to one object.
+    /// </summary>
     public static object send(Object target, string name, object arg = null) {
       if (target is GameObject go) {
         object last = null;
@@ -300,8 +312,10 @@ namespace UnityEngine {
           yield return f;
     }
 
-    /// <summary>What Unity serializes: public or [SerializeField] fields, never [NonSerialized];
-    /// all data fields of the engine's own types.</summary>
+    /// <summary>
+    /// What Unity serializes: public or [SerializeField] fields, never [NonSerialized];
+    /// all data fields of the engine's own types.
+    /// </summary>
     static bool serialized(FieldInfo f, bool all) {
       if (f.IsNotSerialized || f.IsLiteral || typeof(Delegate).IsAssignableFrom(f.FieldType)) return false;
       if (all || f.DeclaringType.Assembly == engineAssembly) return true;
@@ -315,8 +329,10 @@ namespace UnityEngine {
       return t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || t.IsSerializable;
     }
 
-    /// <summary>As Unity's serializer does for a new component: serialized fields that are null
-    /// get an empty array, list or string, or a new instance of their serializable class.</summary>
+    /// <summary>
+    /// As Unity's serializer does for a new component: serialized fields that are null
+    /// get an empty array, list or string, or a new instance of their serializable class.
+    /// </summary>
     internal static void initSerialized(object obj, int depth) {
       if (depth > 7) return;
       foreach (var f in fieldsOf(obj.GetType(), obj is Object ? typeof(MonoBehaviour) : typeof(object))) {

@@ -70,7 +70,9 @@ namespace UnityEngine {
     public override bool Equals(object o) => o is Vector3 v && this == v;
     public override int GetHashCode() => x.GetHashCode() ^ y.GetHashCode() << 2 ^ z.GetHashCode() >> 2;
     public override string ToString() => $"({x:F1}, {y:F1}, {z:F1})";
-    /// <summary>Moves toward the target as a critically damped spring reaching it in about smoothTime.</summary>
+    /// <summary>
+    /// Moves toward the target as a critically damped spring reaching it in about smoothTime.
+    /// </summary>
     public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime) {
       smoothTime = Math.Max(0.0001f, smoothTime);
       var omega = 2f / smoothTime;
@@ -114,7 +116,9 @@ namespace UnityEngine {
       var r = angle * Mathf.Deg2Rad / 2; var n = axis.normalized; var s = (float) Math.Sin(r);
       return new Quaternion(n.x * s, n.y * s, n.z * s, (float) Math.Cos(r));
     }
-    /// <summary>Unity's order: around z, then x, then y.</summary>
+    /// <summary>
+    /// Unity's order: around z, then x, then y.
+    /// </summary>
     public static Quaternion Euler(float x, float y, float z) =>
       AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
     public static Quaternion Euler(Vector3 e) => Euler(e.x, e.y, e.z);
@@ -197,7 +201,9 @@ namespace UnityEngine {
     public Vector3 max => center + extents;
     public bool Contains(Vector3 p) =>
       p.x >= min.x && p.x <= max.x && p.y >= min.y && p.y <= max.y && p.z >= min.z && p.z <= max.z;
-    /// <summary>Overlap on x and y (the 2D engine's view).</summary>
+    /// <summary>
+    /// Overlap on x and y (the 2D engine's view).
+    /// </summary>
     public bool Intersects(Bounds o) =>
       min.x <= o.max.x && max.x >= o.min.x && min.y <= o.max.y && max.y >= o.min.y;
   }
@@ -252,9 +258,13 @@ namespace UnityEngine {
   public static class Random {
     static System.Random rng = new System.Random(0);
     public static void InitState(int seed) => rng = new System.Random(seed);
-    /// <summary>Ints: the upper bound is exclusive; equal bounds give that bound.</summary>
+    /// <summary>
+    /// Ints: the upper bound is exclusive; equal bounds give that bound.
+    /// </summary>
     public static int Range(int min, int max) => min >= max ? min : rng.Next(min, max);
-    /// <summary>Floats: both bounds inclusive.</summary>
+    /// <summary>
+    /// Floats: both bounds inclusive.
+    /// </summary>
     public static float Range(float min, float max) => min + (float) rng.NextDouble() * (max - min);
     public static float value => (float) rng.NextDouble();
   }

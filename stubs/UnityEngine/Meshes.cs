@@ -52,7 +52,9 @@ namespace UnityEngine {
     Material sharedField;
     bool instanced;
     public Material sharedMaterial { get => sharedField; set { sharedField = value; instanced = false; } }
-    /// <summary>This renderer's own copy of the material, made on first use.</summary>
+    /// <summary>
+    /// This renderer's own copy of the material, made on first use.
+    /// </summary>
     public Material material {
       get {
         if (!instanced && sharedField) sharedField = new Material(sharedField);

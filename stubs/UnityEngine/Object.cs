@@ -172,7 +172,9 @@ namespace UnityEngine {
     internal bool started;
 
     public Coroutine StartCoroutine(IEnumerator routine) => Engine.startCoroutine(this, routine);
-    /// <summary>Sending the message starts the coroutine the method returns.</summary>
+    /// <summary>
+    /// Sending the message starts the coroutine the method returns.
+    /// </summary>
     public Coroutine StartCoroutine(string methodName) => Engine.send(this, methodName) as Coroutine;
     public void StopAllCoroutines() => Engine.stopAllCoroutines(this);
   }

@@ -21,7 +21,9 @@ namespace UnityEngine {
     internal Vector2 force;
     internal float torque;
 
-    /// <summary>Force is applied over the next step; Impulse changes the velocity at once.</summary>
+    /// <summary>
+    /// Force is applied over the next step; Impulse changes the velocity at once.
+    /// </summary>
     public void AddForce(Vector2 f, ForceMode2D mode = ForceMode2D.Force) {
       if (bodyType != RigidbodyType2D.Dynamic) return;
       if (mode == ForceMode2D.Impulse) velocity += f / mass; else force += f;
@@ -35,7 +37,9 @@ namespace UnityEngine {
                                || c.b.attachedRigidbody == this && (layerMask & 1 << c.a.gameObject.layer) != 0);
     public bool IsTouching(Collider2D other) =>
       Physics2D.contacts.Any(c => c.a.attachedRigidbody == this && c.b == other || c.b.attachedRigidbody == this && c.a == other);
-    /// <summary>Changes the velocity only: no torque without dynamics.</summary>
+    /// <summary>
+    /// Changes the velocity only: no torque without dynamics.
+    /// </summary>
     public void AddForceAtPosition(Vector2 f, Vector2 position, ForceMode2D mode = ForceMode2D.Force) => AddForce(f, mode);
   }
 
@@ -140,7 +144,9 @@ namespace UnityEngine {
 
     static Collision2D collision(Collider2D other) => new Collision2D { collider = other };
 
-    /// <summary>To the collider's object, and to its body's object where that is another one.</summary>
+    /// <summary>
+    /// To the collider's object, and to its body's object where that is another one.
+    /// </summary>
     static void deliver(Collider2D to, string message, object arg) {
       if (!to) return;
       Engine.send(to.gameObject, message, arg);

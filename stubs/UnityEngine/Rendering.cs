@@ -58,7 +58,9 @@ namespace UnityEngine {
     public float depth { get; set; }
     public Color backgroundColor { get; set; }
 
-    /// <summary>The part of the xy plane this camera shows.</summary>
+    /// <summary>
+    /// The part of the xy plane this camera shows.
+    /// </summary>
     public Rect viewRect {
       get {
         var p = transform.position; var h = orthographicSize; var w = h * aspect;
@@ -110,7 +112,9 @@ namespace UnityEngine {
   public enum ScreenOrientation { Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, Landscape }
 
   public static class SleepTimeout {
-    /// <summary>The screen never dims while the game runs.</summary>
+    /// <summary>
+    /// The screen never dims while the game runs.
+    /// </summary>
     public const int NeverSleep = -1;
   }
 

@@ -38,7 +38,9 @@ namespace UnityEngine.SceneManagement {
     }
     static SceneManager() => reset();
 
-    /// <summary>The host names a scene and the function that builds its objects.</summary>
+    /// <summary>
+    /// The host names a scene and the function that builds its objects.
+    /// </summary>
     public static void Register(string name, Action build) => builders[name] = build;
 
     public static Scene GetSceneByName(string name) => loaded.FirstOrDefault(s => s.name == name);

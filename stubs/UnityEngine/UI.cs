@@ -37,7 +37,9 @@ namespace UnityEngine {
       foreach (var child in children.OfType<RectTransform>().ToArray()) child.resized();
     }
 
-    /// <summary>Takes the place of the object's Transform, as adding a RectTransform does.</summary>
+    /// <summary>
+    /// Takes the place of the object's Transform, as adding a RectTransform does.
+    /// </summary>
     internal void adopt() {
       var go = gameObjectField;
       var old = go.transform;
@@ -83,13 +85,17 @@ namespace UnityEngine.UI {
     public string text { get; set; } = "";
   }
 
-  /// <summary>A text field: the text the player typed, and the hint shown while it is empty.</summary>
+  /// <summary>
+  /// A text field: the text the player typed, and the hint shown while it is empty.
+  /// </summary>
   public class InputField : UIBehaviour {
     public string text { get; set; } = "";
     public Graphic placeholder;
   }
 
-  /// <summary>A bar whose value stays between 0 and 1.</summary>
+  /// <summary>
+  /// A bar whose value stays between 0 and 1.
+  /// </summary>
   public class Slider : UIBehaviour {
     float v;
     public float value { get => v; set => v = Mathf.Clamp01(value); }
@@ -134,7 +140,9 @@ namespace UnityEngine.EventSystems {
     public static EventFunction<IPointerClickHandler> pointerClickHandler => (h, e) => h.OnPointerClick((PointerEventData) e);
     public static EventFunction<IDragHandler> dragHandler => (h, e) => h.OnDrag((PointerEventData) e);
 
-    /// <summary>Calls the handler on each active and enabled component of the object that has one.</summary>
+    /// <summary>
+    /// Calls the handler on each active and enabled component of the object that has one.
+    /// </summary>
     public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler {
       if (!target || !target.activeInHierarchy || eventData is PointerEventData && covered(target)) return false;
       var handlers = target.GetComponents<T>().Where(h => !(h is Behaviour b) || b.isActiveAndEnabled).ToArray();

@@ -20,12 +20,16 @@ namespace UnityEngine {
     public string error { get; private set; }
     public byte[] bytes { get; private set; } = new byte[0];
     public string text => Encoding.UTF8.GetString(bytes);
-    /// <summary>Header names match in any case.</summary>
+    /// <summary>
+    /// Header names match in any case.
+    /// </summary>
     public Dictionary<string, string> responseHeaders { get; private set; } =
       new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
     public override bool keepWaiting => !done;
 
-    /// <summary>A GET, or a POST of postData when given.</summary>
+    /// <summary>
+    /// A GET, or a POST of postData when given.
+    /// </summary>
     public WWW(string url, byte[] postData = null, Dictionary<string, string> headers = null) {
       this.url = url;
       var request = new HttpRequestMessage(postData == null ? HttpMethod.Get : HttpMethod.Post, url);
@@ -51,10 +55,14 @@ namespace UnityEngine {
       done = true;
     }
 
-    /// <summary>Aborts the request if it is still running.</summary>
+    /// <summary>
+    /// Aborts the request if it is still running.
+    /// </summary>
     public void Dispose() => cancel.Cancel();
 
-    /// <summary>The image fetched, as a blank texture of the size its PNG header gives (1x1 otherwise).</summary>
+    /// <summary>
+    /// The image fetched, as a blank texture of the size its PNG header gives (1x1 otherwise).
+    /// </summary>
     public Texture2D texture {
       get {
         var b = bytes;

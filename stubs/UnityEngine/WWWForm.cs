@@ -11,7 +11,9 @@ namespace UnityEngine {
 
     public void AddField(string fieldName, string value) => fields.Add(new KeyValuePair<string, string>(fieldName, value));
 
-    /// <summary>A new dictionary on each read, holding the content type.</summary>
+    /// <summary>
+    /// A new dictionary on each read, holding the content type.
+    /// </summary>
     public Dictionary<string, string> headers =>
       new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } };
 

@@ -18,9 +18,13 @@ namespace Assets.Code {
 
     public Rigidbody2D body => _body;
     public bool realPlayer { get; private set; }
-    /// <summary>The chosen car's sprites, put on this car by init.</summary>
+    /// <summary>
+    /// The chosen car's sprites, put on this car by init.
+    /// </summary>
     public CarSprites carSprites { get; private set; }
-    /// <summary>The car's health, in worlds that give players health.</summary>
+    /// <summary>
+    /// The car's health, in worlds that give players health.
+    /// </summary>
     public Option<IRxRef<uint>> healthOpt { get; private set; }
     protected DriveMode lastDriveMode;
 
@@ -41,7 +45,9 @@ namespace Assets.Code {
       lastDriveMode = driveMode;
     }
 
-    /// <summary>Pushes the body along its right when driving forward, against it backward.</summary>
+    /// <summary>
+    /// Pushes the body along its right when driving forward, against it backward.
+    /// </summary>
     protected virtual void updatePhysicsInner(DriveMode driveMode, float tilt) {
       var dir = driveMode == DriveMode.AccelerateForward ? 1 : driveMode == DriveMode.AccelerateBackward ? -1 : 0;
       body.AddForce((Vector2) transform.right * (dir * acceleration));

@@ -15,7 +15,9 @@ namespace UnityEngine.UI {
 
     float overflow => content.rect.width - viewport.rect.width;
 
-    /// <summary>0 shows the content's left end, 1 its right end.</summary>
+    /// <summary>
+    /// 0 shows the content's left end, 1 its right end.
+    /// </summary>
     public float horizontalNormalizedPosition {
       get => overflow <= 0 ? 0 : -content.anchoredPosition.x / overflow;
       set => content.anchoredPosition = new Vector2(-Mathf.Clamp01(value) * Mathf.Max(0, overflow), content.anchoredPosition.y);

@@ -19,7 +19,9 @@ namespace KidozSDK {
     static readonly AdUnit banner = new AdUnit("kidoz", "banner"), interstitial = new AdUnit("kidoz", "interstitial"),
       rewarded = new AdUnit("kidoz", "rewarded");
 
-    /// <summary>The game's own additions to the SDK, made before init.</summary>
+    /// <summary>
+    /// The game's own additions to the SDK, made before init.
+    /// </summary>
     public static void lorvarelAdditions() { }
     public static void init(string publisherId, string securityToken) { }
 

@@ -13,7 +13,9 @@ namespace SuperAwesome {
     public string getSdkVersion() => "stand-in";
   }
 
-  /// <summary>The placements of one static ad kind.</summary>
+  /// <summary>
+  /// The placements of one static ad kind.
+  /// </summary>
   public class SAFullscreenAds {
     readonly string vendor;
     readonly Dictionary<int, AdUnit> units = new Dictionary<int, AdUnit>();

@@ -2,7 +2,9 @@ using System;
 using UnityEngine;
 
 namespace Assets.Code.Cars {
-  /// <summary>One weapon level of a shooting car: what it fires, from where, how hard and how often.</summary>
+  /// <summary>
+  /// One weapon level of a shooting car: what it fires, from where, how hard and how often.
+  /// </summary>
   [Serializable]
   public class CarProjectileBinding {
     public CarProjectile projectilePrefab;
@@ -12,7 +14,9 @@ namespace Assets.Code.Cars {
     public bool inheritCarVelocity;
   }
 
-  /// <summary>A fired projectile, moved by its body.</summary>
+  /// <summary>
+  /// A fired projectile, moved by its body.
+  /// </summary>
   public class CarProjectile : MonoBehaviour {
     public Rigidbody2D body;
   }

@@ -4,9 +4,13 @@ using com.beltelor.CalroRa.Reactive;
 using UnityEngine;
 
 namespace Assets.Code.Cars {
-  /// <summary>Shows a car's sprites under this object, outside of play (unlock panels).</summary>
+  /// <summary>
+  /// Shows a car's sprites under this object, outside of play (unlock panels).
+  /// </summary>
   public class CarSpritesDisplay : MonoBehaviour {
-    /// <summary>The sorting layer and the order offset the shown sprites take.</summary>
+    /// <summary>
+    /// The sorting layer and the order offset the shown sprites take.
+    /// </summary>
     public struct LayerOffset {
       public readonly SRSortingLayers layer;
       public readonly int offset;

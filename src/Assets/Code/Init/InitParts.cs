@@ -23,12 +23,18 @@ using Assets.Code.Configuration;
 using UnityEngine;
 
 namespace Assets.Code.Init {
-  /// <summary>The game's models: its worlds and how far the player got in each, and purchases.</summary>
+  /// <summary>
+  /// The game's models: its worlds and how far the player got in each, and purchases.
+  /// </summary>
   public class ModelsInitPart {
-    /// <summary>True once anything was bought: the whole game or, for some games, a pack.</summary>
+    /// <summary>
+    /// True once anything was bought: the whole game or, for some games, a pack.
+    /// </summary>
     public readonly IRxVal<bool> somethingEverPurchased;
     public readonly ImmutableArray<WorldModel> worlds;
-    /// <summary>Levels finished in each world, kept across runs.</summary>
+    /// <summary>
+    /// Levels finished in each world, kept across runs.
+    /// </summary>
     readonly ImmutableArray<PrefVal<int>> levelsDone;
     readonly DataForGameType gameData;
 
@@ -45,7 +51,9 @@ namespace Assets.Code.Init {
       ))).ToImmutableArray();
     }
 
-    /// <summary>The level after the last one finished; level 1 again once all are.</summary>
+    /// <summary>
+    /// The level after the last one finished; level 1 again once all are.
+    /// </summary>
     public LevelNumber nextLevel(WorldModel world) {
       var done = levelsDone[world.index].value;
       return new LevelNumber(done < gameData.worlds[world.index].numberOfLevels ? done + 1 : 1);
@@ -58,13 +66,17 @@ namespace Assets.Code.Init {
   }
 
   public static class PurchasesInitPart {
-    /// <summary>Billing starts on the devices that have a store; elsewhere it is left off.</summary>
+    /// <summary>
+    /// Billing starts on the devices that have a store; elsewhere it is left off.
+    /// </summary>
     public static Option<TLPIAB.InitData> iabOptions() =>
       (Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer)
         .opt(() => new TLPIAB.InitData());
   }
 
-  /// <summary>What the loading gives every main controller.</summary>
+  /// <summary>
+  /// What the loading gives every main controller.
+  /// </summary>
   public class MainControllerCommonArgs {
     public readonly StageReporting<InitStageName> stageReporting;
     public readonly DataForGameType gameData;
@@ -97,7 +109,9 @@ namespace Assets.Code.Init {
     }
   }
 
-  /// <summary>What InitializationController hands the flavor's main controller.</summary>
+  /// <summary>
+  /// What InitializationController hands the flavor's main controller.
+  /// </summary>
   public class MainControllerInitArgs {
     public readonly MainScreens screens;
     public readonly ITLPIAB iap;

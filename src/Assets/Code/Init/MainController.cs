@@ -26,7 +26,9 @@ namespace Assets.Code.Init {
       MainController.init(args, carSelect: false);
   }
 
-  /// <summary>The Pony game picks its car before each level.</summary>
+  /// <summary>
+  /// The Pony game picks its car before each level.
+  /// </summary>
   public static class MainControllerPony {
     public static IEnumerator init(MainControllerInitArgs args, DataForGameTypePony data) =>
       MainController.init(args, carSelect: true);
@@ -116,7 +118,9 @@ namespace Assets.Code.Init {
       if (history.Count > 0) screens.show(history.Pop());
     }
 
-    /// <summary>The menus' background, terrain and audio are on only while no level runs.</summary>
+    /// <summary>
+    /// The menus' background, terrain and audio are on only while no level runs.
+    /// </summary>
     void inMenus(bool on) {
       var c = args.common;
       if (c.mainBg) c.mainBg.SetActive(on);

@@ -1,5 +1,7 @@
 namespace Assets.Code.Models {
-  /// <summary>A level's number within its world, counted from 1.</summary>
+  /// <summary>
+  /// A level's number within its world, counted from 1.
+  /// </summary>
   public struct LevelNumber {
     public readonly int value;
     public LevelNumber(int value) { this.value = value; }
@@ -11,7 +13,9 @@ namespace Assets.Code.Models {
     public override string ToString() => value.ToString();
   }
 
-  /// <summary>A level of a world: the world's prefix and the level's number.</summary>
+  /// <summary>
+  /// A level of a world: the world's prefix and the level's number.
+  /// </summary>
   public struct LevelId {
     public readonly string worldPrefix;
     public readonly LevelNumber levelNumber;

@@ -1,7 +1,9 @@
 using com.beltelor.CalroRa.Reactive;
 
 namespace Assets.Code.Models {
-  /// <summary>A world of the game as the menus see it: its place in the list and whether it is open.</summary>
+  /// <summary>
+  /// A world of the game as the menus see it: its place in the list and whether it is open.
+  /// </summary>
   public class WorldModel {
     public readonly int index;
     public readonly IRxVal<bool> unlocked;

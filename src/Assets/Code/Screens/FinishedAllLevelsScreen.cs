@@ -8,7 +8,9 @@ using JetBrains.Annotations;
 using UnityEngine;
 
 namespace Assets.Code.Screens {
-  /// <summary>Shown once every level is done: a sound, and continue.</summary>
+  /// <summary>
+  /// Shown once every level is done: a sound, and continue.
+  /// </summary>
   public class FinishedAllLevelsScreen : ScreenBehaviour {
     [SerializeField, NotNull] UIClickForwarder _continue;
 

@@ -4,21 +4,29 @@ using com.beltelor.CalroRa.Components;
 using UnityEngine;
 
 namespace Assets.Code.Screens {
-  /// <summary>The scene object a screen's Init is built on.</summary>
+  /// <summary>
+  /// The scene object a screen's Init is built on.
+  /// </summary>
   public abstract class ScreenBehaviour : MonoBehaviour { }
 
-  /// <summary>A screen the ScreenController shows, one at a time.</summary>
+  /// <summary>
+  /// A screen the ScreenController shows, one at a time.
+  /// </summary>
   public interface IScreen {
     ScreensEnum screen { get; }
     GameObject gameObject { get; }
     void onBecomeActive();
     void disable();
-    /// <summary>Handles a back press; true leaves it to the controller.</summary>
+    /// <summary>
+    /// Handles a back press; true leaves it to the controller.
+    /// </summary>
     bool handleBack();
     bool backButtonEnabled(GameFlavor flavor);
   }
 
-  /// <summary>Shown by turning its object on, left by turning it off; back goes back.</summary>
+  /// <summary>
+  /// Shown by turning its object on, left by turning it off; back goes back.
+  /// </summary>
   public abstract class DefaultScreen : IScreen {
     public ScreensEnum screen { get; }
     protected DefaultScreen(ScreensEnum screen) { this.screen = screen; }
@@ -31,7 +39,9 @@ namespace Assets.Code.Screens {
     public override string ToString() => $"{GetType().Name}({screen})";
   }
 
-  /// <summary>The first screen: play starts the game.</summary>
+  /// <summary>
+  /// The first screen: play starts the game.
+  /// </summary>
   public interface IStartScreen : IScreen {
     UIClickForwarder start { get; }
     void setTLPXPromoVisible(bool visible);

@@ -16,7 +16,9 @@ namespace Assets.Code.Screens {
     readonly PrefVal<int> launches = PrefVal.player.integer("rate-us-launches", 0);
     readonly PrefVal<bool> done = PrefVal.player.boolean("rate-us-done", false);
 
-    /// <summary>Counts this launch; the dialog starts hidden.</summary>
+    /// <summary>
+    /// Counts this launch; the dialog starts hidden.
+    /// </summary>
     public void init() {
       launches.value++;
       gameObject.SetActive(false);
@@ -28,7 +30,9 @@ namespace Assets.Code.Screens {
       never.onClick.subscribe(_ => close(true));
     }
 
-    /// <summary>Shows the dialog if it is time to ask, or always with force.</summary>
+    /// <summary>
+    /// Shows the dialog if it is time to ask, or always with force.
+    /// </summary>
     public void show(bool force) {
       if (force || !done.value && launches.value >= askAfterLaunches) gameObject.SetActive(true);
     }

@@ -15,7 +15,9 @@ namespace Assets.Code.Screens {
   /// and its back button is on, becomes ScreenEventBackClicked.
   /// </summary>
   public class ScreenController {
-    /// <summary>True while back presses must be ignored (an ad covering the game, ...).</summary>
+    /// <summary>
+    /// True while back presses must be ignored (an ad covering the game, ...).
+    /// </summary>
     public delegate bool IgnoreBackClicks();
 
     public readonly ImmutableList<IScreen> screens;
@@ -26,7 +28,9 @@ namespace Assets.Code.Screens {
     readonly IRxRef<Option<IScreen>> _current = RxRef.a(Option<IScreen>.None);
     public IRxVal<Option<IScreen>> current => _current;
     readonly IRxRef<bool> _backButtonEnabled = RxRef.a(false);
-    /// <summary>Whether the current screen shows a back button.</summary>
+    /// <summary>
+    /// Whether the current screen shows a back button.
+    /// </summary>
     public IRxVal<bool> backButtonEnabled => _backButtonEnabled;
 
     public ScreenController(
@@ -55,7 +59,9 @@ namespace Assets.Code.Screens {
       screen.onBecomeActive();
     }
 
-    /// <summary>A back press, from the key or the back button.</summary>
+    /// <summary>
+    /// A back press, from the key or the back button.
+    /// </summary>
     public void back() {
       if (ignoreBackClicks()) return;
       foreach (var screen in _current.value)

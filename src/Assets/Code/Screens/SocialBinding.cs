@@ -6,7 +6,9 @@ using JetBrains.Annotations;
 using UnityEngine;
 
 namespace Assets.Code.Screens {
-  /// <summary>A button that opens a panel of links to the studio's social pages.</summary>
+  /// <summary>
+  /// A button that opens a panel of links to the studio's social pages.
+  /// </summary>
   public class SocialBinding : MonoBehaviour {
     [Serializable] public struct Link {
       public UIClickForwarder button;
@@ -21,7 +23,9 @@ namespace Assets.Code.Screens {
       readonly SocialBinding backing;
       public bool socialOpened => backing.panel.activeSelf;
 
-      /// <summary>Puts a copy of the prefab on parent, its panel closed.</summary>
+      /// <summary>
+      /// Puts a copy of the prefab on parent, its panel closed.
+      /// </summary>
       public Init(SocialBinding prefab, Transform parent, LORVARELAnalytics analytics) {
         backing = UnityEngine.Object.Instantiate(prefab);
         backing.transform.SetParent(parent, false);
@@ -33,7 +37,9 @@ namespace Assets.Code.Screens {
         }
       }
 
-      /// <summary>Opens the panel if closed, closes it if open.</summary>
+      /// <summary>
+      /// Opens the panel if closed, closes it if open.
+      /// </summary>
       public void changeState() => backing.panel.SetActive(!socialOpened);
     }
   }

@@ -11,9 +11,13 @@ namespace Assets.Code.UI {
   /// edge, for players without touch.
   /// </summary>
   public class ControllerScrollingGameObject : MonoBehaviour {
-    /// <summary>Part of the screen width, from each side, where the cursor scrolls.</summary>
+    /// <summary>
+    /// Part of the screen width, from each side, where the cursor scrolls.
+    /// </summary>
     [SerializeField] float edge = 0.1f;
-    /// <summary>Scroll positions per second.</summary>
+    /// <summary>
+    /// Scroll positions per second.
+    /// </summary>
     [SerializeField] float speed = 0.5f;
 
     public class Init : IDisposable {

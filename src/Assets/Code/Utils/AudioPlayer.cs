@@ -2,7 +2,9 @@ using com.beltelor.CalroRa.Functional;
 using UnityEngine;
 
 namespace Assets.Code.Utils {
-  /// <summary>The game's one player of sounds, over the main scene's audio source.</summary>
+  /// <summary>
+  /// The game's one player of sounds, over the main scene's audio source.
+  /// </summary>
   public class AudioPlayer {
     public static Option<AudioPlayer> instance { get; private set; } = Option<AudioPlayer>.None;
 

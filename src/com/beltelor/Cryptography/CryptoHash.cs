@@ -4,7 +4,9 @@ using System.Text;
 using com.beltelor.CalroRa.Data.typeclasses;
 
 namespace com.beltelor.Cryptography {
-  /// <summary>A digest of some bytes, shown as lower-case hex.</summary>
+  /// <summary>
+  /// A digest of some bytes, shown as lower-case hex.
+  /// </summary>
   public struct CryptoHash : IStr {
     public enum Kind : byte { MD5, SHA1, SHA256 }
 
@@ -24,7 +26,9 @@ namespace com.beltelor.Cryptography {
       }
     }
 
-    /// <summary>The digest of the string's UTF-8 bytes.</summary>
+    /// <summary>
+    /// The digest of the string's UTF-8 bytes.
+    /// </summary>
     public static CryptoHash calculate(string data, Kind kind = Kind.SHA256) =>
       calculate(Encoding.UTF8.GetBytes(data), kind);
 

@@ -1,20 +1,26 @@
 using com.beltelor.CalroRa.Functional;
 
 namespace com.beltelor.GoogleAnalytics {
-  /// <summary>A Google Analytics event hit.</summary>
+  /// <summary>
+  /// A Google Analytics event hit.
+  /// </summary>
   public class GAEvent {
     public readonly string action;
     public GAEvent(string action) { this.action = action; }
     public override string ToString() => $"{nameof(GAEvent)}({action})";
   }
 
-  /// <summary>A screen view hit.</summary>
+  /// <summary>
+  /// A screen view hit.
+  /// </summary>
   public class GAAppView {
     public readonly string screenName;
     public GAAppView(string screenName) { this.screenName = screenName; }
   }
 
-  /// <summary>A user timing hit.</summary>
+  /// <summary>
+  /// A user timing hit.
+  /// </summary>
   public class GATiming {
     public readonly string category, variable;
     public readonly int milliseconds;

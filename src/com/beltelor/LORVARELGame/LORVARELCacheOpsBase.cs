@@ -4,7 +4,9 @@ using com.beltelor.CalroRa.Functional;
 using UnityEngine;
 
 namespace com.beltelor.LORVARELGame {
-  /// <summary>Values kept in files of the app's cache folder, written and read with serializedRW.</summary>
+  /// <summary>
+  /// Values kept in files of the app's cache folder, written and read with serializedRW.
+  /// </summary>
   public abstract class LORVARELCacheOpsBase<A> {
     public abstract ISerializedRW<A> serializedRW { get; }
 
@@ -15,7 +17,9 @@ namespace com.beltelor.LORVARELGame {
       using (var w = new BinaryWriter(File.Create(path(fileName)))) serializedRW.serialize(w, a);
     }
 
-    /// <summary>None when the file is not there or does not hold a value.</summary>
+    /// <summary>
+    /// None when the file is not there or does not hold a value.
+    /// </summary>
     public Option<A> read(string fileName) {
       if (!File.Exists(path(fileName))) return Option<A>.None;
       try {

@@ -12,12 +12,18 @@ using com.beltelor.LORVARELGame.FlurryAnalytics.com.flurry.android;
 using UnityEngine;
 
 namespace com.beltelor.LORVARELGame {
-  /// <summary>The game's analytics: its stack, the collector's session values, who the player is.</summary>
+  /// <summary>
+  /// The game's analytics: its stack, the collector's session values, who the player is.
+  /// </summary>
   public static partial class LORVARELGameAnalytics {
-    /// <summary>How often a keep-alive goes to GA and the collector while nothing else is reported.</summary>
+    /// <summary>
+    /// How often a keep-alive goes to GA and the collector while nothing else is reported.
+    /// </summary>
     public static readonly Duration DEFAULT_KEEP_ALIVE = Duration.fromSeconds(60);
 
-    /// <summary>This install's analytics id: a new GUID the first time it is read, kept from then on.</summary>
+    /// <summary>
+    /// This install's analytics id: a new GUID the first time it is read, kept from then on.
+    /// </summary>
     public static readonly ClientId clientId = new ClientId();
 
     public sealed class ClientId : Val<string> {
@@ -35,7 +41,9 @@ namespace com.beltelor.LORVARELGame {
 
     const string SESSION_KEY = "LORVARELGameAnalytics_hadSession";
 
-    /// <summary>Whether this run of the game is the install's first.</summary>
+    /// <summary>
+    /// Whether this run of the game is the install's first.
+    /// </summary>
     public static readonly bool firstSession = startSession();
 
     static bool startSession() {
@@ -44,13 +52,17 @@ namespace com.beltelor.LORVARELGame {
       return first;
     }
 
-    /// <summary>The device's advertising id, on Android.</summary>
+    /// <summary>
+    /// The device's advertising id, on Android.
+    /// </summary>
     public static Option<AdvertisingIdClientInfo> androidAdvertisingIdClientInfo =>
       Application.platform == RuntimePlatform.Android
         ? F.some(AdvertisingIdClient.getAdvertisingIdInfo(AndroidActivity.current))
         : Option<AdvertisingIdClientInfo>.None;
 
-    /// <summary>The collector's session values; the custom collector url wins when set.</summary>
+    /// <summary>
+    /// The collector's session values; the custom collector url wins when set.
+    /// </summary>
     public static CrunchyParams crunchy(
       Option<GeocodeResult> deviceGeocoding, Future<Option<string>> experimentName
     ) => new CrunchyParams(
@@ -59,7 +71,9 @@ namespace com.beltelor.LORVARELGame {
       GeneratedBuildInfo.gameVariantName, experimentName
     );
 
-    /// <summary>The production stack: GA, Firebase (on Android, when the part is in), Flurry, the collector.</summary>
+    /// <summary>
+    /// The production stack: GA, Firebase (on Android, when the part is in), Flurry, the collector.
+    /// </summary>
     public static LORVARELAnalytics stack(
       Option<GeocodeResult> deviceGeocoding, Future<Option<string>> experimentName,
       LORVARELAnalyticsSettings settings, ILog log

@@ -11,7 +11,9 @@ using com.beltelor.LORVARELGame.Analytics;
 using UnityEngine;
 
 namespace com.beltelor.LORVARELGame {
-  /// <summary>Reports the device's data-monetization event once the player's age is known.</summary>
+  /// <summary>
+  /// Reports the device's data-monetization event once the player's age is known.
+  /// </summary>
   public static class LORVARELGameDataMonetization {
     /// <summary>
     /// Nothing is reported when the player's age does not allow data collection. Otherwise the

@@ -8,22 +8,34 @@ using com.beltelor.LORVARELGame.Analytics;
 using GooglePlayBilling;
 
 namespace com.beltelor.LORVARELGame {
-  /// <summary>The game's in-app billing: what the store says the user owns.</summary>
+  /// <summary>
+  /// The game's in-app billing: what the store says the user owns.
+  /// </summary>
   public interface ITLPIAB {
-    /// <summary>Completes when the store has set up: Some when billing works on the device.</summary>
+    /// <summary>
+    /// Completes when the store has set up: Some when billing works on the device.
+    /// </summary>
     Future<Option<Unit>> billingSupported { get; }
-    /// <summary>Whether the user owns the product now.</summary>
+    /// <summary>
+    /// Whether the user owns the product now.
+    /// </summary>
     IRxVal<bool> purchaseState(string sku);
     TLPIAB.Purchase getPurchase(string sku);
-    /// <summary>Asks the store to buy the product; true when it is paid for.</summary>
+    /// <summary>
+    /// Asks the store to buy the product; true when it is paid for.
+    /// </summary>
     Future<bool> purchase(string sku);
   }
 
   public static class TLPIAB {
-    /// <summary>Billing starts with the store's setup.</summary>
+    /// <summary>
+    /// Billing starts with the store's setup.
+    /// </summary>
     public class InitData { }
 
-    /// <summary>Billing does not start: nothing is owned and support never resolves.</summary>
+    /// <summary>
+    /// Billing does not start: nothing is owned and support never resolves.
+    /// </summary>
     public sealed class DoNotInitializeInitData : InitData {
       public static readonly DoNotInitializeInitData instance = new DoNotInitializeInitData();
       DoNotInitializeInitData() { }
@@ -34,7 +46,9 @@ namespace com.beltelor.LORVARELGame {
       readonly PrefVal<bool> everBeenPurchasedPref;
       readonly IRxRef<bool> everBeenPurchasedRx;
 
-      /// <summary>Stays true once the product was bought, even after it was used up.</summary>
+      /// <summary>
+      /// Stays true once the product was bought, even after it was used up.
+      /// </summary>
       public IRxVal<bool> everBeenPurchased => everBeenPurchasedRx;
 
       internal Purchase(string sku) {

@@ -3,13 +3,17 @@ using com.beltelor.CalroRa.Functional;
 using UnityEngine;
 
 namespace Assets.Code.Ads.GreedyGame {
-  /// <summary>What the game asks of the GreedyGame SDK: look for a campaign, give a unit's texture.</summary>
+  /// <summary>
+  /// What the game asks of the GreedyGame SDK: look for a campaign, give a unit's texture.
+  /// </summary>
   public interface IGreedyGameAgent {
     void init(Act<bool> onCampaignAvailable);
     Option<Texture2D> unitTexture(string unitId);
   }
 
-  /// <summary>The SDK's own agent.</summary>
+  /// <summary>
+  /// The SDK's own agent.
+  /// </summary>
   public class RealGreedyGameAgent : IGreedyGameAgent {
     readonly global::GreedyGame.Runtime.GreedyGameAgent agent;
 
@@ -19,10 +23,14 @@ namespace Assets.Code.Ads.GreedyGame {
     public Option<Texture2D> unitTexture(string unitId) => F.opt(agent.getNativeUnitTexture(unitId));
   }
 
-  /// <summary>GreedyGame started: it looks for a campaign once, when created.</summary>
+  /// <summary>
+  /// GreedyGame started: it looks for a campaign once, when created.
+  /// </summary>
   public class GreedyGameInstance {
     readonly IGreedyGameAgent agent;
-    /// <summary>Completes with whether a campaign was found.</summary>
+    /// <summary>
+    /// Completes with whether a campaign was found.
+    /// </summary>
     public readonly Future<bool> campaignAvailable;
 
     public GreedyGameInstance(IGreedyGameAgent agent) {
@@ -31,7 +39,9 @@ namespace Assets.Code.Ads.GreedyGame {
       agent.init(available => promise.complete(available));
     }
 
-    /// <summary>The unit's campaign texture; never completes when there is no campaign or texture.</summary>
+    /// <summary>
+    /// The unit's campaign texture; never completes when there is no campaign or texture.
+    /// </summary>
     public Future<Texture2D> unitTexture(string unitId) {
       var result = Future<Texture2D>.async(out var promise);
       campaignAvailable.onComplete(available => {
@@ -41,7 +51,9 @@ namespace Assets.Code.Ads.GreedyGame {
     }
   }
 
-  /// <summary>The game's GreedyGame ads: a campaign's texture in place of the main logo.</summary>
+  /// <summary>
+  /// The game's GreedyGame ads: a campaign's texture in place of the main logo.
+  /// </summary>
   public class GreedyGameLORVARELManager {
     public const string MAIN_LOGO_UNIT = "unit-main-logo";
 

@@ -4,7 +4,9 @@ using com.beltelor.CalroRa.Concurrent;
 using com.beltelor.LORVARELGame.AdNetworks;
 
 namespace Assets.Code.Controllers.Ads {
-  /// <summary>The editor's ads: no network, each show a dialog saying which ad would be there.</summary>
+  /// <summary>
+  /// The editor's ads: no network, each show a dialog saying which ad would be there.
+  /// </summary>
   public class GameEditorLORVARELAds : LORVARELAds {
     readonly DialogFactory dialogFactory;
 

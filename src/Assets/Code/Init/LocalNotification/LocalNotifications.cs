@@ -5,10 +5,14 @@ using com.beltelor.LORVARELGame.Analytics;
 using UnityEngine;
 
 namespace Assets.Code.Init.LocalNotification {
-  /// <summary>The reminders the game puts on the phone; one of each kind at a time.</summary>
+  /// <summary>
+  /// The reminders the game puts on the phone; one of each kind at a time.
+  /// </summary>
   public enum LocalNotificationId { CAR_UNLOCK = 1, WORLD_UNLOCK = 2 }
 
-  /// <summary>Schedules and cancels reminders through the phone's notification scheduler (the CalroRa Java plugin).</summary>
+  /// <summary>
+  /// Schedules and cancels reminders through the phone's notification scheduler (the CalroRa Java plugin).
+  /// </summary>
   public class LocalNotifications {
     readonly AndroidJavaClass scheduler = new AndroidJavaClass("com.beltelor.calrora.LocalNotifications");
 

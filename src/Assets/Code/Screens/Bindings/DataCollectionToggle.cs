@@ -6,7 +6,9 @@ using JetBrains.Annotations;
 using UnityEngine;
 
 namespace Assets.Code.Screens.Bindings {
-  /// <summary>The player's yes or no to data collection, kept in Settings.userAllowsDataCollection.</summary>
+  /// <summary>
+  /// The player's yes or no to data collection, kept in Settings.userAllowsDataCollection.
+  /// </summary>
   public class DataCollectionToggle : MonoBehaviour {
     [SerializeField, NotNull] UIClickForwarder toggle;
     [SerializeField, NotNull] GameObject checkmark;

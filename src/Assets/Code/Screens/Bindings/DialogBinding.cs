@@ -4,11 +4,15 @@ using UnityEngine;
 using UnityEngine.UI;
 
 namespace Assets.Code.Screens.Bindings {
-  /// <summary>A modal dialog's parts: its text, a text field for input dialogs, two buttons.</summary>
+  /// <summary>
+  /// A modal dialog's parts: its text, a text field for input dialogs, two buttons.
+  /// </summary>
   public class DialogBinding : MonoBehaviour {
     [NotNull] public Text text;
     [NotNull] public InputField input;
-    /// <summary>The first button, then the second.</summary>
+    /// <summary>
+    /// The first button, then the second.
+    /// </summary>
     [NotNull] public DialogButtonBinding[] buttons;
   }
 

@@ -1,6 +1,8 @@
 using UnityEngine;
 
 namespace Assets.Code.Screens.Bindings {
-  /// <summary>The game's pause panel prefab.</summary>
+  /// <summary>
+  /// The game's pause panel prefab.
+  /// </summary>
   public class PausePanelBinding : MonoBehaviour { }
 }

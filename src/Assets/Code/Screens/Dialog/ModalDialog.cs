@@ -17,12 +17,16 @@ namespace Assets.Code.Screens.Dialog {
     public static Color color(this ButtonColor c) =>
       c == ButtonColor.GREEN ? new Color(0.3f, 0.8f, 0.2f) : new Color(1f, 0.55f, 0f);
 
-    /// <summary>What a button does after closing its dialog.</summary>
+    /// <summary>
+    /// What a button does after closing its dialog.
+    /// </summary>
     public abstract class ButtonAction {
       internal abstract void run();
     }
 
-    /// <summary>Nothing more than closing.</summary>
+    /// <summary>
+    /// Nothing more than closing.
+    /// </summary>
     public class BA_Close : ButtonAction {
       public static readonly BA_Close instance = new BA_Close();
       internal override void run() { }
@@ -58,7 +62,9 @@ namespace Assets.Code.Screens.Dialog {
       return all;
     }
 
-    /// <summary>A dialog from the pool; with a placeholder, it takes text input that the buttons get.</summary>
+    /// <summary>
+    /// A dialog from the pool; with a placeholder, it takes text input that the buttons get.
+    /// </summary>
     internal static DialogBinding show(
       DialogPool pool, string text, Option<string> placeholder,
       List<(string text, ButtonColor color, Fn<string, ButtonAction> action)> buttons
@@ -87,7 +93,9 @@ namespace Assets.Code.Screens.Dialog {
     }
   }
 
-  /// <summary>A dialog asking for text; each button gets what was typed.</summary>
+  /// <summary>
+  /// A dialog asking for text; each button gets what was typed.
+  /// </summary>
   public static class ModalInputDialog {
     public class ButtonData {
       public readonly string text;
@@ -106,7 +114,9 @@ namespace Assets.Code.Screens.Dialog {
     ) => ModalDialog.show(pool, text, placeholder.some(), ModalDialog.list(buttons, b => (b.text, b.color, b.action)));
   }
 
-  /// <summary>Dialogs made once from the prefab and reused, on the foreground canvas.</summary>
+  /// <summary>
+  /// Dialogs made once from the prefab and reused, on the foreground canvas.
+  /// </summary>
   public class DialogPool {
     readonly Transform parent;
     readonly DialogBinding prefab;

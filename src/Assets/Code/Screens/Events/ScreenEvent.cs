@@ -2,7 +2,9 @@ using com.beltelor.LORVARELGame.Configuration;
 using com.beltelor.CalroRa.Functional;
 
 namespace Assets.Code.Screens.Events {
-  /// <summary>What a screen asks of the main controller, which picks the next screen.</summary>
+  /// <summary>
+  /// What a screen asks of the main controller, which picks the next screen.
+  /// </summary>
   public abstract class ScreenEvent { }
 
   public class ScreenEventBackClicked : ScreenEvent {
@@ -10,7 +12,9 @@ namespace Assets.Code.Screens.Events {
     ScreenEventBackClicked() { }
   }
 
-  /// <summary>Opens the more-games screen, on one game when it names one.</summary>
+  /// <summary>
+  /// Opens the more-games screen, on one game when it names one.
+  /// </summary>
   public class ScreenEventMoreGamesClicked : ScreenEvent {
     public readonly IScreen from;
     public readonly Option<XPromoGameData> game;
@@ -26,7 +30,9 @@ namespace Assets.Code.Screens.Events {
     }
   }
 
-  /// <summary>The finished-all-levels screen's continue.</summary>
+  /// <summary>
+  /// The finished-all-levels screen's continue.
+  /// </summary>
   public class ScreenEventFinishedAllLevelsContinue : ScreenEvent {
     public static readonly ScreenEventFinishedAllLevelsContinue default_ = new ScreenEventFinishedAllLevelsContinue();
     ScreenEventFinishedAllLevelsContinue() { }

@@ -8,7 +8,9 @@ using UnityEngine;
 using UnityEngine.UI;
 
 namespace Assets.Code.Screens.MoreGames {
-  /// <summary>A place for one promoted game: its logo, a badge while it is new; a click opens its store page.</summary>
+  /// <summary>
+  /// A place for one promoted game: its logo, a badge while it is new; a click opens its store page.
+  /// </summary>
   public class GamePlaceBinding : MonoBehaviour {
     [SerializeField, NotNull] UIClickForwarder button;
     [SerializeField, NotNull] Image logo;
@@ -18,7 +20,9 @@ namespace Assets.Code.Screens.MoreGames {
       public readonly GamePlaceBinding backing;
       public readonly XPromoGridButtonStatefulSettings settings;
       public XPromoGameLogo gameLogo => settings.gameLogo;
-      /// <summary>Clicks, after the store page is opened.</summary>
+      /// <summary>
+      /// Clicks, after the store page is opened.
+      /// </summary>
       public IObservable<Unit> clicked => backing.button.onClick;
 
       public Init(GamePlaceBinding backing, XPromoGridButtonStatefulSettings settings) {

@@ -8,19 +8,25 @@ using UnityEngine;
 
 namespace Assets.Code.Screens.PlayScreen {
   public class PlayScreen {
-    /// <summary>The running level, while the play screen is shown; None otherwise.</summary>
+    /// <summary>
+    /// The running level, while the play screen is shown; None otherwise.
+    /// </summary>
     public static Option<LevelInit> instance { get; private set; }
 
     static readonly List<Act<LevelInit>> waiting = new List<Act<LevelInit>>();
 
-    /// <summary>Runs act with the level once the play screen has initialised it: at once if it has,
-    /// else when it does.</summary>
+    /// <summary>
+    /// Runs act with the level once the play screen has initialised it: at once if it has,
+    /// else when it does.
+    /// </summary>
     public static void onPlayScreenInitialized(Act<LevelInit> act) {
       if (instance.isSome) act(instance.get);
       else waiting.Add(act);
     }
 
-    /// <summary>The play screen tells its level here when it is initialised, and None when it leaves.</summary>
+    /// <summary>
+    /// The play screen tells its level here when it is initialised, and None when it leaves.
+    /// </summary>
     internal static void setInstance(Option<LevelInit> level) {
       instance = level;
       if (level.isNone) return;
@@ -30,7 +36,9 @@ namespace Assets.Code.Screens.PlayScreen {
     }
 
     static readonly IRxRef<Option<BaseCar>> _rxCarInstance = RxRef.a(Option<BaseCar>.None);
-    /// <summary>The car of the running level.</summary>
+    /// <summary>
+    /// The car of the running level.
+    /// </summary>
     public static IRxVal<Option<BaseCar>> rxCarInstance => _rxCarInstance;
     internal static void setCar(Option<BaseCar> car) => _rxCarInstance.value = car;
 

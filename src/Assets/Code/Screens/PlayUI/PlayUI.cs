@@ -1,6 +1,8 @@
 using UnityEngine;
 
 namespace Assets.Code.Screens.PlayUI {
-  /// <summary>The world's in-play UI prefab.</summary>
+  /// <summary>
+  /// The world's in-play UI prefab.
+  /// </summary>
   public class PlayUI : MonoBehaviour { }
 }

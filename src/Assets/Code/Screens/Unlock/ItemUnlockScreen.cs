@@ -7,7 +7,9 @@ using UnityEngine;
 using UnityEngine.UI;
 
 namespace Assets.Code.Screens.Unlock {
-  /// <summary>A screen offering one item for sale: its price, buy and close.</summary>
+  /// <summary>
+  /// A screen offering one item for sale: its price, buy and close.
+  /// </summary>
   public class ItemUnlockScreen : ScreenBehaviour {
     [SerializeField, NotNull] UIClickForwarder buy;
     [SerializeField, NotNull] UIClickForwarder close;
@@ -20,7 +22,9 @@ namespace Assets.Code.Screens.Unlock {
         this.backing = backing;
       }
 
-      /// <summary>The player asks to buy; the store is the controller's.</summary>
+      /// <summary>
+      /// The player asks to buy; the store is the controller's.
+      /// </summary>
       public IObservable<Unit> buyClicked => backing.buy.onClick;
       public IObservable<Unit> closeClicked => backing.close.onClick;
 

@@ -6,7 +6,9 @@ using UnityEngine;
 using UnityEngine.UI;
 
 namespace Assets.Code.Screens.Unlock {
-  /// <summary>A world on the world select screen: its number, and a lock while it is closed.</summary>
+  /// <summary>
+  /// A world on the world select screen: its number, and a lock while it is closed.
+  /// </summary>
   public class WorldButton : UIClickForwarder {
     [SerializeField, NotNull] Text label;
     [SerializeField, NotNull] GameObject locked;

@@ -2,7 +2,9 @@ using System;
 using UnityEngine;
 
 namespace com.beltelor.CalroRa.Android {
-  /// <summary>Short forms for reaching the Java side.</summary>
+  /// <summary>
+  /// Short forms for reaching the Java side.
+  /// </summary>
   public static class Droid {
     public static AndroidJavaObject javaObject(string className, params object[] args) =>
       new AndroidJavaObject(className, args);
@@ -10,7 +12,9 @@ namespace com.beltelor.CalroRa.Android {
     public static AndroidJavaClass jc(string className) => new AndroidJavaClass(className);
     public static A c<A>(AndroidJavaObject obj, string method, params object[] args) => obj.Call<A>(method, args);
 
-    /// <summary>A static call of the class that gives a Java object.</summary>
+    /// <summary>
+    /// A static call of the class that gives a Java object.
+    /// </summary>
     public static AndroidJavaObject csjo(this AndroidJavaObject cls, string method, params object[] args) =>
       cls.CallStatic<AndroidJavaObject>(method, args);
   }

@@ -7,7 +7,9 @@ namespace com.beltelor.CalroRa.Collection {
     public static Option<V> get<K, V>(this IDictionary<K, V> dict, K key) =>
       dict.TryGetValue(key, out var v) ? F.some(v) : Option<V>.None;
 
-    /// <summary>The value, which must be there.</summary>
+    /// <summary>
+    /// The value, which must be there.
+    /// </summary>
     public static V a<K, V>(this IDictionary<K, V> dict, K key) =>
       dict.TryGetValue(key, out var v) ? v : throw new KeyNotFoundException($"No key {key} in {dict}");
 
@@ -17,7 +19,9 @@ namespace com.beltelor.CalroRa.Collection {
       return v;
     }
 
-    /// <summary>The values the function gives for the items it gives one for.</summary>
+    /// <summary>
+    /// The values the function gives for the items it gives one for.
+    /// </summary>
     public static IEnumerable<B> collect<A, B>(this IEnumerable<A> items, Fn<A, Option<B>> f) =>
       items.SelectMany(a => f(a).asEnum());
 

@@ -4,7 +4,9 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 
 namespace com.beltelor.CalroRa.Components {
-  /// <summary>Forwards pointer clicks on its object as an observable.</summary>
+  /// <summary>
+  /// Forwards pointer clicks on its object as an observable.
+  /// </summary>
   public class UIClickForwarder : MonoBehaviour, IPointerClickHandler {
     readonly Subject<Unit> _onClick = new Subject<Unit>();
     public IObservable<Unit> onClick => _onClick;

@@ -18,7 +18,9 @@ namespace com.beltelor.CalroRa.Concurrent {
   public static partial class ASync {
     static ASyncHelperBehaviour helperField;
 
-    /// <summary>Runs coroutines that belong to no object; lives across scenes.</summary>
+    /// <summary>
+    /// Runs coroutines that belong to no object; lives across scenes.
+    /// </summary>
     static ASyncHelperBehaviour helper {
       get {
         if (!helperField) {
@@ -30,7 +32,9 @@ namespace com.beltelor.CalroRa.Concurrent {
       }
     }
 
-    /// <summary>Runs the coroutine on the helper; the result stops it.</summary>
+    /// <summary>
+    /// Runs the coroutine on the helper; the result stops it.
+    /// </summary>
     public static Coroutine StartCoroutine(IEnumerator coroutine) => new UnityCoroutine(helper, coroutine);
 
     /// <summary>

@@ -4,7 +4,9 @@ using UnityEngine;
 
 namespace com.beltelor.CalroRa.Concurrent {
   public static partial class ASync {
-    /// <summary>Calls f every given seconds while the behaviour lives, until f returns false.</summary>
+    /// <summary>
+    /// Calls f every given seconds while the behaviour lives, until f returns false.
+    /// </summary>
     public static UnityEngine.Coroutine EveryXSeconds(float seconds, MonoBehaviour behaviour, Fn<bool> f) =>
       behaviour.StartCoroutine(everyXSeconds(seconds, f));
 

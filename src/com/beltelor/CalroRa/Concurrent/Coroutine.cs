@@ -2,7 +2,9 @@ using System.Collections;
 using UnityEngine;
 
 namespace com.beltelor.CalroRa.Concurrent {
-  /// <summary>Work running over frames that can be stopped.</summary>
+  /// <summary>
+  /// Work running over frames that can be stopped.
+  /// </summary>
   public interface Coroutine {
     void stop();
   }

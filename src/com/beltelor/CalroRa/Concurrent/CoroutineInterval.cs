@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using com.beltelor.CalroRa.Data;
 
 namespace com.beltelor.CalroRa.Concurrent {
-  /// <summary>How far through an interval, from 0 to 1.</summary>
+  /// <summary>
+  /// How far through an interval, from 0 to 1.
+  /// </summary>
   public struct Percentage {
     public readonly float value;
     public Percentage(float value) { this.value = value; }

@@ -8,7 +8,9 @@ namespace com.beltelor.CalroRa.Concurrent {
   /// thread that completes it (the frame loop's, for the futures here).
   /// </summary>
   public sealed partial class Future<A> {
-    /// <summary>Never completes.</summary>
+    /// <summary>
+    /// Never completes.
+    /// </summary>
     public static readonly Future<A> unfulfilled = new Future<A>();
 
     Option<A> completed = Option<A>.None;
@@ -16,7 +18,9 @@ namespace com.beltelor.CalroRa.Concurrent {
 
     Future() { }
 
-    /// <summary>A future and the promise that completes it.</summary>
+    /// <summary>
+    /// A future and the promise that completes it.
+    /// </summary>
     public static Future<A> async(out Promise<A> promise) {
       var future = new Future<A>();
       promise = new Promise<A>(future);

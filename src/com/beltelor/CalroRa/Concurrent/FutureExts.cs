@@ -4,7 +4,9 @@ using com.beltelor.CalroRa.Reactive;
 
 namespace com.beltelor.CalroRa.Concurrent {
   public sealed partial class Future<A> {
-    /// <summary>The body gets the promise and the future it completes.</summary>
+    /// <summary>
+    /// The body gets the promise and the future it completes.
+    /// </summary>
     public static Future<A> async(Act<Promise<A>, Future<A>> body) {
       var future = async(out var promise);
       body(promise, future);
@@ -19,14 +21,18 @@ namespace com.beltelor.CalroRa.Concurrent {
       return future;
     }
 
-    /// <summary>None until complete.</summary>
+    /// <summary>
+    /// None until complete.
+    /// </summary>
     public IRxVal<Option<A>> toRxVal() {
       var rx = RxRef.a(value);
       onComplete(a => rx.value = F.some(a));
       return rx;
     }
 
-    /// <summary>Left with the duration when it is not complete by then; the value otherwise.</summary>
+    /// <summary>
+    /// Left with the duration when it is not complete by then; the value otherwise.
+    /// </summary>
     public Future<Either<Duration, A>> timeout(Duration duration, ITimeContext timeContext = null) {
       var future = Future<Either<Duration, A>>.async(out var promise);
       onComplete(a => promise.tryComplete(Either<Duration, A>.Right(a)));
@@ -39,14 +45,18 @@ namespace com.beltelor.CalroRa.Concurrent {
     public static void onFailure<A, B>(this Future<Either<A, B>> future, Act<A> onLeft) =>
       future.onComplete(e => { foreach (var a in e.leftValue) onLeft(a); });
 
-    /// <summary>Completed with the value if there is one; never otherwise.</summary>
+    /// <summary>
+    /// Completed with the value if there is one; never otherwise.
+    /// </summary>
     public static Future<A> toFuture<A>(this Option<A> opt) => opt.fold(Future<A>.unfulfilled, Future<A>.successful);
   }
 
   public partial interface ITimeContext {
     Duration passedSinceStartup => Duration.fromSeconds(UnityEngine.Time.time);
 
-    /// <summary>Runs the action once, when the duration has passed.</summary>
+    /// <summary>
+    /// Runs the action once, when the duration has passed.
+    /// </summary>
     void after(Duration duration, System.Action act, string name) => every(duration, () => { act(); return false; }, name);
   }
 

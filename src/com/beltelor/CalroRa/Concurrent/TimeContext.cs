@@ -3,13 +3,19 @@ using com.beltelor.CalroRa.Data;
 using com.beltelor.CalroRa.Functional;
 
 namespace com.beltelor.CalroRa.Concurrent {
-  /// <summary>The clock that timed work runs on; tests hand in their own.</summary>
+  /// <summary>
+  /// The clock that timed work runs on; tests hand in their own.
+  /// </summary>
   public partial interface ITimeContext {
-    /// <summary>Calls f once every duration for as long as it returns true.</summary>
+    /// <summary>
+    /// Calls f once every duration for as long as it returns true.
+    /// </summary>
     Coroutine every(Duration duration, Fn<bool> f, string name);
   }
 
-  /// <summary>Times work on the frame loop's clock of the given time scale.</summary>
+  /// <summary>
+  /// Times work on the frame loop's clock of the given time scale.
+  /// </summary>
   public partial class TimeContext : ITimeContext {
     public static readonly TimeContext DEFAULT = new TimeContext(TimeScale.Time);
 

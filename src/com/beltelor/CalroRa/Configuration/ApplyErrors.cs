@@ -1,12 +1,16 @@
 namespace com.beltelor.CalroRa.Configuration {
-  /// <summary>Why fetched config JSON could not be applied; each carries the URLs it came from.</summary>
+  /// <summary>
+  /// Why fetched config JSON could not be applied; each carries the URLs it came from.
+  /// </summary>
   public abstract class ApplyError {
     public readonly ConfigFetcher.Urls urls;
 
     protected ApplyError(ConfigFetcher.Urls urls) { this.urls = urls; }
   }
 
-  /// <summary>The text is not valid JSON.</summary>
+  /// <summary>
+  /// The text is not valid JSON.
+  /// </summary>
   public sealed class ConfigApplyError : ApplyError {
     public readonly string error;
 
@@ -15,7 +19,9 @@ namespace com.beltelor.CalroRa.Configuration {
     public override string ToString() => $"{nameof(ConfigApplyError)}({error}, {urls})";
   }
 
-  /// <summary>The JSON parsed, but the parser could not read its value from it.</summary>
+  /// <summary>
+  /// The JSON parsed, but the parser could not read its value from it.
+  /// </summary>
   public sealed class ApplyInitError : ApplyError {
     public readonly ReadError error;
 
@@ -24,7 +30,9 @@ namespace com.beltelor.CalroRa.Configuration {
     public override string ToString() => $"{nameof(ApplyInitError)}({error}, {urls})";
   }
 
-  /// <summary>A parser's failure on a config.</summary>
+  /// <summary>
+  /// A parser's failure on a config.
+  /// </summary>
   public struct ReadError {
     public readonly IConfig config;
     public readonly ConfigLookupError error;

@@ -3,12 +3,18 @@ using System.Text.Json;
 using com.beltelor.CalroRa.Functional;
 
 namespace com.beltelor.CalroRa.Configuration {
-  /// <summary>Configs read from JSON text (System.Text.Json), and the parsers that read values from them.</summary>
+  /// <summary>
+  /// Configs read from JSON text (System.Text.Json), and the parsers that read values from them.
+  /// </summary>
   public static partial class Config {
-    /// <summary>Reads a value from the JSON node at a dotted path.</summary>
+    /// <summary>
+    /// Reads a value from the JSON node at a dotted path.
+    /// </summary>
     public delegate Either<ConfigLookupError, A> Parser<A>(string path, JsonElement node);
 
-    /// <summary>Left with the JSON error when the text is not valid JSON.</summary>
+    /// <summary>
+    /// Left with the JSON error when the text is not valid JSON.
+    /// </summary>
     public static Either<string, IConfig> parseJson(string json) {
       try {
         return Either<string, IConfig>.Right(new JsonConfig("", JsonDocument.Parse(json).RootElement));
@@ -23,10 +29,14 @@ namespace com.beltelor.CalroRa.Configuration {
         ? Either<ConfigLookupError, string>.Right(node.GetString())
         : Either<ConfigLookupError, string>.Left(new ConfigLookupError(path, $"expected a String, got {node.ValueKind}"));
 
-    /// <summary>The value, whatever the JSON holds.</summary>
+    /// <summary>
+    /// The value, whatever the JSON holds.
+    /// </summary>
     public static Parser<A> constantParser<A>(A value) => (path, node) => Either<ConfigLookupError, A>.Right(value);
 
-    /// <summary>Reads the node at the dotted path inside the object with the parser.</summary>
+    /// <summary>
+    /// Reads the node at the dotted path inside the object with the parser.
+    /// </summary>
     public static Parser<A> configPathedParser<A>(string path, Parser<A> parser) => (scope, node) => {
       foreach (var key in path.Split('.')) {
         scope = child(scope, key);
@@ -39,7 +49,9 @@ namespace com.beltelor.CalroRa.Configuration {
     public static Parser<B> map<A, B>(this Parser<A> parser, Fn<A, B> mapper) =>
       (path, node) => parser(path, node).mapRight(mapper);
 
-    /// <summary>Fails where the mapper gives None.</summary>
+    /// <summary>
+    /// Fails where the mapper gives None.
+    /// </summary>
     public static Parser<B> flatMap<A, B>(this Parser<A> parser, Fn<string, A, Option<B>> mapper) =>
       (path, node) => parser(path, node).flatMapRight(a => mapper(path, a).fold(
         () => Either<ConfigLookupError, B>.Left(new ConfigLookupError(path, $"can't map {a}")),
@@ -79,7 +91,9 @@ namespace com.beltelor.CalroRa.Configuration {
     }
   }
 
-  /// <summary>What could not be read, and where.</summary>
+  /// <summary>
+  /// What could not be read, and where.
+  /// </summary>
   public sealed class ConfigLookupError {
     public readonly string path, message;
 

@@ -11,7 +11,9 @@ namespace com.beltelor.CalroRa.Configuration {
   /// on the frame loop.
   /// </summary>
   public static class ConfigFetcher {
-    /// <summary>The URL fetched, and the one to name in reports.</summary>
+    /// <summary>
+    /// The URL fetched, and the one to name in reports.
+    /// </summary>
     public struct Urls {
       public readonly Uri fetchUrl, reportUrl;
 
@@ -24,7 +26,9 @@ namespace com.beltelor.CalroRa.Configuration {
         $"{nameof(Urls)}(fetch: {fetchUrl.OriginalString}, report: {reportUrl.OriginalString})";
     }
 
-    /// <summary>Starts the request; the outcome is the finished WWW, or a ConfigWWWError.</summary>
+    /// <summary>
+    /// Starts the request; the outcome is the finished WWW, or a ConfigWWWError.
+    /// </summary>
     public static Tpl<WWW, Future<Either<ConfigFetchError, WWW>>> fetch(Urls urls) {
       var www = new WWW(urls.fetchUrl.OriginalString);
       var future = Future<Either<ConfigFetchError, WWW>>.async(out var promise);
@@ -57,7 +61,9 @@ namespace com.beltelor.CalroRa.Configuration {
       return F.t(fetch._1, future);
     }
 
-    /// <summary>A successful outcome fails unless the response has the header with that value.</summary>
+    /// <summary>
+    /// A successful outcome fails unless the response has the header with that value.
+    /// </summary>
     public static Tpl<WWW, Future<Either<ConfigFetchError, WWW>>> checkingServerHeader(
       this Tpl<WWW, Future<Either<ConfigFetchError, WWW>>> fetch, string header, string expected
     ) => F.t(fetch._1, fetch._2.map(e => e.flatMapRight(www =>
@@ -66,14 +72,18 @@ namespace com.beltelor.CalroRa.Configuration {
         : Either<ConfigFetchError, WWW>.Left(new ConfigServerHeaderError(header, expected, F.opt(actual)))
     )));
 
-    /// <summary>The response's text.</summary>
+    /// <summary>
+    /// The response's text.
+    /// </summary>
     public static Future<Either<ConfigFetchError, string>> content(Future<Either<ConfigFetchError, WWW>> fetch) =>
       fetch.map(e => e.mapRight(www => www.text));
   }
 
   public abstract class ConfigFetchError { }
 
-  /// <summary>The request failed: no connection, an HTTP error status, aborted.</summary>
+  /// <summary>
+  /// The request failed: no connection, an HTTP error status, aborted.
+  /// </summary>
   public sealed class ConfigWWWError : ConfigFetchError {
     public readonly string error;
 
@@ -90,7 +100,9 @@ namespace com.beltelor.CalroRa.Configuration {
     public override string ToString() => $"{nameof(ConfigTimeoutError)}({timeout})";
   }
 
-  /// <summary>The response came from a server without the expected header value.</summary>
+  /// <summary>
+  /// The response came from a server without the expected header value.
+  /// </summary>
   public sealed class ConfigServerHeaderError : ConfigFetchError {
     public readonly string header, expected;
     public readonly Option<string> actual;

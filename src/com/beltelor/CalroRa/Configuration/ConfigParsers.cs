@@ -17,7 +17,9 @@ namespace com.beltelor.CalroRa.Configuration {
 
     public static readonly Parser<float> floatParser = kind(JsonValueKind.Number, "a float", n => n.GetSingle());
 
-    /// <summary>Every element read with the parser; the first that fails fails the list.</summary>
+    /// <summary>
+    /// Every element read with the parser; the first that fails fails the list.
+    /// </summary>
     public static Parser<ImmutableArray<A>> immutableArrayParser<A>(Parser<A> parser) => (path, node) => {
       if (node.ValueKind != JsonValueKind.Array)
         return Either<ConfigLookupError, ImmutableArray<A>>.Left(new ConfigLookupError(path, $"expected an Array, got {node.ValueKind}"));
@@ -34,7 +36,9 @@ namespace com.beltelor.CalroRa.Configuration {
     public static Parser<ImmutableHashSet<A>> immutableHashSetParser<A>(Parser<A> parser) =>
       immutableArrayParser(parser).map(a => a.ToImmutableHashSet());
 
-    /// <summary>An object read field by field through IConfig; a failed lookup fails the parse.</summary>
+    /// <summary>
+    /// An object read field by field through IConfig; a failed lookup fails the parse.
+    /// </summary>
     public static Parser<A> objParser<A>(Fn<IConfig, A> read) => (path, node) => {
       if (node.ValueKind != JsonValueKind.Object)
         return Either<ConfigLookupError, A>.Left(new ConfigLookupError(path, $"expected an Object, got {node.ValueKind}"));
@@ -42,13 +46,17 @@ namespace com.beltelor.CalroRa.Configuration {
       catch (ConfigLookupException e) { return Either<ConfigLookupError, A>.Left(e.error); }
     };
 
-    /// <summary>The value at the key read with the parser; throws ConfigLookupException if it can't be.</summary>
+    /// <summary>
+    /// The value at the key read with the parser; throws ConfigLookupException if it can't be.
+    /// </summary>
     public static A get<A>(this IConfig cfg, string key, Parser<A> parser) {
       var r = cfg.eitherAs(configPathedParser(key, parser));
       return r.isLeft ? throw new ConfigLookupException(r.leftValue.get) : r.rightValue.get;
     }
 
-    /// <summary>None when the key is missing; a value of the wrong form still throws.</summary>
+    /// <summary>
+    /// None when the key is missing; a value of the wrong form still throws.
+    /// </summary>
     public static Option<A> optGet<A>(this IConfig cfg, string key, Parser<A> parser) {
       var r = cfg.eitherAs(configPathedParser(key, parser));
       if (r.isRight) return r.rightValue;

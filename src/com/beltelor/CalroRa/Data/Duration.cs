@@ -2,7 +2,9 @@ using System;
 using UnityEngine;
 
 namespace com.beltelor.CalroRa.Data {
-  /// <summary>A span of time in whole milliseconds; serializable, so the inspector can set it.</summary>
+  /// <summary>
+  /// A span of time in whole milliseconds; serializable, so the inspector can set it.
+  /// </summary>
   [Serializable]
   public partial struct Duration {
     [SerializeField] int _millis;

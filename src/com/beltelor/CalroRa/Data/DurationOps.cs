@@ -22,7 +22,9 @@ namespace com.beltelor.CalroRa.Data {
   }
 
   public static partial class DurationExts {
-    /// <summary>The greater of the two by the comparer.</summary>
+    /// <summary>
+    /// The greater of the two by the comparer.
+    /// </summary>
     public static A max<A>(this A a, A b, System.Collections.Generic.IComparer<A> comparer) => comparer.Compare(a, b) >= 0 ? a : b;
   }
 }

@@ -14,7 +14,9 @@ namespace com.beltelor.CalroRa.Data {
       }
     });
 
-    /// <summary>Stored as the enum's number; a number that is no gender reads as None.</summary>
+    /// <summary>
+    /// Stored as the enum's number; a number that is no gender reads as None.
+    /// </summary>
     public static readonly ISerializedRW<Gender> serializedRW = SerializedRW.map(
       SerializedRW.uShort, u => Enum.IsDefined(typeof(Gender), (byte) u) ? F.some((Gender) u) : Option<Gender>.None,
       g => (ushort) g

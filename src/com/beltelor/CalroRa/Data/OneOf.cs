@@ -1,7 +1,9 @@
 using com.beltelor.CalroRa.Functional;
 
 namespace com.beltelor.CalroRa.Data {
-  /// <summary>Exactly one of three values.</summary>
+  /// <summary>
+  /// Exactly one of three values.
+  /// </summary>
   public struct OneOf<A, B, C> {
     enum Kind : byte { A, B, C }
     readonly Kind kind;

@@ -2,7 +2,9 @@ using com.beltelor.CalroRa.Functional;
 using UnityEngine;
 
 namespace com.beltelor.CalroRa.Data {
-  /// <summary>A value kept in the player's preferences under a key; reads give the default until set.</summary>
+  /// <summary>
+  /// A value kept in the player's preferences under a key; reads give the default until set.
+  /// </summary>
   public class PrefVal<A> : Ref<A> {
     public readonly string key;
     readonly A defaultValue;
@@ -46,7 +48,9 @@ namespace com.beltelor.CalroRa.Data {
         saveOnEveryWrite
       );
 
-    /// <summary>Kept as the string serialize gives; a string deserialize refuses reads as the default.</summary>
+    /// <summary>
+    /// Kept as the string serialize gives; a string deserialize refuses reads as the default.
+    /// </summary>
     public PrefVal<A> custom<A>(
       string key, A defaultValue, Fn<A, string> serialize, Fn<string, Option<A>> deserialize,
       bool saveOnEveryWrite = true

@@ -4,7 +4,9 @@ using UnityEngine;
 
 namespace com.beltelor.CalroRa.Data {
   public partial class PrefValStorage {
-    /// <summary>Kept as the round-trip text of the time; the default is stored when the key is missing.</summary>
+    /// <summary>
+    /// Kept as the round-trip text of the time; the default is stored when the key is missing.
+    /// </summary>
     public PrefVal<DateTime> dateTime(string key, DateTime defaultValue, bool saveOnEveryWrite = true) {
       var pv = new PrefVal<DateTime>(
         key, defaultValue,

@@ -5,7 +5,9 @@ using UnityEngine;
 
 namespace com.beltelor.CalroRa.Data {
   public partial class PrefValStorage {
-    /// <summary>Kept as base64 of the count and each item; items that no longer read are left out.</summary>
+    /// <summary>
+    /// Kept as base64 of the count and each item; items that no longer read are left out.
+    /// </summary>
     public PrefVal<ImmutableHashSet<A>> hashSet<A>(string key, ISerializedRW<A> rw, bool saveOnEveryWrite = true) =>
       new PrefVal<ImmutableHashSet<A>>(key, ImmutableHashSet<A>.Empty, d => {
         try {

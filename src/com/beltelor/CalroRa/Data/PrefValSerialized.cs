@@ -5,7 +5,9 @@ using UnityEngine;
 
 namespace com.beltelor.CalroRa.Data {
   public partial class PrefValStorage {
-    /// <summary>Kept as the base64 of the bytes rw writes; stored bytes it cannot read give the default.</summary>
+    /// <summary>
+    /// Kept as the base64 of the bytes rw writes; stored bytes it cannot read give the default.
+    /// </summary>
     public PrefVal<A> custom<A>(string key, A defaultValue, ISerializedRW<A> rw, bool saveOnEveryWrite = true) =>
       new PrefVal<A>(
         key, defaultValue,

@@ -2,7 +2,9 @@ using System;
 using UnityEngine;
 
 namespace com.beltelor.CalroRa.Data {
-  /// <summary>A scene picked in the inspector, kept by name for loading at run time.</summary>
+  /// <summary>
+  /// A scene picked in the inspector, kept by name for loading at run time.
+  /// </summary>
   [Serializable]
   public class RuntimeSceneRef {
     [SerializeField] string _sceneName = "";

@@ -1,7 +1,9 @@
 using UnityEngine;
 
 namespace com.beltelor.CalroRa.Data {
-  /// <summary>A point on the screen, in pixels from the bottom left.</summary>
+  /// <summary>
+  /// A point on the screen, in pixels from the bottom left.
+  /// </summary>
   public struct ScreenPosition {
     public readonly Vector2 value;
     public ScreenPosition(Vector2 value) { this.value = value; }

@@ -9,11 +9,15 @@ namespace com.beltelor.CalroRa.Data {
     public static readonly ISerializedRW<byte> byte_ =
       new Lambda<byte>((w, b) => w.Write(b), r => F.some(r.ReadByte()));
 
-    /// <summary>Kept with its kind (local, UTC or unspecified).</summary>
+    /// <summary>
+    /// Kept with its kind (local, UTC or unspecified).
+    /// </summary>
     public static readonly ISerializedRW<DateTime> dateTime =
       new Lambda<DateTime>((w, d) => w.Write(d.ToBinary()), r => F.some(DateTime.FromBinary(r.ReadInt64())));
 
-    /// <summary>Stored as A; reading gives None when deserializeMapper throws.</summary>
+    /// <summary>
+    /// Stored as A; reading gives None when deserializeMapper throws.
+    /// </summary>
     public static ISerializedRW<B> mapTry<A, B>(
       this ISerializedRW<A> rw, Fn<A, B> deserializeMapper, Fn<B, A> serializeMapper
     ) => map(rw, a => {

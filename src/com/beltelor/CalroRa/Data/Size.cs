@@ -1,5 +1,7 @@
 namespace com.beltelor.CalroRa.Data {
-  /// <summary>A width and a height in whole units (pixels).</summary>
+  /// <summary>
+  /// A width and a height in whole units (pixels).
+  /// </summary>
   public struct Size {
     public readonly int width, height;
 

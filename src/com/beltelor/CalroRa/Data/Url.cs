@@ -2,7 +2,9 @@ using System;
 using UnityEngine;
 
 namespace com.beltelor.CalroRa.Data {
-  /// <summary>An address as text; serializable, so the inspector can set it.</summary>
+  /// <summary>
+  /// An address as text; serializable, so the inspector can set it.
+  /// </summary>
   [Serializable]
   public struct Url {
     [SerializeField] string _url;
@@ -11,7 +13,9 @@ namespace com.beltelor.CalroRa.Data {
 
     public string url => _url;
 
-    /// <summary>The address with the path appended, one '/' between them.</summary>
+    /// <summary>
+    /// The address with the path appended, one '/' between them.
+    /// </summary>
     public static Url operator /(Url url, string path) =>
       new Url(url._url.TrimEnd('/') + "/" + path.TrimStart('/'));
 

@@ -2,10 +2,14 @@ using com.beltelor.CalroRa.Functional;
 
 namespace com.beltelor.CalroRa.Extensions {
   public static partial class AnyExts {
-    /// <summary>Runs the block; gives a value from statements where an expression is needed.</summary>
+    /// <summary>
+    /// Runs the block; gives a value from statements where an expression is needed.
+    /// </summary>
     public static A locally<A>(Fn<A> block) => block();
 
-    /// <summary>Drops the value: it was got for what getting it does.</summary>
+    /// <summary>
+    /// Drops the value: it was got for what getting it does.
+    /// </summary>
     public static void forSideEffects<A>(this A a) { }
   }
 

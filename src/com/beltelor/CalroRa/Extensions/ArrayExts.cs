@@ -9,11 +9,15 @@ namespace com.beltelor.CalroRa.Extensions {
       return target;
     }
 
-    /// <summary>One element picked at random; None for an empty array.</summary>
+    /// <summary>
+    /// One element picked at random; None for an empty array.
+    /// </summary>
     public static Option<A> random<A>(this IList<A> list) =>
       list.Count == 0 ? Option<A>.None : F.some(list[UnityEngine.Random.Range(0, list.Count)]);
 
-    /// <summary>Fisher-Yates, in place.</summary>
+    /// <summary>
+    /// Fisher-Yates, in place.
+    /// </summary>
     public static void Shuffle<A>(this IList<A> list) {
       for (var i = list.Count - 1; i > 0; i--) {
         var j = UnityEngine.Random.Range(0, i + 1);

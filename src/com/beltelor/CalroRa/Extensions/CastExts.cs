@@ -1,6 +1,8 @@
 namespace com.beltelor.CalroRa.Extensions {
   public static class CastExts {
-    /// <summary>a.cast&lt;A&gt;().to&lt;B&gt;() downcasts a seen as A to B; it throws when a is no B.</summary>
+    /// <summary>
+    /// a.cast&lt;A&gt;().to&lt;B&gt;() downcasts a seen as A to B; it throws when a is no B.
+    /// </summary>
     public static CastBuilder<A> cast<A>(this A a) => new CastBuilder<A>(a);
 
     public struct CastBuilder<A> {

@@ -5,14 +5,18 @@ using System.Linq;
 using com.beltelor.CalroRa.Functional;
 
 namespace com.beltelor.CalroRa.Extensions {
-  /// <summary>Chained adds for building parameter lists: each returns the collection.</summary>
+  /// <summary>
+  /// Chained adds for building parameter lists: each returns the collection.
+  /// </summary>
   public static class CollectionBuilderExts {
     public static D addAnd<D, K, V>(this D dict, K key, V value) where D : IDictionary<K, V> {
       dict.Add(key, value);
       return dict;
     }
 
-    /// <summary>Adds the pair only when there is a value.</summary>
+    /// <summary>
+    /// Adds the pair only when there is a value.
+    /// </summary>
     public static D addOptAnd<D, K, V>(this D dict, K key, Option<V> value) where D : IDictionary<K, V> {
       foreach (var v in value) dict.Add(key, v);
       return dict;
@@ -44,13 +48,17 @@ namespace com.beltelor.CalroRa.Extensions {
   }
 
   public static class DateTimeExts {
-    /// <summary>Whole seconds from the time up to now: positive for a time in the past.</summary>
+    /// <summary>
+    /// Whole seconds from the time up to now: positive for a time in the past.
+    /// </summary>
     public static long secondsFromNow(this DateTime t) => (long) (DateTime.Now - t).TotalSeconds;
   }
 
   public static partial class StringExts {
     public static string toBase64(this string s) => Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(s));
-    /// <summary>None for an empty or null string.</summary>
+    /// <summary>
+    /// None for an empty or null string.
+    /// </summary>
     public static Option<string> nonEmptyOpt(this string s) => string.IsNullOrEmpty(s) ? Option<string>.None : F.some(s);
   }
 }

@@ -5,7 +5,9 @@ using UnityEngine;
 
 namespace com.beltelor.CalroRa.Extensions {
   public static partial class GameObjectExts {
-    /// <summary>Clicks on the object, through its UIClickForwarder (added if missing).</summary>
+    /// <summary>
+    /// Clicks on the object, through its UIClickForwarder (added if missing).
+    /// </summary>
     public static IObservable<Unit> uiClick(this GameObject go) => go.EnsureComponent<UIClickForwarder>().onClick;
   }
 }

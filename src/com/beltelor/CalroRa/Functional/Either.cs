@@ -1,5 +1,7 @@
 namespace com.beltelor.CalroRa.Functional {
-  /// <summary>One of two values: Left (by custom the failure) or Right (the success).</summary>
+  /// <summary>
+  /// One of two values: Left (by custom the failure) or Right (the success).
+  /// </summary>
   public struct Either<A, B> {
     readonly A left;
     readonly B right;
@@ -24,7 +26,9 @@ namespace com.beltelor.CalroRa.Functional {
       isLeft ? Either<A, C>.Left(left) : Either<A, C>.Right(mapper(right));
     public Either<A, C> flatMapRight<C>(Fn<B, Either<A, C>> mapper) =>
       isLeft ? Either<A, C>.Left(left) : mapper(right);
-    /// <summary>Maps whichever side is there.</summary>
+    /// <summary>
+    /// Maps whichever side is there.
+    /// </summary>
     public Either<C, D> map<C, D>(Fn<A, C> leftMapper, Fn<B, D> rightMapper) =>
       isLeft ? Either<C, D>.Left(leftMapper(left)) : Either<C, D>.Right(rightMapper(right));
 

@@ -11,7 +11,9 @@ namespace com.beltelor.CalroRa.Functional {
 
     public static Option<A> some<A>(A value) => new Option<A>(value);
     public static Option<A> none<A>() => Option<A>.None;
-    /// <summary>None for null, Some otherwise.</summary>
+    /// <summary>
+    /// None for null, Some otherwise.
+    /// </summary>
     public static Option<A> opt<A>(A value) where A : class => value == null ? Option<A>.None : some(value);
   }
 }

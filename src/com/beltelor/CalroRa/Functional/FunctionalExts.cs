@@ -3,18 +3,26 @@ using com.beltelor.CalroRa.Concurrent;
 
 namespace com.beltelor.CalroRa.Functional {
   public static partial class F {
-    /// <summary>The first function, then the second on its result.</summary>
+    /// <summary>
+    /// The first function, then the second on its result.
+    /// </summary>
     public static Fn<B> andThen<A, B>(Fn<A> first, Fn<A, B> then) => () => then(first());
 
-    /// <summary>Throws the exception; for expressions that must give an A.</summary>
+    /// <summary>
+    /// Throws the exception; for expressions that must give an A.
+    /// </summary>
     public static A throws<A>(Exception e) => throw e;
   }
 
   public static partial class OptionExts {
-    /// <summary>None for null.</summary>
+    /// <summary>
+    /// None for null.
+    /// </summary>
     public static Option<A> opt<A>(this A a) where A : class => F.opt(a);
 
-    /// <summary>Some(a) when true, None when false.</summary>
+    /// <summary>
+    /// Some(a) when true, None when false.
+    /// </summary>
     public static Option<A> opt<A>(this bool b, A a) => b ? F.some(a) : Option<A>.None;
   }
 
@@ -34,7 +42,9 @@ namespace com.beltelor.CalroRa.Functional {
   public static partial class LazyValExts {
     public static LazyVal<B> map<A, B>(this LazyVal<A> lazy, Func<A, B> mapper) => lazy.map(a => mapper(a));
 
-    /// <summary>Completes once something reads the value; it does not read it itself.</summary>
+    /// <summary>
+    /// Completes once something reads the value; it does not read it itself.
+    /// </summary>
     public static Future<A> asFuture<A>(this LazyVal<A> lazy) {
       if (lazy.initialized) return Future.successful(lazy.get);
       var future = Future<A>.async(out var promise);

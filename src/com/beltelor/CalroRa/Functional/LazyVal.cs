@@ -1,5 +1,7 @@
 namespace com.beltelor.CalroRa.Functional {
-  /// <summary>A value worked out on its first read and kept.</summary>
+  /// <summary>
+  /// A value worked out on its first read and kept.
+  /// </summary>
   public class LazyVal<A> {
     Fn<A> compute;
     A value;
@@ -18,13 +20,19 @@ namespace com.beltelor.CalroRa.Functional {
       }
     }
 
-    /// <summary>Worked out from this one when first read.</summary>
+    /// <summary>
+    /// Worked out from this one when first read.
+    /// </summary>
     public LazyVal<B> map<B>(Fn<A, B> mapper) => new LazyVal<B>(() => mapper(get));
 
-    /// <summary>Whether the value was worked out already.</summary>
+    /// <summary>
+    /// Whether the value was worked out already.
+    /// </summary>
     public bool initialized => compute == null;
 
-    /// <summary>Told the value once it is worked out, by whatever read it first.</summary>
+    /// <summary>
+    /// Told the value once it is worked out, by whatever read it first.
+    /// </summary>
     internal Act<A> onComputed;
 
     public override string ToString() => compute == null ? $"LazyVal({value})" : "LazyVal(not computed)";
@@ -32,7 +40,9 @@ namespace com.beltelor.CalroRa.Functional {
 
   public static partial class F {
     public static LazyVal<A> lazy<A>(Fn<A> compute) => new LazyVal<A>(compute);
-    /// <summary>One that is already known.</summary>
+    /// <summary>
+    /// One that is already known.
+    /// </summary>
     public static LazyVal<A> lazy<A>(A value) => new LazyVal<A>(() => value);
   }
 }

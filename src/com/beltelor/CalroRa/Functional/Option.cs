@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 
 namespace com.beltelor.CalroRa.Functional {
-  /// <summary>A value that may be missing. Enumerates its value, if any, so foreach runs 0 or 1 times.</summary>
+  /// <summary>
+  /// A value that may be missing. Enumerates its value, if any, so foreach runs 0 or 1 times.
+  /// </summary>
   public struct Option<A> : IEquatable<Option<A>> {
     public static readonly Option<A> None = new Option<A>();
 
@@ -49,14 +51,18 @@ namespace com.beltelor.CalroRa.Functional {
     public override int GetHashCode() => isSome ? EqualityComparer<A>.Default.GetHashCode(value) : 0;
     public static bool operator ==(Option<A> a, Option<A> b) => a.Equals(b);
     public static bool operator !=(Option<A> a, Option<A> b) => !a.Equals(b);
-    /// <summary>With ||: the first option that is Some; the second is not evaluated then.</summary>
+    /// <summary>
+    /// With ||: the first option that is Some; the second is not evaluated then.
+    /// </summary>
     public static Option<A> operator |(Option<A> a, Option<A> b) => a.isSome ? a : b;
     public static bool operator true(Option<A> o) => o.isSome;
     public static bool operator false(Option<A> o) => o.isNone;
 
     public override string ToString() => isSome ? $"Some({value})" : "None";
 
-    /// <summary>Both values, when both are there.</summary>
+    /// <summary>
+    /// Both values, when both are there.
+    /// </summary>
     public Option<Tpl<A, B>> zip<B>(Option<B> other) =>
       isSome && other.isSome ? new Option<Tpl<A, B>>(F.t(value, other.value)) : Option<Tpl<A, B>>.None;
   }

@@ -2,7 +2,9 @@ using System.Collections.Generic;
 
 namespace com.beltelor.CalroRa.Functional {
   public static partial class OptionExts {
-    /// <summary>The value as a sequence of none or one.</summary>
+    /// <summary>
+    /// The value as a sequence of none or one.
+    /// </summary>
     public static IEnumerable<A> asEnum<A>(this Option<A> opt) {
       foreach (var a in opt) yield return a;
     }

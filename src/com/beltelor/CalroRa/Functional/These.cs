@@ -1,5 +1,7 @@
 namespace com.beltelor.CalroRa.Functional {
-  /// <summary>A, B, or both.</summary>
+  /// <summary>
+  /// A, B, or both.
+  /// </summary>
   public partial struct These<A, B> {
     public readonly Option<A> thisValue;
 

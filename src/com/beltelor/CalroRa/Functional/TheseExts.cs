@@ -8,7 +8,9 @@ namespace com.beltelor.CalroRa.Functional {
     }
   }
 
-  /// <summary>An A waiting for the type of the other side: a.thiz().t&lt;B&gt;() is These with only a.</summary>
+  /// <summary>
+  /// An A waiting for the type of the other side: a.thiz().t&lt;B&gt;() is These with only a.
+  /// </summary>
   public struct ThisBuilder<A> {
     readonly A a;
     public ThisBuilder(A a) { this.a = a; }

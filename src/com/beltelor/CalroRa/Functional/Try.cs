@@ -1,7 +1,9 @@
 using System;
 
 namespace com.beltelor.CalroRa.Functional {
-  /// <summary>The value a computation gave, or the exception it threw.</summary>
+  /// <summary>
+  /// The value a computation gave, or the exception it threw.
+  /// </summary>
   public struct Try<A> {
     readonly A value;
     public readonly Exception exception;

@@ -4,7 +4,9 @@ using System.Text.RegularExpressions;
 using com.beltelor.CalroRa.Functional;
 
 namespace com.beltelor.CalroRa.Logger {
-  /// <summary>One frame of a backtrace: the method and, when known, where it is in the sources.</summary>
+  /// <summary>
+  /// One frame of a backtrace: the method and, when known, where it is in the sources.
+  /// </summary>
   public struct BacktraceElem {
     public struct FileInfo {
       public readonly string file;
@@ -24,13 +26,19 @@ namespace com.beltelor.CalroRa.Logger {
       this.fileInfo = fileInfo;
     }
 
-    /// <summary>In Unity's form: "Class:Method() (at file:line)".</summary>
+    /// <summary>
+    /// In Unity's form: "Class:Method() (at file:line)".
+    /// </summary>
     public override string ToString() => method + fileInfo.fold("", fi => $" (at {fi})");
 
-    /// <summary>In a Java stack trace's form: "Class.Method(file:line)".</summary>
+    /// <summary>
+    /// In a Java stack trace's form: "Class.Method(file:line)".
+    /// </summary>
     public string asAndroid() => $"{method.Replace(':', '.')}({fileInfo.fold("Unknown Source", fi => fi.ToString())})";
 
-    /// <summary>The frames of the caller of this, innermost first.</summary>
+    /// <summary>
+    /// The frames of the caller of this, innermost first.
+    /// </summary>
     public static ImmutableList<BacktraceElem> generateFromHere() =>
       new System.Diagnostics.StackTrace(1, true).GetFrames().Where(f => f.GetMethod() != null).Select(f => {
         var m = f.GetMethod();
@@ -45,7 +53,9 @@ namespace com.beltelor.CalroRa.Logger {
     static readonly Regex unityLine = new Regex(@"^(?<method>.+?)(?: \(at (?<file>.+):(?<line>\d+)\))?$");
     static readonly Regex dotNetLine = new Regex(@"^at (?<method>.+?)(?: in (?<file>.+):line (?<line>\d+))?$");
 
-    /// <summary>The frames of a stack trace as the engine's log callback gives it.</summary>
+    /// <summary>
+    /// The frames of a stack trace as the engine's log callback gives it.
+    /// </summary>
     public static ImmutableList<BacktraceElem> parseUnityBacktrace(string backtrace) =>
       backtrace.Split('\n').Select(l => l.Trim()).Where(l => l.Length != 0).Select(l => {
         var m = l.StartsWith("at ") ? dotNetLine.Match(l) : unityLine.Match(l);

@@ -2,7 +2,9 @@ using System.Collections.Immutable;
 using UnityEngine;
 
 namespace com.beltelor.CalroRa.Logger {
-  /// <summary>Errors the engine logs, handed to a reporter.</summary>
+  /// <summary>
+  /// Errors the engine logs, handed to a reporter.
+  /// </summary>
   public static class ErrorReporter {
     public struct AppInfo {
       public readonly string bundleIdentifier, bundleVersion, productName;

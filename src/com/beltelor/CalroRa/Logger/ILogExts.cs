@@ -11,7 +11,9 @@ namespace com.beltelor.CalroRa.Logger {
     public static void warn(this ILog log, object o) => log.log(Log.Level.WARN, o);
     public static void error(this ILog log, object o) => log.log(Log.Level.ERROR, o);
 
-    /// <summary>The same log, each message after the scope; the level is the log's.</summary>
+    /// <summary>
+    /// The same log, each message after the scope; the level is the log's.
+    /// </summary>
     public static ILog withScope(this ILog log, string scope) => new ScopedLog(log, scope);
 
     class ScopedLog : ILog {

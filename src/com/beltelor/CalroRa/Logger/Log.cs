@@ -7,7 +7,9 @@ namespace com.beltelor.CalroRa.Logger {
     void log(Log.Level l, object o);
   }
 
-  /// <summary>Writes to the engine's log at or above its level.</summary>
+  /// <summary>
+  /// Writes to the engine's log at or above its level.
+  /// </summary>
   public class UnityLog : ILog {
     public Log.Level level { get; set; } = Log.Level.INFO;
     public bool willLog(Log.Level l) => l >= level;
@@ -32,7 +34,9 @@ namespace com.beltelor.CalroRa.Logger {
     public static bool isError => willLog(Level.ERROR);
 
     public static void log(Level l, object o) => defaultLogger.log(l, o);
-    /// <summary>Debug message, also kept in release builds.</summary>
+    /// <summary>
+    /// Debug message, also kept in release builds.
+    /// </summary>
     public static void rdebug(object o) => log(Level.DEBUG, o);
     public static void info(object o) => log(Level.INFO, o);
     public static void warn(object o) => log(Level.WARN, o);

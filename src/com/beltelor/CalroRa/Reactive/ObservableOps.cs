@@ -1,7 +1,9 @@
 using com.beltelor.CalroRa.Functional;
 
 namespace com.beltelor.CalroRa.Reactive {
-  /// <summary>An observable made from its subscribe function.</summary>
+  /// <summary>
+  /// An observable made from its subscribe function.
+  /// </summary>
   public class Observable<A> : IObservable<A> {
     readonly Fn<IObserver<A>, ISubscription> onSubscribe;
     protected Observable() { }

@@ -1,12 +1,16 @@
 using System.Collections.Generic;
 
 namespace com.beltelor.CalroRa.Reactive {
-  /// <summary>A value that can be watched: a subscriber gets the current value at once, then every change.</summary>
+  /// <summary>
+  /// A value that can be watched: a subscriber gets the current value at once, then every change.
+  /// </summary>
   public interface IRxVal<out A> : IObservable<A> {
     A value { get; }
   }
 
-  /// <summary>An IRxVal that can be set; setting an equal value pushes nothing.</summary>
+  /// <summary>
+  /// An IRxVal that can be set; setting an equal value pushes nothing.
+  /// </summary>
   public interface IRxRef<A> : IRxVal<A> {
     new A value { get; set; }
   }

@@ -5,10 +5,14 @@ using com.beltelor.CalroRa.Functional;
 
 namespace com.beltelor.CalroRa.Reactive {
   public static partial class RxVal {
-    /// <summary>A value that never changes.</summary>
+    /// <summary>
+    /// A value that never changes.
+    /// </summary>
     public static IRxVal<A> cached<A>(A value) => RxRef.a(value);
 
-    /// <summary>True while any of the values is the one searched for.</summary>
+    /// <summary>
+    /// True while any of the values is the one searched for.
+    /// </summary>
     public static IRxVal<bool> anyOf(IEnumerable<IRxVal<bool>> rxVals, bool searchFor = true) {
       var all = rxVals.ToArray();
       Fn<bool> any = () => all.Any(rx => rx.value == searchFor);
@@ -23,7 +27,9 @@ namespace com.beltelor.CalroRa.Reactive {
       return result;
     }
 
-    /// <summary>Follows the value the function gives for the current one.</summary>
+    /// <summary>
+    /// Follows the value the function gives for the current one.
+    /// </summary>
     public static IRxVal<B> flatMap<A, B>(this IRxVal<A> rx, Fn<A, IRxVal<B>> mapper) {
       var result = RxRef.a(mapper(rx.value).value);
       ISubscription inner = null;
@@ -36,7 +42,9 @@ namespace com.beltelor.CalroRa.Reactive {
   }
 
   public static partial class Observable {
-    /// <summary>Completes with the next event.</summary>
+    /// <summary>
+    /// Completes with the next event.
+    /// </summary>
     public static Future<A> toFuture<A>(this IObservable<A> obs) {
       var future = Future<A>.async(out var promise);
       obs.subscribeForOneEvent(a => promise.tryComplete(a));

@@ -4,7 +4,9 @@ using com.beltelor.CalroRa.Functional;
 namespace com.beltelor.CalroRa.Reactive {
   public interface ISubscription {
     bool isSubscribed { get; }
-    /// <summary>False if it was not subscribed any more.</summary>
+    /// <summary>
+    /// False if it was not subscribed any more.
+    /// </summary>
     bool unsubscribe();
   }
 
@@ -16,7 +18,9 @@ namespace com.beltelor.CalroRa.Reactive {
   }
 
   public class Subscription : ISubscription {
-    /// <summary>One that was never subscribed to anything.</summary>
+    /// <summary>
+    /// One that was never subscribed to anything.
+    /// </summary>
     public static readonly ISubscription empty = new Subscription(() => { });
 
     readonly System.Action onUnsubscribe;
@@ -36,7 +40,9 @@ namespace com.beltelor.CalroRa.Reactive {
     public void push(A value) => onPush(value);
   }
 
-  /// <summary>An observable that pushes to its subscribers whatever it is given.</summary>
+  /// <summary>
+  /// An observable that pushes to its subscribers whatever it is given.
+  /// </summary>
   public class Subject<A> : Observable<A>, IObserver<A> {
     readonly List<IObserver<A>> observers = new List<IObserver<A>>();
 
@@ -57,7 +63,9 @@ namespace com.beltelor.CalroRa.Reactive {
     public static IObservable<B> map<A, B>(this IObservable<A> obs, Fn<A, B> mapper) =>
       new Observable<B>(observer => obs.subscribe(a => observer.push(mapper(a))));
 
-    /// <summary>The events of both.</summary>
+    /// <summary>
+    /// The events of both.
+    /// </summary>
     public static IObservable<A> join<A>(this IObservable<A> obs, IObservable<A> other) =>
       new Observable<A>(observer => {
         var s1 = obs.subscribe(observer);
@@ -65,7 +73,9 @@ namespace com.beltelor.CalroRa.Reactive {
         return new Subscription(() => { s1.unsubscribe(); s2.unsubscribe(); });
       });
 
-    /// <summary>An event, then none until the duration has passed on the time scale.</summary>
+    /// <summary>
+    /// An event, then none until the duration has passed on the time scale.
+    /// </summary>
     public static IObservable<A> onceEvery<A>(this IObservable<A> obs, Data.Duration duration, Concurrent.TimeScale timeScale) =>
       new Observable<A>(observer => {
         var next = float.MinValue;
@@ -77,7 +87,9 @@ namespace com.beltelor.CalroRa.Reactive {
         });
       });
 
-    /// <summary>The next event only.</summary>
+    /// <summary>
+    /// The next event only.
+    /// </summary>
     public static ISubscription subscribeForOneEvent<A>(this IObservable<A> obs, Act<A> onEvent) {
       ISubscription sub = null;
       var done = false;

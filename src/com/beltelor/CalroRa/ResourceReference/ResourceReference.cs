@@ -5,7 +5,9 @@ using UnityEngine;
 
 namespace com.beltelor.CalroRa.ResourceReference {
   public static class ResourceReference {
-    /// <summary>The request, and its asset once loaded (Left when there is none at the path).</summary>
+    /// <summary>
+    /// The request, and its asset once loaded (Left when there is none at the path).
+    /// </summary>
     public static System.Tpl<ResourceRequest, Future<Either<string, A>>> loadAsync<A>(PathStr path) where A : Object {
       var request = Resources.LoadAsync<A>(path.unityPath);
       var future = Future<Either<string, A>>.async(out var promise);

@@ -3,7 +3,9 @@ using UnityEngine;
 
 namespace com.beltelor.CalroRa.Utilities {
   public static class DebugUtils {
-    /// <summary>Logs the message at the engine's level for the log type.</summary>
+    /// <summary>
+    /// Logs the message at the engine's level for the log type.
+    /// </summary>
     public static void log(LogType type, object message) {
       switch (type) {
         case LogType.Error: Debug.LogError(message); break;

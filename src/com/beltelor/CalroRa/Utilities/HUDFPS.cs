@@ -2,7 +2,9 @@ using UnityEngine;
 using UnityEngine.UI;
 
 namespace com.beltelor.CalroRa.Utilities {
-  /// <summary>An on-screen frames-per-second meter, averaged over each half second of real time.</summary>
+  /// <summary>
+  /// An on-screen frames-per-second meter, averaged over each half second of real time.
+  /// </summary>
   public class HUDFPS : MonoBehaviour {
     const float INTERVAL = 0.5f;
 

@@ -4,13 +4,17 @@ using com.beltelor.CalroRa.Data;
 using com.beltelor.CalroRa.Functional;
 
 namespace com.beltelor.CalroRa.Utilities {
-  /// <summary>Measures named stages of work; scopes nest, and each close ends the latest open one.</summary>
+  /// <summary>
+  /// Measures named stages of work; scopes nest, and each close ends the latest open one.
+  /// </summary>
   public interface ITiming {
     void openScope(string scope);
     void closeScope();
   }
 
-  /// <summary>Times scopes on the wall clock and hands each closed one to its callback.</summary>
+  /// <summary>
+  /// Times scopes on the wall clock and hands each closed one to its callback.
+  /// </summary>
   public class Timing : ITiming {
     public struct Data {
       public readonly string scope;

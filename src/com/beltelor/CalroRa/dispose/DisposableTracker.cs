@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using com.beltelor.CalroRa.Reactive;
 
 namespace com.beltelor.CalroRa.dispose {
-  /// <summary>Keeps subscriptions and ends them all on Dispose.</summary>
+  /// <summary>
+  /// Keeps subscriptions and ends them all on Dispose.
+  /// </summary>
   public class DisposableTracker : IDisposable {
     readonly List<ISubscription> subscriptions = new List<ISubscription>();
 

@@ -1,5 +1,7 @@
 namespace com.beltelor.LORVARELGame.AdNetworks {
-  /// <summary>The ad networks, in the order AdNetwork_.map names them; stored by their number.</summary>
+  /// <summary>
+  /// The ad networks, in the order AdNetwork_.map names them; stored by their number.
+  /// </summary>
   public enum AdNetwork : ushort {
     AdBuddiz, AdColony, AdMob, Appodeal, UnityAds, AppLovin,
     Chartboost, iAd, InMobi, Inneractive, RevMob, MoPub,

@@ -15,14 +15,18 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
   public class AdNetworkProviderHelpers {
     protected static readonly Configuration.BannerCfg.Type[] bannerTypes = CalroRa.Utilities.EnumUtils.GetValues<Configuration.BannerCfg.Type>();
 
-    /// <summary>Data without signals: the network never asks to mute or block the game.</summary>
+    /// <summary>
+    /// Data without signals: the network never asks to mute or block the game.
+    /// </summary>
     public static AdNetworkProvider.Factory<D>.InitializerResult createData<D>(D data) =>
       createData(data, AdNetworkSignals.empty);
 
     public static AdNetworkProvider.Factory<D>.InitializerResult createData<D>(D data, AdNetworkSignals signals) =>
       new AdNetworkProvider.Factory<D>.InitializerResult(data, signals);
 
-    /// <summary>A cache result as the waterfall takes it, carrying the ad on success.</summary>
+    /// <summary>
+    /// A cache result as the waterfall takes it, carrying the ad on success.
+    /// </summary>
     static IAdStatus<A> status<A>(CacheResult result, A ad) {
       switch (result) {
         case CacheResult.Ad: return AdStatus<A>.GotAd.a(ad);
@@ -65,7 +69,9 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
       AdNetwork network, Action load, Action show, Action hide, CalroRa.Reactive.IObservable<CacheResult> onAvailabilityChange
     ) => bannerFns(network, load, null, show, hide, onAvailabilityChange);
 
-    /// <summary>For a banner that gives no load events: it counts as there once asked to load.</summary>
+    /// <summary>
+    /// For a banner that gives no load events: it counts as there once asked to load.
+    /// </summary>
     public static BannerFns bannerFnsWithoutCaching(AdNetwork network, StandardBanner banner) {
       var loaded = new Subject<CacheResult>();
       return bannerFns(network, () => { banner.load(); loaded.push(CacheResult.Ad); }, null,
@@ -83,7 +89,9 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
       interstitial.show();
     }, cacheResult, () => interstitial.ready);
 
-    /// <summary>The show completes when the SDK says the video was watched.</summary>
+    /// <summary>
+    /// The show completes when the SDK says the video was watched.
+    /// </summary>
     public static RewardedFns standardRewardedFns(
       AdNetwork network, IStandardRewarded rewarded, CalroRa.Reactive.IObservable<CacheResult> cacheResult
     ) => rewardedFns(network, rewarded.load, () => Future<bool>.async((p, f) => {

@@ -4,13 +4,19 @@ using com.beltelor.CalroRa.Reactive;
 using com.beltelor.LORVARELGame.Configuration;
 
 namespace com.beltelor.LORVARELGame.AdNetworks {
-  /// <summary>What a network's SDK said about caching an ad.</summary>
+  /// <summary>
+  /// What a network's SDK said about caching an ad.
+  /// </summary>
   public enum CacheResult : byte { Ad, NoFill, Fail, Expired }
 
   public delegate void ReportAdEvents(AdEvent evt);
-  /// <summary>Shows a fetched interstitial; its shown, clicked and closed events go to the report.</summary>
+  /// <summary>
+  /// Shows a fetched interstitial; its shown, clicked and closed events go to the report.
+  /// </summary>
   public delegate void ShowInterstitialFn(ReportAdEvents report);
-  /// <summary>Shows a fetched rewarded video; true when it was watched to the reward.</summary>
+  /// <summary>
+  /// Shows a fetched rewarded video; true when it was watched to the reward.
+  /// </summary>
   public delegate Future<bool> ShowRewardedFn();
 
   public interface IAdNetworkProvider {
@@ -22,7 +28,9 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
     AdNetworkSignals signals { get; }
   }
 
-  /// <summary>A subject with one subscriber at a time: subscribing replaces the one before.</summary>
+  /// <summary>
+  /// A subject with one subscriber at a time: subscribing replaces the one before.
+  /// </summary>
   public class SingleSubscriberSubject<A> : IObservable<A> {
     IObserver<A> observer;
 
@@ -36,7 +44,9 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
 
   public abstract class AbstractOfferwallFns { }
 
-  /// <summary>A network's offerwall and whether it pays more than the banner in its place.</summary>
+  /// <summary>
+  /// A network's offerwall and whether it pays more than the banner in its place.
+  /// </summary>
   public class LorvarelOfferwall {
     public readonly AbstractOfferwallFns moreExpensiveThanBannerFns;
     public readonly OfferwallMoreExpensiveThanBanner moreExpensiveThanBanner;

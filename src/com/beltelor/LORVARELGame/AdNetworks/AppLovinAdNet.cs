@@ -6,7 +6,9 @@ using UnityEngine;
 using Object = UnityEngine.Object;
 
 namespace com.beltelor.LORVARELGame.AdNetworks {
-  /// <summary>AppLovin's SDK, whose events come by name to the AppLovinCallbacks object.</summary>
+  /// <summary>
+  /// AppLovin's SDK, whose events come by name to the AppLovinCallbacks object.
+  /// </summary>
   class AppLovinAdNet : AdNetworkProviderHelpers {
     const AdNetwork NETWORK = AdNetwork.AppLovin;
 

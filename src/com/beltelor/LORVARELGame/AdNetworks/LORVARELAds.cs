@@ -18,7 +18,9 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
   /// </summary>
   public class LORVARELAds {
     public readonly ImmutableList<IAdNetworkProvider> providers;
-    /// <summary>Every provider's signals as one: mute the game, block its input.</summary>
+    /// <summary>
+    /// Every provider's signals as one: mute the game, block its input.
+    /// </summary>
     public readonly AdNetworkSignals signals;
     public readonly Option<AdWaterfallController<BannerShowHideFns>> banners;
     public readonly Option<AdWaterfallController<ShowInterstitialFn>> interstitials;
@@ -59,7 +61,9 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
       rewarded = waterfall(AdType.Rewarded, cfg.incentivizedWaterfall, p => p.rewardedFns.map(f => f.get.init));
     }
 
-    /// <summary>No network: for ads that show their own way.</summary>
+    /// <summary>
+    /// No network: for ads that show their own way.
+    /// </summary>
     protected LORVARELAds() {
       providers = ImmutableList<IAdNetworkProvider>.Empty;
       signals = AdNetworkSignals.empty;
@@ -67,7 +71,9 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
 
     public IRxVal<bool> hasInterstitial => interstitials.fold(RxVal.cached(false), w => w.hasAd);
 
-    /// <summary>Shows the next interstitial the waterfall has, a fallback one if none; false when there is none.</summary>
+    /// <summary>
+    /// Shows the next interstitial the waterfall has, a fallback one if none; false when there is none.
+    /// </summary>
     public virtual bool showInterstitial(ReportAdEvents report) {
       foreach (var ad in interstitials.flatMap(w => w.retrieveAd())) {
         ad.value(report);
@@ -77,7 +83,9 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
       return false;
     }
 
-    /// <summary>True when a rewarded video was shown and watched.</summary>
+    /// <summary>
+    /// True when a rewarded video was shown and watched.
+    /// </summary>
     public virtual Future<bool> showRewarded() {
       foreach (var ad in rewarded.flatMap(w => w.retrieveAd())) {
         var watched = ad.value();
@@ -87,14 +95,18 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
       return Future.successful(false);
     }
 
-    /// <summary>Shows a banner if there is none on screen and the waterfall has one.</summary>
+    /// <summary>
+    /// Shows a banner if there is none on screen and the waterfall has one.
+    /// </summary>
     public virtual bool showBanner() {
       if (shownBanner.isNone) shownBanner = banners.flatMap(w => w.retrieveAd());
       foreach (var ad in shownBanner) ad.value.show();
       return shownBanner.isSome;
     }
 
-    /// <summary>Hides the banner; the next show takes a new one.</summary>
+    /// <summary>
+    /// Hides the banner; the next show takes a new one.
+    /// </summary>
     public virtual void hideBanner() {
       foreach (var ad in shownBanner) {
         ad.value.hide();

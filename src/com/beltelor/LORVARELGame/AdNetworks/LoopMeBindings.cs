@@ -5,7 +5,9 @@ using com.beltelor.CalroRa.Functional;
 using JetBrains.Annotations;
 
 namespace com.beltelor.LORVARELGame.AdNetworks {
-  /// <summary>LoopMe's Java bridge: its listener interface, banner and interstitial.</summary>
+  /// <summary>
+  /// LoopMe's Java bridge: its listener interface, banner and interstitial.
+  /// </summary>
   public class LoopMeAdListener : BaseAdListener {
     public const string PACKAGE = "com.beltelor.loopme_unity_bridge";
     public LoopMeAdListener() : base($"{PACKAGE}.IAdListener") { }

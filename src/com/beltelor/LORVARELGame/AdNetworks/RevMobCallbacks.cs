@@ -17,7 +17,9 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
       interstitialReceived = new Subject<Unit>(), interstitialFailed = new Subject<Unit>(),
       incentivizedReceived = new Subject<Unit>(), incentivizedFailed = new Subject<Unit>(),
       incentivizedFinished = new Subject<Unit>();
-    /// <summary>The last message RevMob sent, for the console.</summary>
+    /// <summary>
+    /// The last message RevMob sent, for the console.
+    /// </summary>
     public static string lastMessage = "none";
 
     RevMobCallbacks() { sessionStarted = Future<Unit>.async(out sessionPromise); }

@@ -7,7 +7,9 @@ using com.beltelor.LORVARELGame.Configuration;
 using SuperAwesome;
 
 namespace com.beltelor.LORVARELGame.AdNetworks {
-  /// <summary>The SuperAwesome SDK's ads as the SuperAwesome adapters use them.</summary>
+  /// <summary>
+  /// The SuperAwesome SDK's ads as the SuperAwesome adapters use them.
+  /// </summary>
   class SuperAwesomeHelpers : AdNetworkProviderHelpers {
     public static SABannerAd createBanner(
       AdNetwork network, int placementId, SABannerPosition position, SuperAwesomeCfg.BannerSize size,
@@ -24,7 +26,9 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
       return banner;
     }
 
-    /// <summary>Shown, clicked and closed of the ad, for the report of its show.</summary>
+    /// <summary>
+    /// Shown, clicked and closed of the ad, for the report of its show.
+    /// </summary>
     public static SingleSubscriberAdEventListeners createSingleSubscriberAdEventListeners(SAFullscreen ad) {
       var listeners = new SingleSubscriberAdEventListeners();
       ad.events.subscribe(evt => {
@@ -38,7 +42,9 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
     }
   }
 
-  /// <summary>An interstitial or video placement; the SDK keeps one callback per ad kind.</summary>
+  /// <summary>
+  /// An interstitial or video placement; the SDK keeps one callback per ad kind.
+  /// </summary>
   abstract class SAFullscreen {
     public readonly int placementId;
     public readonly Subject<SAEvent> events = new Subject<SAEvent>();
@@ -76,7 +82,9 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
     public override void play() => SAVideoAd.play(placementId);
   }
 
-  /// <summary>One configured banner, placed by the banner type.</summary>
+  /// <summary>
+  /// One configured banner, placed by the banner type.
+  /// </summary>
   class SABanner {
     readonly int placementId;
     readonly SABannerAd ad = SABannerAd.createInstance();

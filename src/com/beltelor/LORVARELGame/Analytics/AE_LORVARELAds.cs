@@ -5,7 +5,9 @@ using com.beltelor.LORVARELGame.AdNetworks;
 using com.beltelor.LORVARELGame.AdNetworks.waterfall_controller;
 
 namespace com.beltelor.LORVARELGame.Analytics {
-  /// <summary>One step of one network's fetch of one ad type.</summary>
+  /// <summary>
+  /// One step of one network's fetch of one ad type.
+  /// </summary>
   public class AE_LORVARELAds_AdFetch : IAnalyticsEvent, ICrunchyEvent {
     public readonly AdNetwork network;
     public readonly AdType type;
@@ -24,7 +26,9 @@ namespace com.beltelor.LORVARELGame.Analytics {
     public override string ToString() => $"{nameof(AE_LORVARELAds_AdFetch)}({network}, {type}, {state})";
   }
 
-  /// <summary>Whether a network's provider was set up.</summary>
+  /// <summary>
+  /// Whether a network's provider was set up.
+  /// </summary>
   public class AE_LORVARELAds_AdNetworkInit : IAnalyticsEvent, ICrunchyEvent {
     public readonly AdNetwork network;
     public readonly bool status;
@@ -39,7 +43,9 @@ namespace com.beltelor.LORVARELGame.Analytics {
     ));
   }
 
-  /// <summary>A fallback interstitial of a game, by its Android SKU, shown or clicked.</summary>
+  /// <summary>
+  /// A fallback interstitial of a game, by its Android SKU, shown or clicked.
+  /// </summary>
   public class AE_LORVARELAds_FallbackInterstitial : IAnalyticsEvent, ICrunchyEvent {
     public enum Kind : byte { Shown, Clicked }
     public readonly Kind kind;

@@ -2,7 +2,9 @@ using System.Collections.Immutable;
 using com.beltelor.CalroRa.Functional;
 
 namespace com.beltelor.LORVARELGame.Analytics {
-  /// <summary>The player opened an outside link (a store page, a social page).</summary>
+  /// <summary>
+  /// The player opened an outside link (a store page, a social page).
+  /// </summary>
   public class AE_LinkClicked : IAnalyticsEvent, ICrunchyEvent {
     public readonly string url;
     public AE_LinkClicked(string url) { this.url = url; }

@@ -2,7 +2,9 @@ using System.Collections.Generic;
 using com.beltelor.GoogleAnalytics;
 
 namespace com.beltelor.LORVARELGame.Analytics {
-  /// <summary>A screen the player saw: a screen view in GA.</summary>
+  /// <summary>
+  /// A screen the player saw: a screen view in GA.
+  /// </summary>
   public class AE_ScreenView : IConvertableToGAAppView, ICrunchyEvent {
     public readonly string screenName;
 

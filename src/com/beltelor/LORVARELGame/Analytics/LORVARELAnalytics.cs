@@ -2,7 +2,9 @@ using com.beltelor.CalroRa.Concurrent;
 using com.beltelor.CalroRa.Functional;
 
 namespace com.beltelor.LORVARELGame.Analytics {
-  /// <summary>Where the game reports its analytics events.</summary>
+  /// <summary>
+  /// Where the game reports its analytics events.
+  /// </summary>
   public interface LORVARELAnalytics {
     LORVARELAnalyticsReport report(IAnalyticsEvent data);
   }
@@ -16,7 +18,9 @@ namespace com.beltelor.LORVARELGame.Analytics {
     public LORVARELAnalyticsReport(LazyVal<Future<bool>> crunchyResult) { this.crunchyResult = crunchyResult; }
   }
 
-  /// <summary>Hands each event to every service stage whose kind of event it is.</summary>
+  /// <summary>
+  /// Hands each event to every service stage whose kind of event it is.
+  /// </summary>
   public class LORVARELAnalyticsFanOut : LORVARELAnalytics {
     static readonly LazyVal<Future<bool>> notCrunchy = F.lazy(Future.successful(false));
 

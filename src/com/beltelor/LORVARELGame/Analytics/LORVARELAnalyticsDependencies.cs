@@ -5,7 +5,9 @@ using com.beltelor.GoogleAnalytics;
 using com.beltelor.LORVARELGame.FlurryAnalytics.com.flurry.android;
 
 namespace com.beltelor.LORVARELGame.Analytics {
-  /// <summary>The services the production stack reports to.</summary>
+  /// <summary>
+  /// The services the production stack reports to.
+  /// </summary>
   public struct LORVARELAnalyticsDependencies {
     public readonly IGAClient gaClient;
     public readonly LORVARELAnalyticsSettings settings;

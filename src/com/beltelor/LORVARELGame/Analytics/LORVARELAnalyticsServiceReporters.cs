@@ -3,7 +3,9 @@ using com.beltelor.CalroRa.Logger;
 using com.beltelor.LORVARELGame.FlurryAnalytics.com.flurry.android;
 
 namespace com.beltelor.LORVARELGame.Analytics {
-  /// <summary>Logs events to Firebase; one that Firebase would refuse is logged as an error instead.</summary>
+  /// <summary>
+  /// Logs events to Firebase; one that Firebase would refuse is logged as an error instead.
+  /// </summary>
   public class LORVARELAnalyticsFirebaseReporter : LORVARELAnalyticsPipelineStage<IFirebaseEvent> {
     readonly IFirebaseAnalytics firebase;
     readonly ILog log;

@@ -1,5 +1,7 @@
 namespace com.beltelor.LORVARELGame.Configuration {
-  /// <summary>The version of a config's format that this build reads; the server serves that one.</summary>
+  /// <summary>
+  /// The version of a config's format that this build reads; the server serves that one.
+  /// </summary>
   public struct CfgVer {
     public readonly string value;
 
@@ -8,7 +10,9 @@ namespace com.beltelor.LORVARELGame.Configuration {
     public override string ToString() => $"{nameof(CfgVer)}({value})";
   }
 
-  /// <summary>A revision of a config within its CfgVer.</summary>
+  /// <summary>
+  /// A revision of a config within its CfgVer.
+  /// </summary>
   public struct CfgSubVer {
     public readonly uint value;
 

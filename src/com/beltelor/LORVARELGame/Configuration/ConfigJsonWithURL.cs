@@ -4,7 +4,9 @@ using com.beltelor.CalroRa.Data;
 using com.beltelor.CalroRa.Functional;
 
 namespace com.beltelor.LORVARELGame.Configuration {
-  /// <summary>Config JSON text and the URLs it was fetched from.</summary>
+  /// <summary>
+  /// Config JSON text and the URLs it was fetched from.
+  /// </summary>
   public struct ConfigJsonWithURL {
     public readonly string json;
     public readonly ConfigFetcher.Urls urls;
@@ -17,7 +19,9 @@ namespace com.beltelor.LORVARELGame.Configuration {
     public override string ToString() => $"{nameof(ConfigJsonWithURL)}({urls}, {json.Length} chars)";
   }
 
-  /// <summary>Fetched config JSON with the CfgVer it was fetched for.</summary>
+  /// <summary>
+  /// Fetched config JSON with the CfgVer it was fetched for.
+  /// </summary>
   public struct ConfigJsonWithURLAndCfgVer {
     public readonly ConfigJsonWithURL cfgJson;
     public readonly CfgVer cfgVer;
@@ -27,7 +31,9 @@ namespace com.beltelor.LORVARELGame.Configuration {
       this.cfgVer = cfgVer;
     }
 
-    /// <summary>Stored as JSON, CfgVer, fetch URL, report URL.</summary>
+    /// <summary>
+    /// Stored as JSON, CfgVer, fetch URL, report URL.
+    /// </summary>
     public static readonly ISerializedRW<ConfigJsonWithURLAndCfgVer> serializedRW = SerializedRW.map(
       SerializedRW.and(
         SerializedRW.and(SerializedRW.str, SerializedRW.str),

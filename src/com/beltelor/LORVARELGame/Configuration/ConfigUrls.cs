@@ -3,7 +3,9 @@ using com.beltelor.CalroRa.Functional;
 using com.beltelor.CalroRa.Data;
 
 namespace com.beltelor.LORVARELGame.Configuration {
-  /// <summary>Where each of the game's configs is fetched from.</summary>
+  /// <summary>
+  /// Where each of the game's configs is fetched from.
+  /// </summary>
   public class ConfigUrls {
     /// <summary>
     /// The production config servers are not part of this build, so the list is empty: configs

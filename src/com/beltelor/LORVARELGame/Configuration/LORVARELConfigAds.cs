@@ -11,7 +11,9 @@ using UnityEngine;
 
 namespace com.beltelor.LORVARELGame.Configuration {
   public partial class LORVARELConfig {
-    /// <summary>Reads the whole config; the per-network sections are there only for the networks it sets up.</summary>
+    /// <summary>
+    /// Reads the whole config; the per-network sections are there only for the networks it sets up.
+    /// </summary>
     public static readonly Config.Parser<LORVARELConfig> parser = Config.objParser(c => new LORVARELConfig(c));
 
     public readonly bool subVersionIsLatest;
@@ -20,7 +22,9 @@ namespace com.beltelor.LORVARELGame.Configuration {
     public readonly ForceInitAdNetworks forceInitAdNetworks;
     public readonly BannerCfg.Type bannerType;
     public readonly AdWaterfallControllerConfig waterfallConfig;
-    /// <summary>The order of the networks each ad type tries; a network listed there has that type enabled.</summary>
+    /// <summary>
+    /// The order of the networks each ad type tries; a network listed there has that type enabled.
+    /// </summary>
     public readonly ImmutableArray<AdNetwork> bannerWaterfall, interstitialWaterfall, incentivizedWaterfall, offerwallNetworks;
 
     readonly Option<ChartboostCfg> chartboostOpt;
@@ -48,7 +52,9 @@ namespace com.beltelor.LORVARELGame.Configuration {
     public AppNextCfg appNext => appNextOpt.get;
     public AirPushCfg airPush => airPushOpt.get;
     public AerservCfg aerserv => aerservOpt.get;
-    /// <summary>The ad unit ids of a network that takes nothing more.</summary>
+    /// <summary>
+    /// The ad unit ids of a network that takes nothing more.
+    /// </summary>
     public AdUnitsCfg adUnits(AdNetwork network) => adUnitsByNetwork[network];
 
     LORVARELConfig(IConfig c) {
@@ -105,7 +111,9 @@ namespace com.beltelor.LORVARELGame.Configuration {
   }
 
   public class ForceInitAdNetworks {
-    /// <summary>Set up at start even with every format off.</summary>
+    /// <summary>
+    /// Set up at start even with every format off.
+    /// </summary>
     public readonly ImmutableHashSet<AdNetwork> networks;
     public ForceInitAdNetworks(ImmutableHashSet<AdNetwork> networks) { this.networks = networks; }
   }
@@ -118,7 +126,9 @@ namespace com.beltelor.LORVARELGame.Configuration {
     );
   }
 
-  /// <summary>Whether the offerwall pays more than the banner it would take the place of.</summary>
+  /// <summary>
+  /// Whether the offerwall pays more than the banner it would take the place of.
+  /// </summary>
   public struct OfferwallMoreExpensiveThanBanner {
     public readonly bool value;
     public OfferwallMoreExpensiveThanBanner(bool value) { this.value = value; }
@@ -157,7 +167,9 @@ namespace com.beltelor.LORVARELGame.Configuration {
       moreExpensiveThanBanner = CfgRead.moreExpensive(c);
     }
 
-    /// <summary>Where the SDK's own offerwall panel sits.</summary>
+    /// <summary>
+    /// Where the SDK's own offerwall panel sits.
+    /// </summary>
     public struct SdkButton {
       public readonly KidozSDK.Kidoz.PANEL_TYPE panelType;
       public readonly KidozSDK.Kidoz.HANDLE_POSITION handlePosition;
@@ -183,7 +195,9 @@ namespace com.beltelor.LORVARELGame.Configuration {
     public enum BannerSize : byte { LEADER_320_50, LEADER_300_50, MPU_300_250, LEADER_728_90 }
     public enum BannerColor : byte { GRAY, TRANSPARENT }
 
-    /// <summary>Placement id and size of each banner.</summary>
+    /// <summary>
+    /// Placement id and size of each banner.
+    /// </summary>
     public readonly ImmutableArray<Tpl<int, BannerSize>> banners;
     public readonly int interstitialId, videoId;
     public readonly bool isParentalGateEnabled;
@@ -235,7 +249,9 @@ namespace com.beltelor.LORVARELGame.Configuration {
     }
   }
 
-  /// <summary>The eight LoopMe slots, each its own network with its own section.</summary>
+  /// <summary>
+  /// The eight LoopMe slots, each its own network with its own section.
+  /// </summary>
   public class LoopMeCfgs {
     readonly Option<LoopMeCfg>[] slots;
     public LoopMeCfgs(Option<LoopMeCfg>[] slots) { this.slots = slots; }
@@ -270,7 +286,9 @@ namespace com.beltelor.LORVARELGame.Configuration {
     }
   }
 
-  /// <summary>The ad unit id of each format a network without further settings has.</summary>
+  /// <summary>
+  /// The ad unit id of each format a network without further settings has.
+  /// </summary>
   public class AdUnitsCfg {
     public static readonly ImmutableArray<AdNetwork> networks = ImmutableArray.Create(
       AdNetwork.AdMob, AdNetwork.AdBuddiz, AdNetwork.Amazon, AdNetwork.AdColony,

@@ -5,7 +5,9 @@ using com.beltelor.CalroRa.Configuration;
 using com.beltelor.CalroRa.Functional;
 
 namespace com.beltelor.LORVARELGame.Configuration {
-  /// <summary>The x-promo config as fetched: the games to promote and what they share.</summary>
+  /// <summary>
+  /// The x-promo config as fetched: the games to promote and what they share.
+  /// </summary>
   public class TLPXPromoConfig {
     public readonly ImmutableArray<XPromoGridButtonSettings> apps;
     public readonly XPromoSharedSettings shared;
@@ -15,7 +17,9 @@ namespace com.beltelor.LORVARELGame.Configuration {
       this.shared = shared;
     }
 
-    /// <summary>{"apps": [{"bundle", "url", "logo", "title"}...], "shared": {"title"}}</summary>
+    /// <summary>
+    /// {"apps": [{"bundle", "url", "logo", "title"}...], "shared": {"title"}}
+    /// </summary>
     public static readonly Config.Parser<TLPXPromoConfig> parser = (path, node) => {
       try {
         string str(JsonElement e, string key) => e.TryGetProperty(key, out var v) ? v.GetString() : "";
@@ -31,7 +35,9 @@ namespace com.beltelor.LORVARELGame.Configuration {
     };
   }
 
-  /// <summary>One promoted game: its package, store page, logo image and name.</summary>
+  /// <summary>
+  /// One promoted game: its package, store page, logo image and name.
+  /// </summary>
   public class XPromoGridButtonSettings {
     public readonly string bundleIdentifier, storeUrl, logoUrl, title;
 
@@ -45,7 +51,9 @@ namespace com.beltelor.LORVARELGame.Configuration {
     public override string ToString() => $"XPromoGame({bundleIdentifier})";
   }
 
-  /// <summary>What every promoted game shares: the listing's title.</summary>
+  /// <summary>
+  /// What every promoted game shares: the listing's title.
+  /// </summary>
   public class XPromoSharedSettings {
     public readonly string title;
     public XPromoSharedSettings(string title) { this.title = title; }

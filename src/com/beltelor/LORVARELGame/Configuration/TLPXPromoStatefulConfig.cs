@@ -5,7 +5,9 @@ using com.beltelor.CalroRa.Data;
 using UnityEngine;
 
 namespace com.beltelor.LORVARELGame.Configuration {
-  /// <summary>The x-promo games with what this device knows of them: seen before, logo loaded.</summary>
+  /// <summary>
+  /// The x-promo games with what this device knows of them: seen before, logo loaded.
+  /// </summary>
   public class TLPXPromoStatefulConfig {
     public readonly ImmutableArray<XPromoGridButtonStatefulSettings> apps;
     public readonly XPromoSharedSettings shared;
@@ -15,7 +17,9 @@ namespace com.beltelor.LORVARELGame.Configuration {
       this.shared = shared;
     }
 
-    /// <summary>The games, their logos asked for now.</summary>
+    /// <summary>
+    /// The games, their logos asked for now.
+    /// </summary>
     public Val<ImmutableArray<XPromoGridButtonStatefulSettings>> demandXPromoGridButtonGameList() {
       foreach (var app in apps) app.gameLogo.demand();
       return Ref.a(apps);
@@ -41,7 +45,9 @@ namespace com.beltelor.LORVARELGame.Configuration {
     public override string ToString() => $"{gridButtonSettings} new: {isNew.value}";
   }
 
-  /// <summary>A game's logo, fetched once when first asked for.</summary>
+  /// <summary>
+  /// A game's logo, fetched once when first asked for.
+  /// </summary>
   public class XPromoGameLogo {
     public readonly string url;
     public readonly Future<Texture2D> textureFtr;
@@ -59,7 +65,9 @@ namespace com.beltelor.LORVARELGame.Configuration {
       ASync.StartCoroutine(load());
     }
 
-    /// <summary>A failed fetch leaves the logo pending, so its place stays hidden.</summary>
+    /// <summary>
+    /// A failed fetch leaves the logo pending, so its place stays hidden.
+    /// </summary>
     IEnumerator load() {
       var www = new WWW(url);
       yield return www;

@@ -1,5 +1,7 @@
 namespace com.beltelor.LORVARELGame.Data {
-  /// <summary>Where the device is, as a geocoder found it.</summary>
+  /// <summary>
+  /// Where the device is, as a geocoder found it.
+  /// </summary>
   public struct GeocodeResult {
     public readonly string countryCode;
 

@@ -9,13 +9,19 @@ namespace com.beltelor.LORVARELGame.Init {
   /// </summary>
   public interface IDelayedInitSubsystem<A> {
     Future<A> future { get; }
-    /// <summary>Starts it; calls after the first do nothing.</summary>
+    /// <summary>
+    /// Starts it; calls after the first do nothing.
+    /// </summary>
     void tryInit();
-    /// <summary>Made from this one once it is up; None from the mapper leaves it pending.</summary>
+    /// <summary>
+    /// Made from this one once it is up; None from the mapper leaves it pending.
+    /// </summary>
     IDelayedInitSubsystem<B> map<B>(string name, Fn<A, Option<B>> mapper);
   }
 
-  /// <summary>Runs its init on the first tryInit, reporting how each subsystem came out (AE_Subsystem).</summary>
+  /// <summary>
+  /// Runs its init on the first tryInit, reporting how each subsystem came out (AE_Subsystem).
+  /// </summary>
   public class DelayedInitSubsystem<A> : IDelayedInitSubsystem<A> {
     readonly string name;
     readonly LORVARELAnalytics analytics;
@@ -25,7 +31,9 @@ namespace com.beltelor.LORVARELGame.Init {
 
     public Future<A> future { get; }
 
-    /// <summary>init is handed a function to call with the outcome, and the value on Success.</summary>
+    /// <summary>
+    /// init is handed a function to call with the outcome, and the value on Success.
+    /// </summary>
     public DelayedInitSubsystem(string name, LORVARELAnalytics analytics, Act<Act<AE_Subsystem.Kind, A>> init) {
       this.name = name;
       this.analytics = analytics;

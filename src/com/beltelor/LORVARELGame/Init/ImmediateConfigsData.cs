@@ -2,7 +2,9 @@ using com.beltelor.CalroRa.Functional;
 using com.beltelor.LORVARELGame.Configuration;
 
 namespace com.beltelor.LORVARELGame.Init {
-  /// <summary>The two configs the loader waits for: common to the studio's games, and this game's own.</summary>
+  /// <summary>
+  /// The two configs the loader waits for: common to the studio's games, and this game's own.
+  /// </summary>
   public struct ImmediateConfigsData<A> {
     public readonly Option<A> gameCommon, game;
 
@@ -12,7 +14,9 @@ namespace com.beltelor.LORVARELGame.Init {
     }
   }
 
-  /// <summary>A config the loader waits for: its name, where it is fetched from and its format version.</summary>
+  /// <summary>
+  /// A config the loader waits for: its name, where it is fetched from and its format version.
+  /// </summary>
   public struct ImmediateConfigData {
     public readonly string name;
     public readonly LORVARELConfigFetcherUrls urls;
@@ -25,7 +29,9 @@ namespace com.beltelor.LORVARELGame.Init {
     }
   }
 
-  /// <summary>The parsed configs the loader waited for.</summary>
+  /// <summary>
+  /// The parsed configs the loader waited for.
+  /// </summary>
   public struct ImmediateConfigs<GC, G> {
     public readonly GC gameCommon;
     public readonly G game;

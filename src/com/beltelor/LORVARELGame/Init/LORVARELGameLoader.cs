@@ -32,7 +32,9 @@ namespace com.beltelor.LORVARELGame.Init {
 
     static readonly LORVARELConfigsWithURLAndCfgVerCacheOps cache = LORVARELConfigsWithURLAndCfgVerCacheOps.instance;
 
-    /// <summary>One config being fetched, and its copy cached from an earlier run.</summary>
+    /// <summary>
+    /// One config being fetched, and its copy cached from an earlier run.
+    /// </summary>
     public class Fetch {
       public readonly string name;
       public readonly Option<ConfigJsonWithURLAndCfgVer> cached;
@@ -57,7 +59,9 @@ namespace com.beltelor.LORVARELGame.Init {
         });
       }
 
-      /// <summary>What is there now: fetched, else cached.</summary>
+      /// <summary>
+      /// What is there now: fetched, else cached.
+      /// </summary>
       public Option<ConfigJsonWithURLAndCfgVer> source =>
         fetched.value.flatMap(e => e.rightValue) || cached;
     }

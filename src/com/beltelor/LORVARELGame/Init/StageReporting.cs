@@ -1,7 +1,9 @@
 using com.beltelor.CalroRa.Functional;
 
 namespace com.beltelor.LORVARELGame.Init {
-  /// <summary>Tells its two listeners when each stage starts and finishes.</summary>
+  /// <summary>
+  /// Tells its two listeners when each stage starts and finishes.
+  /// </summary>
   public class StageReporting<A> {
     readonly Act<A> onStart, onFinish;
 

@@ -6,7 +6,9 @@ using com.beltelor.LORVARELGame.Data;
 using UnityEngine;
 
 namespace com.beltelor.LORVARELGame.Services {
-  /// <summary>Finds the device's country on the device itself, before any server is asked.</summary>
+  /// <summary>
+  /// Finds the device's country on the device itself, before any server is asked.
+  /// </summary>
   public class LORVARELGeocoder {
     public static readonly LORVARELGeocoder instance = new LORVARELGeocoder();
 

@@ -1,7 +1,9 @@
 using System;
 
 namespace com.beltelor.LORVARELGame.unity_serialization {
-  /// <summary>A range of floats the inspector can set.</summary>
+  /// <summary>
+  /// A range of floats the inspector can set.
+  /// </summary>
   [Serializable]
   public struct RangeFloat {
     public float min, max;

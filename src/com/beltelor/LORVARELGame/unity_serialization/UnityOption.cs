@@ -3,7 +3,9 @@ using com.beltelor.CalroRa.Functional;
 using UnityEngine;
 
 namespace com.beltelor.LORVARELGame.unity_serialization {
-  /// <summary>An Option that the inspector can keep: a flag and a value.</summary>
+  /// <summary>
+  /// An Option that the inspector can keep: a flag and a value.
+  /// </summary>
   [Serializable]
   public class UnityOption<A> {
     [SerializeField] bool _isSome;

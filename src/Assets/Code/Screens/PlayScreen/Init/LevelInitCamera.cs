@@ -18,7 +18,9 @@ namespace Assets.Code.Screens.PlayScreen.Init {
     public Vector3 currentCustomOffset => _customCameraOffset.duration <= 0 ? _customCameraOffset.offset
       : Vector3.Lerp(offsetFrom, _customCameraOffset.offset, (Time.time - offsetStartTime) / _customCameraOffset.duration);
 
-    /// <summary>Moves the camera offset from where it is now to the new one over its duration.</summary>
+    /// <summary>
+    /// Moves the camera offset from where it is now to the new one over its duration.
+    /// </summary>
     public CameraOffsetData customCameraOffset {
       get => _customCameraOffset;
       set {
@@ -45,7 +47,9 @@ namespace Assets.Code.Screens.PlayScreen.Init {
       if (car.isSome) placeCamera(false);
     }
 
-    /// <summary>Where the camera is while it follows the car, chased or not.</summary>
+    /// <summary>
+    /// Where the camera is while it follows the car, chased or not.
+    /// </summary>
     Vector3 playerCamPos;
 
     void placeCamera(bool atOnce) {

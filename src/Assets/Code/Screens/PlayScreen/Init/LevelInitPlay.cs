@@ -15,22 +15,30 @@ namespace Assets.Code.Screens.PlayScreen.Init {
     public WorldBinding world { get; private set; }
     public LevelNumber levelNumber { get; private set; }
     public Option<BaseCar> car { get; private set; }
-    /// <summary>The world part the loaded level names, if it names one.</summary>
+    /// <summary>
+    /// The world part the loaded level names, if it names one.
+    /// </summary>
     public Option<WorldBindingLevelPart> levelPart { get; private set; }
     public Option<LevelFinishedScreenBase> finishScreen { get; private set; }
 
     readonly Subject<FinishPlace> _onFinished = new Subject<FinishPlace>();
     readonly Subject<Unit> _onBack = new Subject<Unit>();
-    /// <summary>The car reached the level's end; the finish screen shows the place.</summary>
+    /// <summary>
+    /// The car reached the level's end; the finish screen shows the place.
+    /// </summary>
     public IObservable<FinishPlace> onFinished => _onFinished;
-    /// <summary>The player went back; the level has left.</summary>
+    /// <summary>
+    /// The player went back; the level has left.
+    /// </summary>
     public IObservable<Unit> onBack => _onBack;
 
     readonly List<string> scenes = new List<string>();
     float endX = float.PositiveInfinity;
     bool running;
 
-    /// <summary>Loads the level's scene, or its blocks one after another, then starts the car.</summary>
+    /// <summary>
+    /// Loads the level's scene, or its blocks one after another, then starts the car.
+    /// </summary>
     public void init(WorldBinding world, LevelNumber levelNumber, CarBinding carBinding) {
       this.world = world;
       this.levelNumber = levelNumber;
@@ -91,7 +99,9 @@ namespace Assets.Code.Screens.PlayScreen.Init {
       if (carBody.transform.position.x >= endX) finish();
     }
 
-    /// <summary>Right or up drives forward, left or down backward.</summary>
+    /// <summary>
+    /// Right or up drives forward, left or down backward.
+    /// </summary>
     static BaseCar.DriveMode heldDriveMode() =>
       Input.GetKey(KeyCode.RightArrow) || Input.GetKey(KeyCode.UpArrow) ? BaseCar.DriveMode.AccelerateForward
       : Input.GetKey(KeyCode.LeftArrow) || Input.GetKey(KeyCode.DownArrow) ? BaseCar.DriveMode.AccelerateBackward
@@ -104,7 +114,9 @@ namespace Assets.Code.Screens.PlayScreen.Init {
       }
     }
 
-    /// <summary>With no one to race against, the player finishes first.</summary>
+    /// <summary>
+    /// With no one to race against, the player finishes first.
+    /// </summary>
     void finish() {
       running = false;
       car.get.body.velocity = Vector2.zero;
@@ -117,7 +129,9 @@ namespace Assets.Code.Screens.PlayScreen.Init {
       _onFinished.push(place);
     }
 
-    /// <summary>Unloads the level and ends the play screen.</summary>
+    /// <summary>
+    /// Unloads the level and ends the play screen.
+    /// </summary>
     public void leave() {
       running = false;
       foreach (var s in scenes) SceneManager.UnloadSceneAsync(s);

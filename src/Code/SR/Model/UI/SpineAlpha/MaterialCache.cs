@@ -3,7 +3,9 @@ using com.beltelor.CalroRa.Functional;
 using UnityEngine;
 
 namespace Code.SR.Model.UI.SpineAlpha {
-  /// <summary>Copies of prototype materials, one per prototype and key, made on first request.</summary>
+  /// <summary>
+  /// Copies of prototype materials, one per prototype and key, made on first request.
+  /// </summary>
   public class MaterialCache<K> {
     readonly Act<Material, K> onCreate;
     readonly Dictionary<(Material, K), Material> materials = new Dictionary<(Material, K), Material>();

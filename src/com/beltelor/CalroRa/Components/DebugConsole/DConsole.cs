@@ -28,7 +28,9 @@ namespace com.beltelor.CalroRa.Components.DebugConsole {
         this.run = run;
       }
 
-      /// <summary>Runs the entry and logs what it gives back.</summary>
+      /// <summary>
+      /// Runs the entry and logs what it gives back.
+      /// </summary>
       public object invoke() {
         var result = run();
         if (Log.isInfo) Log.info($"[DConsole] {cmdGroup}/{name}: {result}");
@@ -39,7 +41,9 @@ namespace com.beltelor.CalroRa.Components.DebugConsole {
     }
 
     readonly List<Command> _commands = new List<Command>();
-    /// <summary>The entries the console shows.</summary>
+    /// <summary>
+    /// The entries the console shows.
+    /// </summary>
     public IReadOnlyList<Command> commands => _commands;
 
     public DConsoleRegistrar registrarFor(string prefix) => new DConsoleRegistrar(this, prefix);
@@ -51,10 +55,14 @@ namespace com.beltelor.CalroRa.Components.DebugConsole {
 
     internal void add(Command command) => _commands.Add(command);
 
-    /// <summary>Both values, for entries registered once per value.</summary>
+    /// <summary>
+    /// Both values, for entries registered once per value.
+    /// </summary>
     public static readonly bool[] bools = { true, false };
 
-    /// <summary>An entry per value that adds it to or removes it from the set.</summary>
+    /// <summary>
+    /// An entry per value that adds it to or removes it from the set.
+    /// </summary>
     public void registerHashSet<A>(string name, Ref<ImmutableHashSet<A>> set, IEnumerable<A> values) {
       var r = registrarFor(name);
       foreach (var a in values) r.register($"{a}", () => set.value = set.value.Contains(a) ? set.value.Remove(a) : set.value.Add(a));
@@ -122,7 +130,9 @@ namespace com.beltelor.CalroRa.Components.DebugConsole {
     public void registerToggle(string name, Ref<bool> r) => this.registerToggle(name, () => r.value, v => r.value = v);
     public void registerToggle(string name, IRxRef<bool> r) => this.registerToggle(name, () => r.value, v => r.value = v);
 
-    /// <summary>An entry that runs only on its nth use in a row; each use before gives the count left.</summary>
+    /// <summary>
+    /// An entry that runs only on its nth use in a row; each use before gives the count left.
+    /// </summary>
     public void registerCountdown(string name, int times, System.Action run) {
       var left = times;
       register(name, () => {

@@ -3,7 +3,9 @@ using com.beltelor.CalroRa.Reactive;
 using UnityEngine;
 
 namespace com.beltelor.CalroRa.Components.Forwarders {
-  /// <summary>Forwards the engine's OnWillRenderObject with the camera that renders.</summary>
+  /// <summary>
+  /// Forwards the engine's OnWillRenderObject with the camera that renders.
+  /// </summary>
   public class OnWillRenderObjectForwarder : MonoBehaviour {
     readonly Subject<Camera> _onWillRenderObject = new Subject<Camera>();
     public IObservable<Camera> onWillRenderObject => _onWillRenderObject;

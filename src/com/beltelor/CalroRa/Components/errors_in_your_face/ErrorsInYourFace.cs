@@ -3,7 +3,9 @@ using UnityEngine;
 using UnityEngine.UI;
 
 namespace com.beltelor.CalroRa.Components.errors_in_your_face {
-  /// <summary>Shows the last errors the engine logged on screen, over everything, while enabled.</summary>
+  /// <summary>
+  /// Shows the last errors the engine logged on screen, over everything, while enabled.
+  /// </summary>
   public static class ErrorsInYourFace {
     public class Init {
       readonly Queue<string> errors = new Queue<string>();

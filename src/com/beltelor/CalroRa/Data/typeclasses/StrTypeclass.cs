@@ -1,12 +1,16 @@
 using com.beltelor.CalroRa.Functional;
 
 namespace com.beltelor.CalroRa.Data.typeclasses {
-  /// <summary>A value that knows its own text form.</summary>
+  /// <summary>
+  /// A value that knows its own text form.
+  /// </summary>
   public interface IStr {
     string asString();
   }
 
-  /// <summary>How values of a type are shown as text.</summary>
+  /// <summary>
+  /// How values of a type are shown as text.
+  /// </summary>
   public interface Str<in A> {
     string asString(A a);
   }

@@ -9,7 +9,9 @@ using UnityEngine;
 using static com.beltelor.CalroRa.Logger.ErrorReporter;
 
 namespace com.beltelor.CalroRa.Logger.Reporting {
-  /// <summary>Error reports in the form a Sentry server takes (its store API, version 7).</summary>
+  /// <summary>
+  /// Error reports in the form a Sentry server takes (its store API, version 7).
+  /// </summary>
   public static class SentryAPI {
     public struct ApiKeys {
       public readonly string publicKey, secretKey;
@@ -19,7 +21,9 @@ namespace com.beltelor.CalroRa.Logger.Reporting {
       }
     }
 
-    /// <summary>Where a project's reports go: "scheme://public:secret@host[:port]/[path/]projectId".</summary>
+    /// <summary>
+    /// Where a project's reports go: "scheme://public:secret@host[:port]/[path/]projectId".
+    /// </summary>
     public struct DSN {
       public readonly Url reportingUrl;
       public readonly ApiKeys keys;
@@ -33,7 +37,9 @@ namespace com.beltelor.CalroRa.Logger.Reporting {
 
       public override string ToString() => $"{nameof(DSN)}({reportingUrl}, public key {keys.publicKey})";
 
-      /// <summary>The DSN, or why the text is not one.</summary>
+      /// <summary>
+      /// The DSN, or why the text is not one.
+      /// </summary>
       public static Either<string, DSN> fromDSN(string dsn) {
         if (!Uri.TryCreate(dsn, UriKind.Absolute, out var uri) || !(uri.Scheme == "http" || uri.Scheme == "https"))
           return Either<string, DSN>.Left($"'{dsn}' is not an http(s) url");
@@ -51,7 +57,9 @@ namespace com.beltelor.CalroRa.Logger.Reporting {
       }
     }
 
-    /// <summary>The game's own tags and extra values, added to every report.</summary>
+    /// <summary>
+    /// The game's own tags and extra values, added to every report.
+    /// </summary>
     public struct ExtraData {
       public delegate void AddTag(string key, string value);
       public delegate void AddExtra(string key, string value);
@@ -65,7 +73,9 @@ namespace com.beltelor.CalroRa.Logger.Reporting {
       }
     }
 
-    /// <summary>Who had the error.</summary>
+    /// <summary>
+    /// Who had the error.
+    /// </summary>
     public struct UserInterface {
       public struct Id { public readonly string id; public Id(string id) { this.id = id; } }
       public struct IpAddress { public readonly string address; public IpAddress(string address) { this.address = address; } }
@@ -93,7 +103,9 @@ namespace com.beltelor.CalroRa.Logger.Reporting {
       }
     }
 
-    /// <summary>What every report of one game holds beside the error itself.</summary>
+    /// <summary>
+    /// What every report of one game holds beside the error itself.
+    /// </summary>
     public struct SendOnErrorData {
       public readonly string loggerName;
       public readonly AppInfo appInfo;
@@ -107,7 +119,9 @@ namespace com.beltelor.CalroRa.Logger.Reporting {
         this.userOpt = userOpt;
       }
 
-      /// <summary>Logs each error's report instead of sending it.</summary>
+      /// <summary>
+      /// Logs each error's report instead of sending it.
+      /// </summary>
       public OnError createLogOnError(DSN dsn) {
         var self = this;
         return data => Log.info($"Sentry report for {dsn}: {self.message(data)}");

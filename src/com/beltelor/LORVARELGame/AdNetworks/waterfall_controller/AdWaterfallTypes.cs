@@ -4,20 +4,28 @@ using com.beltelor.CalroRa.Functional;
 using com.beltelor.CalroRa.Reactive;
 
 namespace com.beltelor.LORVARELGame.AdNetworks.waterfall_controller {
-  /// <summary>What one fetch of one network came to; sent to analytics per ad type.</summary>
+  /// <summary>
+  /// What one fetch of one network came to; sent to analytics per ad type.
+  /// </summary>
   public enum AdFetchReportState : byte { Start, Delayed, Done, Fail, NoFill, AdExpired, IllegalStateSwitch }
 
   public delegate void AdFetchReport(AdNetwork network, AdFetchReportState state);
 
-  /// <summary>A waterfall entry: not yet fetched, fetch asked for, or its ad handed out.</summary>
+  /// <summary>
+  /// A waterfall entry: not yet fetched, fetch asked for, or its ad handed out.
+  /// </summary>
   public enum AdWaterfallState : byte { Initial, Ongoing, Consumed }
 
   public enum HasAd : byte { NoAd, HasAd }
 
   public struct AdWaterfallControllerConfig {
-    /// <summary>Least time between two restarts of the waterfall from its top.</summary>
+    /// <summary>
+    /// Least time between two restarts of the waterfall from its top.
+    /// </summary>
     public readonly Duration resetMinPeriod;
-    /// <summary>After this a fetch counts as delayed and the next networks may start.</summary>
+    /// <summary>
+    /// After this a fetch counts as delayed and the next networks may start.
+    /// </summary>
     public readonly Duration adFetchTimeout;
 
     public AdWaterfallControllerConfig(Duration resetMinPeriod, Duration adFetchTimeout) {
@@ -31,7 +39,9 @@ namespace com.beltelor.LORVARELGame.AdNetworks.waterfall_controller {
     Option<AdWaterfallController<A>.Ad> retrieveAd();
   }
 
-  /// <summary>What a network answers to a fetch: an ad, a failure, or that its ad expired.</summary>
+  /// <summary>
+  /// What a network answers to a fetch: an ad, a failure, or that its ad expired.
+  /// </summary>
   public interface IAdStatus<A> { }
 
   public static class AdStatus<A> {
@@ -68,9 +78,13 @@ namespace com.beltelor.LORVARELGame.AdNetworks.waterfall_controller {
     }
   }
 
-  /// <summary>Where a network is with its fetch, as the waterfall sees it.</summary>
+  /// <summary>
+  /// Where a network is with its fetch, as the waterfall sees it.
+  /// </summary>
   public interface IAdNetworkState<A> {
-    /// <summary>The ready ad, if there is one.</summary>
+    /// <summary>
+    /// The ready ad, if there is one.
+    /// </summary>
     Option<A> value { get; }
   }
 
@@ -86,7 +100,9 @@ namespace com.beltelor.LORVARELGame.AdNetworks.waterfall_controller {
     public sealed class Started : Base { public static readonly Started instance = new Started(); }
     public sealed class StartedDelayed : Base { public static readonly StartedDelayed instance = new StartedDelayed(); }
     public sealed class NoAd : Base { public static readonly NoAd instance = new NoAd(); }
-    /// <summary>Handed out and not yet consumed.</summary>
+    /// <summary>
+    /// Handed out and not yet consumed.
+    /// </summary>
     public sealed class Retrieved : Base { public static readonly Retrieved instance = new Retrieved(); }
     public sealed class Ready : Base {
       readonly A ad;
@@ -109,7 +125,9 @@ namespace com.beltelor.LORVARELGame.AdNetworks.waterfall_controller {
 namespace com.beltelor.LORVARELGame.AdNetworks.ad_fetch_report {
   using waterfall_controller;
 
-  /// <summary>A network's answer read as what goes into the fetch report.</summary>
+  /// <summary>
+  /// A network's answer read as what goes into the fetch report.
+  /// </summary>
   public static class AdStatusReportExts {
     public static bool isAdExpired<A>(this IAdStatus<A> s) => s is AdStatus<A>.AdExpired;
     public static Option<AdStatus<A>.Failure> asFailure<A>(this IAdStatus<A> s) =>
@@ -120,7 +138,9 @@ namespace com.beltelor.LORVARELGame.AdNetworks.ad_fetch_report {
 }
 
 namespace com.beltelor.LORVARELGame.AdNetworks.AdWaterfallController {
-  /// <summary>An ad the waterfall handed out; consumed() tells it the ad was used.</summary>
+  /// <summary>
+  /// An ad the waterfall handed out; consumed() tells it the ad was used.
+  /// </summary>
   public interface Ad {
     AdNetwork network { get; }
     void consumed();

@@ -1,6 +1,8 @@
 using UnityEngine;
 
 namespace com.beltelor.LORVARELGame.Components.OfferwallButtonPositions {
-  /// <summary>Where the main scene places an offerwall button, per screen.</summary>
+  /// <summary>
+  /// Where the main scene places an offerwall button, per screen.
+  /// </summary>
   public class OfferwallButtonPositions : MonoBehaviour { }
 }

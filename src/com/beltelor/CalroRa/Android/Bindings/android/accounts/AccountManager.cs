@@ -11,7 +11,9 @@ namespace com.beltelor.CalroRa.Android.Bindings.android.accounts {
       new AndroidJavaClass("android.accounts.AccountManager").CallStatic<AndroidJavaObject>("get", context.java)
     );
 
-    /// <summary>Names of the accounts on the device.</summary>
+    /// <summary>
+    /// Names of the accounts on the device.
+    /// </summary>
     public ImmutableArray<string> accountNames =>
       java.Call<AndroidJavaObject[]>("getAccounts").Select(a => a.Get<string>("name")).ToImmutableArray();
   }

@@ -3,7 +3,9 @@ using com.beltelor.CalroRa.Logger;
 using UnityEngine;
 
 namespace com.beltelor.CalroRa.Android.Bindings.com.beltelor.calrora.crash_reporting {
-  /// <summary>A Unity error as a Java exception, for the Java-side crash reporters.</summary>
+  /// <summary>
+  /// A Unity error as a Java exception, for the Java-side crash reporters.
+  /// </summary>
   public class UnityError : Binding {
     UnityError(AndroidJavaObject java) : base(java) { }
 

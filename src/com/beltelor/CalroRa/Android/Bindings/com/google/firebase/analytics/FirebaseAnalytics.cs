@@ -6,7 +6,9 @@ namespace com.beltelor.CalroRa.Android.Bindings.com.google.firebase.analytics {
     void logEvent(FirebaseEvent evt);
   }
 
-  /// <summary>Firebase Analytics of the device, through its Java SDK.</summary>
+  /// <summary>
+  /// Firebase Analytics of the device, through its Java SDK.
+  /// </summary>
   public class FirebaseAnalytics : Binding, IFirebaseAnalytics {
     public FirebaseAnalytics(Activity context) : base(
       new AndroidJavaClass("com.google.firebase.analytics.FirebaseAnalytics")
@@ -25,7 +27,9 @@ namespace com.beltelor.CalroRa.Android.Bindings.com.google.firebase.analytics {
     }
   }
 
-  /// <summary>Where there is no Firebase (not on Android, or the part is off).</summary>
+  /// <summary>
+  /// Where there is no Firebase (not on Android, or the part is off).
+  /// </summary>
   public class FirebaseAnalyticsNoOp : IFirebaseAnalytics {
     public static readonly FirebaseAnalyticsNoOp instance = new FirebaseAnalyticsNoOp();
     FirebaseAnalyticsNoOp() { }

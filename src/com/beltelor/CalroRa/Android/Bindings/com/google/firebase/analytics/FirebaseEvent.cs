@@ -6,9 +6,13 @@ using com.beltelor.CalroRa.Data;
 using com.beltelor.CalroRa.Functional;
 
 namespace com.beltelor.CalroRa.Android.Bindings.com.google.firebase.analytics {
-  /// <summary>An event Firebase accepts: its name and parameters keep Firebase's rules.</summary>
+  /// <summary>
+  /// An event Firebase accepts: its name and parameters keep Firebase's rules.
+  /// </summary>
   public class FirebaseEvent {
-    /// <summary>Shared by every event without parameters; never write to it.</summary>
+    /// <summary>
+    /// Shared by every event without parameters; never write to it.
+    /// </summary>
     public static readonly IDictionary<string, OneOf<string, long, double>> emptyParamsDoNotMutate =
       new Dictionary<string, OneOf<string, long, double>>();
 
@@ -24,7 +28,9 @@ namespace com.beltelor.CalroRa.Android.Bindings.com.google.firebase.analytics {
       this.parameters = parameters;
     }
 
-    /// <summary>The event, or every rule the name and parameters break.</summary>
+    /// <summary>
+    /// The event, or every rule the name and parameters break.
+    /// </summary>
     public static Either<ImmutableList<string>, FirebaseEvent> a(
       string name, IDictionary<string, OneOf<string, long, double>> parameters
     ) {

@@ -9,11 +9,15 @@ namespace com.beltelor.CalroRa.Android.Bindings.com.google.firebase.crash {
     void report(UnityError error);
   }
 
-  /// <summary>Firebase crash reporting of the device, through its Java SDK.</summary>
+  /// <summary>
+  /// Firebase crash reporting of the device, through its Java SDK.
+  /// </summary>
   public class FirebaseCrash : IFirebaseCrash {
     readonly AndroidJavaClass java = new AndroidJavaClass("com.google.firebase.crash.FirebaseCrash");
 
-    /// <summary>Reports each error as a Java exception holding its message and backtrace.</summary>
+    /// <summary>
+    /// Reports each error as a Java exception holding its message and backtrace.
+    /// </summary>
     public ErrorReporter.OnError createOnError() => data => java.CallStatic(
       "report", new AndroidJavaObject(
         "java.lang.Exception",
@@ -25,7 +29,9 @@ namespace com.beltelor.CalroRa.Android.Bindings.com.google.firebase.crash {
     public void report(UnityError error) => java.CallStatic("report", error.java);
   }
 
-  /// <summary>For builds without Firebase: reports nothing.</summary>
+  /// <summary>
+  /// For builds without Firebase: reports nothing.
+  /// </summary>
   public class FirebaseCrashNoOp : IFirebaseCrash {
     public bool isSingletonInitialized => false;
     public void report(UnityError error) { }

@@ -16,7 +16,9 @@ namespace com.beltelor.CalroRa.Android.Bindings.com.google.android.gms.ads.ident
   }
 
   public static class AdvertisingIdClient {
-    /// <summary>Asks Google Play services for the device's advertising id.</summary>
+    /// <summary>
+    /// Asks Google Play services for the device's advertising id.
+    /// </summary>
     public static AdvertisingIdClientInfo getAdvertisingIdInfo(Activity context) {
       var info = new AndroidJavaClass("com.google.android.gms.ads.identifier.AdvertisingIdClient")
         .CallStatic<AndroidJavaObject>("getAdvertisingIdInfo", context.java);
