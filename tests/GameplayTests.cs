@@ -2,12 +2,14 @@ using System.Collections.Generic;
 using System.Linq;
 using Assets.Code;
 using Assets.Code.Cars;
+using Assets.Code.GamePlugins;
 using Assets.Code.GameType;
 using Assets.Code.Models;
 using Assets.Code.Screens.Forwarded;
 using Assets.Code.Screens.LevelFinish;
 using Assets.Code.Screens.PlayScreen;
 using Assets.Code.Screens.PlayScreen.Init;
+using Assets.Code.Utils;
 using Assets.MiniScripts;
 using Assets.MiniScripts.CodeEvents;
 using Code.AssetSwappers;
@@ -104,12 +106,21 @@ namespace Game.Tests {
       var part = ScriptableObject.CreateInstance<WorldBindingLevelPart>();
       part.name = "desert part";
       part.assetSwapPrefabs["rock"] = new WorldBindingLevelPart.PrefabArray { array = new[] { rock ?? Engine.NewPrefab("rock") } };
+      var dirt = set(ScriptableObject.CreateInstance<ScreenDirtData>(), "dirtPrefabs", new[] { Engine.NewPrefab("mud on screen") });
+      set(part, "_screenDirtOpt", set(set(new WorldBindingLevelPart.ScreenDirtOption(), "_isSome", true), "_value", dirt));
       SceneManager.Register("Desert Level 1", () => {
         block(0);
         add<LevelPartBinding>(new GameObject("part"), ("levelPart", part));
         add<PrefabSwap>(new GameObject("swap"), ("key", "rock"));
+        var mud = body("mud", 0, 5, trigger: true, rigidbody: false);
+        mud.tag = "mud";
+        mud.transform.position = new Vector3(5, 1);
       });
-      desert = world("Desert", ("carPhysics", carPhysics<BaseCar>()), ("finishScreenPrefab", finishScreen()));
+      var physics = carPhysics<BaseCar>();
+      var wheel = child(physics.gameObject, "float", 0).gameObject;
+      wheel.AddComponent<BoxCollider2D>();
+      wheel.AddComponent<WaterFloatSimple>();
+      desert = world("Desert", ("carPhysics", physics), ("finishScreenPrefab", finishScreen()));
       var level = PlayScreen.init(desert, new LevelNumber(1), carBinding(out sprites));
       frames(10);
       return level;
@@ -159,6 +170,10 @@ namespace Game.Tests {
       Assert.Equal("1", screen.winningBox.placeText.text);
       Assert.Equal(gold, screen.winningBox.placeTrophy.sprite);
       Assert.True(screen.winningsBox.gameObject.activeSelf);
+      Assert.NotNull(GameObject.Find("mud on screen(Clone)"));
+      var end = car.transform.position;
+      frames(30);
+      Assert.Equal(end, car.transform.position);
 
       Input.held.Add(KeyCode.Escape);
       frames(3);

@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Code.Cars;
+using Assets.Code.GamePlugins;
 using Assets.Code.Models;
 using Assets.Code.Screens.Forwarded;
 using Code.LevelBlocks;
@@ -20,6 +21,10 @@ namespace Assets.Code.Screens.PlayScreen.Init {
     /// </summary>
     public Option<WorldBindingLevelPart> levelPart { get; private set; }
     public Option<LevelFinishedScreenBase> finishScreen { get; private set; }
+    /// <summary>
+    /// The mud on the screen, while the level's part has screen dirt.
+    /// </summary>
+    Option<ScreenDirtData.Init> screenDirt;
 
     readonly Subject<FinishPlace> _onFinished = new Subject<FinishPlace>();
     readonly Subject<Unit> _onBack = new Subject<Unit>();
@@ -79,6 +84,7 @@ namespace Assets.Code.Screens.PlayScreen.Init {
         levelNumber
       );
       car = F.some(newCar);
+      screenDirt = levelPart.flatMap(lp => lp.screenDirtOpt.value).map(dirt => new ScreenDirtData.Init(dirt, newCar));
       placeCamera(true);
       running = true;
       PlayScreen.setCar(car);
@@ -95,8 +101,9 @@ namespace Assets.Code.Screens.PlayScreen.Init {
     void FixedUpdate() {
       if (!running) return;
       var carBody = car.get;
-      carBody.updatePhysics(heldDriveMode(), 0);
+      // A car at the end finishes without being driven, so no force of this step moves it on.
       if (carBody.transform.position.x >= endX) finish();
+      else carBody.updatePhysics(heldDriveMode(), 0);
     }
 
     /// <summary>
@@ -137,6 +144,7 @@ namespace Assets.Code.Screens.PlayScreen.Init {
       foreach (var s in scenes) SceneManager.UnloadSceneAsync(s);
       scenes.Clear();
       foreach (var c in car) Destroy(c.gameObject);
+      foreach (var dirt in screenDirt) dirt.Dispose();
       foreach (var s in finishScreen) Destroy(s.gameObject);
       car = Option<BaseCar>.None;
       finishScreen = Option<LevelFinishedScreenBase>.None;
