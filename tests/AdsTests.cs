@@ -159,6 +159,16 @@ namespace Game.Tests {
     }
 
     [Fact]
+    public void chartboostMutesTheGameWhileItsInterstitialIsDisplayed() {
+      var a = ads(onlyIn("interstitial", "chartboost"));
+      frames(3);
+      Assert.True(a.showInterstitial(_ => { }));
+      Assert.True(a.signals.disableGameSound.value);
+      Engine.Run(1.1f);
+      Assert.False(a.signals.disableGameSound.value);
+    }
+
+    [Fact]
     public void theFallbackInterstitialShowsWhenNoNetworkHasAnAd() {
       GameObject child(GameObject parent, string name) {
         var go = new GameObject(name);

@@ -29,7 +29,8 @@ namespace ChartboostSDK {
   public class Chartboost : MonoBehaviour {
     public static event Action<CBLocation, CBImpressionError> didFailToLoadInterstitial, didFailToLoadRewardedVideo, didFailToLoadInPlay;
     public static event Action<CBLocation> didDismissInterstitial, didCloseInterstitial, didClickInterstitial, didCacheInterstitial,
-      didDismissRewardedVideo, didCloseRewardedVideo, didClickRewardedVideo, didCacheRewardedVideo, didCacheInPlay;
+      didDisplayInterstitial, didDismissRewardedVideo, didCloseRewardedVideo, didClickRewardedVideo, didCacheRewardedVideo,
+      didDisplayRewardedVideo, didCacheInPlay;
     public static event Action<CBLocation, CBClickError> didFailToRecordClick;
     public static event Action<CBLocation, int> didCompleteRewardedVideo;
 
@@ -40,7 +41,7 @@ namespace ChartboostSDK {
       if (ok) didCacheInterstitial?.Invoke(l); else didFailToLoadInterstitial?.Invoke(l, CBImpressionError.NoAdFound);
     });
     public static bool hasInterstitial(CBLocation l) => interstitial.loaded;
-    public static void showInterstitial(CBLocation l) => interstitial.show(() => { }, () => {
+    public static void showInterstitial(CBLocation l) => interstitial.show(() => didDisplayInterstitial?.Invoke(l), () => {
       didDismissInterstitial?.Invoke(l);
       didCloseInterstitial?.Invoke(l);
     });
@@ -49,7 +50,7 @@ namespace ChartboostSDK {
       if (ok) didCacheRewardedVideo?.Invoke(l); else didFailToLoadRewardedVideo?.Invoke(l, CBImpressionError.NoAdFound);
     });
     public static bool hasRewardedVideo(CBLocation l) => rewarded.loaded;
-    public static void showRewardedVideo(CBLocation l) => rewarded.show(() => { }, () => {
+    public static void showRewardedVideo(CBLocation l) => rewarded.show(() => didDisplayRewardedVideo?.Invoke(l), () => {
       didCompleteRewardedVideo?.Invoke(l, 1);
       didDismissRewardedVideo?.Invoke(l);
       didCloseRewardedVideo?.Invoke(l);

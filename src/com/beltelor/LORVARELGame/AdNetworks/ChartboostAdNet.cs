@@ -82,9 +82,10 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
               () => Chartboost.showRewardedVideo(location));
           };
           
-          // Starts unmuted and is only ever reset to false here; nothing in this file sets it to
-          // true.
+          // Starts unmuted; muted while an interstitial or a rewarded video is displayed.
           var disableGameSound = RxRef.a(false);
+          Chartboost.didDisplayInterstitial += _ => disableGameSound.value = true;
+          Chartboost.didDisplayRewardedVideo += _ => disableGameSound.value = true;
           Chartboost.didCloseInterstitial += _ => disableGameSound.value = false;
           Chartboost.didCloseRewardedVideo += _ => disableGameSound.value = false;
           
