@@ -199,7 +199,7 @@ namespace Game.Tests {
     }
 
     [Fact]
-    public void startWorldSelectPlayFinishShowsAnInterstitialThatMutesAndBlocksThenBackGoesToWorldSelect() {
+    public void startWorldSelectPlayFinishShowsAnInterstitialThatMutesAndBlocksThenBackShowsAllLevelsFinished() {
       adsIn("test-network");
       start(GameFlavor.Fkrs);
       click("_start");
@@ -224,7 +224,10 @@ namespace Game.Tests {
       Input.held.Add(KeyCode.Escape);
       frames(2);
       Input.held.Clear();
-      Assert.True(shown(main.screens.worldSelect) && main.backgroundAudio.isPlaying);
+      // The game's one level was its last unfinished one.
+      Assert.True(find("all done(Clone)").activeInHierarchy && main.backgroundAudio.isPlaying);
+      click("_continue");
+      Assert.True(shown(main.screens.worldSelect));
       frames(2);
       click("About");
       Assert.True(shown(main.screens.about));
@@ -233,6 +236,23 @@ namespace Game.Tests {
       Input.held.Add(KeyCode.Escape);
       frames(1);
       Assert.True(shown(main.screens.start));
+    }
+
+    [Fact]
+    public void aWorldOpensOnceTheOneBeforeIsFinishedOrWhileTheFullGameIsBought() {
+      WorldBinding world(string prefix) => add<WorldBinding>(new GameObject(prefix), ("_prefix", prefix), ("_numberOfLevels", 1));
+      var data = add<DataForGameTypePony>(new GameObject("data"), ("worlds", new[] { world("A"), world("B"), world("C") }));
+      var mi = new ModelsInitPart(data, null, RxRef.a(false), null, null);
+      var bought = RxRef.a(false);
+      var worlds = mi.worlds(bought);
+      bool[] open() => worlds.Select(w => w.unlocked.value).ToArray();
+      Assert.Equal(new[] { true, false, false }, open());
+      bought.value = true;
+      Assert.Equal(new[] { true, true, true }, open());
+      bought.value = false;
+      mi.levelFinished(worlds[0], new Assets.Code.Models.LevelNumber(1));
+      Assert.Equal(new[] { true, true, false }, open());
+      Assert.False(mi.allLevelsFinished);
     }
 
     [Fact]

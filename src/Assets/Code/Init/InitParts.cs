@@ -31,11 +31,10 @@ namespace Assets.Code.Init {
     /// True once anything was bought: the whole game or, for some games, a pack.
     /// </summary>
     public readonly IRxVal<bool> somethingEverPurchased;
-    public readonly ImmutableArray<WorldModel> worlds;
     /// <summary>
     /// Levels finished in each world, kept across runs.
     /// </summary>
-    readonly ImmutableArray<PrefVal<int>> levelsDone;
+    readonly ImmutableArray<IRxRef<int>> levelsDone;
     readonly DataForGameType gameData;
 
     public ModelsInitPart(
@@ -44,12 +43,26 @@ namespace Assets.Code.Init {
     ) {
       this.gameData = gameData;
       this.somethingEverPurchased = somethingEverPurchased;
-      levelsDone = gameData.worlds.Select((w, i) => PrefVal.player.integer($"world-{i}-levels-done", 0)).ToImmutableArray();
-      // The first world is open; each other opens when the one before is finished, or always.
-      worlds = gameData.worlds.Select((w, i) => new WorldModel(i, RxRef.a(
-        i == 0 || w.alwaysUnlocked || levelsDone[i - 1].value >= gameData.worlds[i - 1].numberOfLevels
-      ))).ToImmutableArray();
+      levelsDone = gameData.worlds
+        .Select((w, i) => PrefVal.player.integer($"world-{i}-levels-done", 0).toRxRef()).ToImmutableArray();
     }
+
+    /// <summary>
+    /// The worlds: the first is open; each other opens when the one before is finished, or always, or
+    /// while the full game is bought.
+    /// </summary>
+    public ImmutableArray<WorldModel> worlds(IRxVal<bool> fullGamePurchased) =>
+      gameData.worlds.Select((w, i) => new WorldModel(i, i == 0 || w.alwaysUnlocked
+        ? RxVal.cached(true)
+        : RxVal.anyOf(new[] {
+          fullGamePurchased, levelsDone[i - 1].map(done => done >= gameData.worlds[i - 1].numberOfLevels)
+        })
+      )).ToImmutableArray();
+
+    /// <summary>
+    /// True once every level of every world is finished.
+    /// </summary>
+    public bool allLevelsFinished => !gameData.worlds.Where((w, i) => levelsDone[i].value < w.numberOfLevels).Any();
 
     /// <summary>
     /// The level after the last one finished; level 1 again once all are.

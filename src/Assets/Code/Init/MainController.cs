@@ -35,8 +35,9 @@ namespace Assets.Code.Init {
   }
 
   /// <summary>
-  /// The menus: start → world select → (car select) → the level and its finish → back to world
-  /// select; about, more games and no ads from their buttons. Ads and the LORVAREL config start at
+  /// The menus: start (asking to rate us when it is time) → world select → (car select) → the level
+  /// and its finish → back to world select, or to the finished-all-levels screen after the last
+  /// level; about, more games and no ads from their buttons. Ads and the LORVAREL config start at
   /// the level loads the config names; a finished level shows an interstitial.
   /// </summary>
   public class MainController {
@@ -45,6 +46,7 @@ namespace Assets.Code.Init {
     readonly Stack<IScreen> history = new Stack<IScreen>();
     readonly WorldSelectScreen.Init worldSelect;
     readonly StartScreen.Init start;
+    readonly IScreen finishedAllLevels;
     uint levelLoads;
     bool playing;
 
@@ -65,7 +67,10 @@ namespace Assets.Code.Init {
         args.mainLogoTextureReplacement.flatMap(t => t.fold(Future<Texture2D>.unfulfilled, Future.successful)),
         args.analytics, events
       );
-      worldSelect = new WorldSelectScreen.Init(s.worldSelect, c.mi.worlds, c.canvasCamera, mouse);
+      // Worlds open with the full-game purchase itself: unlockedAll also counts the console's
+      // purchased-all toggle, and no console entry passes a purchase check.
+      var worlds = c.mi.worlds(args.iap.purchaseState(c.gameData.gameIAPs.fullGame.skuForCurrentPlatform));
+      worldSelect = new WorldSelectScreen.Init(s.worldSelect, worlds, c.canvasCamera, mouse);
       var about = new AboutScreen.Init(s.about, events, c.playerAge, args.dialogFactory);
       var noAds = new NoAdsScreen.Init(s.noAds);
       var moreGames = new TryMoreGamesLORVARELModule.Init(
@@ -74,6 +79,7 @@ namespace Assets.Code.Init {
       );
       // The module's screens are clones: they go beside the other screens, into the main scene.
       foreach (var screen in moreGames.screens) screen.gameObject.transform.SetParent(s.start.transform.parent, false);
+      finishedAllLevels = moreGames.finishedAllLevels;
       screens = new ScreenController(
         ImmutableList.Create<IScreen>(start, worldSelect, about, noAds).AddRange(moreGames.screens),
         FKRsGeneratedBuildInfo.flavor, () => playing || args.ignoreBackClicks(), events
@@ -99,7 +105,7 @@ namespace Assets.Code.Init {
       events.subscribe(e => {
         if (e is ScreenEventBackClicked) back();
         else if (e is ScreenEventMoreGamesClicked) show(moreGames.moreGamesScreen);
-        else if (e is ScreenEventFinishedAllLevelsContinue) show(worldSelect);
+        else if (e is ScreenEventFinishedAllLevelsContinue) screens.show(worldSelect);
       });
 
       c.backgroundAudio.clip = c.gameData.backgroundAudio;
@@ -107,6 +113,7 @@ namespace Assets.Code.Init {
       c.backgroundAudio.loop = true;
       inMenus(true);
       screens.show(start);
+      args.rateUs.show(false);
     }
 
     void show(IScreen screen) {
@@ -139,8 +146,11 @@ namespace Assets.Code.Init {
       inMenus(false);
       var levelNumber = c.mi.nextLevel(world);
       var level = PlayScreen.init(c.gameData.worlds[world.index], levelNumber, defaultCar(world));
+      var finishedAll = false;
       level.onFinished.subscribe(_ => {
+        var lastUnfinished = !c.mi.allLevelsFinished;
         c.mi.levelFinished(world, levelNumber);
+        finishedAll = lastUnfinished && c.mi.allLevelsFinished;
         if (!args.iap.purchaseState(c.gameData.gameIAPs.noAds.skuForCurrentPlatform).value)
           foreach (var ads in args.ads.future.value) ads.showInterstitial(_ => { });
       });
@@ -151,7 +161,9 @@ namespace Assets.Code.Init {
         inMenus(true);
         history.Clear();
         history.Push(start);
-        screens.show(worldSelect);
+        // Leaving the game's last unfinished level tells that all are finished; its continue goes
+        // to world select.
+        screens.show(finishedAll ? finishedAllLevels : worldSelect);
       });
     }
 
