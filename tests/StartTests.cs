@@ -145,6 +145,25 @@ namespace Game.Tests {
     }
 
     [Fact]
+    public void thePlayersThirdLaunchAsksToRateUsBesideTheSidebarAndAboutsNoteIsADialogThatCloses() {
+      PlayerPrefs.SetInt("rate-us-launches", 2);
+      var output = new StringWriter();
+      using (var server = new StandInServer())
+        Player.Program.run(server, new StringReader(
+          "click Continue\nclick Right\nclick Girl\nclick OK\nframes 300\nscreen\nclick Rate\n" +
+          "click About\nclick Data Collection Toggle\nscreen\nclick Dialog Button 1\nscreen\n" +
+          // The setting is the process's: a second toggle puts it back for the tests after.
+          "click Data Collection Toggle\nclick Dialog Button 1\n"), output);
+      var lines = output.ToString().Split('\n').Select(l => l.TrimEnd()).ToArray();
+      Assert.Contains("clickable Rate", lines);
+      Assert.Contains("clickable Game Button #2", lines);
+      Assert.Contains("[url] market://details?id=" + Application.identifier, lines);
+      // Of the three screens, only the one after the toggle shows the dialog.
+      Assert.Single(lines, l => l.StartsWith("text Dialog Text: "));
+      Assert.Single(lines, l => l == "clickable Dialog Button 1");
+    }
+
+    [Fact]
     public void thePlayersDebugTapSequenceShowsTheConsoleAndItsEntriesRun() {
       var screen = new[] { 0, 1, 3, 1, 0, 2, 3, 2, 3 }
         .Select(r => $"tap {(r % 2 + 0.5f) * Screen.width / 2} {(1.5f - r / 2) * Screen.height / 2}\n");

@@ -98,7 +98,7 @@ namespace Player {
       var finished = Engine.NewPrefab("Finished All Levels");
       var fields = new List<(string, object)> {
         ("worlds", worlds), ("backgroundAudio", clip("music")),
-        ("gamePrefabs", new GameObject("Game Prefabs").AddComponent<GamePrefabs>()),
+        ("gamePrefabs", build<GamePrefabs>(new GameObject("Game Prefabs"), ("dialogPrefab", dialog()))),
         ("availableCarGroups", new[] { (CarsGroup) value(typeof(CarsGroup), ("_cars", cars)) }),
         ("tryMoreGamesLORVARELModule", value(typeof(TryMoreGamesLORVARELModule),
           ("moreGamesScreen", moreGamesScreen(more.transform)),
@@ -117,6 +117,18 @@ namespace Player {
       }
     }
 
+    /// <summary>
+    /// The dialog prefab: its text, an input field and two buttons with their labels.
+    /// </summary>
+    static DialogBinding dialog() {
+      var t = Engine.NewPrefab("Dialog").transform;
+      DialogButtonBinding dialogButton(string name) => ui<DialogButtonBinding>(name, t, b => new (string, object)[] {
+        ("label", text($"{name} Label", b)), ("background", image($"{name} Background", b)) });
+      return build<DialogBinding>(t.gameObject, ("text", text("Dialog Text", t)),
+        ("input", ui("Dialog Input", t).AddComponent<InputField>()),
+        ("buttons", new[] { dialogButton("Dialog Button 1"), dialogButton("Dialog Button 2") }));
+    }
+
     static LevelFinishedScreenBase finishScreen() {
       var go = Engine.NewPrefab("Finish Screen");
       object trophy(int multiplier) => value(typeof(WinningBoxRc.TrophyData),
@@ -129,10 +141,14 @@ namespace Player {
       return build<LevelFinishedScreenBase>(go, ("winningBox", box), ("winningsBox", winnings));
     }
 
-    static StartScreen startScreen(Transform parent) => ui<StartScreen>("Start Screen", parent, s => new (string, object)[] {
-      ("_start", button("Play", s)), ("_startImage", image("Play Image", s)), ("lorvarelXPromo", button("More Games", s)),
-      ("_settings", ui("Settings", s).transform), ("promoGamePlacesParent", ui("Promo Games", s).transform),
-      ("_socialPrefab", social()), ("promoGamePlaces", new List<GamePlaceBinding>()), ("_xpromoBackgroundBanner", image("Promo Banner", s))
+    static StartScreen startScreen(Transform parent) => ui<StartScreen>("Start Screen", parent, s => {
+      var promo = ui("Promo Games", s).transform;
+      return new (string, object)[] {
+        ("_start", button("Play", s)), ("_startImage", image("Play Image", s)), ("lorvarelXPromo", button("More Games", s)),
+        ("_settings", ui("Settings", s).transform), ("promoGamePlacesParent", promo), ("_socialPrefab", social()),
+        ("promoGamePlaces", new List<GamePlaceBinding> { gamePlace(promo), gamePlace(promo) }),
+        ("_xpromoBackgroundBanner", image("Promo Banner", s))
+      };
     });
 
     static SocialBinding social() {
@@ -157,9 +173,14 @@ namespace Player {
 
     static LORVARELMoreGamesScreen moreGamesScreen(Transform s) => build<LORVARELMoreGamesScreen>(s.gameObject, new (string, object)[] {
       ("back", button("Back", s)), ("grid", ui("Games", s).transform),
-      ("placeTemplate", ui<GamePlaceBinding>("Game", s, p => new (string, object)[] {
-        ("button", button("Game Button", p)), ("logo", image("Game Logo", p)), ("newBadge", ui("New", p)) }))
+      ("placeTemplate", gamePlace(s))
     }.Concat(scrolling(s)).ToArray());
+
+    /// <summary>
+    /// A place for a promoted game: its button, logo and new badge.
+    /// </summary>
+    static GamePlaceBinding gamePlace(Transform parent) => ui<GamePlaceBinding>("Game", parent, p => new (string, object)[] {
+      ("button", button("Game Button", p)), ("logo", image("Game Logo", p)), ("newBadge", ui("New", p)) });
 
     static (string, object)[] scrolling(Transform s) {
       var viewport = ui("Viewport", s);

@@ -13,7 +13,8 @@ namespace Player {
   /// <summary>
   /// The engine's part: starts the server stand-in and points the settings at it, keeps the
   /// PlayerPrefs in a file, loads the first scene, then steps the frame loop and runs the commands
-  /// read, one a line: click NAME (an object, or a console entry once the console shows), tap X Y, keys NAME..., frames N, screen, quit.
+  /// read, one a line: click NAME (an object, NAME #2 the second of that name, or a console entry once the console
+  /// shows), tap X Y, keys NAME..., frames N, screen, quit.
   /// </summary>
   public static class Program {
     const float DT = 1f / 60;
@@ -25,7 +26,9 @@ namespace Player {
     public static void Main() {
       if (Environment.GetEnvironmentVariable("UNITY_PLAYERPREFS") == null)
         PlayerPrefs.path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "kids-racing-player", "prefs.json");
+      // The game's device: an Android phone with the player's e-mail account on it.
       Application.platform = RuntimePlatform.Android;
+      Java.AccountManager.accounts.Add(new Java.Account("player@example.com", "com.google"));
       using (var server = new StandInServer()) run(server, Console.In, Console.Out);
     }
 
@@ -75,7 +78,7 @@ namespace Player {
           switch (words[0]) {
             case "quit": return;
             case "click":
-              var target = clickables().FirstOrDefault(c => c.name == rest);
+              var target = clickables().FirstOrDefault(c => c.label == rest).go;
               var entry = DConsole.instance.commands.Where(c => c.ToString() == rest).Take(1).ToArray();
               if (target) click(target);
               else if (entry.Length > 0) output.WriteLine($"[console] {rest}: {entry[0].invoke()}");
@@ -91,7 +94,7 @@ namespace Player {
             case "frames": step(int.Parse(words[1])); continue;
             case "screen":
               foreach (var text in UnityEngine.Object.FindObjectsOfType<Text>()) output.WriteLine($"text {text.name}: {text.text}");
-              foreach (var c in clickables()) output.WriteLine($"clickable {c.name}");
+              foreach (var c in clickables()) output.WriteLine($"clickable {c.label}");
               foreach (var c in DConsole.instance.commands) output.WriteLine($"clickable {c}");
               continue;
             default: output.WriteLine($"Unknown command: {line}"); continue;
@@ -102,8 +105,17 @@ namespace Player {
       finally { Application.logMessageReceived -= onLog; }
     }
 
-    static GameObject[] clickables() =>
-      UnityEngine.Object.FindObjectsOfType<GameObject>().Where(g => g.GetComponents<IPointerClickHandler>().Any()).ToArray();
+    /// <summary>
+    /// The active objects a click reaches, each by its name; the second and later of one name by
+    /// the name and their place among them, as "World(Clone) #2".
+    /// </summary>
+    static (string label, GameObject go)[] clickables() {
+      var all = UnityEngine.Object.FindObjectsOfType<GameObject>().Where(g => g.GetComponents<IPointerClickHandler>().Any()).ToArray();
+      return all.Select((g, i) => {
+        var before = all.Take(i).Count(o => o.name == g.name);
+        return (before == 0 ? g.name : $"{g.name} #{before + 1}", g);
+      }).ToArray();
+    }
 
     static void click(GameObject go) =>
       ExecuteEvents.Execute(go, new PointerEventData(null) { position = go.transform.position }, ExecuteEvents.pointerClickHandler);
