@@ -1,6 +1,5 @@
 using Assets.Code.Screens.Dialog;
 using Assets.Code.Screens.Factories;
-using com.beltelor.CalroRa.Concurrent;
 using com.beltelor.LORVARELGame.AdNetworks;
 
 namespace Assets.Code.Controllers.Ads {
@@ -16,11 +15,6 @@ namespace Assets.Code.Controllers.Ads {
       dialogFactory.createShortInfo("Interstitial ad", "Close", ModalDialog.ButtonColor.ORANGE);
       report(AdEvent.Shown);
       return true;
-    }
-
-    public override Future<bool> showRewarded() {
-      dialogFactory.createShortInfo("Rewarded ad", "Close", ModalDialog.ButtonColor.GREEN);
-      return Future.successful(true);
     }
   }
 }

@@ -1,9 +1,7 @@
 using System.Collections.Immutable;
 using System.Linq;
-using com.beltelor.CalroRa.Concurrent;
 using com.beltelor.CalroRa.Functional;
 using com.beltelor.CalroRa.Logger;
-using com.beltelor.CalroRa.Reactive;
 using com.beltelor.CalroRa.Utilities;
 using com.beltelor.LORVARELGame.AdNetworks.waterfall_controller;
 using com.beltelor.LORVARELGame.Analytics;
@@ -25,7 +23,6 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
     public readonly Option<AdWaterfallController<BannerShowHideFns>> banners;
     public readonly Option<AdWaterfallController<ShowInterstitialFn>> interstitials;
     public readonly Option<AdWaterfallController<ShowRewardedFn>> rewarded;
-    Option<AdWaterfallController<BannerShowHideFns>.Ad> shownBanner = Option<AdWaterfallController<BannerShowHideFns>.Ad>.None;
 
     public bool suicided => providers.IsEmpty;
 
@@ -69,8 +66,6 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
       signals = AdNetworkSignals.empty;
     }
 
-    public IRxVal<bool> hasInterstitial => interstitials.fold(RxVal.cached(false), w => w.hasAd);
-
     /// <summary>
     /// Shows the next interstitial the waterfall has, a fallback one if none; false when there is none.
     /// </summary>
@@ -81,38 +76,6 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
         return true;
       }
       return false;
-    }
-
-    /// <summary>
-    /// True when a rewarded video was shown and watched.
-    /// </summary>
-    public virtual Future<bool> showRewarded() {
-      foreach (var ad in rewarded.flatMap(w => w.retrieveAd())) {
-        var watched = ad.value();
-        ad.consumed();
-        return watched;
-      }
-      return Future.successful(false);
-    }
-
-    /// <summary>
-    /// Shows a banner if there is none on screen and the waterfall has one.
-    /// </summary>
-    public virtual bool showBanner() {
-      if (shownBanner.isNone) shownBanner = banners.flatMap(w => w.retrieveAd());
-      foreach (var ad in shownBanner) ad.value.show();
-      return shownBanner.isSome;
-    }
-
-    /// <summary>
-    /// Hides the banner; the next show takes a new one.
-    /// </summary>
-    public virtual void hideBanner() {
-      foreach (var ad in shownBanner) {
-        ad.value.hide();
-        ad.consumed();
-      }
-      shownBanner = Option<AdWaterfallController<BannerShowHideFns>.Ad>.None;
     }
   }
 }

@@ -54,10 +54,6 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
     protected void onEvent(int id, SAEvent evt) {
       if (id == placementId) events.push(evt);
     }
-
-    public abstract void load();
-    public abstract bool hasAvailable();
-    public abstract void play();
   }
 
   class SAInterstitial : SAFullscreen {
@@ -66,9 +62,9 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
       SAInterstitialAd.setTestMode(test);
       SAInterstitialAd.setCallback(onEvent);
     }
-    public override void load() => SAInterstitialAd.load(placementId);
-    public override bool hasAvailable() => SAInterstitialAd.hasAdAvailable(placementId);
-    public override void play() => SAInterstitialAd.play(placementId);
+    public void load() => SAInterstitialAd.load(placementId);
+    public bool hasAvailable() => SAInterstitialAd.hasAdAvailable(placementId);
+    public void play() => SAInterstitialAd.play(placementId);
   }
 
   class SAVideo : SAFullscreen {
@@ -77,9 +73,9 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
       SAVideoAd.setTestMode(test);
       SAVideoAd.setCallback(onEvent);
     }
-    public override void load() => SAVideoAd.load(placementId);
-    public override bool hasAvailable() => SAVideoAd.hasAdAvailable(placementId);
-    public override void play() => SAVideoAd.play(placementId);
+    public void load() => SAVideoAd.load(placementId);
+    public bool hasAvailable() => SAVideoAd.hasAdAvailable(placementId);
+    public void play() => SAVideoAd.play(placementId);
   }
 
   /// <summary>

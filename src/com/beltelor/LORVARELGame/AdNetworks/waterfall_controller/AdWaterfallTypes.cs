@@ -1,7 +1,6 @@
 using System;
 using com.beltelor.CalroRa.Data;
 using com.beltelor.CalroRa.Functional;
-using com.beltelor.CalroRa.Reactive;
 
 namespace com.beltelor.LORVARELGame.AdNetworks.waterfall_controller {
   /// <summary>
@@ -34,10 +33,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks.waterfall_controller {
     }
   }
 
-  public interface IAdWaterfallController<A> {
-    IRxVal<bool> hasAd { get; }
-    Option<AdWaterfallController<A>.Ad> retrieveAd();
-  }
+  public interface IAdWaterfallController<A> { }
 
   /// <summary>
   /// What a network answers to a fetch: an ad, a failure, or that its ad expired.
@@ -139,14 +135,9 @@ namespace com.beltelor.LORVARELGame.AdNetworks.ad_fetch_report {
 
 namespace com.beltelor.LORVARELGame.AdNetworks.AdWaterfallController {
   /// <summary>
-  /// An ad the waterfall handed out; consumed() tells it the ad was used.
+  /// An ad the waterfall handed out.
   /// </summary>
-  public interface Ad {
-    AdNetwork network { get; }
-    void consumed();
-  }
+  public interface Ad { }
 
-  public interface Ad<out A> : Ad {
-    A value { get; }
-  }
+  public interface Ad<out A> : Ad { }
 }
