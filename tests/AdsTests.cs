@@ -99,7 +99,7 @@ namespace Game.Tests {
         check<ShowRewardedFn>("rewarded", p.rewardedFns.map(f => f.get.init), fn => {
           var watched = fn();
           frames(80);
-          if (!watched.value.exists(true)) failed.Add($"{p.network} rewarded not watched");
+          if (!watched.value.exists(w => w)) failed.Add($"{p.network} rewarded not watched");
         });
       }
       Assert.Empty(failed);

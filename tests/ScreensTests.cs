@@ -172,7 +172,7 @@ namespace Game.Tests {
       Assert.Equal(8, start.gameObject.GetComponentInChildren<LogoUIBinding>().greedyGameLogo.sprite.texture.width);
 
       click(start.gameObject.GetComponentsInChildren<UIClickForwarder>().First(f => f.name == "xpromo"));
-      Assert.Same(start, Assert.IsType<ScreenEventMoreGamesClicked>(Assert.Single(seen)).from);
+      Assert.IsType<ScreenEventMoreGamesClicked>(Assert.Single(seen));
 
       // The sidebar waits for a logo and 1.5 s from the first showing, then fades the banner in.
       frames(2);

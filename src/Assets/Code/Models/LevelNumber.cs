@@ -19,7 +19,6 @@ namespace Assets.Code.Models {
   public struct LevelId {
     public readonly string worldPrefix;
     public readonly LevelNumber levelNumber;
-    public LevelId(string worldPrefix, LevelNumber levelNumber) { this.worldPrefix = worldPrefix; this.levelNumber = levelNumber; }
 
     public static explicit operator LevelNumber(LevelId id) => id.levelNumber;
     public override string ToString() => $"{worldPrefix} {levelNumber}";

@@ -1,6 +1,5 @@
 using Assets.Code.Init;
 using Assets.Code.Screens.enums;
-using com.beltelor.CalroRa.Components;
 using UnityEngine;
 
 namespace Assets.Code.Screens {
@@ -13,7 +12,6 @@ namespace Assets.Code.Screens {
   /// A screen the ScreenController shows, one at a time.
   /// </summary>
   public interface IScreen {
-    ScreensEnum screen { get; }
     GameObject gameObject { get; }
     void onBecomeActive();
     void disable();
@@ -42,12 +40,7 @@ namespace Assets.Code.Screens {
   /// <summary>
   /// The first screen: play starts the game.
   /// </summary>
-  public interface IStartScreen : IScreen {
-    UIClickForwarder start { get; }
-    void setTLPXPromoVisible(bool visible);
-  }
+  public interface IStartScreen : IScreen { }
 
-  public interface IHasBuyWholeGameButton {
-    UIClickForwarder buyAllContent { get; }
-  }
+  public interface IHasBuyWholeGameButton { }
 }

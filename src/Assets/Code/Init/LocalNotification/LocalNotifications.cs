@@ -8,7 +8,7 @@ namespace Assets.Code.Init.LocalNotification {
   /// <summary>
   /// The reminders the game puts on the phone; one of each kind at a time.
   /// </summary>
-  public enum LocalNotificationId { CAR_UNLOCK = 1, WORLD_UNLOCK = 2 }
+  public enum LocalNotificationId { CAR_UNLOCK = 1 }
 
   /// <summary>
   /// Schedules and cancels reminders through the phone's notification scheduler (the CalroRa Java plugin).

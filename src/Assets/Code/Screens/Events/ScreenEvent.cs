@@ -1,4 +1,3 @@
-using com.beltelor.LORVARELGame.Configuration;
 using com.beltelor.CalroRa.Functional;
 
 namespace Assets.Code.Screens.Events {
@@ -16,18 +15,9 @@ namespace Assets.Code.Screens.Events {
   /// Opens the more-games screen, on one game when it names one.
   /// </summary>
   public class ScreenEventMoreGamesClicked : ScreenEvent {
-    public readonly IScreen from;
-    public readonly Option<XPromoGameData> game;
+    public ScreenEventMoreGamesClicked(IScreen from, Option<XPromoGameData> game) { }
 
-    public ScreenEventMoreGamesClicked(IScreen from, Option<XPromoGameData> game) {
-      this.from = from;
-      this.game = game;
-    }
-
-    public class XPromoGameData {
-      public readonly XPromoGridButtonStatefulSettings settings;
-      public XPromoGameData(XPromoGridButtonStatefulSettings settings) { this.settings = settings; }
-    }
+    public class XPromoGameData { }
   }
 
   /// <summary>

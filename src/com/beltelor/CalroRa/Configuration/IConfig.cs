@@ -6,10 +6,6 @@ namespace com.beltelor.CalroRa.Configuration {
   /// of another type, sub-configs, and parsers applied to it.
   /// </summary>
   public interface IConfig {
-    /// <summary>
-    /// The dotted path of this config from the root; "" at the root.
-    /// </summary>
-    string scope { get; }
     int getInt(string key);
     IConfig getSubConfig(string key);
     Either<ConfigLookupError, A> eitherAs<A>(Config.Parser<A> parser);

@@ -11,10 +11,6 @@ namespace com.beltelor.CalroRa.Data {
     readonly B b;
     readonly C c;
 
-    public OneOf(A a) : this() { kind = Kind.A; this.a = a; }
-    public OneOf(B b) : this() { kind = Kind.B; this.b = b; }
-    public OneOf(C c) : this() { kind = Kind.C; this.c = c; }
-
     public void voidFold(Act<A> onA, Act<B> onB, Act<C> onC) {
       switch (kind) {
         case Kind.A: onA(a); break;

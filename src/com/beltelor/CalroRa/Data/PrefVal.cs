@@ -42,12 +42,6 @@ namespace com.beltelor.CalroRa.Data {
         v => PlayerPrefs.SetInt(key, v ? 1 : 0), saveOnEveryWrite
       );
 
-    public PrefVal<string> str(string key, string defaultValue, bool saveOnEveryWrite = true) =>
-      new PrefVal<string>(
-        key, defaultValue, d => PlayerPrefs.GetString(key, d), v => PlayerPrefs.SetString(key, v),
-        saveOnEveryWrite
-      );
-
     /// <summary>
     /// Kept as the string serialize gives; a string deserialize refuses reads as the default.
     /// </summary>

@@ -34,7 +34,6 @@ namespace com.beltelor.CalroRa.Functional {
     public Option<B> flatMap<B>(Fn<A, Option<B>> mapper) => isSome ? mapper(value) : Option<B>.None;
     public Option<A> filter(Fn<A, bool> predicate) => isSome && predicate(value) ? this : None;
     public bool exists(Fn<A, bool> predicate) => isSome && predicate(value);
-    public bool exists(A a) => isSome && EqualityComparer<A>.Default.Equals(value, a);
     public B fold<B>(B ifEmpty, Fn<A, B> ifNonEmpty) => isSome ? ifNonEmpty(value) : ifEmpty;
     public B fold<B>(Fn<B> ifEmpty, Fn<A, B> ifNonEmpty) => isSome ? ifNonEmpty(value) : ifEmpty();
     public void voidFold(Action ifEmpty, Act<A> ifNonEmpty) {
@@ -49,8 +48,6 @@ namespace com.beltelor.CalroRa.Functional {
       isSome == other.isSome && (isNone || EqualityComparer<A>.Default.Equals(value, other.value));
     public override bool Equals(object obj) => obj is Option<A> o && Equals(o);
     public override int GetHashCode() => isSome ? EqualityComparer<A>.Default.GetHashCode(value) : 0;
-    public static bool operator ==(Option<A> a, Option<A> b) => a.Equals(b);
-    public static bool operator !=(Option<A> a, Option<A> b) => !a.Equals(b);
     /// <summary>
     /// With ||: the first option that is Some; the second is not evaluated then.
     /// </summary>

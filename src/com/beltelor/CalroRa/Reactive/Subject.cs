@@ -3,7 +3,6 @@ using com.beltelor.CalroRa.Functional;
 
 namespace com.beltelor.CalroRa.Reactive {
   public interface ISubscription {
-    bool isSubscribed { get; }
     /// <summary>
     /// False if it was not subscribed any more.
     /// </summary>
