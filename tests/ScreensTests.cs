@@ -283,8 +283,7 @@ namespace Game.Tests {
     public void noAdsScreenOffersTheUnlock() {
       var root = ui("noAds");
       var backing = add<NoAdsScreen>(root,
-        ("buy", ui<UIClickForwarder>("buy", root.transform)), ("close", ui<UIClickForwarder>("close", root.transform)),
-        ("price", ui<Text>("price", root.transform)));
+        ("buy", ui<UIClickForwarder>("buy", root.transform)), ("close", ui<UIClickForwarder>("close", root.transform)));
       var screen = new NoAdsScreen.Init(backing);
       controller(() => false, screen).show(screen);
       var clicks = new List<string>();

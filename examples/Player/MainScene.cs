@@ -51,7 +51,7 @@ namespace Player {
         ("screens", new MainScreens {
           start = start, worldSelect = worldSelect(t), about = about(t),
           noAds = ui<NoAdsScreen>("No Ads", t, s => new (string, object)[] {
-            ("buy", button("Buy No Ads", s)), ("close", button("Close No Ads", s)), ("price", text("No Ads Price", s)) }),
+            ("buy", button("Buy No Ads", s)), ("close", button("Close No Ads", s)) }),
           carSelect = carSelect, aboutButton = button("About", start.transform), noAdsButton = button("No Ads", start.transform),
           carSelectPlay = carSelectPlay
         }),

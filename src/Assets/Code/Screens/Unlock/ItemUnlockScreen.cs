@@ -4,16 +4,14 @@ using com.beltelor.CalroRa.Functional;
 using com.beltelor.CalroRa.Reactive;
 using JetBrains.Annotations;
 using UnityEngine;
-using UnityEngine.UI;
 
 namespace Assets.Code.Screens.Unlock {
   /// <summary>
-  /// A screen offering one item for sale: its price, buy and close.
+  /// A screen offering one item for sale: buy and close.
   /// </summary>
   public class ItemUnlockScreen : ScreenBehaviour {
     [SerializeField, NotNull] UIClickForwarder buy;
     [SerializeField, NotNull] UIClickForwarder close;
-    [SerializeField, NotNull] Text price;
 
     public class Init : DefaultScreen {
       readonly ItemUnlockScreen backing;
