@@ -38,16 +38,12 @@ namespace UnityEngine {
   public enum LogType { Error, Assert, Warning, Log, Exception }
 
   public static class Debug {
-    static void emit(LogType type, object message, Object context = null) =>
+    static void emit(LogType type, object message) =>
       Application.log(message?.ToString() ?? "Null", type == LogType.Exception ? Environment.StackTrace : "", type);
     public static void Log(object message) => emit(LogType.Log, message);
-    public static void Log(object message, Object context) => emit(LogType.Log, message, context);
     public static void LogWarning(object message) => emit(LogType.Warning, message);
-    public static void LogWarning(object message, Object context) => emit(LogType.Warning, message, context);
     public static void LogError(object message) => emit(LogType.Error, message);
-    public static void LogError(object message, Object context) => emit(LogType.Error, message, context);
     public static void LogException(Exception e) => Application.log(e.ToString(), e.StackTrace ?? "", LogType.Exception);
-    public static void LogException(Exception e, Object context) => LogException(e);
     public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0) { }
     public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0) { }
     public static bool isDebugBuild => true;
@@ -131,20 +127,11 @@ namespace UnityEngine {
   [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
   [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public class PropertyAttribute : Attribute { }
   public sealed class HeaderAttribute : PropertyAttribute { public HeaderAttribute(string header) { } }
-  public sealed class TooltipAttribute : PropertyAttribute { public TooltipAttribute(string tooltip) { } }
-  public sealed class SpaceAttribute : PropertyAttribute { public SpaceAttribute(float height = 8) { } }
-  public sealed class TextAreaAttribute : PropertyAttribute { public TextAreaAttribute(int min = 3, int max = 3) { } }
-  public sealed class MultilineAttribute : PropertyAttribute { public MultilineAttribute(int lines = 3) { } }
   public sealed class RangeAttribute : PropertyAttribute { public RangeAttribute(float min, float max) { } }
   [AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
-  [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
-  [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
   [AttributeUsage(AttributeTargets.Class)] public sealed class CreateAssetMenuAttribute : Attribute {
-    public string fileName { get; set; }
     public string menuName { get; set; }
-    public int order { get; set; }
   }
-  [AttributeUsage(AttributeTargets.Method)] public sealed class ContextMenu : Attribute { public ContextMenu(string name) { } }
   [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
   public sealed class RequireComponent : Attribute {
     public Type m_Type0, m_Type1, m_Type2;
@@ -152,7 +139,6 @@ namespace UnityEngine {
     public RequireComponent(Type t, Type t1) { m_Type0 = t; m_Type1 = t1; }
     public RequireComponent(Type t, Type t1, Type t2) { m_Type0 = t; m_Type1 = t1; m_Type2 = t2; }
   }
-  [AttributeUsage(AttributeTargets.Method)] public sealed class RuntimeInitializeOnLoadMethodAttribute : Attribute { }
 }
 
 namespace UnityEngine.Serialization {

@@ -36,7 +36,6 @@ namespace UnityEngine {
     }
 
     public static T Instantiate<T>(T original) where T : Object => (T) Engine.instantiate(original, null);
-    public static T Instantiate<T>(T original, Transform parent) where T : Object => Instantiate(original, parent, false);
     public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object =>
       (T) Engine.instantiate(original, parent, worldPositionStays);
     public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
@@ -50,7 +49,6 @@ namespace UnityEngine {
     }
 
     public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
-    public static Object FindObjectOfType(Type t) => FindObjectsOfType(t).FirstOrDefault();
     public static T[] FindObjectsOfType<T>() where T : Object => FindObjectsOfType(typeof(T)).Cast<T>().ToArray();
     public static Object[] FindObjectsOfType(Type t) =>
       typeof(GameObject).IsAssignableFrom(t)
@@ -115,7 +113,6 @@ namespace UnityEngine {
     public T GetComponent<T>() => (T) (object) GetComponent(typeof(T));
     public Component GetComponent(Type t) => components.FirstOrDefault(t.IsInstanceOfType);
     public T[] GetComponents<T>() => components.Where(c => c is T).Cast<T>().ToArray();
-    public Component[] GetComponents(Type t) => components.Where(t.IsInstanceOfType).ToArray();
     public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
     public T[] GetComponentsInChildren<T>(bool includeInactive = false) =>
       GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray();
@@ -141,18 +138,14 @@ namespace UnityEngine {
     public GameObject gameObject => gameObjectField;
     public Transform transform => gameObjectField.transform;
     public new string name { get => gameObjectField.name; set => gameObjectField.name = value; }
-    public string tag { get => gameObjectField.tag; set => gameObjectField.tag = value; }
     public bool CompareTag(string tag) => gameObjectField.CompareTag(tag);
     public override string ToString() => $"{name} ({GetType().FullName})";
 
     public T GetComponent<T>() => gameObjectField.GetComponent<T>();
     public Component GetComponent(Type t) => gameObjectField.GetComponent(t);
-    public T[] GetComponents<T>() => gameObjectField.GetComponents<T>();
     public T GetComponentInChildren<T>(bool includeInactive = false) => gameObjectField.GetComponentInChildren<T>(includeInactive);
     public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObjectField.GetComponentsInChildren<T>(includeInactive);
-    public Component[] GetComponentsInChildren(Type t, bool includeInactive = false) => gameObjectField.GetComponentsInChildren(t, includeInactive);
     public T GetComponentInParent<T>() => gameObjectField.GetComponentInParent<T>();
-    public T[] GetComponentsInParent<T>(bool includeInactive = false) => gameObjectField.GetComponentsInParent<T>(includeInactive);
   }
 
   public class Behaviour : Component {
@@ -200,14 +193,6 @@ namespace UnityEngine {
     public int childCount => children.Count;
     public Transform GetChild(int index) => children[index];
     public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
-    public Transform Find(string path) {
-      var t = this;
-      foreach (var part in path.Split('/')) {
-        t = t.children.FirstOrDefault(c => c.name == part);
-        if (t == null) return null;
-      }
-      return t;
-    }
     internal IEnumerable<Transform> selfAndDescendants() {
       yield return this;
       foreach (var c in children.ToList())
@@ -250,7 +235,6 @@ namespace UnityEngine {
     public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
     public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
     public Vector3 right { get => rotation * Vector3.right; set => rotation = Quaternion.FromToRotation(Vector3.right, value); }
-    public Vector3 up { get => rotation * Vector3.up; set => rotation = Quaternion.FromToRotation(Vector3.up, value); }
     public Vector3 forward => rotation * Vector3.forward;
 
     public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
@@ -264,8 +248,6 @@ namespace UnityEngine {
       if (relativeTo == Space.Self) localRotation = localRotation * q;
       else rotation = q * rotation;
     }
-    public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z));
-    public void LookAt(Transform target) => LookAt(target.position);
     public void LookAt(Vector3 worldPosition) =>
       rotation = Quaternion.LookRotation(worldPosition - position, Vector3.up);
   }
