@@ -2,7 +2,6 @@
 // (com.beltelor.*_wrapper / *_bridge / *_adapter, AirPush, OGury), over the shared ad core of
 // stubs/Sdk: a load answers a frame later through the listener proxy, a show answers shown and
 // then closed. Also java.lang.Integer and the package manager the game asks.
-using System.Collections.Generic;
 using Sdk;
 using UnityEngine;
 
@@ -188,11 +187,10 @@ namespace Java {
   }
 
   /// <summary>
-  /// Android's package manager: no app is installed unless a test installs it.
+  /// Android's package manager: no app is installed.
   /// </summary>
   [JavaClass("com.beltelor.calrora.Packages")]
   public static class Packages {
-    public static readonly HashSet<string> installed = new HashSet<string>();
-    public static bool hasAppInstalled(string bundleIdentifier) => installed.Contains(bundleIdentifier);
+    public static bool hasAppInstalled(string bundleIdentifier) => false;
   }
 }

@@ -2,8 +2,8 @@
 // AndroidJavaClass: Unity's player activity, android.os.Bundle, the account manager, system
 // properties, java.util.HashMap, java.lang.Exception, the install referrer kept by the CalroRa
 // Java plugin, the package manager, the telephony manager and the game's Java bridge. The device's
-// values (accounts, referrer, properties, SIM and network countries, last known location) are
-// plain fields that a host or a test sets.
+// values (accounts, referrer, properties) are plain fields that a host or a test sets; it knows no
+// SIM or network country and no location.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -15,8 +15,7 @@ namespace Java {
 
   [JavaClass("android.app.Activity")]
   public class Activity {
-    public string packageName = Application.identifier;
-    public string getPackageName() => packageName;
+    public string getPackageName() => Application.identifier;
     public readonly TelephonyManager telephony = new TelephonyManager();
     public object getSystemService(string name) => name == "phone" ? telephony : null;
     public PackageManager getPackageManager() => new PackageManager();
@@ -94,16 +93,14 @@ namespace Java {
   [JavaClass("android.telephony.TelephonyManager")]
   public class TelephonyManager {
     /// <summary>
-    /// Empty when unknown, as on a device without a SIM.
+    /// Empty, as on a device without a SIM.
     /// </summary>
-    public string simCountryIso = "", networkCountryIso = "";
+    public string getSimCountryIso() => "";
+    public string getNetworkCountryIso() => "";
     /// <summary>
-    /// 0 none, 1 GSM, 2 CDMA, 3 SIP.
+    /// 0: no phone.
     /// </summary>
-    public int phoneType;
-    public string getSimCountryIso() => simCountryIso;
-    public string getNetworkCountryIso() => networkCountryIso;
-    public int getPhoneType() => phoneType;
+    public int getPhoneType() => 0;
   }
 
   /// <summary>
@@ -112,10 +109,9 @@ namespace Java {
   [JavaClass("com.beltelor.calrora.LORVARELBridge")]
   public class LORVARELBridge {
     /// <summary>
-    /// Null while the device knows no location.
+    /// Null: the device knows no location.
     /// </summary>
-    public static string lastKnownLocationCountryCode;
-    public static string countryCodeFromLastKnownLocation(Activity context) => lastKnownLocationCountryCode;
+    public static string countryCodeFromLastKnownLocation(Activity context) => null;
   }
 
   /// <summary>

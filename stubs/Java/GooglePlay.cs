@@ -1,7 +1,7 @@
 // Stand-ins for the Google Play services Java classes the game reaches through AndroidJavaObject:
 // Firebase Analytics (keeps every logged event, in order, as the device would queue them),
 // Firebase crash reporting (keeps every reported exception) and the advertising id client (the
-// device's id and its limit-ad-tracking switch).
+// device's id; ad tracking is not limited).
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -23,19 +23,14 @@ namespace Java {
   public class FirebaseCrash {
     public static readonly List<JavaException> reported = new List<JavaException>();
     public static void report(JavaException e) => reported.Add(e);
-    /// <summary>
-    /// Whether the Firebase app set up crash reporting; a test may say it did not.
-    /// </summary>
-    public static bool initialized = true;
-    public static bool isSingletonInitialized() => initialized;
+    public static bool isSingletonInitialized() => true;
   }
 
   [JavaClass("com.google.android.gms.ads.identifier.AdvertisingIdClient")]
   public class AdvertisingIdClient {
     public static string id = Guid.NewGuid().ToString();
-    public static bool limitAdTracking;
 
-    public static Info getAdvertisingIdInfo(Activity context) => new Info(id, limitAdTracking);
+    public static Info getAdvertisingIdInfo(Activity context) => new Info(id, false);
 
     [JavaClass("com.google.android.gms.ads.identifier.AdvertisingIdClient$Info")]
     public class Info {
