@@ -1,7 +1,4 @@
-using System;
 using System.Collections.Immutable;
-using System.Linq;
-using System.Text.Json;
 using com.beltelor.CalroRa.Configuration;
 using com.beltelor.CalroRa.Functional;
 
@@ -46,14 +43,14 @@ namespace Assets.Code.Configuration {
       this.nativeAdsEnabled = nativeAdsEnabled;
     }
 
-    public static readonly Config.Parser<GameConfigCommon> parser = Json.parser(n => new GameConfigCommon(
-      Json.get(n, "targetFPS").GetInt32(),
-      new Analytics(Json.opt(Json.get(n, "analytics"), "experimentName").map(e => e.GetString())),
+    public static readonly Config.Parser<GameConfigCommon> parser = Config.objParser(c => new GameConfigCommon(
+      c.getInt("targetFPS"),
+      new Analytics(c.getSubConfig("analytics").optGet("experimentName", Config.stringParser)),
       new Init(
-        Json.get(Json.get(n, "init"), "initLORVARELConfigAtNthLevelLoad").GetUInt32(),
-        Json.get(Json.get(n, "init"), "initLORVARELAdsAtNthLevelLoad").GetUInt32()
+        c.get("init.initLORVARELConfigAtNthLevelLoad", Config.uintParser),
+        c.get("init.initLORVARELAdsAtNthLevelLoad", Config.uintParser)
       ),
-      Json.get(n, "nativeAdsEnabled").GetBoolean()
+      c.getBool("nativeAdsEnabled")
     ));
 
     public override string ToString() =>
@@ -74,9 +71,9 @@ namespace Assets.Code.Configuration {
       this.guaranteedCarWinningAfter = guaranteedCarWinningAfter;
     }
 
-    public static readonly Config.Parser<FKRsGameConfig> parser = Json.parser(n => new FKRsGameConfig(
-      Json.get(n, "baseCarWinningChance").GetSingle(),
-      Json.get(n, "guaranteedCarWinningAfter").EnumerateArray().Select(e => e.GetUInt32()).ToImmutableArray()
+    public static readonly Config.Parser<FKRsGameConfig> parser = Config.objParser(c => new FKRsGameConfig(
+      c.get("baseCarWinningChance", Config.floatParser),
+      c.get("guaranteedCarWinningAfter", Config.immutableArrayParser(Config.uintParser))
     ));
 
     public override string ToString() =>
@@ -87,7 +84,8 @@ namespace Assets.Code.Configuration {
   /// The advanced moto game's config; it holds nothing yet, but must be there.
   /// </summary>
   public class AdvancedMotoGameConfig : IImmediateConfig {
-    public static readonly Config.Parser<AdvancedMotoGameConfig> parser = Json.parser(n => new AdvancedMotoGameConfig());
+    public static readonly Config.Parser<AdvancedMotoGameConfig> parser =
+      Config.objParser(c => new AdvancedMotoGameConfig());
   }
 
   /// <summary>
@@ -112,26 +110,5 @@ namespace Assets.Code.Configuration {
     /// </summary>
     public static FKRsGameConfig fkrs(Option<float> baseChanceOpt, Option<ImmutableArray<uint>> guaranteedCarUnlocksOpt) =>
       new FKRsGameConfig(baseChanceOpt.getOrElse(0.5f), guaranteedCarUnlocksOpt.getOrElse(ImmutableArray<uint>.Empty));
-  }
-
-  /// <summary>
-  /// Reading these configs' JSON objects; a missing key or wrong type fails the parse with its path.
-  /// </summary>
-  static class Json {
-    class Missing : Exception { public Missing(string m) : base(m) { } }
-
-    public static JsonElement get(JsonElement n, string key) =>
-      n.ValueKind == JsonValueKind.Object && n.TryGetProperty(key, out var v) ? v : throw new Missing(key);
-
-    public static Option<JsonElement> opt(JsonElement n, string key) =>
-      n.ValueKind == JsonValueKind.Object && n.TryGetProperty(key, out var v) && v.ValueKind != JsonValueKind.Null
-        ? F.some(v) : Option<JsonElement>.None;
-
-    public static Config.Parser<A> parser<A>(Fn<JsonElement, A> read) => (path, node) => {
-      try { return Either<ConfigLookupError, A>.Right(read(node)); }
-      catch (Exception e) when (e is Missing || e is InvalidOperationException || e is FormatException) {
-        return Either<ConfigLookupError, A>.Left(new ConfigLookupError(path, e is Missing ? $"missing {e.Message}" : e.Message));
-      }
-    };
   }
 }

@@ -17,6 +17,11 @@ namespace com.beltelor.CalroRa.Configuration {
 
     public static readonly Parser<float> floatParser = kind(JsonValueKind.Number, "a float", n => n.GetSingle());
 
+    public static readonly Parser<uint> uintParser = (path, node) =>
+      node.ValueKind == JsonValueKind.Number && node.TryGetUInt32(out var u)
+        ? Either<ConfigLookupError, uint>.Right(u)
+        : Either<ConfigLookupError, uint>.Left(new ConfigLookupError(path, $"expected a uint, got {node.ValueKind}"));
+
     /// <summary>
     /// Every element read with the parser; the first that fails fails the list.
     /// </summary>
