@@ -66,16 +66,63 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
       );
   }
 
-  class AdMobAdNet { public static readonly AdNetworkProvider.IFactory factory = BridgeAdNet.factory(AdNetwork.AdMob, true, true, true); }
-  class AdBuddizAdNet { public static readonly AdNetworkProvider.IFactory factory = BridgeAdNet.factory(AdNetwork.AdBuddiz, false, true, true); }
-  class AmazonAdNet { public static readonly AdNetworkProvider.IFactory factory = BridgeAdNet.factory(AdNetwork.Amazon, true, true, false); }
-  class AdColonyAdNet { public static readonly AdNetworkProvider.IFactory factory = BridgeAdNet.factory(AdNetwork.AdColony, false, true, true); }
-  class UnityAdsAdNet { public static readonly AdNetworkProvider.IFactory factory = BridgeAdNet.factory(AdNetwork.UnityAds, false, true, true); }
-  class InMobiAdNet { public static readonly AdNetworkProvider.IFactory factory = BridgeAdNet.factory(AdNetwork.InMobi, true, true, true); }
-  class InneractiveAdNet { public static readonly AdNetworkProvider.IFactory factory = BridgeAdNet.factory(AdNetwork.Inneractive, true, true, false); }
-  class MoPubAdNet { public static readonly AdNetworkProvider.IFactory factory = BridgeAdNet.factory(AdNetwork.MoPub, true, true, true); }
-  class SmaatoAdNet { public static readonly AdNetworkProvider.IFactory Factory = BridgeAdNet.factory(AdNetwork.Smaato, true, true, false); }
-  class SmaatoVideoAdNet { public static readonly AdNetworkProvider.IFactory factory = BridgeAdNet.factory(AdNetwork.SmaatoVideo, false, true, true); }
-  class MobFoxAdNet { public static readonly AdNetworkProvider.IFactory factory = BridgeAdNet.factory(AdNetwork.MobFox, true, true, false); }
-  class MediaBrixAdNet { public static readonly AdNetworkProvider.IFactory factory = BridgeAdNet.factory(AdNetwork.Mediabrix, false, true, true); }
+  class AdMobAdNet {
+    public static readonly AdNetworkProvider.IFactory factory =
+      BridgeAdNet.factory(AdNetwork.AdMob, true, true, true);
+  }
+
+  class AdBuddizAdNet {
+    public static readonly AdNetworkProvider.IFactory factory =
+      BridgeAdNet.factory(AdNetwork.AdBuddiz, false, true, true);
+  }
+
+  class AmazonAdNet {
+    public static readonly AdNetworkProvider.IFactory factory =
+      BridgeAdNet.factory(AdNetwork.Amazon, true, true, false);
+  }
+
+  class AdColonyAdNet {
+    public static readonly AdNetworkProvider.IFactory factory =
+      BridgeAdNet.factory(AdNetwork.AdColony, false, true, true);
+  }
+
+  class UnityAdsAdNet {
+    public static readonly AdNetworkProvider.IFactory factory =
+      BridgeAdNet.factory(AdNetwork.UnityAds, false, true, true);
+  }
+
+  class InMobiAdNet {
+    public static readonly AdNetworkProvider.IFactory factory =
+      BridgeAdNet.factory(AdNetwork.InMobi, true, true, true);
+  }
+
+  class InneractiveAdNet {
+    public static readonly AdNetworkProvider.IFactory factory =
+      BridgeAdNet.factory(AdNetwork.Inneractive, true, true, false);
+  }
+
+  class MoPubAdNet {
+    public static readonly AdNetworkProvider.IFactory factory =
+      BridgeAdNet.factory(AdNetwork.MoPub, true, true, true);
+  }
+
+  class SmaatoAdNet {
+    public static readonly AdNetworkProvider.IFactory Factory =
+      BridgeAdNet.factory(AdNetwork.Smaato, true, true, false);
+  }
+
+  class SmaatoVideoAdNet {
+    public static readonly AdNetworkProvider.IFactory factory =
+      BridgeAdNet.factory(AdNetwork.SmaatoVideo, false, true, true);
+  }
+
+  class MobFoxAdNet {
+    public static readonly AdNetworkProvider.IFactory factory =
+      BridgeAdNet.factory(AdNetwork.MobFox, true, true, false);
+  }
+
+  class MediaBrixAdNet {
+    public static readonly AdNetworkProvider.IFactory factory =
+      BridgeAdNet.factory(AdNetwork.Mediabrix, false, true, true);
+  }
 }

@@ -149,7 +149,8 @@ namespace com.beltelor.LORVARELGame.Configuration {
     public readonly string appId, appSignature;
     public readonly OfferwallMoreExpensiveThanBanner moreExpensiveThanBanner;
     public ChartboostCfg(IConfig c) {
-      appId = c.getString("app_id"); appSignature = c.getString("app_signature");
+      appId = c.getString("app_id");
+      appSignature = c.getString("app_signature");
       moreExpensiveThanBanner = CfgRead.moreExpensive(c);
     }
   }
@@ -159,7 +160,8 @@ namespace com.beltelor.LORVARELGame.Configuration {
     public readonly SdkButton sdkButton;
     public readonly OfferwallMoreExpensiveThanBanner moreExpensiveThanBanner;
     public KidozCfg(IConfig c) {
-      publisherID = c.getString("publisher_id"); securityToken = c.getString("security_token");
+      publisherID = c.getString("publisher_id");
+      securityToken = c.getString("security_token");
       sdkButton = new SdkButton(
         CfgRead.enumValue<KidozSDK.Kidoz.PANEL_TYPE>(c, "panel_type"),
         CfgRead.enumValue<KidozSDK.Kidoz.HANDLE_POSITION>(c, "handle_position")
@@ -186,7 +188,8 @@ namespace com.beltelor.LORVARELGame.Configuration {
     public readonly bool reloadBannerOnHide;
     public RevMobCfg(IConfig c) {
       appId = c.getString("app_id");
-      bottomBannerRect = CfgRead.rect(c, "bottom_banner_rect"); topBannerRect = CfgRead.rect(c, "top_banner_rect");
+      bottomBannerRect = CfgRead.rect(c, "bottom_banner_rect");
+      topBannerRect = CfgRead.rect(c, "top_banner_rect");
       reloadBannerOnHide = c.getBool("reload_banner_on_hide");
     }
   }
@@ -205,7 +208,8 @@ namespace com.beltelor.LORVARELGame.Configuration {
       banners = c.get("banners", Config.immutableArrayParser(Config.objParser(b =>
         F.t(b.getInt("id"), CfgRead.enumValue<BannerSize>(b, "size"))
       )));
-      interstitialId = c.getInt("interstitial_id"); videoId = c.getInt("video_id");
+      interstitialId = c.getInt("interstitial_id");
+      videoId = c.getInt("video_id");
       isParentalGateEnabled = c.getBool("parental_gate");
     }
   }
@@ -213,7 +217,9 @@ namespace com.beltelor.LORVARELGame.Configuration {
   public class SupersonicCfg {
     public readonly string appKey, incentivizedName, videoName;
     public SupersonicCfg(IConfig c) {
-      appKey = c.getString("app_key"); incentivizedName = c.getString("incentivized_name"); videoName = c.getString("video_name");
+      appKey = c.getString("app_key");
+      incentivizedName = c.getString("incentivized_name");
+      videoName = c.getString("video_name");
     }
   }
 
@@ -221,7 +227,9 @@ namespace com.beltelor.LORVARELGame.Configuration {
     public readonly bool doNotTrack, coppa;
     public readonly int interstitialZoneId;
     public FlyMobCfg(IConfig c) {
-      doNotTrack = c.getBool("do_not_track"); coppa = c.getBool("coppa"); interstitialZoneId = c.getInt("interstitial_zone_id");
+      doNotTrack = c.getBool("do_not_track");
+      coppa = c.getBool("coppa");
+      interstitialZoneId = c.getInt("interstitial_zone_id");
     }
   }
 
@@ -235,16 +243,20 @@ namespace com.beltelor.LORVARELGame.Configuration {
     public readonly int bannerRefreshIntervalInSeconds;
     public readonly bool isChildrenDirected, isFamilyDirected;
     public EpomCfg(IConfig c) {
-      bannerPlacementKey = c.getString("banner_placement_key"); interstitialPlacementKey = c.getString("interstitial_placement_key");
-      adServerUrl = c.getString("ad_server_url"); bannerRefreshIntervalInSeconds = c.getInt("banner_refresh_interval_s");
-      isChildrenDirected = c.getBool("children_directed"); isFamilyDirected = c.getBool("family_directed");
+      bannerPlacementKey = c.getString("banner_placement_key");
+      interstitialPlacementKey = c.getString("interstitial_placement_key");
+      adServerUrl = c.getString("ad_server_url");
+      bannerRefreshIntervalInSeconds = c.getInt("banner_refresh_interval_s");
+      isChildrenDirected = c.getBool("children_directed");
+      isFamilyDirected = c.getBool("family_directed");
     }
   }
 
   public class LoopMeCfg {
     public readonly string bannerAppKey, interstitialAppKey, rewardedAppKey;
     public LoopMeCfg(IConfig c) {
-      bannerAppKey = c.getString("banner_app_key"); interstitialAppKey = c.getString("interstitial_app_key");
+      bannerAppKey = c.getString("banner_app_key");
+      interstitialAppKey = c.getString("interstitial_app_key");
       rewardedAppKey = c.getString("rewarded_app_key");
     }
   }
@@ -268,20 +280,26 @@ namespace com.beltelor.LORVARELGame.Configuration {
   public class AppNextCfg {
     public readonly string bannerId, interstitialId, incentivizedId;
     public AppNextCfg(IConfig c) {
-      bannerId = c.getString("banner_id"); interstitialId = c.getString("interstitial_id"); incentivizedId = c.getString("incentivized_id");
+      bannerId = c.getString("banner_id");
+      interstitialId = c.getString("interstitial_id");
+      incentivizedId = c.getString("incentivized_id");
     }
   }
 
   public class AirPushCfg {
     public readonly int appId;
     public readonly string apiKey;
-    public AirPushCfg(IConfig c) { appId = c.getInt("app_id"); apiKey = c.getString("api_key"); }
+    public AirPushCfg(IConfig c) {
+      appId = c.getInt("app_id");
+      apiKey = c.getString("api_key");
+    }
   }
 
   public class AerservCfg {
     public readonly string bannerPlacementId, interstitialPlacementId, rewardedPlacementId;
     public AerservCfg(IConfig c) {
-      bannerPlacementId = c.getString("banner_placement_id"); interstitialPlacementId = c.getString("interstitial_placement_id");
+      bannerPlacementId = c.getString("banner_placement_id");
+      interstitialPlacementId = c.getString("interstitial_placement_id");
       rewardedPlacementId = c.getString("rewarded_placement_id");
     }
   }
