@@ -182,6 +182,7 @@ namespace Game.Tests {
       foreach (var flavor in new[] { GameFlavor.Fkrs, GameFlavor.NonFkrs, GameFlavor.Advanced }) {
         Engine.Reset();
         start(flavor);
+        Assert.True(shown(main.screens.start));
         Assert.False(shown(main.screens.worldSelect));
         Assert.True(main.backgroundAudio.isPlaying);
       }

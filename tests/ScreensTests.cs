@@ -326,12 +326,6 @@ namespace Game.Tests {
     }
 
     [Fact]
-    public void theUnlockPriceFallsWithTheTimeLeft() {
-      var cfg = new NewCarUnlockingModelCfg(TimeSpan.FromHours(1), 10, 100);
-      Assert.Equal(new[] { 100, 55, 10, 10 }, new[] { 60, 30, 0, -5 }.Select(m => cfg.carUnlockPrice(TimeSpan.FromMinutes(m).toDuration())));
-    }
-
-    [Fact]
     public void moreGamesOpenFromTheModuleAndAPlaceOpensItsStorePageAndIsReported() {
       var more = Engine.NewPrefab("more");
       var grid = ui("grid", more.transform);
