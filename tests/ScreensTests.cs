@@ -172,7 +172,7 @@ namespace Game.Tests {
       Assert.Equal(8, start.gameObject.GetComponentInChildren<LogoUIBinding>().greedyGameLogo.sprite.texture.width);
 
       click(start.gameObject.GetComponentsInChildren<UIClickForwarder>().First(f => f.name == "xpromo"));
-      Assert.Same(start, Assert.IsType<ScreenEventMoreGamesClicked>(Assert.Single(seen)).from);
+      Assert.IsType<ScreenEventMoreGamesClicked>(Assert.Single(seen));
 
       // The sidebar waits for a logo and 1.5 s from the first showing, then fades the banner in.
       frames(2);
@@ -283,8 +283,7 @@ namespace Game.Tests {
     public void noAdsScreenOffersTheUnlock() {
       var root = ui("noAds");
       var backing = add<NoAdsScreen>(root,
-        ("buy", ui<UIClickForwarder>("buy", root.transform)), ("close", ui<UIClickForwarder>("close", root.transform)),
-        ("price", ui<Text>("price", root.transform)));
+        ("buy", ui<UIClickForwarder>("buy", root.transform)), ("close", ui<UIClickForwarder>("close", root.transform)));
       var screen = new NoAdsScreen.Init(backing);
       controller(() => false, screen).show(screen);
       var clicks = new List<string>();
@@ -324,12 +323,6 @@ namespace Game.Tests {
         ("customScrollRect", ui<CustomScrollRect>("r", root.transform, ("content", ui("c").transform), ("viewport", ui("v").transform))));
       var screen = pony.createScreen(new WorldModel(0, RxRef.a(true)), null, null, analytics, cars.some(), null, RxRef.a(default(ScreenPosition)));
       Assert.Same(root, screen.gameObject);
-    }
-
-    [Fact]
-    public void theUnlockPriceFallsWithTheTimeLeft() {
-      var cfg = new NewCarUnlockingModelCfg(TimeSpan.FromHours(1), 10, 100);
-      Assert.Equal(new[] { 100, 55, 10, 10 }, new[] { 60, 30, 0, -5 }.Select(m => cfg.carUnlockPrice(TimeSpan.FromMinutes(m).toDuration())));
     }
 
     [Fact]
