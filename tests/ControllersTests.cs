@@ -241,8 +241,10 @@ namespace Game.Tests {
 
     [Fact]
     public void aWorldOpensOnceTheOneBeforeIsFinishedOrWhileTheFullGameIsBought() {
-      WorldBinding world(string prefix) => add<WorldBinding>(new GameObject(prefix), ("_prefix", prefix), ("_numberOfLevels", 1));
-      var data = add<DataForGameTypePony>(new GameObject("data"), ("worlds", new[] { world("A"), world("B"), world("C") }));
+      WorldBinding world(string prefix) =>
+        add<WorldBinding>(new GameObject(prefix), ("_prefix", prefix), ("_numberOfLevels", 1));
+      var worldsData = new[] { world("A"), world("B"), world("C") };
+      var data = add<DataForGameTypePony>(new GameObject("data"), ("worlds", worldsData));
       var mi = new ModelsInitPart(data, null, RxRef.a(false), null, null);
       var bought = RxRef.a(false);
       var worlds = mi.worlds(bought);

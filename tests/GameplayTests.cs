@@ -106,8 +106,10 @@ namespace Game.Tests {
       var part = ScriptableObject.CreateInstance<WorldBindingLevelPart>();
       part.name = "desert part";
       part.assetSwapPrefabs["rock"] = new WorldBindingLevelPart.PrefabArray { array = new[] { rock ?? Engine.NewPrefab("rock") } };
-      var dirt = set(ScriptableObject.CreateInstance<ScreenDirtData>(), "dirtPrefabs", new[] { Engine.NewPrefab("mud on screen") });
-      set(part, "_screenDirtOpt", set(set(new WorldBindingLevelPart.ScreenDirtOption(), "_isSome", true), "_value", dirt));
+      var dirt = set(ScriptableObject.CreateInstance<ScreenDirtData>(), "dirtPrefabs",
+        new[] { Engine.NewPrefab("mud on screen") });
+      var dirtOpt = set(new WorldBindingLevelPart.ScreenDirtOption(), "_isSome", true);
+      set(part, "_screenDirtOpt", set(dirtOpt, "_value", dirt));
       SceneManager.Register("Desert Level 1", () => {
         block(0);
         add<LevelPartBinding>(new GameObject("part"), ("levelPart", part));

@@ -153,7 +153,9 @@ namespace Game.Tests {
           "click Continue\nclick Right\nclick Girl\nclick OK\nframes 300\nscreen\nclick Rate\n" +
           "click About\nclick Data Collection Toggle\nscreen\nclick Dialog Button 1\nscreen\n" +
           // The setting is the process's: a second toggle puts it back for the tests after.
-          "click Data Collection Toggle\nclick Dialog Button 1\n"), output);
+          "click Data Collection Toggle\nclick Dialog Button 1\n" +
+          // Each sidebar place shows once its logo has come over HTTP.
+          "click Close About\nframes 600\nscreen\n"), output);
       var lines = output.ToString().Split('\n').Select(l => l.TrimEnd()).ToArray();
       Assert.Contains("clickable Rate", lines);
       Assert.Contains("clickable Game Button #2", lines);

@@ -144,7 +144,8 @@ namespace Player {
     static StartScreen startScreen(Transform parent) => ui<StartScreen>("Start Screen", parent, s => {
       var promo = ui("Promo Games", s).transform;
       return new (string, object)[] {
-        ("_start", button("Play", s)), ("_startImage", image("Play Image", s)), ("lorvarelXPromo", button("More Games", s)),
+        ("_start", button("Play", s)), ("_startImage", image("Play Image", s)),
+        ("lorvarelXPromo", button("More Games", s)),
         ("_settings", ui("Settings", s).transform), ("promoGamePlacesParent", promo), ("_socialPrefab", social()),
         ("promoGamePlaces", new List<GamePlaceBinding> { gamePlace(promo), gamePlace(promo) }),
         ("_xpromoBackgroundBanner", image("Promo Banner", s))
@@ -179,8 +180,9 @@ namespace Player {
     /// <summary>
     /// A place for a promoted game: its button, logo and new badge.
     /// </summary>
-    static GamePlaceBinding gamePlace(Transform parent) => ui<GamePlaceBinding>("Game", parent, p => new (string, object)[] {
-      ("button", button("Game Button", p)), ("logo", image("Game Logo", p)), ("newBadge", ui("New", p)) });
+    static GamePlaceBinding gamePlace(Transform parent) =>
+      ui<GamePlaceBinding>("Game", parent, p => new (string, object)[] {
+        ("button", button("Game Button", p)), ("logo", image("Game Logo", p)), ("newBadge", ui("New", p)) });
 
     static (string, object)[] scrolling(Transform s) {
       var viewport = ui("Viewport", s);

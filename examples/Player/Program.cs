@@ -110,7 +110,8 @@ namespace Player {
     /// the name and their place among them, as "World(Clone) #2".
     /// </summary>
     static (string label, GameObject go)[] clickables() {
-      var all = UnityEngine.Object.FindObjectsOfType<GameObject>().Where(g => g.GetComponents<IPointerClickHandler>().Any()).ToArray();
+      var all = UnityEngine.Object.FindObjectsOfType<GameObject>()
+        .Where(g => g.GetComponents<IPointerClickHandler>().Any()).ToArray();
       return all.Select((g, i) => {
         var before = all.Take(i).Count(o => o.name == g.name);
         return (before == 0 ? g.name : $"{g.name} #{before + 1}", g);

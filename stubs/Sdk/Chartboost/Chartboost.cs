@@ -28,9 +28,9 @@ namespace ChartboostSDK {
 
   public class Chartboost : MonoBehaviour {
     public static event Action<CBLocation, CBImpressionError> didFailToLoadInterstitial, didFailToLoadRewardedVideo, didFailToLoadInPlay;
-    public static event Action<CBLocation> didDismissInterstitial, didCloseInterstitial, didClickInterstitial, didCacheInterstitial,
-      didDisplayInterstitial, didDismissRewardedVideo, didCloseRewardedVideo, didClickRewardedVideo, didCacheRewardedVideo,
-      didDisplayRewardedVideo, didCacheInPlay;
+    public static event Action<CBLocation> didDismissInterstitial, didCloseInterstitial, didClickInterstitial,
+      didCacheInterstitial, didDisplayInterstitial, didDismissRewardedVideo, didCloseRewardedVideo, didClickRewardedVideo,
+      didCacheRewardedVideo, didDisplayRewardedVideo, didCacheInPlay;
     public static event Action<CBLocation, CBClickError> didFailToRecordClick;
     public static event Action<CBLocation, int> didCompleteRewardedVideo;
 
@@ -41,10 +41,11 @@ namespace ChartboostSDK {
       if (ok) didCacheInterstitial?.Invoke(l); else didFailToLoadInterstitial?.Invoke(l, CBImpressionError.NoAdFound);
     });
     public static bool hasInterstitial(CBLocation l) => interstitial.loaded;
-    public static void showInterstitial(CBLocation l) => interstitial.show(() => didDisplayInterstitial?.Invoke(l), () => {
-      didDismissInterstitial?.Invoke(l);
-      didCloseInterstitial?.Invoke(l);
-    });
+    public static void showInterstitial(CBLocation l) =>
+      interstitial.show(() => didDisplayInterstitial?.Invoke(l), () => {
+        didDismissInterstitial?.Invoke(l);
+        didCloseInterstitial?.Invoke(l);
+      });
 
     public static void cacheRewardedVideo(CBLocation l) => rewarded.load(ok => {
       if (ok) didCacheRewardedVideo?.Invoke(l); else didFailToLoadRewardedVideo?.Invoke(l, CBImpressionError.NoAdFound);

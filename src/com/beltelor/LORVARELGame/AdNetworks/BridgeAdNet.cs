@@ -32,7 +32,8 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
 
     static AndroidJavaObject java(AdNetwork network, string format, Option<string> unit, Listener listener) =>
       Droid.javaObject(
-        $"com.beltelor.{network.ToString().ToLowerInvariant()}_unity_bridge.Ad", network.name(), format, unit.get, listener
+        $"com.beltelor.{network.ToString().ToLowerInvariant()}_unity_bridge.Ad",
+        network.name(), format, unit.get, listener
       );
 
     class Ad : StandardInterstitial, IStandardRewarded {
@@ -42,13 +43,17 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
       }
     }
 
-    public static AdNetworkProvider.IFactory factory(AdNetwork network, bool banner, bool interstitial, bool rewarded) =>
+    public static AdNetworkProvider.IFactory factory(
+      AdNetwork network, bool banner, bool interstitial, bool rewarded
+    ) =>
       new AdNetworkProvider.Factory<AdUnitsCfg>(
         network, new[] { RuntimePlatform.Android },
         initData => createData(initData.cfg.adUnits(network)),
         banner ? (units, type) => {
           var l = new Listener();
-          return standardBannerFns(network, new StandardBanner(java(network, $"banner-{type}", units.banner, l)), l.cacheResult());
+          return standardBannerFns(
+            network, new StandardBanner(java(network, $"banner-{type}", units.banner, l)), l.cacheResult()
+          );
         } : (AdNetworkProvider.Factory<AdUnitsCfg>.CreateBannerFns) null,
         interstitial ? units => {
           var l = new Listener();
