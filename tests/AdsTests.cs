@@ -159,6 +159,28 @@ namespace Game.Tests {
     }
 
     [Fact]
+    public void kidozCountsARewardedShowItsSdkRefusesAsNotWatched() {
+      var init = ads(onlyIn("incentivized", "kidoz")).providers.Single().rewardedFns.get.get.init;
+      var show = Option<ShowRewardedFn>.None;
+      init.adStatusChanged.subscribe(s => { if (s is AdStatus<ShowRewardedFn>.GotAd g) show = F.some(g.value); });
+      init.startFetch();
+      frames(3);
+      var watched = show.get();
+      Engine.Run(1.1f);
+      Assert.Equal(F.some(true), watched.value);
+      var refused = show.get();
+      frames(1);
+      Assert.Equal(F.some(false), refused.value);
+    }
+
+    [Fact]
+    public void waterfallDebugStatesWithEqualEntriesHashAlike() {
+      DebugState<int> state() => new DebugState<int>(true, ImmutableList.Create(
+        F.t(AdNetwork.Kidoz, AdWaterfallState.Ongoing.asLeft<AdWaterfallState, IAdNetworkState<int>>(), HasAd.HasAd)));
+      Assert.Single(new HashSet<DebugState<int>> { state(), state() });
+    }
+
+    [Fact]
     public void chartboostMutesTheGameWhileItsInterstitialIsDisplayed() {
       var a = ads(onlyIn("interstitial", "chartboost"));
       frames(3);

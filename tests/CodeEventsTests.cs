@@ -128,6 +128,13 @@ namespace Game.Tests {
       Engine.Run(0.5f, 0.25f);
       damage.onEvent(enemy);
       Assert.Equal((1, 1, 1), (hits(), deaths(), lows()));
+
+      var other = body("other", (int) SRLayers.Enemy, 50);
+      var otherBar = new GameObject("other bar").transform;
+      add<ObjectHealthManager>(other, ("maxHp", 4), ("healthBar", new UnityOptionTransform(F.some(otherBar))));
+      frames(1);
+      damage.onEvent(other);
+      Assert.Equal(0.25f, otherBar.localScale.x, 3);
     }
 
     [Fact]

@@ -258,7 +258,11 @@ namespace Game.Tests {
 
     DragonCar dragon(int levelNumber, out GameObject[] shields, out System.Func<int> fullUpgrades) {
       shields = new[] { new GameObject("shield 1"), new GameObject("shield 2") };
-      var projectile = new CarProjectileBinding { shotPosition = new GameObject("gun").transform };
+      var shot = Engine.NewPrefab("shot");
+      var projectile = new CarProjectileBinding {
+        shotPosition = new GameObject("gun").transform,
+        projectilePrefab = add<CarProjectile>(shot, ("body", shot.AddComponent<Rigidbody2D>()))
+      };
       var car = Object.Instantiate(carPhysics<DragonCar>(
         ("projectiles", new[] { projectile, projectile, projectile }),
         ("shields", new[] { new DragonCar.Shield { shield = shields[0], enableFromBulletLevel = 2 },
@@ -302,8 +306,22 @@ namespace Game.Tests {
       car.downgradeDragon();
       Assert.Equal(new[] { true, false }, shields.Select(s => s.activeSelf));
       Assert.Equal(2, weapon);
+      car.upgradeDragon();
+      Assert.Equal(new[] { true, false }, shields.Select(s => s.activeSelf));
       car.downgradeDragon();
       Assert.Equal(1, weapon);
+    }
+
+    [Fact]
+    public void dragonFiresOnlyWhileAutoShooting() {
+      var car = dragon(1, out _, out _);
+      int shots() => Object.FindObjectsOfType<CarProjectile>().Count(p => p.name == "shot(Clone)");
+      car.setShootingActive(false);
+      for (var i = 0; i < 3; i++) car.updatePhysics(BaseCar.DriveMode.None, 0);
+      Assert.Equal(0, shots());
+      car.setShootingActive(true);
+      car.updatePhysics(BaseCar.DriveMode.None, 0);
+      Assert.Equal(1, shots());
     }
 
     class HpRecorder : CarEventOnHpChange {
@@ -319,19 +337,19 @@ namespace Game.Tests {
     }
 
     [Fact]
-    public void hitEventFiresForEachOtherHpOnceACooldown() {
-      var car = carWithHp(2);
+    public void hitEventFiresOnceACooldownExceptOnItsListedHp() {
+      var car = carWithHp(4);
       var hit = add<UnityEventWithCooldownAndHp>(new GameObject("hit"), ("notOnHp", new[] { 1, 2, 3 }), ("evt", counting(out var n)));
       Engine.Run(2);
       hit.onEvent();
-      Assert.Equal(2, n());
+      Assert.Equal(1, n());
       Engine.Run(1);
       hit.onEvent();
-      Assert.Equal(2, n());
+      Assert.Equal(1, n());
       Engine.Run(0.6f);
-      car.healthOpt.get.value = 5;
+      car.healthOpt.get.value = 2;
       hit.onEvent();
-      Assert.Equal(5, n());
+      Assert.Equal(1, n());
     }
 
     [Fact]

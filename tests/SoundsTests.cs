@@ -128,9 +128,14 @@ namespace Game.Tests {
         var effect = info(clip("hit", 1)).play();
         Assert.False(effect.isPlaying);
         Assert.Equal(0, PlayerPrefs.GetInt("settings-sounds-enabled", 1));
+        player.stop();
+        Engine.Run(0.5f);
+        player.play();
+        loop = GameObject.Find("Continuous Sound").GetComponent<AudioSource>();
       }
       finally { Settings.soundsEnabled.value = true; }
       frames(1);
+      Assert.True(loop.isPlaying);
       Assert.Equal(1, loop.volume);
     }
 

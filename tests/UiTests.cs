@@ -91,6 +91,12 @@ namespace Game.Tests {
       b.click.subscribe(clicks.Add);
       foreach (var i in new[] { 2, 0 }) pointer(images[i].gameObject, ExecuteEvents.pointerClickHandler);
       Assert.Equal(new[] { 3, 1 }, clicks);
+      b.maxActions = 2;
+      frames(1);
+      b.activeActions = 4;
+      b.maxActions = 4;
+      images = bar.GetComponentsInChildren<BlockBarElement>().Select(e => e.bar).ToArray();
+      Assert.All(images, i => Assert.Equal((1f, Color.red), (i.fillAmount, i.color)));
       b.maxActions = 0;
       frames(1);
       Assert.Single(bar.GetComponentsInChildren<BlockBarElement>());

@@ -31,12 +31,9 @@ namespace Assets.MiniScripts {
       if (timeScale.now() >= _savedTime + cooldownSeconds) {
         _savedTime = timeScale.now();
 
-        // Invokes evt once for every notOnHp entry that differs from the current health, so with
-        // three entries and no match it fires three times.
-        foreach (var i in notOnHp) {
-          if (carHp.value.get == i) continue;
+        // Invokes evt once, unless the current health is one of the notOnHp entries.
+        if (System.Array.IndexOf(notOnHp, (int) carHp.value.get) < 0)
             evt.Invoke();
-        }
        
       }
     }

@@ -101,9 +101,9 @@ namespace Assets.Code.Cars
                     }
                 ));
 
-                // Registered on every enable, so each enable starts another one-second tick bound
-                // to this object.
-                backing.onEnable += () => ASync.EveryXSeconds(1, backing, () => {   // Update this every second
+                // Each enable starts another one-second tick bound to this object, until Dispose
+                // removes the handler.
+                Action tick = () => ASync.EveryXSeconds(1, backing, () => {   // Update this every second
                     // With no unlock date the remaining time is cleared, which hides the price and
                     // countdown texts below.
                     if (unlockedOnDateOpt.isNone) remainingUnlockTime.value = Option<TimeSpan>.None;
@@ -124,6 +124,8 @@ namespace Assets.Code.Cars
                     // Returning true keeps the repeating tick running.
                     return true;
                 });
+                backing.onEnable += tick;
+                dt.track(new Subscription(() => backing.onEnable -= tick));
 
                 dt.track(RxValOps.zip(remainingUnlockTime, adsAvailable)
                     .subscribeWhileAlive(

@@ -132,15 +132,16 @@ namespace Assets.Code.Cars
         public void upgradeDragon()
         {
             // At the top weapon level, further upgrades fire the full-upgrade events instead.
-            if (currentProjectileIndex.value < maxProjectileIndex)
+            var raised = currentProjectileIndex.value < maxProjectileIndex;
+            if (raised)
                 currentProjectileIndex.value += 1;
             else
                 evtAfterFullUpgrade.invoke();
             foreach(Shield shield in shields)
             {
-                // A shield unlocks when the new weapon index is one below its configured level, so
-                // enableFromBulletLevel 3 unlocks at index 2.
-                if (currentProjectileIndex.value == shield.enableFromBulletLevel - 1)
+                // A shield unlocks when the weapon index is raised to one below its configured
+                // level, so enableFromBulletLevel 3 unlocks at index 2.
+                if (raised && currentProjectileIndex.value == shield.enableFromBulletLevel - 1)
                     upgradeShield();
             }
             setActiveShields();
@@ -185,8 +186,9 @@ namespace Assets.Code.Cars
 
             body.velocity = new Vector2(isAutoMoving ? currentForwardSpeed : 0, yVelocity);
 
-            // Fires once the cooldown drops below zero, then waits the projectile's own cooldown.
-            if (currentCooldown < 0)
+            // While auto shooting, fires once the cooldown drops below zero, then waits the
+            // projectile's own cooldown.
+            if (isAutoShooting && currentCooldown < 0)
             {
                 var projectile = projectiles[currentProjectileIndex.value];
                 shootProjectile(projectile, this);

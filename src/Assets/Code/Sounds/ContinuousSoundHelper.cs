@@ -27,6 +27,9 @@ namespace Assets.Code.Sounds
       );
 
       audio = soundInfo.play(gameObject, calculateVolume());
+      // With sounds off the source comes back stopped; it is started muted, so turning sounds on
+      // is heard.
+      if (!Settings.soundsEnabled.value) audio.Play();
     }
 
     float calculateVolume()

@@ -37,8 +37,8 @@ namespace Assets.Code.Sounds
         false
       );
       var clipLength = source.clip.length;
-      // The object is destroyed half a second after the clip length, regardless of pitch.
-      Destroy(source.gameObject, clipLength + 0.5f);
+      // The object is destroyed half a second after the clip has played at its pitch.
+      Destroy(source.gameObject, clipLength / Mathf.Abs(source.pitch) + 0.5f);
       return source;
     }
 

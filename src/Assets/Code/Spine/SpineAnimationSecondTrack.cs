@@ -27,6 +27,8 @@ namespace Assets.Code.Spine
       animation.UpdateLocal += this.update;
     }
 
+    internal void OnDestroy() => animation.UpdateLocal -= this.update;
+
     void update(ISkeletonAnimation renderer)
     {
       // Only the animation time is scaled; the unscaled delta is passed as the second argument.

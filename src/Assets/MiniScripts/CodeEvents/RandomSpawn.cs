@@ -28,8 +28,8 @@ namespace Assets.MiniScripts.CodeEvents
             // Each element of the random subset is spawned a freshly drawn number of times.
             foreach (var go in toSpawn.random())
             {
-                // The upper bound is exclusive for ints, so a range of 1 to 1 yields exactly 1.
-                int toSpawnCount = Random.Range(counToSpawnFrom, counToSpawnTo);
+                // Int ranges exclude their upper bound, so one is added to spawn up to the maximum.
+                int toSpawnCount = Random.Range(counToSpawnFrom, counToSpawnTo + 1);
                 for (int i = 0; i < toSpawnCount; i++)
                 {
                     // Falls back to this object's pivot when no position is set.

@@ -11,10 +11,8 @@ namespace Assets.MiniScripts.CodeEventsGO
 
         public override void onEvent(GameObject go)
         {
-            // The health manager is looked up on the first event that finds one. Later events
-            // reuse it, whatever object they bring.
-            if (ohm == null)
-                ohm = go.GetComponent<ObjectHealthManager>();
+            // The health manager is looked up on the object each event brings.
+            ohm = go.GetComponent<ObjectHealthManager>();
             // A positive damageToDeal lowers health.
             if (ohm)
                 ohm.AddHealth(-damageToDeal);

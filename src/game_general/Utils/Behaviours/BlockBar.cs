@@ -142,6 +142,7 @@ namespace game_general.Utils.Behaviours {
           Destroy(blockList.Last().gameObject);
           blockList.RemoveAt(blockList.Count - 1);
         }
+        refreshValues();
       }
     }
 

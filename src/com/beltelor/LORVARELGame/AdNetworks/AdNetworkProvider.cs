@@ -370,6 +370,8 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
 
           return provider.some();
         } catch (Exception ex) {
+          // Closes the scope the throwing step opened.
+          foreach (var t in timing) t.closeScope();
           Log.error($"Error while creating {adNetwork}, skipping", ex);
           deps.analytics.report(new AE_LORVARELAds_AdNetworkInit(adNetwork, status: false));
           return F.none<IAdNetworkProvider>();

@@ -221,9 +221,9 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
       var ad = Droid.jo(
         "com.beltelor.inlocomedia_unity_adapter.Interstitial", listener
       );
-      ad.Call("loadAd");
-      // Assigned only after loadAd so readers never see the object before loading was requested.
+      // Assigned before loadAd, so a ready callback raised during the load finds the object.
       interstitialAd = ad;
+      ad.Call("loadAd");
     }
 
     public void show() {

@@ -183,8 +183,8 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
                 Kidoz.onRewardedDone -= onCompleted;
               });
               // The handlers are attached before showing, so an event raised during the call is
-              // not missed.
-              checkStatus("show rewarded", Kidoz.showRewarded());
+              // not missed. A show the SDK refuses counts as not watched.
+              if (!checkStatus("show rewarded", Kidoz.showRewarded())) promise.tryComplete(false);
             });
           
           return rewardedFns(AdNetwork.Kidoz,

@@ -222,8 +222,8 @@ namespace com.beltelor.LORVARELGame.AdNetworks.waterfall_controller {
 
     private void tryStartFetching() {
       if (log.isDebug()) log.debug($"{nameof(tryStartFetching)} invoked");
-      // notStartedIdx is re-evaluated on each pass, and marking the entry Ongoing first removes it
-      // from the next evaluation, so the loop ends once no entry qualifies.
+      // Takes only the first qualifying entry: one fetch runs at a time, and an entry whose network
+      // holds a ready ad stops the waterfall until that ad is handed out.
       foreach (var notStartedIdx in this.notStartedIdx) {
         var entry = waterfall[notStartedIdx];
         if (log.isDebug()) log.debug($"{nameof(tryStartFetching)}({nameof(notStartedIdx)}={notStartedIdx}): {entry}");

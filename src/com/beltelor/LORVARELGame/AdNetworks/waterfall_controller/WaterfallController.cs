@@ -86,9 +86,10 @@ namespace com.beltelor.LORVARELGame.AdNetworks.waterfall_controller
 
     public override int GetHashCode() {
       unchecked {
-        // bool true hashes to 1 and false to 0, so hasAd adds 397 or 0 before the xor.
+        // bool true hashes to 1 and false to 0, so hasAd adds 397 or 0 before the xor. The list
+        // hashes by its elements, as Equals compares them.
         return (hasAd.GetHashCode()*397) ^
-               (waterfall != null ? waterfall.GetHashCode() : 0);
+               (waterfall != null ? waterfall.Aggregate(0, (h, e) => h * 31 + e.GetHashCode()) : 0);
       }
     }
 
