@@ -173,7 +173,7 @@ namespace Game.Tests {
       using (var server = new StandInServer())
         Player.Program.run(server, new StringReader(
           "click Privacy Policy\nclick Continue\nclick Left\nclick Boy\nclick OK\nframes 300\n" + string.Concat(screen) +
-          "screen\nclick FPS/target fps=30\n"), output);
+          "screen\nclick LORVARELGame - Errors/Throw Exception\nclick FPS/target fps=30\n"), output);
       var lines = output.ToString().Split('\n').Select(l => l.TrimEnd()).ToArray();
       Assert.Contains("[url] " + ConsentGate.PRIVACY_POLICY_LINK, lines);
       Assert.Contains("clickable Play", lines);

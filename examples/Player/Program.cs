@@ -81,7 +81,11 @@ namespace Player {
               var target = clickables().FirstOrDefault(c => c.label == rest).go;
               var entry = DConsole.instance.commands.Where(c => c.ToString() == rest).Take(1).ToArray();
               if (target) click(target);
-              else if (entry.Length > 0) output.WriteLine($"[console] {rest}: {entry[0].invoke()}");
+              else if (entry.Length > 0) {
+                // As a click on the console's button: what the entry throws is logged, the game goes on.
+                try { output.WriteLine($"[console] {rest}: {entry[0].invoke()}"); }
+                catch (Exception e) { Debug.LogException(e); }
+              }
               else output.WriteLine($"No clickable '{rest}'");
               break;
             case "tap":
