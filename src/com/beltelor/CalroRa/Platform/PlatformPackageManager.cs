@@ -11,7 +11,7 @@ namespace com.beltelor.CalroRa.Platform {
   public static class PlatformPackageManager {
     public static IPlatformPackageManager packageManager =>
       Application.platform == RuntimePlatform.Android
-        ? new AndroidPackageManager() : (IPlatformPackageManager) new NoPackageManager();
+        ? new AndroidPackageManager() : new NoPackageManager();
 
     /// <summary>
     /// Asks Android's package manager whether it knows the package.
