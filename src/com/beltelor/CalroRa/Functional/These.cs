@@ -4,6 +4,7 @@ namespace com.beltelor.CalroRa.Functional {
   /// </summary>
   public partial struct These<A, B> {
     public readonly Option<A> thisValue;
+    public readonly Option<B> thatValue;
 
     public These(A a) : this() { thisValue = F.some(a); }
 

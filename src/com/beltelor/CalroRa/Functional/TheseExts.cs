@@ -1,7 +1,5 @@
 namespace com.beltelor.CalroRa.Functional {
   public partial struct These<A, B> {
-    public readonly Option<B> thatValue;
-
     public These(A a, B b) : this() {
       thisValue = F.some(a);
       thatValue = F.some(b);
