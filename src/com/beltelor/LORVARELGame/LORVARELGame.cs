@@ -138,7 +138,7 @@ public class LORVARELGame {
 
     // Scopes open and close in pairs around each step so each step is timed on its own; they do
     // nothing when no timing is given.
-    timing.voreach(t => t.openScope("analytics"));
+    timing.forEach(t => t.openScope("analytics"));
 
     // Runs only once the configuration future completes; until then gaWhitelist keeps whatever
     // value it already had.
@@ -163,13 +163,13 @@ public class LORVARELGame {
       );
     };
 
-    timing.voreach(t => t.closeScope());
+    timing.forEach(t => t.closeScope());
 
-    timing.voreach(t => t.openScope("iab"));
+    timing.forEach(t => t.openScope("iab"));
     iab = TLPIAB.create(analytics, iabOpts, skus);
-    timing.voreach(t => t.closeScope());
+    timing.forEach(t => t.closeScope());
 
-    timing.voreach(t => t.openScope("dconsole"));
+    timing.forEach(t => t.openScope("dconsole"));
     DConsole.instance.onShow += dc => {
       var dcr = dc.registrarFor("LORVARELGame");
 
@@ -295,7 +295,7 @@ public class LORVARELGame {
     });
     if (log.isInfo()) log.info("Debug console sequence registered.");
 
-    timing.voreach(t => t.closeScope());
+    timing.forEach(t => t.closeScope());
   }
 
   [UsedImplicitly]

@@ -12,7 +12,6 @@ namespace com.beltelor.CalroRa.Functional {
     public static void forEach<A>(this Option<A> opt, Act<A> action) {
       foreach (var a in opt) action(a);
     }
-    public static void voreach<A>(this Option<A> opt, Act<A> action) => opt.forEach(action);
 
     public static Option<A> flatten<A>(this Option<Option<A>> opt) => opt.isSome ? opt.get : Option<A>.None;
   }
