@@ -24,9 +24,7 @@ namespace com.beltelor.CalroRa.Functional {
     /// Some(a) when true, None when false.
     /// </summary>
     public static Option<A> opt<A>(this bool b, A a) => b ? F.some(a) : Option<A>.None;
-  }
 
-  public static partial class OptionExts {
     public static B fold<A, B>(this Option<A> opt, B ifEmpty, Func<A, B> ifNonEmpty) => opt.fold(ifEmpty, a => ifNonEmpty(a));
   }
 

@@ -51,9 +51,7 @@ namespace com.beltelor.CalroRa.Reactive {
       return future;
     }
   }
-}
 
-namespace com.beltelor.CalroRa.Reactive {
   public static class SubscriptionExts {
     public static void Dispose(this ISubscription s) => s.unsubscribe();
   }
