@@ -203,8 +203,7 @@ public class LORVARELGame {
       dcErrors.register(
         "Generate example backtrace",
         () => {
-          var backtrace = BacktraceElem.generateFromHere();
-          foreach (var elem in backtrace)
+          foreach (var elem in BacktraceElem.generateFromHere())
             log.debug($"UBT: {elem}");
         }
       );
@@ -212,8 +211,7 @@ public class LORVARELGame {
         dcErrors.register(
           "Generate example Android backtrace",
           () => {
-            var backtrace = BacktraceElem.generateFromHere();
-            foreach (var elem in backtrace)
+            foreach (var elem in BacktraceElem.generateFromHere())
               log.debug($"ABT: {elem.asAndroid()}");
           }
         );
