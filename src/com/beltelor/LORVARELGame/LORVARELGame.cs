@@ -218,7 +218,7 @@ public class LORVARELGame {
         // Picks the no-op version when Parts.firebase is off, so the test entries below still work
         // without Firebase.
         IFirebaseCrash firebaseCrash = Parts.firebase
-          ? (IFirebaseCrash) new FirebaseCrash()
+          ? new FirebaseCrash()
           : new FirebaseCrashNoOp();
         dcErrors.register(
           "FirebaseCrash initialized?",

@@ -82,7 +82,7 @@ namespace com.beltelor.LORVARELGame {
         LORVARELAnalyticsGAClient.create(clientId.value), settings,
         Parts.firebase && Application.platform == RuntimePlatform.Android
           ? new FirebaseAnalytics(AndroidActivity.current)
-          : (IFirebaseAnalytics) FirebaseAnalyticsNoOp.instance,
+          : FirebaseAnalyticsNoOp.instance,
         NoOpFlurryAgent.instance, crunchy(deviceGeocoding, experimentName)
       ),
       log, DEFAULT_KEEP_ALIVE.some()
