@@ -101,8 +101,7 @@ namespace com.beltelor.LORVARELGame.Analytics {
       // The auth header is added to the form's own headers, so its content-type header is kept.
       var headers = form.headers;
       headers["X-Crunchy-Auth"] = authKey.s();
-      var data = form.data;
-      return new UnityEngine.WWW(url.s(), data, headers);
+      return new UnityEngine.WWW(url.s(), form.data, headers);
     }
 
     /// <summary>
