@@ -117,7 +117,7 @@ namespace com.beltelor.LORVARELGame.Configuration {
       Fn<Url, ConfigFetcher.Urls> fetchUrlMapper, Fn<string, ConfigFetcher.Urls, A> resultMapper,
       ILog log
     ) {
-      var res = Future.firstOfSuccessfulCollect(
+      return Future.firstOfSuccessfulCollect(
         urls.Select(url => {
           var fetchUrls = fetchUrlMapper(url);
           var cfgResponse = ConfigFetcher.content(
@@ -139,7 +139,6 @@ namespace com.beltelor.LORVARELGame.Configuration {
         logErrors(failure, log);
         return failure;
       }));
-      return res;
     }
 
     public static void logErrors(Failure failure, ILog log) {
