@@ -23,8 +23,8 @@ namespace com.beltelor.LORVARELGame.Analytics {
     public static readonly ImmutableArray<System.Collections.Generic.KeyValuePair<string, string>> emptyParams =
       ImmutableArray<System.Collections.Generic.KeyValuePair<string, string>>.Empty;
 
-    public static System.Collections.Immutable.ImmutableArray<System.Collections.Generic.KeyValuePair<string, string>>.Builder newBuilder() =>
-      System.Collections.Immutable.ImmutableArray.CreateBuilder<System.Collections.Generic.KeyValuePair<string, string>>();
+    public static ImmutableArray<System.Collections.Generic.KeyValuePair<string, string>>.Builder newBuilder() =>
+      ImmutableArray.CreateBuilder<System.Collections.Generic.KeyValuePair<string, string>>();
 
     public CrunchyData(
       string type, ImmutableArray<System.Collections.Generic.KeyValuePair<string, string>> queryParams,
