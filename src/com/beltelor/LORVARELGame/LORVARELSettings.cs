@@ -20,9 +20,9 @@ namespace com.beltelor.LORVARELGame {
     public static readonly bool portrait = false;
     public static readonly bool androidUseStableLayout = true;
     /// <summary>
-    /// -1 is kept as given; no timeout value is computed from it here.
+    /// The screen never sleeps; no timeout value is computed from it here.
     /// </summary>
-    public static readonly int screenTimeout = -1;
+    public static readonly int screenTimeout = SleepTimeout.NeverSleep;
     
     public static readonly AppInfo appInfo = new AppInfo(
       GeneratedBuildInfo.bundleIdentifier, GeneratedBuildInfo.bundleVersion, GeneratedBuildInfo.productName
