@@ -203,8 +203,7 @@ public class LORVARELGame {
       dcErrors.register(
         "Generate example backtrace",
         () => {
-          var backtrace = BacktraceElem.generateFromHere();
-          foreach (var elem in backtrace)
+          foreach (var elem in BacktraceElem.generateFromHere())
             log.debug($"UBT: {elem}");
         }
       );
@@ -212,15 +211,14 @@ public class LORVARELGame {
         dcErrors.register(
           "Generate example Android backtrace",
           () => {
-            var backtrace = BacktraceElem.generateFromHere();
-            foreach (var elem in backtrace)
+            foreach (var elem in BacktraceElem.generateFromHere())
               log.debug($"ABT: {elem.asAndroid()}");
           }
         );
         // Picks the no-op version when Parts.firebase is off, so the test entries below still work
         // without Firebase.
         IFirebaseCrash firebaseCrash = Parts.firebase
-          ? (IFirebaseCrash) new FirebaseCrash()
+          ? new FirebaseCrash()
           : new FirebaseCrashNoOp();
         dcErrors.register(
           "FirebaseCrash initialized?",
