@@ -46,7 +46,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
       b.Add(InMobiAdNet.factory);
       b.Add(InneractiveAdNet.factory);
       b.Add(MoPubAdNet.factory);
-      b.Add(SmaatoAdNet.Factory);
+      b.Add(SmaatoAdNet.factory);
       b.Add(SmaatoVideoAdNet.factory);
       b.Add(SupersonicAdNet.factory);
       b.Add(KidozAdNet.factory);

@@ -112,7 +112,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
   }
 
   class SmaatoAdNet {
-    public static readonly AdNetworkProvider.IFactory Factory =
+    public static readonly AdNetworkProvider.IFactory factory =
       BridgeAdNet.factory(AdNetwork.Smaato, true, true, false);
   }
 
