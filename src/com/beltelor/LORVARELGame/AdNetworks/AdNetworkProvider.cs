@@ -383,8 +383,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
       /// initialization; until the initializer has run, both signals are false.
       /// </summary>
       static AdNetworkSignals extractSignals(LazyVal<InitializerResult> lazyInit) {
-        var initializerFuture = lazyInit.asFuture();
-        var signalsRx = initializerFuture.map(a => a.signals).toRxVal();
+        var signalsRx = lazyInit.asFuture().map(a => a.signals).toRxVal();
 
         // One cached false value serves as the fallback for every signal before init results
         // exist.
