@@ -148,8 +148,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks.waterfall_controller {
     public Option<Ad> retrieveAd() {
       var adOpt = (retrieveNormal() || retrieveOutOfOrder())
         .map(retrieveAd);
-      var retrievedAd = adOpt || fallbackFunc();
-      return retrievedAd;
+      return adOpt || fallbackFunc();
     }
 
     private Option<Tpl<AdNetwork, A>> retrieveNormal() =>
@@ -332,8 +331,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks.waterfall_controller {
       readyIdx.map(idx => t(idx, adNetworkStates[waterfall[idx].network].value.get));
 
     private Option<A> getReady(AdNetwork network) {
-      var stateOption = adNetworkStates.get(network);
-      return stateOption.flatMap(s => s.value);
+      return adNetworkStates.get(network).flatMap(s => s.value);
     }
 
     // Queries
@@ -358,13 +356,11 @@ namespace com.beltelor.LORVARELGame.AdNetworks.waterfall_controller {
       !adNetworkStates.ContainsKey(network);
 
     private bool adNetworkHasAd(AdNetwork network) {
-      var networkStateOption = adNetworkStates.get(network);
-      return networkStateOption.exists(s => s.isReady());
+      return adNetworkStates.get(network).exists(s => s.isReady());
     }
     
     private bool adNetworkNoAd(AdNetwork network) {
-      var networkStateOption = adNetworkStates.get(network);
-      return networkStateOption.exists(s => s.noAd());
+      return adNetworkStates.get(network).exists(s => s.noAd());
     }
 
     // DEBUG
@@ -395,8 +391,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks.waterfall_controller {
         else {
           if (log.isDebug()) log.debug($"Consumed {network}");
           consumed = true;
-          var state = adNetworkStates.get(network);
-          if (state.map(st => st.isConsuming()).getOrElse(false)) {
+          if (adNetworkStates.get(network).map(st => st.isConsuming()).getOrElse(false)) {
             adNetworkStates.Remove(network);
           }
         }
