@@ -165,10 +165,10 @@ namespace com.beltelor.LORVARELGame.AdNetworks.waterfall_controller {
     /// is used as its priority, so a network listed at indexes 1 and 4 ranks as 1.
     /// </summary>
     private Option<Tpl<AdNetwork, A>> retrieveOutOfOrder() {
-      var idxs = adNetworkStates.collect(kv => kv.Value.value.flatMap(a => 
+      var readyAds = adNetworkStates.collect(kv => kv.Value.value.flatMap(a => 
         waterfall.indexWhere(e => e.network == kv.Key).map(priority => t(a, kv.Key, new AdNetworkPriority(priority)))
       ));
-      var networkPrio = idxs.minBy(Comparable.integer, a => a._3.priority);
+      var networkPrio = readyAds.minBy(Comparable.integer, a => a._3.priority);
       if(log.isDebug()) log.debug($"{nameof(retrieveOutOfOrder)}: {networkPrio}");
       return networkPrio.map(tpl => t(tpl._2, tpl._1));
     }
@@ -366,13 +366,13 @@ namespace com.beltelor.LORVARELGame.AdNetworks.waterfall_controller {
     // DEBUG
 
     public DebugState<A> debugState() =>
-      new DebugState<A>(hasAd.value, waterfall.Select(state =>
+      new DebugState<A>(hasAd.value, waterfall.Select(entry =>
         t(
-          state.network,
-          state.state == AdWaterfallState.Ongoing
+          entry.network,
+          entry.state == AdWaterfallState.Ongoing
             ? AdWaterfallState.Ongoing.asLeft<AdWaterfallState, IAdNetworkState<A>>()
-            : adNetworkStates.a(state.network).asRight<AdWaterfallState, IAdNetworkState<A>>(),
-          getReady(state.network).isSome.asHasAd()
+            : adNetworkStates.a(entry.network).asRight<AdWaterfallState, IAdNetworkState<A>>(),
+          getReady(entry.network).isSome.asHasAd()
         ))
         .ToImmutableList());
 
