@@ -121,9 +121,9 @@ namespace com.beltelor.LORVARELGame.FallbackAds
         // and 2 ads, (5+1)%2 = 0.
         lastShownInterstitialIdx.value = (lastShownInterstitialIdx.value + 1) % interstitials.Count;
         var interstitial = interstitials[lastShownInterstitialIdx.value];
-        var loadingFuture = interstitial.loadSpriteASync()._2;
-        loadingFuture.onComplete(errorOrSprite => {
-          errorOrSprite.voidFold(
+        var loadingFuture = interstitial.loadTextureAsync()._2;
+        loadingFuture.onComplete(errorOrTexture => {
+          errorOrTexture.voidFold(
             error => {
               Log.error($"Error while loading {interstitial}: {error}");
               backing.interstitialCanvas.gameObject.SetActive(false);

@@ -72,7 +72,7 @@ namespace com.beltelor.LORVARELGame.FallbackAds
     /// <summary>
     /// The texture is looked up by SKU; the controller unloads it after each display.
     /// </summary>
-    public Tpl<ResourceRequest, Future<Either<string, Texture>>> loadSpriteASync() =>
+    public Tpl<ResourceRequest, Future<Either<string, Texture>>> loadTextureAsync() =>
       CalroRa.ResourceReference.ResourceReference.loadAsync<Texture>(FallbackAdsModule.interstitialRuntimePath(androidSKU));
   }
 }
