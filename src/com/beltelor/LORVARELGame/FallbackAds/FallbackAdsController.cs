@@ -121,8 +121,7 @@ namespace com.beltelor.LORVARELGame.FallbackAds
         // and 2 ads, (5+1)%2 = 0.
         lastShownInterstitialIdx.value = (lastShownInterstitialIdx.value + 1) % interstitials.Count;
         var interstitial = interstitials[lastShownInterstitialIdx.value];
-        var loadingFuture = interstitial.loadTextureAsync()._2;
-        loadingFuture.onComplete(errorOrTexture => {
+        interstitial.loadTextureAsync()._2.onComplete(errorOrTexture => {
           errorOrTexture.voidFold(
             error => {
               Log.error($"Error while loading {interstitial}: {error}");
