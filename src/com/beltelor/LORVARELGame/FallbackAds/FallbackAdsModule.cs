@@ -14,21 +14,18 @@ using com.beltelor.CalroRa.Functional;
 namespace com.beltelor.LORVARELGame.FallbackAds
 {
   /// <summary>
-  /// Loaded from Resources at resourcesRuntimeSubDir. It lists every game that can be advertised.
+  /// Loaded from Resources at resourcesRuntimePath. It lists every game that can be advertised.
   /// </summary>
   public class FallbackAdsModule : ScriptableObject
   {
-    public static readonly PathStr resourcesRuntimeSubDir = PathStr.a("FallbackAdsModule");
+    public static readonly PathStr resourcesRuntimePath = PathStr.a("FallbackAdsModule");
     public static readonly PathStr resourcesRuntimeInterstitialSubDir = PathStr.a("FallbackInterstitials");
     public static readonly PathStr resourcesEditorInterstitialSubDir = BuildPaths.GENERATED_RESOURCES_DIR / resourcesRuntimeInterstitialSubDir;
 
     [NotNull] public FallbackAdsController fallbackController;
     [NotNull] public FallbackInterstitialRuntime[] interstitials;
 
-    /// <summary>
-    /// Despite the name, this is the editor path of the module asset file, not a directory.
-    /// </summary>
-    public static readonly PathStr resourcesEditorSubDir = BuildPaths.GENERATED_RESOURCES_DIR / PathStr.a($"{typeof(FallbackAdsModule).Name}.asset");
+    public static readonly PathStr resourcesEditorPath = BuildPaths.GENERATED_RESOURCES_DIR / PathStr.a($"{typeof(FallbackAdsModule).Name}.asset");
     public static PathStr interstitialEditorPath(string androidSku) => resourcesEditorInterstitialSubDir / $"{androidSku}.asset";
     /// <summary>
     /// Has no extension, because Resources paths omit it.
@@ -48,7 +45,7 @@ namespace com.beltelor.LORVARELGame.FallbackAds
 
     public static Option<FallbackAdsController.Init> tryLoadController(LORVARELAnalytics analytics) {
       // None when the asset is absent, in which case no fallback ads exist.
-      var interstitialsList = Resources.Load<FallbackAdsModule>(resourcesRuntimeSubDir.unityPath).opt();
+      var interstitialsList = Resources.Load<FallbackAdsModule>(resourcesRuntimePath.unityPath).opt();
       return interstitialsList.map(module =>
         module.createFallbackController(PlatformPackageManager.packageManager, analytics)
       );
