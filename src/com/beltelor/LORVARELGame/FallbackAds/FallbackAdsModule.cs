@@ -45,8 +45,8 @@ namespace com.beltelor.LORVARELGame.FallbackAds
 
     public static Option<FallbackAdsController.Init> tryLoadController(LORVARELAnalytics analytics) {
       // None when the asset is absent, in which case no fallback ads exist.
-      var interstitialsList = Resources.Load<FallbackAdsModule>(resourcesRuntimePath.unityPath).opt();
-      return interstitialsList.map(module =>
+      var moduleOpt = Resources.Load<FallbackAdsModule>(resourcesRuntimePath.unityPath).opt();
+      return moduleOpt.map(module =>
         module.createFallbackController(PlatformPackageManager.packageManager, analytics)
       );
     }
