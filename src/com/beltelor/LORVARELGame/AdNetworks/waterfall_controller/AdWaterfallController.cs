@@ -148,8 +148,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks.waterfall_controller {
     public Option<Ad> retrieveAd() {
       var adOpt = (retrieveNormal() || retrieveOutOfOrder())
         .map(retrieveAd);
-      var retrievedAd = adOpt || fallbackFunc();
-      return retrievedAd;
+      return adOpt || fallbackFunc();
     }
 
     private Option<Tpl<AdNetwork, A>> retrieveNormal() =>
@@ -166,10 +165,10 @@ namespace com.beltelor.LORVARELGame.AdNetworks.waterfall_controller {
     /// is used as its priority, so a network listed at indexes 1 and 4 ranks as 1.
     /// </summary>
     private Option<Tpl<AdNetwork, A>> retrieveOutOfOrder() {
-      var idxs = adNetworkStates.collect(kv => kv.Value.value.flatMap(a => 
+      var readyAds = adNetworkStates.collect(kv => kv.Value.value.flatMap(a => 
         waterfall.indexWhere(e => e.network == kv.Key).map(priority => t(a, kv.Key, new AdNetworkPriority(priority)))
       ));
-      var networkPrio = idxs.minBy(Comparable.integer, a => a._3.priority);
+      var networkPrio = readyAds.minBy(Comparable.integer, a => a._3.priority);
       if(log.isDebug()) log.debug($"{nameof(retrieveOutOfOrder)}: {networkPrio}");
       return networkPrio.map(tpl => t(tpl._2, tpl._1));
     }
@@ -332,8 +331,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks.waterfall_controller {
       readyIdx.map(idx => t(idx, adNetworkStates[waterfall[idx].network].value.get));
 
     private Option<A> getReady(AdNetwork network) {
-      var stateOption = adNetworkStates.get(network);
-      return stateOption.flatMap(s => s.value);
+      return adNetworkStates.get(network).flatMap(s => s.value);
     }
 
     // Queries
@@ -358,25 +356,23 @@ namespace com.beltelor.LORVARELGame.AdNetworks.waterfall_controller {
       !adNetworkStates.ContainsKey(network);
 
     private bool adNetworkHasAd(AdNetwork network) {
-      var networkStateOption = adNetworkStates.get(network);
-      return networkStateOption.exists(s => s.isReady());
+      return adNetworkStates.get(network).exists(s => s.isReady());
     }
     
     private bool adNetworkNoAd(AdNetwork network) {
-      var networkStateOption = adNetworkStates.get(network);
-      return networkStateOption.exists(s => s.noAd());
+      return adNetworkStates.get(network).exists(s => s.noAd());
     }
 
     // DEBUG
 
     public DebugState<A> debugState() =>
-      new DebugState<A>(hasAd.value, waterfall.Select(state =>
+      new DebugState<A>(hasAd.value, waterfall.Select(entry =>
         t(
-          state.network,
-          state.state == AdWaterfallState.Ongoing
+          entry.network,
+          entry.state == AdWaterfallState.Ongoing
             ? AdWaterfallState.Ongoing.asLeft<AdWaterfallState, IAdNetworkState<A>>()
-            : adNetworkStates.a(state.network).asRight<AdWaterfallState, IAdNetworkState<A>>(),
-          getReady(state.network).isSome.asHasAd()
+            : adNetworkStates.a(entry.network).asRight<AdWaterfallState, IAdNetworkState<A>>(),
+          getReady(entry.network).isSome.asHasAd()
         ))
         .ToImmutableList());
 
@@ -395,8 +391,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks.waterfall_controller {
         else {
           if (log.isDebug()) log.debug($"Consumed {network}");
           consumed = true;
-          var state = adNetworkStates.get(network);
-          if (state.map(st => st.isConsuming()).getOrElse(false)) {
+          if (adNetworkStates.get(network).map(st => st.isConsuming()).getOrElse(false)) {
             adNetworkStates.Remove(network);
           }
         }
