@@ -19,18 +19,18 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
       public readonly LoopMeAdListener 
         bannerListener,
         interstitialListener,
-        rewaredListener;
+        rewardedListener;
 
       public readonly LoopMeCfg cfg;
       public FactoryData(
         LoopMeAdListener bannerListener, 
         LoopMeAdListener interstitialListener, 
-        LoopMeAdListener rewaredListener, 
+        LoopMeAdListener rewardedListener, 
         LoopMeCfg cfg
       ) {
         this.bannerListener = bannerListener;
         this.interstitialListener = interstitialListener;
-        this.rewaredListener = rewaredListener;
+        this.rewardedListener = rewardedListener;
         this.cfg = cfg;
       }
     }
@@ -144,7 +144,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
       },
       (FactoryData data) => {
         LoopMeInterstitial rewarded =
-          new LoopMeInterstitial(data.cfg.rewardedAppKey, data.rewaredListener);
+          new LoopMeInterstitial(data.cfg.rewardedAppKey, data.rewardedListener);
 
         var onCacheResult = new Subject<CacheResult>();
         
@@ -154,19 +154,19 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
             Action 
               onCompleted = () => promise.tryComplete(true), 
               onDismiss = () => promise.tryComplete(false);
-            data.rewaredListener.adDismissed += onDismiss;
-            data.rewaredListener.adRewardActionCompleted += onCompleted;
+            data.rewardedListener.adDismissed += onDismiss;
+            data.rewardedListener.adRewardActionCompleted += onCompleted;
             future.onComplete(_ => {
-              data.rewaredListener.adDismissed -= onDismiss;
-              data.rewaredListener.adRewardActionCompleted -= onCompleted;
+              data.rewardedListener.adDismissed -= onDismiss;
+              data.rewardedListener.adRewardActionCompleted -= onCompleted;
             });
             // The handlers are attached before show, so events raised during the call are caught.
             rewarded.show();
           });
 
-        data.rewaredListener.adLoadSucceeded += () => onCacheResult.push(CacheResult.Ad);
-        data.rewaredListener.adLoadFailed += _ => onCacheResult.push(CacheResult.Fail);
-        data.rewaredListener.onExpire += () => onCacheResult.push(CacheResult.Expired);
+        data.rewardedListener.adLoadSucceeded += () => onCacheResult.push(CacheResult.Ad);
+        data.rewardedListener.adLoadFailed += _ => onCacheResult.push(CacheResult.Fail);
+        data.rewardedListener.onExpire += () => onCacheResult.push(CacheResult.Expired);
         
         return rewardedFns(NETWORK, load: () => rewarded.load(), show: show, onAvailabilityChange: onCacheResult,
           getIsLoaded: () => rewarded.ready);
