@@ -123,9 +123,9 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
 
           return createData(new FactoryData(kcfg));
         },
-        setupBanners: (data, _type) => {
+        setupBanners: (data, type) => {
           // Every banner type other than Bottom maps to TOP.
-          var bp = _type == BannerCfg.Type.Bottom
+          var bp = type == BannerCfg.Type.Bottom
             ? Kidoz.BANNER_POSITION.BOTTOM 
             : Kidoz.BANNER_POSITION.TOP;
           var cacheResult = new Subject<CacheResult>();

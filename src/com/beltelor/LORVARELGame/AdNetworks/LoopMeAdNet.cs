@@ -96,14 +96,14 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
 
         return createData(new FactoryData(bannerListener, interstitialListener, rewardedListener, cfg));
       }, 
-      (FactoryData data, BannerCfg.Type _type) => {
+      (FactoryData data, BannerCfg.Type type) => {
         // While the banner is visible, load results are not pushed, so availability changes are
         // reported only when it is not showing.
         var isShowing = false;
         var bannerLoaded = new Subject<CacheResult>();
         
         // Only Type.Top places the banner at the top. Every other type places it at the bottom.
-        var banner = new LoopMeBanner(data.cfg.bannerAppKey, _type == BannerCfg.Type.Top, data.bannerListener);
+        var banner = new LoopMeBanner(data.cfg.bannerAppKey, type == BannerCfg.Type.Top, data.bannerListener);
         // These handlers sit on the shared banner listener. Console-created banners also trigger
         // them.
         data.bannerListener.adLoadSucceeded += () => { 
