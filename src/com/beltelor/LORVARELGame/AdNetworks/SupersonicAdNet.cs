@@ -107,14 +107,14 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
 						// the result unchanged.
 						System.Action<IronSourcePlacement> didComplete = _ => p.complete(true);
 						System.Action didNotComplete = () => p.complete(false);
-						System.Action<IronSourceError> didNotComplete2 = _ => didNotComplete();
+						System.Action<IronSourceError> didFailToShow = _ => didNotComplete();
 						IronSourceEvents.onRewardedVideoAdRewardedEvent += didComplete;
 						IronSourceEvents.onRewardedVideoAdClosedEvent += didNotComplete;
-						IronSourceEvents.onRewardedVideoAdShowFailedEvent += didNotComplete2;
+						IronSourceEvents.onRewardedVideoAdShowFailedEvent += didFailToShow;
 						f.onComplete(_ => {
 							IronSourceEvents.onRewardedVideoAdRewardedEvent -= didComplete;
 							IronSourceEvents.onRewardedVideoAdClosedEvent -= didNotComplete;
-							IronSourceEvents.onRewardedVideoAdShowFailedEvent -= didNotComplete2;
+							IronSourceEvents.onRewardedVideoAdShowFailedEvent -= didFailToShow;
 						});
 						// Show is called after the handlers are attached so an immediate callback
 						// still reaches them.
