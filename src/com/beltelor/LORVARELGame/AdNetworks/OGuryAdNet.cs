@@ -173,19 +173,19 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
       if (lastShown.isNone) emitAdFetched();
       else {
         var now = getNow();
-        var dur = (now - lastShown.__unsafeGetValue).toDuration();
+        var sinceLastShown = (now - lastShown.__unsafeGetValue).toDuration();
         // Time still to wait. Shown 40s ago: 55s - 40s = 15s delay. Shown 60s ago: -5s, so it is
         // reported at once.
-        var sinceLastShowing = SHOW_AD_EVERY - dur;
-        if (sinceLastShowing <= 0.millis()) emitAdFetched();
+        var delay = SHOW_AD_EVERY - sinceLastShown;
+        if (delay <= 0.millis()) emitAdFetched();
         else {
           if (log.isDebug()) log.debug(
             $"Delaying push of {OGuryAdNet.NETWORK} ad fetch " +
-            $"for {sinceLastShowing}."
+            $"for {delay}."
           );
           // The delayed push re-checks nothing: it calls `emitAdFetched`, which asks the network
           // again whether it can show.
-          timeContext.after(sinceLastShowing, () => {
+          timeContext.after(delay, () => {
             if (log.isDebug()) log.debug("Pushing delayed OGuryAdNet ad fetch.");
             emitAdFetched();
           }, "delay ogury push");
