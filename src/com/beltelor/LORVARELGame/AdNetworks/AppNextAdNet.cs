@@ -44,19 +44,17 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
             registerInterstitialDConsole(reg, "interstitial", () => {
               var listener = new AppNextInterstitialAdListener();
               var ad = new AppNextInterstitial(config.interstitialId, listener);
-              // The cast picks the interstitial logger overload, because the listener matches more
-              // than one overload.
-              registerLogger("dconsole interstitial", (IAppNextInterstitialAdListener) listener);
+              registerLogger("dconsole interstitial", listener);
               return ad;
             });
 
             registerInterstitialDConsole(reg, "video", () => {
               var listener = new AppNextRewardedVideoAdListener();
               var ad = new AppNextRewardedVideo(config.incentivizedId, listener);
-              registerLogger("dconsole video", (IAppNextRewardedVideoAdListener) listener);
+              registerLogger("dconsole video", listener);
               // The video ad itself is logged too, because adWatched is raised by the wrapper and
               // not by the listener.
-              registerLogger("dconsole video", (IStandardRewarded) ad);
+              registerLogger("dconsole video", ad);
               return ad;
             });
           };
@@ -71,8 +69,8 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
           // effect on these listeners.
           if (LORVARELGame.adNetworkLogging.value) {
             registerLogger("banner", bannerListener);
-            registerLogger("interstitial", (IAppNextInterstitialAdListener) interstitialListener);
-            registerLogger("incentivized", (IAppNextRewardedVideoAdListener) incentivizedListener);
+            registerLogger("interstitial", interstitialListener);
+            registerLogger("incentivized", incentivizedListener);
           }
 
           return createData(new FactoryData(
