@@ -126,7 +126,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
     }
 
     /// <summary>
-    /// Maps loaded to Ok, no ads to NoFill and any error to Fail, each callback pushing one result
+    /// Maps loaded to Ad, no ads to NoFill and any error to Fail, each callback pushing one result
     /// per native event.
     /// </summary>
     static Subject<CacheResult> registerReporting(IAppNextInterstitialAdListener adListener) {
@@ -168,7 +168,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
     static void init() {
       // The Java class handle is disposed right after the static call, so no JNI reference
       // outlives init.
-      using (var cls = Droid.jc("com.beltelor.appnext_unity_adapter.AppNextAdBridge"))
+      using (var cls = Droid.jc($"{PACKAGE}.AppNextAdBridge"))
         cls.CallStatic("init");
     }
   }
