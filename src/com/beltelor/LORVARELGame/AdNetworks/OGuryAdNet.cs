@@ -13,9 +13,7 @@ using UnityEngine;
 using com.beltelor.CalroRa.Android;
 using Log = com.beltelor.CalroRa.Logger.Log;
 using com.beltelor.CalroRa.Android.Bindings;
-using JetBrains.Annotations;
 using com.beltelor.CalroRa.Components.DebugConsole;
-using com.beltelor.CalroRa.Android.Bindings;
 using static com.beltelor.LORVARELGame.AdNetworks.AdNetworkProviderHelpers;
 
 namespace com.beltelor.LORVARELGame.AdNetworks {
