@@ -43,8 +43,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
             }
           };
 
-          var data = new FactoryData(listener, bridge);
-          return createData(data);
+          return createData(new FactoryData(listener, bridge));
         }, null,
         data => {
           var cacheResult = new Subject<CacheResult>();

@@ -17,9 +17,8 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
       new AdNetworkProvider.Factory<Unit>(
         AdNetwork.InLocoMedia, new[] { RuntimePlatform.Android },
         initData => {
-          var cfg = initData.cfg;
           init(
-            cfg.inLocoMedia.appId,
+            initData.cfg.inLocoMedia.appId,
             LORVARELGame.adNetworkLogging.value,
             LORVARELGame.adNetworkTestMode.value ? new[] {
               "TEST_DEVICE_ID_1",

@@ -28,8 +28,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
         initData => {
           Kidoz.lorvarelAdditions();
 
-          var cfg = initData.cfg;
-          var kcfg = cfg.kidoz;
+          var kcfg = initData.cfg.kidoz;
 
           // The logging handlers are attached only when network logging is on at factory init.
           // Turning logging on later adds no handlers.

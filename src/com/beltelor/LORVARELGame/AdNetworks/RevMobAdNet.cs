@@ -135,10 +135,9 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
           return new InterstitialFns(
             AdWaterfallInit.a(NETWORK, 
               startFetch: () => { 
-                var ss = data.callbacks.sessionStarted;
-                  // Loading waits for the session to start, so a load requested earlier is
-                  // deferred rather than dropped.
-                  ss.onComplete(_ => {
+                // Loading waits for the session to start, so a load requested earlier is
+                // deferred rather than dropped.
+                data.callbacks.sessionStarted.onComplete(_ => {
                   var interstitial = data.revmob.CreateFullscreen();
                   // Only the next result is taken, so each load produces one cache result.
                   interstitialResult.subscribeForOneEvent(cached => { 
@@ -174,8 +173,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
           var cacheResult = new Subject<IAdStatus<ShowRewardedFn>>();
 
           Action load = () => {
-            var ss = data.callbacks.sessionStarted;
-            ss.onComplete(_ => {
+            data.callbacks.sessionStarted.onComplete(_ => {
               var rewarded = data.revmob.CreateRewardedVideo();
               incentivizedResult.subscribeForOneEvent(cached => {
                 if (cached) {
