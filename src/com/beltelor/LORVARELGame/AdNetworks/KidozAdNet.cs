@@ -86,8 +86,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
             var r = dc.registrarFor(AdNetwork.Kidoz.ToString());
             r.register("Show Feed View", Kidoz.showFeedView);
 
-            // One entry for every panel type and handle position pair. With 3 types and 2
-            // positions, that makes 6 entries.
+            // One entry for every panel type and handle position pair.
             foreach (var panelType in EnumUtils.GetValues<Kidoz.PANEL_TYPE>())
             foreach (var handlePosition in EnumUtils.GetValues<Kidoz.HANDLE_POSITION>())
               r.register($"Add panel [{panelType}, {handlePosition}]", () => 
