@@ -130,7 +130,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
       public readonly EpomAdListener interstitialListener;
       public readonly Option<Age> age;
       public readonly Option<Gender> gender;
-      public readonly Configuration.EpomCfg cfg;
+      public readonly EpomCfg cfg;
 
       public FactoryData(
         EpomAdListener bannerListener, EpomAdListener interstitialListener,
