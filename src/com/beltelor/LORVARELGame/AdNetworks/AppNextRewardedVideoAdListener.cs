@@ -59,4 +59,13 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
     /// </summary>
     [UsedImplicitly] void videoEnded() => invoke(() => onVideoEnded);
   }
+
+  public interface IAppNextInterstitialAdListener {
+    event Action onAdClicked, onAdClosed, onAdOpened, onNoAds;
+    event Act<string> onAdError, onAdLoaded;
+  }
+
+  public interface IAppNextRewardedVideoAdListener : IAppNextInterstitialAdListener {
+    event Action onVideoEnded;
+  }
 }

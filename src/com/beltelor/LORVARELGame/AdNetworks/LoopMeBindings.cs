@@ -40,13 +40,4 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
       Droid.javaObject($"{LoopMeAdListener.PACKAGE}.Interstitial", appKey, listener)
     ) { }
   }
-
-  public interface IAppNextInterstitialAdListener {
-    event Action onAdClicked, onAdClosed, onAdOpened, onNoAds;
-    event Act<string> onAdError, onAdLoaded;
-  }
-
-  public interface IAppNextRewardedVideoAdListener : IAppNextInterstitialAdListener {
-    event Action onVideoEnded;
-  }
 }
