@@ -35,8 +35,8 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
 				// Registrations run each time the debug console is shown, so the banner settings
 				// below start from these defaults on every open.
 				DConsole.instance.onShow += dc => {
-					var adNet = dc.registrarFor(NETWORK.ToString());
-					adNet.register("SDK version", SuperAwesome.SuperAwesome.instance.getSdkVersion);
+					var registrar = dc.registrarFor(NETWORK.ToString());
+					registrar.register("SDK version", SuperAwesome.SuperAwesome.instance.getSdkVersion);
 
 					// Banner
 					var position = SuperAwesome.SABannerPosition.ABSOLUTE_BOTTOM;
@@ -50,30 +50,30 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
 					foreach (var p in positions) {
 						// Each option lambda captures its own loop variable, so choosing an entry
 						// sets exactly that value.
-						adNet.register($"position={p}", () => position = p);
+						registrar.register($"position={p}", () => position = p);
 					}
 					SuperAwesomeCfg.BannerSize[] sizes = {
 						SuperAwesomeCfg.BannerSize.LEADER_320_50, SuperAwesomeCfg.BannerSize.LEADER_300_50,
 						SuperAwesomeCfg.BannerSize.MPU_300_250, SuperAwesomeCfg.BannerSize.LEADER_728_90
 					};
 					foreach (var s in sizes) {
-						adNet.register($"size={s}", () => size = s);
+						registrar.register($"size={s}", () => size = s);
 					}
 					SuperAwesomeCfg.BannerColor[] colors = {
 						SuperAwesomeCfg.BannerColor.GRAY, SuperAwesomeCfg.BannerColor.TRANSPARENT
 					};
 					foreach (var c in colors) {
-						adNet.register($"color={c}", () => bannerColor = c);
+						registrar.register($"color={c}", () => bannerColor = c);
 					}
 					foreach (var b in DConsole.bools) {
-						adNet.register($"parentalGate={b}", () => parentalGateEnabled = b);
+						registrar.register($"parentalGate={b}", () => parentalGateEnabled = b);
 					}
 
 					// Holds only the most recently created banner; creating another replaces it
 					// without closing the previous one.
 					Option<SuperAwesome.SABannerAd> bannerOpt = F.none<SuperAwesome.SABannerAd>();
 					foreach (var banner in cfg.banners) {
-						adNet.register(
+						registrar.register(
 							$"banner create id = {banner._1}",
 							() => bannerOpt = createBanner(
 								NETWORK, banner._1, position, size, bannerColor, parentalGateEnabled,
@@ -82,11 +82,11 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
 						);
 					}
 					// Reports None when no banner has been created yet.
-					adNet.register("banner hasAdAvailable", () => bannerOpt.map(b => b.hasAdAvailable()));
-					adNet.register("banner play", () => {
+					registrar.register("banner hasAdAvailable", () => bannerOpt.map(b => b.hasAdAvailable()));
+					registrar.register("banner play", () => {
 						foreach (var b in bannerOpt) b.play();
 					});
-					adNet.register("banner close", () => {
+					registrar.register("banner close", () => {
 						foreach (var b in bannerOpt) b.close();
 					});
 				};

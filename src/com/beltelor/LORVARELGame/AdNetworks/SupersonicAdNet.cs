@@ -57,8 +57,8 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
 					IronSourceEvents.onOfferwallAdCreditedEvent += logger<Dictionary<string, object>>(NETWORK, nameof(IronSourceEvents.onOfferwallAdCreditedEvent));
 				}
 				DConsole.instance.onShow += dc => {
-					var adNet = dc.registrarFor(NETWORK.ToString());
-					var rvRegistrar = adNet.subRegistrarFor("rewardedVideo");
+					var registrar = dc.registrarFor(NETWORK.ToString());
+					var rvRegistrar = registrar.subRegistrarFor("rewardedVideo");
 					// Both placements go through the rewarded video API; only the placement name
 					// differs.
 					rvRegistrar.register("showVideo (incentivized)", () => IronSource.Agent.showRewardedVideo(cfg.incentivizedName));
