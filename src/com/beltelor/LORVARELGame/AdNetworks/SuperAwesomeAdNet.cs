@@ -109,7 +109,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
 				var cfg = data.cfg;
 				var interstitial = new SAInterstitial(cfg.interstitialId, cfg.isParentalGateEnabled, data.testModeEnabled);
 				var onAvailabilityChange = new Subject<CacheResult>();
-				var single = createSingleSubscriberAdEventListeners(interstitial);
+				var events = createSingleSubscriberAdEventListeners(interstitial);
 				// Only adEmpty and adLoaded change availability; every other event is ignored
 				// here.
 				interstitial.events.subscribe(evt => {
@@ -126,7 +126,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
 					NETWORK, interstitial.load, report => {
 						// The report listener is attached before play so no show, click or close
 						// event is missed.
-						single.subscribe(report);
+						events.subscribe(report);
 						interstitial.play();
 					}, onAvailabilityChange, interstitial.hasAvailable
 				);

@@ -39,10 +39,10 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
 						}
 					}
 				);
-				var single = createSingleSubscriberAdEventListeners(video);
+				var events = createSingleSubscriberAdEventListeners(video);
 				return interstitialFns(
 					AdNetwork.SuperAwesomeVideo, video.load, report => {
-						single.subscribe(report);
+						events.subscribe(report);
 						// Play is skipped when no video is cached; the report listener is still
 						// attached.
 						showVideo(video);
