@@ -175,7 +175,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
         // Time still to wait. Shown 40s ago: 55s - 40s = 15s delay. Shown 60s ago: -5s, so it is
         // reported at once.
         var delay = SHOW_AD_EVERY - sinceLastShown;
-        if (delay <= 0.millis()) emitAdFetched();
+        if (delay <= Duration.zero) emitAdFetched();
         else {
           if (log.isDebug()) log.debug(
             $"Delaying push of {OGuryAdNet.NETWORK} ad fetch " +
