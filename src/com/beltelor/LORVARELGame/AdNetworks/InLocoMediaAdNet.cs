@@ -150,12 +150,12 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
     }
 
     static void init(
-      string appId, bool logging, string[] testAppIds
+      string appId, bool logging, string[] testDeviceIds
     ) {
       // The Java class handle is disposed after the static call; init must run before any banner
       // or interstitial is created.
       using (var jc = Droid.jc("com.beltelor.inlocomedia_unity_adapter.Media"))
-        jc.CallStatic("init", appId, logging, testAppIds);
+        jc.CallStatic("init", appId, logging, testDeviceIds);
     }
   }
 
