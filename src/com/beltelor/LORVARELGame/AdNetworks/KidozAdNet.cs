@@ -28,8 +28,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
         initData => {
           Kidoz.lorvarelAdditions();
 
-          var cfg = initData.cfg;
-          var kcfg = cfg.kidoz;
+          var kcfg = initData.cfg.kidoz;
 
           // The logging handlers are attached only when network logging is on at factory init.
           // Turning logging on later adds no handlers.
@@ -87,8 +86,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
             var r = dc.registrarFor(AdNetwork.Kidoz.ToString());
             r.register("Show Feed View", Kidoz.showFeedView);
 
-            // One entry for every panel type and handle position pair. With 3 types and 2
-            // positions, that makes 6 entries.
+            // One entry for every panel type and handle position pair.
             foreach (var panelType in EnumUtils.GetValues<Kidoz.PANEL_TYPE>())
             foreach (var handlePosition in EnumUtils.GetValues<Kidoz.HANDLE_POSITION>())
               r.register($"Add panel [{panelType}, {handlePosition}]", () => 
@@ -123,9 +121,9 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
 
           return createData(new FactoryData(kcfg));
         },
-        setupBanners: (data, _type) => {
+        setupBanners: (data, type) => {
           // Every banner type other than Bottom maps to TOP.
-          var bp = _type == BannerCfg.Type.Bottom
+          var bp = type == BannerCfg.Type.Bottom
             ? Kidoz.BANNER_POSITION.BOTTOM 
             : Kidoz.BANNER_POSITION.TOP;
           var cacheResult = new Subject<CacheResult>();

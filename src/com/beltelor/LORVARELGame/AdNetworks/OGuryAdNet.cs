@@ -13,9 +13,7 @@ using UnityEngine;
 using com.beltelor.CalroRa.Android;
 using Log = com.beltelor.CalroRa.Logger.Log;
 using com.beltelor.CalroRa.Android.Bindings;
-using JetBrains.Annotations;
 using com.beltelor.CalroRa.Components.DebugConsole;
-using com.beltelor.CalroRa.Android.Bindings;
 using static com.beltelor.LORVARELGame.AdNetworks.AdNetworkProviderHelpers;
 
 namespace com.beltelor.LORVARELGame.AdNetworks {
@@ -173,19 +171,19 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
       if (lastShown.isNone) emitAdFetched();
       else {
         var now = getNow();
-        var dur = (now - lastShown.__unsafeGetValue).toDuration();
+        var sinceLastShown = (now - lastShown.__unsafeGetValue).toDuration();
         // Time still to wait. Shown 40s ago: 55s - 40s = 15s delay. Shown 60s ago: -5s, so it is
         // reported at once.
-        var sinceLastShowing = SHOW_AD_EVERY - dur;
-        if (sinceLastShowing <= 0.millis()) emitAdFetched();
+        var delay = SHOW_AD_EVERY - sinceLastShown;
+        if (delay <= Duration.zero) emitAdFetched();
         else {
           if (log.isDebug()) log.debug(
             $"Delaying push of {OGuryAdNet.NETWORK} ad fetch " +
-            $"for {sinceLastShowing}."
+            $"for {delay}."
           );
           // The delayed push re-checks nothing: it calls `emitAdFetched`, which asks the network
           // again whether it can show.
-          timeContext.after(sinceLastShowing, () => {
+          timeContext.after(delay, () => {
             if (log.isDebug()) log.debug("Pushing delayed OGuryAdNet ad fetch.");
             emitAdFetched();
           }, "delay ogury push");
