@@ -51,7 +51,7 @@ namespace Assets.Code.Screens.Dialog {
     }
 
     public static DialogBinding run(string text, These<ButtonData, ButtonData> buttons, DialogPool pool) =>
-      show(pool, text, Option<string>.None, list(buttons, b => (b.text, b.color, (Fn<string, ButtonAction>) (_ => b.action))));
+      show(pool, text, Option<string>.None, list(buttons, b => (b.text, b.color, _ => b.action)));
 
     internal static List<(string, ButtonColor, Fn<string, ButtonAction>)> list<B>(
       These<B, B> buttons, Fn<B, (string, ButtonColor, Fn<string, ButtonAction>)> f
