@@ -27,7 +27,7 @@ namespace Assets.Code.Screens
     /// Wires the about screen buttons to the legal links, back navigation and the data collection
     /// toggle.
     /// </summary>
-    public new class Init : DefaultScreen
+    public class Init : DefaultScreen
     {
       readonly AboutScreen backing;
 
