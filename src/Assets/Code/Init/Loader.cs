@@ -152,10 +152,10 @@ namespace Assets.Code.Init {
 			
 			// Null means there is no follow-up action once the loader finishes. The
 			// onFinish?.Invoke() at the end allows for that.
-			const Action startInitialization = null;
+			const Action onFinish = null;
 			{
 				logo.SetActive(false);
-				startConsentGate(initData, analytics, startInitialization);
+				startConsentGate(initData, analytics, onFinish);
 				loaderStyle.loadingBarStyle.applyStyle(sliderFill);
 			}
 		}
@@ -213,8 +213,8 @@ namespace Assets.Code.Init {
 
 			// Runs only when both the birth date and the gender are stored. The return skips the
 			// dialog. If only one is stored, the dialog opens with any saved date filled in.
-			foreach (var dateG in dateOfBirth.value.zip(gender.value)) {
-				dateG.ua((date, g) => {
+			foreach (var dateAndGender in dateOfBirth.value.zip(gender.value)) {
+				dateAndGender.ua((date, g) => {
 					Destroy(ageGate.gameObject);
 					startInit(initData, date, g, onFinish);
 				});
@@ -545,7 +545,7 @@ namespace Assets.Code.Init {
 						};
 
 						reg = dc.registrarFor("Change resolution");
-						var updateResolutionText = new Act<DConsoleRegistrar, string, Size>(
+						var registerResolution = new Act<DConsoleRegistrar, string, Size>(
 							(registrar, text, res) => {
 								registrar.register($"{text}: {res.width}x{res.height}", () => {
 									if (log.isDebug()) log.debug($"Setting resolution to {res.width}x{res.height}");
@@ -555,13 +555,13 @@ namespace Assets.Code.Init {
 						);
 
 						var currentResolution = Screen.currentResolution;
-						updateResolutionText(
+						registerResolution(
 							reg, "Default resolution",
 							currentResolution.mapVal(res => new Size(res.width, res.height))
 						);
 
 						foreach (var res in resolutions) {
-							updateResolutionText(reg, "Set res to", res);
+							registerResolution(reg, "Set res to", res);
 						}
 					}
 				};
