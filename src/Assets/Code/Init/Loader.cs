@@ -554,10 +554,9 @@ namespace Assets.Code.Init {
 							}
 						);
 
-						var currentResolution = Screen.currentResolution;
 						registerResolution(
 							reg, "Default resolution",
-							currentResolution.mapVal(res => new Size(res.width, res.height))
+							Screen.currentResolution.mapVal(res => new Size(res.width, res.height))
 						);
 
 						foreach (var res in resolutions) {
