@@ -21,7 +21,7 @@ namespace Assets.Code.GameType {
 
     [SerializeField, AdvancedInspector.Help(AdvancedInspector.HelpType.Warning, warningForConfigValueOverride)]
     UnityOptionFloat _baseCarWinningChanceOpt;
-    public UnityOptionFloat baseCarWinningChacesOpt => _baseCarWinningChanceOpt;
+    public UnityOptionFloat baseCarWinningChanceOpt => _baseCarWinningChanceOpt;
 
     [SerializeField, AdvancedInspector.Help(AdvancedInspector.HelpType.Warning, warningForConfigValueOverride)]
     UnityOptionUIntArray _guaranteedCarWinningAfterOpt;

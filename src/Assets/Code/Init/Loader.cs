@@ -421,7 +421,7 @@ namespace Assets.Code.Init {
 			// are None.
 			var gameDataFKROpt = F.opt(main.gameData as DataForGameTypeFKR);
             var baseChanceOpt =
-                gameDataFKROpt.flatMap(data => data.baseCarWinningChacesOpt.value);
+                gameDataFKROpt.flatMap(data => data.baseCarWinningChanceOpt.value);
             var guaranteedCarUnlocksOpt =
                 gameDataFKROpt.flatMap(data => data.guaranteedCarWinningAfterOpt.value)
                 .map(ImmutableArray.Create<uint>);
