@@ -107,13 +107,13 @@ namespace Assets.Code.Screens {
         });
 
         startImage.sprite = playIcon;
-        foreach (var logoUiPrefab2 in logoUiPrefab) {
-          var logoUI = UnityEngine.Object.Instantiate(logoUiPrefab2);
+        foreach (var logoPrefab in logoUiPrefab) {
+          var logoUI = UnityEngine.Object.Instantiate(logoPrefab);
           mainLogoTextureReplacement.onComplete(texture => logoUI.greedyGameLogo.replaceSpriteTexture(texture));
           logoUI.transform.SetParent(backing.transform, false);
           // With a logo shown, the play button moves to the offset the logo prefab asks for;
           // without one it keeps its scene position.
-          startImage.transform.localPosition = logoUiPrefab2.playButtonOffset;
+          startImage.transform.localPosition = logoPrefab.playButtonOffset;
           this.logoUIOpt = logoUI.some();
         }
 
