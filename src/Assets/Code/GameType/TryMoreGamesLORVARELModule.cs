@@ -26,7 +26,7 @@ namespace Assets.Code.GameType {
       public readonly ImmutableList<IScreen> screens;
 
       public Init(
-        TryMoreGamesLORVARELModule prefab,
+        TryMoreGamesLORVARELModule module,
         LORVARELAnalytics analytics,
         IDelayedInitSubsystem<TLPXPromoStatefulConfig> lorvarelXPromoConfig,
         IObserver<ScreenEvent> eventStream,
@@ -36,13 +36,13 @@ namespace Assets.Code.GameType {
       ) {
         // Each Init gets its own clone, so the serialized prefabs stay untouched.
         finishedAllLevels = new FinishedAllLevelsScreen.Init(
-          prefab.finishedAllLevelsScreen.clone(),
+          module.finishedAllLevelsScreen.clone(),
           eventStream,
           finishedAllLevelsSound
         );
 
         moreGamesScreen = new LORVARELMoreGamesScreen.InitBase(
-          prefab.moreGamesScreen.clone(),
+          module.moreGamesScreen.clone(),
           analytics,
           lorvarelXPromoConfig,
           eventStream,
