@@ -24,14 +24,14 @@ namespace Assets.Code.Cars
         private bool isAutoMoving = true;
         private bool isAutoShooting = true;
 
-        [JetBrains.Annotations.NotNullAttribute]
-        [UnityEngine.SerializeField]
-        private DragonCar.Shield[] shields;
+        [NotNull]
+        [SerializeField]
+        private Shield[] shields;
         
         [SerializeField, AdvancedInspector.CreateDerived] CodeEvent[] evtAfterFullUpgrade;
 
-        private com.beltelor.CalroRa.Data.PrefVal<uint> prevPlayedLevelNumber;
-        private com.beltelor.CalroRa.Data.PrefVal<uint> currentProjectileIndex;
+        private PrefVal<uint> prevPlayedLevelNumber;
+        private PrefVal<uint> currentProjectileIndex;
         private uint currentAmmountOfShields;
 
         private uint maxProjectileIndex;
@@ -43,9 +43,9 @@ namespace Assets.Code.Cars
         private float currentCooldown;
         private float currentVerticalSpeed;
         private float currentForwardSpeed;
-        private com.beltelor.CalroRa.Data.PrefVal<uint> currentHealth; 
+        private PrefVal<uint> currentHealth; 
         
-        private com.beltelor.CalroRa.Functional.Option<UnityEngine.Transform> carSpritesShootPosition;
+        private Option<Transform> carSpritesShootPosition;
 
         public void Start()
         {
@@ -63,17 +63,17 @@ namespace Assets.Code.Cars
 
         public override void init(
             bool realPlayer,
-            com.beltelor.CalroRa.Functional.Option<WorldBinding.PlayerHp> startingHealth,
-            com.beltelor.CalroRa.Functional.Option<System.Tpl<CarBinding, CarSprites, UnityEngine.Audio.AudioMixerGroup>> carSpritesOpt,
+            Option<WorldBinding.PlayerHp> startingHealth,
+            Option<System.Tpl<CarBinding, CarSprites, AudioMixerGroup>> carSpritesOpt,
             LevelNumber levelNumber)
         {
             base.init(realPlayer, startingHealth, carSpritesOpt, levelNumber);
 
             // These values are player prefs, so weapon level, health and last level survive
             // between sessions.
-            prevPlayedLevelNumber = com.beltelor.CalroRa.Data.PrefVal.player.uinteger("prevPlayedLevelNumber", 0);
-            currentProjectileIndex = com.beltelor.CalroRa.Data.PrefVal.player.uinteger("currentProjectileIndex", 0);
-            currentHealth = com.beltelor.CalroRa.Data.PrefVal.player.uinteger("currentHealth",
+            prevPlayedLevelNumber = PrefVal.player.uinteger("prevPlayedLevelNumber", 0);
+            currentProjectileIndex = PrefVal.player.uinteger("currentProjectileIndex", 0);
+            currentHealth = PrefVal.player.uinteger("currentHealth",
                 startingHealth.fold(() => 1u, hp => hp.hp));
 
             bool initialHealthSet = false;
@@ -229,8 +229,8 @@ namespace Assets.Code.Cars
         [System.Serializable]
         public struct Shield
         {
-            [JetBrains.Annotations.NotNullAttribute]
-            public UnityEngine.GameObject shield;
+            [NotNull]
+            public GameObject shield;
             public uint enableFromBulletLevel;
         }
     }
