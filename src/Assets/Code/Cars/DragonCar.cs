@@ -57,7 +57,7 @@ namespace Assets.Code.Cars
             currentVerticalSpeed = verticalSpeedMin;
             currentForwardSpeed = forwardSpeedMin;
 
-            carSpritesShootPosition = F.opt(((Component)carSprites).GetComponent<DragonShootPositionBinding>())
+            carSpritesShootPosition = F.opt(carSprites.GetComponent<DragonShootPositionBinding>())
                 .map(a => a.shootPosition);
         }
 
@@ -120,12 +120,11 @@ namespace Assets.Code.Cars
 
         private void setActiveShields()
         {
-            uint ammountOfShields = currentAmmountOfShields;
             // Shield i is shown only while the count exceeds i, so a count of 2 shows the first
             // two slots.
             for(int i = 0; i < maxAmmountOfShields; i++)
             {
-                shields[i].shield.SetActive(i+1 <= ammountOfShields);
+                shields[i].shield.SetActive(i+1 <= currentAmmountOfShields);
             }
         }
 
