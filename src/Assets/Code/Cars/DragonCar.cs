@@ -209,9 +209,9 @@ namespace Assets.Code.Cars
             var shotPosition = carSpritesShootPosition.isSome
                 ? carSpritesShootPosition.get.position : binding.shotPosition.position;
 
-            foreach(var f in carSpritesShootPosition)
+            foreach(var shootPoint in carSpritesShootPosition)
             {
-                prefireParticles.transform.position = f.position;
+                prefireParticles.transform.position = shootPoint.position;
             }
 
             var projectile = Instantiate(binding.projectilePrefab, shotPosition, Quaternion.identity);
