@@ -12,10 +12,10 @@ namespace Assets.Code.Utils {
     [SerializeField]
     bool onlyOnce = true;
     [SerializeField]
-    [CreateDerivedAttribute]
+    [CreateDerived]
     CodeEvent[] codeEvents;
     [SerializeField]
-    [CreateDerivedAttribute]
+    [CreateDerived]
     CodeEventGameObject[] codeEventCollision;
     [SerializeField]
     [FormerlySerializedAs("onTrigger")]

@@ -9,17 +9,17 @@ namespace Assets.Code.Utils {
   public class UnityEventOnTriggerEnterExit : MonoBehaviour, IMB_OnTriggerEnter2D, IMB_OnTriggerExit2D {
     [SerializeField]
     private bool onlyOnce = true;
-    [UnityEngine.SerializeField]
-    [AdvancedInspector.CreateDerivedAttribute]
+    [SerializeField]
+    [CreateDerived]
     CodeEvent[] onEnterCodeEvent;
     [SerializeField]
-    [CreateDerivedAttribute]
+    [CreateDerived]
     CodeEvent[] onExitCodeEvent;
     [SerializeField]
-    [CreateDerivedAttribute]
+    [CreateDerived]
     CodeEventGameObject[] onEnterCodeEventCollision;
     [SerializeField]
-    [CreateDerivedAttribute]
+    [CreateDerived]
     CodeEventGameObject[] onExitCodeEventCollision;
     [SerializeField]
     [FormerlySerializedAs("onEnter")]

@@ -12,8 +12,8 @@ namespace Assets.Code.Utils {
     float[] intervals = {1};
     [SerializeField]
     bool loop = true;
-    [UnityEngine.SerializeField]
-    [AdvancedInspector.CreateDerivedAttribute]
+    [SerializeField]
+    [AdvancedInspector.CreateDerived]
     CodeEvent[] codeEvent;
     [SerializeField]
     [FormerlySerializedAs("onInterval")]
