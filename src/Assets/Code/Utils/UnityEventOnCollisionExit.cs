@@ -29,7 +29,7 @@ namespace Assets.Code.Utils {
     /// </summary>
     public void OnCollisionExit2D(Collision2D collision) {
       if (!enabled) return;
-      if (unityEvent == null && !CodeEventExts.isSet(codeEvents)) return;
+      if (unityEvent == null && !codeEvents.isSet()) return;
       if (onlyOnce && triggered) return;
       var layer = collision.gameObject.layer;
       // Same bit test as the trigger variant: layer n matches when bit 1<<n is set.

@@ -40,7 +40,7 @@ namespace Assets.Code.Utils {
       if (!enabled) return;
       // With no listeners at all the counter is never touched, so enter and exit must both be
       // configured for the count to stay balanced.
-      if (onEnterUnityEvent == null && !CodeEventExts.isSet(onEnterCodeEvent)) return;
+      if (onEnterUnityEvent == null && !onEnterCodeEvent.isSet()) return;
       if (onlyOnce && triggeredEnter) return;
       if (collision.gameObject.layer == (int)SRLayers.Body) {
         collidersInside++;
@@ -57,7 +57,7 @@ namespace Assets.Code.Utils {
 
     public void OnTriggerExit2D(Collider2D collision) {
       if (!enabled) return;
-      if (onExitUnityEvent == null && !CodeEventExts.isSet(onExitCodeEvent)) return;
+      if (onExitUnityEvent == null && !onExitCodeEvent.isSet()) return;
       if (onlyOnce && triggeredExit) return;
       if (collision.gameObject.layer == (int)SRLayers.Body) {
         collidersInside--;

@@ -28,7 +28,7 @@ namespace Assets.Code.Utils {
     /// </summary>
     internal void OnTriggerEnter2D(Collider2D collision) {
       if (!enabled) return;
-      if (unityEvent == null && !CodeEventExts.isSet(codeEvents)) return;
+      if (unityEvent == null && !codeEvents.isSet()) return;
       if (onlyOnce && triggered) return;
       var layer = collision.gameObject.layer;
       // Layer 8 tests bit 256 of the mask; a zero mask never matches.

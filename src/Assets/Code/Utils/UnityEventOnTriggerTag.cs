@@ -29,7 +29,7 @@ namespace Assets.Code.Utils {
     /// </summary>
     internal void OnTriggerEnter2D(Collider2D collision) {
       if (!enabled) return;
-      if (unityEvent == null && !CodeEventExts.isSet(codeEvents)) return;
+      if (unityEvent == null && !codeEvents.isSet()) return;
       if (onlyOnce && triggered) return;
       // The tag comes from the inspector; CompareTag needs it to be a tag defined in the project.
       if (!collision.CompareTag(tag)) return;
