@@ -69,8 +69,8 @@ namespace Assets.Code {
     public Sprite worldSelectPlayIcon => 
       optionalPlayIconWorldSelect ? optionalPlayIconWorldSelect : playIcon;
 
-    [SerializeField, NonEmpty] Cars.CarBinding[] _cars;
-    [RangeAttribute(1, 12), SerializeField] int unlockedCars = 4;
+    [SerializeField, NonEmpty] CarBinding[] _cars;
+    [Range(1, 12), SerializeField] int unlockedCars = 4;
     public int UnlockedCarsInWorld { get { return unlockedCars; } }
     [FormerlySerializedAs("customCar")]
     public BaseCar carPhysics;
@@ -201,7 +201,7 @@ namespace Assets.Code {
       }
     }
 
-    public Assets.Code.Cars.CarBinding[] cars => _cars;
+    public CarBinding[] cars => _cars;
 
     [UsedImplicitly]
     [Inspect]
@@ -255,7 +255,7 @@ namespace Assets.Code {
     [FormerlySerializedAs("lockColor")]
     public Color worldButtonLockEffectColor;
 
-    public string getLevelLabel(Assets.Code.Models.LevelNumber level) {
+    public string getLevelLabel(LevelNumber level) {
       // Adds levelIndexOffset to the shown number, so with an offset of 12 level 1 reads "Name
       // Level 13".
       return string.Format("{0} Level {1}", sceneName, level.value + levelIndexOffset);
@@ -267,7 +267,7 @@ namespace Assets.Code {
     public List<string> getAllLevelLabels() {
       var levels = new List<string>();
       for (var i = 1; i <= numberOfLevels; i++)
-        levels.Add(getLevelLabel(new Assets.Code.Models.LevelNumber(i)));
+        levels.Add(getLevelLabel(new LevelNumber(i)));
       return levels;
     }
 
