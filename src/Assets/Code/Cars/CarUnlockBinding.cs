@@ -56,7 +56,7 @@ namespace Assets.Code.Cars
             public CarSpritesDisplay nextUnlockableCar => backing._nextUnlockableCar;
             public Transform fingerAnim => backing.fingerPointer;
 
-            readonly DisposableTracker dt = new DisposableTracker();
+            readonly DisposableTracker tracker = new DisposableTracker();
 
             /// <summary>
             /// Wires the panel to the unlock state; every subscription is tracked so Dispose
@@ -85,7 +85,7 @@ namespace Assets.Code.Cars
                 nextUnlockableCar.showCarSprite.value = true;
                 nextUnlockableCar.layerOffsetRef.value = new CarSpritesDisplay.LayerOffset(SRSortingLayers.Foreground, 100);
 
-                dt.track(carUnlockedOn.subscribeWhileAlive(
+                tracker.track(carUnlockedOn.subscribeWhileAlive(
                     backing.gameObject,
                     unlockedOnOpt => {
                         unlockedOnDateOpt = unlockedOnOpt;
@@ -125,9 +125,9 @@ namespace Assets.Code.Cars
                     return true;
                 });
                 backing.onEnable += tick;
-                dt.track(new Subscription(() => backing.onEnable -= tick));
+                tracker.track(new Subscription(() => backing.onEnable -= tick));
 
-                dt.track(RxValOps.zip(remainingUnlockTime, adsAvailable)
+                tracker.track(RxValOps.zip(remainingUnlockTime, adsAvailable)
                     .subscribeWhileAlive(
                         backing.gameObject,
                         tpl => {
@@ -172,7 +172,7 @@ namespace Assets.Code.Cars
                     )
                 );
 
-                dt.track(carToUnlock.subscribeWhileAlive(
+                tracker.track(carToUnlock.subscribeWhileAlive(
                     backing.gameObject,
                     carOpt => {
                         foreach (var car in carOpt)
@@ -194,7 +194,7 @@ namespace Assets.Code.Cars
                     : $"{time.Minutes.s()} min {time.Seconds.s()} s";
             }
 
-            public void Dispose() => dt.Dispose();
+            public void Dispose() => tracker.Dispose();
         }
 
         public Sequence playUnlockAnimation()
