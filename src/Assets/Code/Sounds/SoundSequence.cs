@@ -20,12 +20,12 @@ namespace Assets.Code.Sounds
       if (queue.Count <= 0) return;
 
       var sound = queue.Dequeue();
-      var clip = sound.play();
-      current = clip.some();
+      var source = sound.play();
+      current = source.some();
       // Checked each frame; the callback is dropped once the clip stops.
       ASync.EveryFrame(() =>
       {
-        var playing = clip.isPlaying;
+        var playing = source.isPlaying;
         if (!playing)
         {
           // Cleared before recursing so play calls made meanwhile enqueue instead of starting a
