@@ -70,13 +70,13 @@ namespace Assets.Code.Spine
       }
       else if(attachment is Spine.RegionAttachment)
       {
-        var region = (Spine.RegionAttachment)attachment;
-        return (Spine.AtlasRegion)region.RendererObject;
+        var regionAttachment = (Spine.RegionAttachment)attachment;
+        return (Spine.AtlasRegion)regionAttachment.RendererObject;
       }
       else if(attachment is Spine.MeshAttachment)
       {
-        var region = (Spine.MeshAttachment)attachment;
-        return (Spine.AtlasRegion)region.RendererObject;
+        var meshAttachment = (Spine.MeshAttachment)attachment;
+        return (Spine.AtlasRegion)meshAttachment.RendererObject;
       }
       else
       {
@@ -92,13 +92,13 @@ namespace Assets.Code.Spine
       }
       else if (attachment is Spine.RegionAttachment)
       {
-        var attachRegion = (Spine.RegionAttachment)attachment;
-        attachRegion.RendererObject = region;
+        var regionAttachment = (Spine.RegionAttachment)attachment;
+        regionAttachment.RendererObject = region;
       }
       else if (attachment is Spine.MeshAttachment)
       {
-        var attachRegion = (Spine.MeshAttachment)attachment;
-        attachRegion.RendererObject = region;
+        var meshAttachment = (Spine.MeshAttachment)attachment;
+        meshAttachment.RendererObject = region;
       }
     }
   }
