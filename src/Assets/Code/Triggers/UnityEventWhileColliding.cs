@@ -57,9 +57,9 @@ namespace Assets.Code.Triggers
 
       // With durationInFrames 3, contact lost at step N still counts as colliding through step N+3
       // and ends at N+4.
-      var c = colliding || framesNotColliding <= durationInFrames;
+      var countsAsColliding = colliding || framesNotColliding <= durationInFrames;
 
-      if (c) {
+      if (countsAsColliding) {
         // Start fires before while on the first colliding step, so listeners see start first.
         if (!prevColliding)
         {
@@ -77,7 +77,7 @@ namespace Assets.Code.Triggers
         
       // Stored after the events so the start and end edges are detected against the previous
       // physics step.
-      prevColliding = c;
+      prevColliding = countsAsColliding;
     }
   }
 }
