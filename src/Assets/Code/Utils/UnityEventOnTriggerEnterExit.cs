@@ -9,17 +9,17 @@ namespace Assets.Code.Utils {
   public class UnityEventOnTriggerEnterExit : MonoBehaviour, IMB_OnTriggerEnter2D, IMB_OnTriggerExit2D {
     [SerializeField]
     private bool onlyOnce = true;
-    [UnityEngine.SerializeField]
-    [AdvancedInspector.CreateDerivedAttribute]
+    [SerializeField]
+    [CreateDerived]
     CodeEvent[] onEnterCodeEvent;
     [SerializeField]
-    [CreateDerivedAttribute]
+    [CreateDerived]
     CodeEvent[] onExitCodeEvent;
     [SerializeField]
-    [CreateDerivedAttribute]
+    [CreateDerived]
     CodeEventGameObject[] onEnterCodeEventCollision;
     [SerializeField]
-    [CreateDerivedAttribute]
+    [CreateDerived]
     CodeEventGameObject[] onExitCodeEventCollision;
     [SerializeField]
     [FormerlySerializedAs("onEnter")]
@@ -40,7 +40,7 @@ namespace Assets.Code.Utils {
       if (!enabled) return;
       // With no listeners at all the counter is never touched, so enter and exit must both be
       // configured for the count to stay balanced.
-      if (onEnterUnityEvent == null && !CodeEventExts.isSet(onEnterCodeEvent)) return;
+      if (onEnterUnityEvent == null && !onEnterCodeEvent.isSet()) return;
       if (onlyOnce && triggeredEnter) return;
       if (collision.gameObject.layer == (int)SRLayers.Body) {
         collidersInside++;
@@ -57,7 +57,7 @@ namespace Assets.Code.Utils {
 
     public void OnTriggerExit2D(Collider2D collision) {
       if (!enabled) return;
-      if (onExitUnityEvent == null && !CodeEventExts.isSet(onExitCodeEvent)) return;
+      if (onExitUnityEvent == null && !onExitCodeEvent.isSet()) return;
       if (onlyOnce && triggeredExit) return;
       if (collision.gameObject.layer == (int)SRLayers.Body) {
         collidersInside--;
