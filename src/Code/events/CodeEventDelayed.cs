@@ -15,16 +15,15 @@ namespace Code.events {
 
     public override void onEvent() {
       // Nothing is scheduled when no events are set.
-      var needToInvoke = codeEvents.isSet();
-      if (needToInvoke) {
+      if (codeEvents.isSet()) {
         // Passing this ties the delayed call to this object. Passing null detaches it, as
         // runOnSelf's help describes.
         ASync.WithDelay(
-          delaySeconds, dty, runOnSelf ? this : null, timeScale
+          delaySeconds, invokeEvents, runOnSelf ? this : null, timeScale
         );
       }
     }
 
-    void dty() => codeEvents.invoke();
+    void invokeEvents() => codeEvents.invoke();
   }
 }
