@@ -22,8 +22,7 @@ namespace Assets.MiniScripts.CodeEvents
         /// </summary>
         public override void onEvent()
         {
-            var hasEvents = codeEvents.isSet();
-            if (hasEvents)
+            if (codeEvents.isSet())
             {
                 var time = Random.Range(delaySecondsFrom, delaySecondsTo);
                 // Passing this binds the delay to this behaviour. Passing null lets the events
