@@ -7,15 +7,15 @@ namespace Assets.MiniScripts.CodeEventsGO
     class DealDamageObjectHealthManager : CodeEventGameObject
     {
         [SerializeField] int damageToDeal;
-        ObjectHealthManager ohm;
+        ObjectHealthManager healthManager;
 
         public override void onEvent(GameObject go)
         {
             // The health manager is looked up on the object each event brings.
-            ohm = go.GetComponent<ObjectHealthManager>();
+            healthManager = go.GetComponent<ObjectHealthManager>();
             // A positive damageToDeal lowers health.
-            if (ohm)
-                ohm.AddHealth(-damageToDeal);
+            if (healthManager)
+                healthManager.AddHealth(-damageToDeal);
         }
     }
 }
