@@ -10,9 +10,9 @@ namespace Assets.MiniScripts.Util {
     [SerializeField] private Sprite[] sprites;
 
     public void Awake() {
-      var sprite = gameObject.GetComponent<WindySprite>();
-      sprite.sprite = sprites[Random.Range(0, sprites.Length)];
-      sprite.regenerate(false);
+      var windySprite = gameObject.GetComponent<WindySprite>();
+      windySprite.sprite = sprites[Random.Range(0, sprites.Length)];
+      windySprite.regenerate(false);
     }
   }
 }
