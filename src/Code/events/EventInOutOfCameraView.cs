@@ -21,9 +21,9 @@ namespace Code.events {
     [Group("Debug"), Inspect, ReadOnly] bool seenThisFrame;
 
     public void Start() {
-      var renderers_ = GetComponentsInChildren<Renderer>(includeInactive: true);
+      var renderers = GetComponentsInChildren<Renderer>(includeInactive: true);
 
-      foreach (var renderer in renderers_) {
+      foreach (var renderer in renderers) {
         // Each child renderer, including inactive ones, forwards its per-camera render callback.
         // Subscriptions end with this GameObject.
         renderer.gameObject
@@ -32,7 +32,7 @@ namespace Code.events {
       }
 
       // Without renderers it can never be seen, so the component removes itself.
-      if (renderers_.isEmpty() && Log.isError) {
+      if (renderers.isEmpty() && Log.isError) {
         Log.error($"Can't find any renderers on {this} for {nameof(EventInOutOfCameraView)}!");
         Destroy(this);
       }
