@@ -46,8 +46,8 @@ namespace Code.Screens.Forwarded {
         PrefVal.player.dateTime("car-unlock-cooldown", nextUnlockTime)
         .toRxRef();
 
-      var _unlockedCarTimesPref = PrefVal.player.integer("unlocked-car-times", defaultValue: 0);
-      _unlockedCarTimes = _unlockedCarTimesPref.toRxRef();
+      var unlockedCarTimesPref = PrefVal.player.integer("unlocked-car-times", defaultValue: 0);
+      _unlockedCarTimes = unlockedCarTimesPref.toRxRef();
 
       // Every change cancels the pending reminder before anything is rescheduled, so at most one
       // is queued. A time already in the past leaves none.
@@ -72,7 +72,7 @@ namespace Code.Screens.Forwarded {
 
       // Debug commands are registered each time the console opens. The handler is removed on
       // Dispose so it does not outlive this controller.
-      DConsole.OnShow onShow = dc => onDConsoleShow(dc, unlockedCarTimes: _unlockedCarTimesPref);
+      DConsole.OnShow onShow = dc => onDConsoleShow(dc, unlockedCarTimes: unlockedCarTimesPref);
       DConsole.instance.onShow += onShow;
       tracker.track(new com.beltelor.CalroRa.Reactive.Subscription(() => {
         if (Log.isDebug) Log.rdebug($"Unsubscribing from handlers: {this}");
