@@ -44,12 +44,12 @@ namespace Assets.MiniScripts.CodeEvents
         /// </summary>
         public Vector3 getCameraPos(Vector3 currentCameraPos, Vector3 playerCamPos)
         {
-            var cameraVelocity = Vector3.zero;
+            var cameraPos = Vector3.zero;
             if (state == ChaseState.Chasing)
             {
                 // Z carries the zoom, so the camera moves in depth as it follows on x and y.
                 var newCameraPos = new Vector3(target.transform.position.x, target.transform.position.y, zoom);
-                cameraVelocity = Vector3.SmoothDamp(currentCameraPos, newCameraPos, ref cameraChaseVelocity, chaseDuration);
+                cameraPos = Vector3.SmoothDamp(currentCameraPos, newCameraPos, ref cameraChaseVelocity, chaseDuration);
             }
             else if (state == ChaseState.Returning)
             {
@@ -58,7 +58,7 @@ namespace Assets.MiniScripts.CodeEvents
                 var chaseT = (Time.unscaledTime - resetStartTime) / resetDuration;
 
                 // Lerp clamps t, so the position stays at playerCamPos once t reaches 1.
-                cameraVelocity = Vector3.Lerp(resetStartPos, playerCamPos, chaseT);
+                cameraPos = Vector3.Lerp(resetStartPos, playerCamPos, chaseT);
 
                 if (chaseT >= 1)
                 {
@@ -66,7 +66,7 @@ namespace Assets.MiniScripts.CodeEvents
                 }
             }
 
-            return cameraVelocity;
+            return cameraPos;
         }
     }
 }
