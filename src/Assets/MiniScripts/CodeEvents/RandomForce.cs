@@ -18,16 +18,16 @@ namespace Assets.MiniScripts.CodeEvents
         /// </summary>
         public override void onEvent()
         {
-            if (CheckIfApplyFore(forceToApply)) return;
+            if (TryApplyForce(forceToApply)) return;
             var rb = gameObject.GetComponent<Rigidbody2D>();
-            if (CheckIfApplyFore(rb)) return;
+            if (TryApplyForce(rb)) return;
             Debug.LogError("No RigidBody2D found on object: \n" + GetRecursiveNameOfGameObject(gameObject) + ".");
         }
 
         /// <summary>
         /// Returns whether force was applied, which lets the caller fall back.
         /// </summary>
-        bool CheckIfApplyFore(Rigidbody2D rb)
+        bool TryApplyForce(Rigidbody2D rb)
         {
             if (!rb) return false;
             rb.AddForce(RandomForceToBody(from, to));
