@@ -53,7 +53,7 @@ namespace Assets.MiniScripts.Util {
 
     public void AddHealth(int hpToAdd) {
       // Calls within delayBetweenHits of the last accepted one are dropped, healing included.
-      if (hitTimer()) return;
+      if (inHitCooldown()) return;
       savedTime = Time.time;
       curHp += hpToAdd;
 
@@ -86,7 +86,7 @@ namespace Assets.MiniScripts.Util {
       }
     }
 
-    private bool hitTimer() {
+    private bool inHitCooldown() {
       return savedTime + delayBetweenHits > Time.time;
     }
   }
