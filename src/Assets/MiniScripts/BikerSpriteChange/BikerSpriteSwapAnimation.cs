@@ -27,27 +27,27 @@ namespace Assets.MiniScripts.BikerSpriteChange
             switch (spriteType)
             {
                 case SpriteType.Head:
-                    ComponentsGet(GetComponentInParent<SwapBikerSprites>().headSprite);
+                    SetRenderer(GetComponentInParent<SwapBikerSprites>().headSprite);
                     break;
                 case SpriteType.Torso:
-                    ComponentsGet(GetComponentInParent<SwapBikerSprites>().bodySprite);
+                    SetRenderer(GetComponentInParent<SwapBikerSprites>().bodySprite);
                     break;
                 case SpriteType.UpperLeg:
-                    ComponentsGet(GetComponentInParent<SwapBikerSprites>().upperLegSprite);
+                    SetRenderer(GetComponentInParent<SwapBikerSprites>().upperLegSprite);
                     break;
                 case SpriteType.UpperArm:
-                    ComponentsGet(GetComponentInParent<SwapBikerSprites>().upperArmSprite);
+                    SetRenderer(GetComponentInParent<SwapBikerSprites>().upperArmSprite);
                     break;
                 case SpriteType.LowerArm:
-                    ComponentsGet(GetComponentInParent<SwapBikerSprites>().lowerArmSprite);
+                    SetRenderer(GetComponentInParent<SwapBikerSprites>().lowerArmSprite);
                     break;
                 case SpriteType.LowerLeg:
-                    ComponentsGet(GetComponentInParent<SwapBikerSprites>().lowerLegSprite);
+                    SetRenderer(GetComponentInParent<SwapBikerSprites>().lowerLegSprite);
                     break;
             }
         }
 
-        void ComponentsGet(SpriteRenderer spriteRenderer)
+        void SetRenderer(SpriteRenderer spriteRenderer)
         {
             sr = spriteRenderer;
             // This is stored before any swap, so repeated SwapToNewSprite calls still restore the
