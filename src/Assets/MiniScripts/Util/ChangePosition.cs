@@ -8,8 +8,8 @@ namespace Assets.MiniScripts.Util {
     /// <summary>
     /// Copies only the world position; rotation and scale of objectToMove stay as they are.
     /// </summary>
-    public void MoveToPosition(Transform transform) {
-      objectToMove.position = transform.position;
+    public void MoveToPosition(Transform target) {
+      objectToMove.position = target.position;
     }
   }
 }
