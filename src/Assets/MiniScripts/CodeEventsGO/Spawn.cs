@@ -53,9 +53,9 @@ namespace Assets.MiniScripts.CodeEventsGO
         {
             if (inCollidingObject)
             {
-                var colliderBounds = obj.GetComponent<Collider2D>();
-                if (colliderBounds)
-                    return randomColliderBounds(colliderBounds);
+                var objCollider = obj.GetComponent<Collider2D>();
+                if (objCollider)
+                    return randomColliderBounds(objCollider);
             }
 
             return position ? position.position : this.gameObject.transform.position;
