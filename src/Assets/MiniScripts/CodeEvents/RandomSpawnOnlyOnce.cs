@@ -33,13 +33,13 @@ namespace Assets.MiniScripts.CodeEvents
         public override void onEvent()
         {
             init();
-            foreach (var spawnObject in spawnTimes)
+            foreach (var spawnInfo in spawnTimes)
             {
-                spawn(spawnObject);
+                spawn(spawnInfo);
             }
         }
 
-        void spawn(SpawnInfo sObj)
+        void spawn(SpawnInfo spawnInfo)
         {
             // The stream is infinite, so MoveNext always succeeds as long as the pool is not
             // empty.
@@ -47,24 +47,24 @@ namespace Assets.MiniScripts.CodeEvents
             var currentObject = randomized.Current;
 
             // Each SpawnInfo needs its position set, because there is no pivot fallback here.
-            var spawnedObject = Instantiate(currentObject, sObj.position.position, Quaternion.identity);
+            var spawnedObject = Instantiate(currentObject, spawnInfo.position.position, Quaternion.identity);
 
-            if (sObj.inObject)
+            if (spawnInfo.inObject)
                 spawnedObject.transform.parent = this.transform;
-            if (sObj.scaleObject)
-                spawnedObject.transform.localScale = new Vector3(sObj.scale, sObj.scale, sObj.scale);
+            if (spawnInfo.scaleObject)
+                spawnedObject.transform.localScale = new Vector3(spawnInfo.scale, spawnInfo.scale, spawnInfo.scale);
         }
 
         /** Shuffle objects and return them infinitely. */
-        static IEnumerable<A> shuffleRepeatedly<A>(ICollection<A> blocks)
+        static IEnumerable<A> shuffleRepeatedly<A>(ICollection<A> objects)
         {
             while (true)
             {
-                var shuffled = blocks.ToList();
+                var shuffled = objects.ToList();
                 shuffled.Shuffle();
-                foreach (var block in shuffled)
+                foreach (var obj in shuffled)
                 {
-                    yield return block;
+                    yield return obj;
                 }
             }
         }
