@@ -46,12 +46,12 @@ namespace Code.LevelBlocks {
       if (refNotSet) return;
       var vStart = startPos.position;
       var vEnd = endPos.position;
-      var vstOff = new Vector3(vStart.x, vStart.y + deathOffset, vStart.z);
+      var vStartOff = new Vector3(vStart.x, vStart.y + deathOffset, vStart.z);
       // Both ends use the start marker's height, so the line is horizontal at startPos.y +
       // deathOffset, e.g. y 10 and offset -40 give y -30.
       var vEndOff = new Vector3(vEnd.x, vStart.y + deathOffset, vStart.z);
 
-      Debug.DrawLine(vstOff, vEndOff, Color.red);
+      Debug.DrawLine(vStartOff, vEndOff, Color.red);
     }
   }
 }
