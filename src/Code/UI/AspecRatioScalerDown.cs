@@ -7,10 +7,9 @@ namespace Code.UI {
 
         protected override void OnRectTransformDimensionsChange() {
             base.OnRectTransformDimensionsChange();
-            var r = target;
             // Shrinks further only when the base left the y scale below 1. For example, 0.8
             // becomes 0.72.
-            r.localScale = r.localScale * (target.localScale.y < 1 ? scaleGradiantStrength : 1);
+            target.localScale = target.localScale * (target.localScale.y < 1 ? scaleGradiantStrength : 1);
         }
     }
 }
