@@ -35,8 +35,7 @@ namespace Code.LevelBlocks {
     /// </summary>
     private static void resetAxisZ(Transform trans) {
       if (trans != null && trans.position.z != 0) {
-        var pos = new Vector3(trans.position.x, trans.position.y, 0);
-        trans.position = pos;
+        trans.position = new Vector3(trans.position.x, trans.position.y, 0);
       }
     }
 
