@@ -104,8 +104,7 @@ namespace Code.Init {
         // reports as 31 December of that year.
         binding.ok.onClick.subscribeWhileAlive(binding.gameObject, _ => {
           var selectedYear = elements[currentElementIdx];
-          var ret = selectedYear.zip(gender);
-          ret.voidFold(
+          selectedYear.zip(gender).voidFold(
             () => {
               if (selectedYear.isNone) {
                 foreach (var tween in arrowAnimations) tween.Restart();
