@@ -35,13 +35,13 @@ public class UIScaleOnChage : UIBehaviour {
 
     protected override void OnRectTransformDimensionsChange() {
         if(rt == null) rt = GetComponent<RectTransform>();
-        float fix;
+        float scale;
         // Scale is current size over target. Target 400 and width 800 give scale 2. A zero target
         // divides to infinity.
-        if(constraintType == Type.ON_WIDTH) fix = rt.rect.width / target;
-        else fix = rt.rect.height / target;
+        if(constraintType == Type.ON_WIDTH) scale = rt.rect.width / target;
+        else scale = rt.rect.height / target;
         // The same factor goes on all three axes, so proportions are kept.
-        transform.localScale = Vector3.one * fix ;
+        transform.localScale = Vector3.one * scale ;
     }
 
     public enum Type {
