@@ -3,9 +3,6 @@
 /// </summary>
 public static partial class Parts {
   public const bool firebase = true;
-}
-
-public static partial class Parts {
   /// <summary>
   /// The LORVARELGame ads part is in the build.
   /// </summary>
