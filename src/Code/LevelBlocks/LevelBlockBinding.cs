@@ -35,8 +35,7 @@ namespace Code.LevelBlocks {
     /// </summary>
     private static void resetAxisZ(Transform trans) {
       if (trans != null && trans.position.z != 0) {
-        var pos = new Vector3(trans.position.x, trans.position.y, 0);
-        trans.position = pos;
+        trans.position = new Vector3(trans.position.x, trans.position.y, 0);
       }
     }
 
@@ -46,12 +45,12 @@ namespace Code.LevelBlocks {
       if (refNotSet) return;
       var vStart = startPos.position;
       var vEnd = endPos.position;
-      var vstOff = new Vector3(vStart.x, vStart.y + deathOffset, vStart.z);
+      var vStartOff = new Vector3(vStart.x, vStart.y + deathOffset, vStart.z);
       // Both ends use the start marker's height, so the line is horizontal at startPos.y +
       // deathOffset, e.g. y 10 and offset -40 give y -30.
       var vEndOff = new Vector3(vEnd.x, vStart.y + deathOffset, vStart.z);
 
-      Debug.DrawLine(vstOff, vEndOff, Color.red);
+      Debug.DrawLine(vStartOff, vEndOff, Color.red);
     }
   }
 }
